@@ -1,0 +1,48 @@
+using Valbezo;
+using UnityEngine;
+namespace Valbezo
+{
+	public class GetMoreGames
+	{
+		private static GetMoreGames _instance = null;
+		public static GetMoreGames instance
+		{
+			get
+			{
+				if (_instance == null)
+					_instance = new GetMoreGames();
+				
+				return _instance; 
+			}
+		}
+
+		public GetMoreGames()
+		{
+		}
+
+		public bool IsEnabled()
+		{
+			return PlatformBridge.Instance.IsPluginEnabled("com.valbezo.getmoregames");
+		}
+
+		/// <summary>
+		/// Returns false without touching Java when the plugin is disabled. The Java instance is
+		/// fetched anew on every call.
+		/// </summary>
+		public bool DisplayGMG()
+		{
+			bool isGMGVisible = false;
+			if(this.IsEnabled())
+			{
+				AndroidJavaObject jb;
+				using (var c = new AndroidJavaClass("com.valbezo.getmoregames.GetMoreGamesPlugin"))
+				{
+					jb = c.CallStatic<AndroidJavaObject>("instance");
+				}
+				Debug.Log("[GMG] JNI call displayGMG");
+				isGMGVisible = jb.Call<bool>("displayGMG");
+			}
+			return isGMGVisible;
+		}
+	}
+}

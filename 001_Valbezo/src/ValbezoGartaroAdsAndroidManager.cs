@@ -1,0 +1,53 @@
+using UnityEngine;
+using System;
+
+public class ValbezoGartaroAdsAndroidManager : MonoBehaviour {
+	
+	public static System.Action<bool> _callbackToCheckCoins;
+	public static System.Action<Valbezo.OfferData> _currentOfferwallCoinsReceived;
+	public static Valbezo.GartaroAdsAndroid _driver;
+
+	public void OnOfferwallCoinsReceived(string sSDKAndAmount)
+	{
+		Debug.Log("OnOfferwallCoinsReceived(" + sSDKAndAmount + ")");
+		
+		// The message is expected as "context/amount". Text with no '/' throws an index exception.
+		// An amount that fails to parse becomes 0, and that result is then dropped by the caller.
+		string[] splitarray=sSDKAndAmount.Split(new char[]{'/'}); 
+		string context = splitarray[0];
+		int amount = 0;
+		int.TryParse(splitarray[1], out amount);
+
+		if(_currentOfferwallCoinsReceived != null)
+		{
+			_currentOfferwallCoinsReceived(new Valbezo.OfferData(amount, string.Empty, _driver, context));
+			// This is a one-shot listener, cleared after one delivery, so a second native message
+			// without a new request is only logged.
+			_currentOfferwallCoinsReceived = null;
+		}
+		else
+		{
+			Debug.LogError("OnOfferwallCoinsReceived: no listener");
+		}
+	}
+
+	public void OnOfferwallCoinsError(string sError)
+	{
+		Debug.Log("OnOfferwallCoinsError(" + sError + ")");
+		if(_currentOfferwallCoinsReceived != null)
+		{
+			_currentOfferwallCoinsReceived(new Valbezo.OfferData(0, sError, _driver, string.Empty));
+			_currentOfferwallCoinsReceived = null;
+		}
+	}
+
+	void OnApplicationPause(bool bPause)
+	{
+		// When the app resumes, the waiting coin check runs once and is then cleared.
+		if(bPause == false && _callbackToCheckCoins != null)
+		{
+			_callbackToCheckCoins(true);
+			_callbackToCheckCoins = null;
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class MainMenuYetiScreen : MonoBehaviour
+{
+	[SerializeField]
+	private UIPanel _mainMenu;
+	[SerializeField]
+	private MissionsPanelPopup _missions;
+	public MainMenuYetiScreen()
+	{
+	}
+
+	private void Start()
+	{
+	}
+
+	public void LaunchGame()
+	{
+		MenuYeti.Instance.GoToGame();
+		// Only sprites on the panel object itself are disabled, not those on its children.
+		UISprite[] components = this._mainMenu.GetComponents<UISprite>();
+		for (int i = 0; i < components.Length; i++)
+		{
+			UISprite uISprite = components[i];
+			uISprite.enabled = false;
+		}
+		NavigationManager.SetActiveState(this._mainMenu.transform, false);
+	}
+
+	public void ShowMissions()
+	{
+		// The popup is queued through NotificationsManager instead of being shown directly.
+		NotificationsManager.AskForPopup(this._missions);
+	}
+}

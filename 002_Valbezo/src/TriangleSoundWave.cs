@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class TriangleSoundWave : MonoBehaviour
+{
+	[SerializeField]
+	private GameObject _sphere;
+
+	public TriangleSoundWave()
+	{
+	}
+
+	/// <summary>
+	/// Child sphere whose material carries the wave fade coefficient.
+	/// </summary>
+	public GameObject GetSphere()
+	{
+		return this._sphere;
+	}
+}
