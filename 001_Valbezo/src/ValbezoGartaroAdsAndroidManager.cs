@@ -1,11 +1,15 @@
 using UnityEngine;
 using System;
 
+/// <summary>
+/// Static slots that GartaroAdsAndroid writes before each offer call; a newer call replaces the stored
+/// callback.
+/// </summary>
 public class ValbezoGartaroAdsAndroidManager : MonoBehaviour {
 	
-	public static System.Action<bool> _callbackToCheckCoins;
-	public static System.Action<Valbezo.OfferData> _currentOfferwallCoinsReceived;
 	public static Valbezo.GartaroAdsAndroid _driver;
+	public static Action<bool> _callbackToCheckCoins;
+	public static Action<Valbezo.OfferData> _currentOfferwallCoinsReceived = null;
 
 	public void OnOfferwallCoinsReceived(string sSDKAndAmount)
 	{

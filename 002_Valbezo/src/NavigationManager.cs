@@ -48,7 +48,7 @@ public class NavigationManager : MonoBehaviour
 		}
 	}
 
-	public static void LaunchSwitchStatic(UIPanel Src, UIPanel Dest, ETransitionType type)
+	public static void LaunchSwitchStatic(UIPanel Src, UIPanel Dest, ETransitionType type = ETransitionType.None)
 	{
 		Instance.LaunchSwitch(Src, Dest, type);
 	}

@@ -147,11 +147,11 @@ namespace Valbezo
 				_bAdsEnabled = false;
 			}
 
-			// The stored player setting replaces whatever the build flag set just above, so it
-			// alone decides whether ads are enabled.
+			// The stored player setting can only turn ads off, so the build flag above still
+			// disables them.
 			bool adsDisabled;
 			Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "adsDisabled", out adsDisabled);
-			_bAdsEnabled = !adsDisabled;
+			_bAdsEnabled = _bAdsEnabled && !adsDisabled;
 			if( !_bAdsEnabled)
 			{
 				Debug.Log("[Ads] Ads are disabled");
@@ -339,16 +339,17 @@ namespace Valbezo
 				{
 					provider_found = true;
 					Debug.Log("[Ads] ShowInterstitial provider READY: " + _interstitialProviders[_currentShowInterstitialIndice].ToString() + "(" + _currentShowInterstitialIndice + ")");
-					_interstitialProviders[_currentShowInterstitialIndice].ShowInterstitial(sLocation, (bool result) =>
+					IAdsInterstialProvider shownProvider = _interstitialProviders[_currentShowInterstitialIndice];
+					shownProvider.ShowInterstitial(sLocation, (bool result) =>
 					{
 						if (result && _bAutoCache)
 						{
 							//caching next one immediately
 							Debug.Log("[Ads] ShowInterstitial - auto caching for next time");
 							// With auto-cache on, the caller's completion waits until the re-cache
-							// finishes. The lambda reads the cursor only when it runs, and by then
-							// the cursor has already moved past the provider that showed the ad.
-							_interstitialProviders[_currentShowInterstitialIndice].CacheInterstitial(sLocation, (bool res) =>
+							// finishes. The provider that showed the ad is re-cached, not the one
+							// the cursor has moved on to since.
+							shownProvider.CacheInterstitial(sLocation, (bool res) =>
 							{
 								if( (object)completionAction != null ) { completionAction(result); }
 							});

@@ -12,35 +12,15 @@ namespace Valbezo
 	/// Offer-wall provider backed by the Java plugin for display and by a JSON-RPC shaped backend
 	/// for profiles, reward lookup and reward acknowledgement.
 	/// </summary>
-	public class FlurryAppCircleAndroid : IAdsOfferProvider
+	public partial class FlurryAppCircleAndroid : IAdsOfferProvider
 	{
 		#region implemented abstract members of IAdsOfferProvider
-		private AndroidJavaObject _javaInstance;
 		public string _flurryUserID = "0";
 		public string _flurryUserToken = "0";		
-		GameObject _gameObject;
-		private static string _gameObjectName = "ValbezoFlurryAppCircleAndroidManager";
 		string _url = "https://offers.example/service/json/";
 		bool isInitializedSuccessfully = false;
 		bool isAlreadyChecking = false;
 		private static Action<OfferData> _currentOfferwallCoinsReceived = null;
-
-		/// <summary>
-		/// The GameObject must exist before OfferInitialize, which may start a coroutine on its
-		/// manager component. DontDestroyOnLoad keeps requests in flight across scene loads.
-		/// </summary>
-		public FlurryAppCircleAndroid()
-		{
-			using (var c = new AndroidJavaClass("com.valbezo.flurry.FlurryPlugin"))
-			{
-				_javaInstance = c.CallStatic<AndroidJavaObject>("instance");
-			}
-			_gameObject = new GameObject(_gameObjectName);
-			_gameObject.AddComponent<ValbezoFlurryAppCircleAndroidManager>();
-			GameObject.DontDestroyOnLoad(_gameObject);
-			ValbezoFlurryAppCircleAndroidManager._driver = this;
-			OfferInitialize ();
-		}
 
 		public void OfferInitialize ()
 		{

@@ -9,14 +9,17 @@ namespace Valbezo
 {
 /// <summary>
 /// Singleton over an IPlatformBridge driver for build config lookups, plugin flags and picking a
-/// graphics ConfigList. The driver is always PlatformBridgeAndroid, whose lookups return null off
-/// Android.
+/// graphics ConfigList. The driver is PlatformBridgeAndroid on Android and PlatformBrigeWin, which
+/// reads Resources Win32BuildConfigVariables, elsewhere.
 /// </summary>
 public class PlatformBridge
 {
 	public PlatformBridge ()
 	{
-		_driver = new PlatformBridgeAndroid() ;
+		if (Application.platform == RuntimePlatform.Android)
+			_driver = new PlatformBridgeAndroid() ;
+		else
+			_driver = new PlatformBrigeWin() ;
 
 		// The XML is loaded eagerly. The config is chosen lazily on the first GraphConfigUsed
 		// read.

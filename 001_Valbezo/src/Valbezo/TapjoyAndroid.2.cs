@@ -7,27 +7,8 @@ namespace Valbezo
 /// Android provider that forwards each call over JNI to the Java plugin singleton. Results come
 /// back through the ValbezoTapjoyAndroidManager component.
 /// </summary>
-public class TapjoyAndroid : IAdsOfferProvider
+public partial class TapjoyAndroid : IAdsOfferProvider
 {
-    /**
-     * Construction/Destruction.
-     */
-    public TapjoyAndroid()
-    {
-        using (AndroidJavaClass jc = new AndroidJavaClass("com.valbezo.tapjoy.TapjoyPlugin"))
-        {
-            _javaInstance = jc.CallStatic<AndroidJavaObject>("instance");
-        }
-
-        // The receiver object survives scene loads so that Java callbacks still find it.
-        _gameObject = new GameObject(_gameObjectName);
-        _gameObject.AddComponent<ValbezoTapjoyAndroidManager>();
-        GameObject.DontDestroyOnLoad(_gameObject);
-
-        // Only one driver is kept, so a second construction replaces this one.
-        ValbezoTapjoyAndroidManager._driver = this;
-    }
-
     /**
      * IAdsOfferProvider interface.
      */
@@ -99,9 +80,5 @@ public class TapjoyAndroid : IAdsOfferProvider
         return ERewardedAdsType.E_REWARDED_ADS_TYPE_WALL;
     }
 
-    static string _gameObjectName = "ValbezoTapjoyAndroidManager";
-
-    AndroidJavaObject _javaInstance;
-    GameObject _gameObject;
 }
 }

@@ -7,9 +7,9 @@ namespace Valbezo
 	/// <summary>
 	/// Offer-wall and interstitial provider. Results return through the
 	/// ValbezoTapjoyAndroidManager object, whose static fields hold one pending callback of each
-	/// kind.
+	/// kind. The offer members are in TapjoyAndroid.2.cs.
 	/// </summary>
-	public class TapjoyAndroid : IRewardedAdProvider
+	public partial class TapjoyAndroid : IRewardedAdProvider
 	{
 		private AndroidJavaObject _javaInstance;
 		private GameObject _gameObject;
@@ -28,10 +28,6 @@ namespace Valbezo
 		}
 		
 		#region IAdsOfferProvider and IAdProvider implementation
-		public void ShowOfferwall (Action<bool> completionAction)
-		{
-		}
-
 		public void CacheInterstitial(string sLocation, Action<bool> completionAction)
 		{// Always cached : no cache actually
 			if(completionAction != null)
@@ -55,64 +51,6 @@ namespace Valbezo
 				_javaInstance.Call("showInterstitial", new object[] { sLocation } );
 			}
 		}
-		
-		/// <summary>
-		/// Answered by OnOfferwallCoinsReceived or OnOfferwallCoinsError. Without a Java instance
-		/// the callback stays pending.
-		/// </summary>
-		public void CheckOfferwallCoins(Action<OfferData> completionAction)
-		{
-			ValbezoTapjoyAndroidManager._currentOfferwallCoinsReceived = completionAction;
-			if(_javaInstance != null)
-			{
-				Debug.Log("[Tapjoy] JNI call getCurrency");
-				_javaInstance.Call("getCurrency");
-			}
-		}
-		
-		/// <summary>
-		/// Only amount reaches Java; context is not used.
-		/// </summary>
-		public void SpendCoins(string context, int amount)
-		{
-			if(_javaInstance != null)
-			{
-				Debug.Log("[Tapjoy] JNI call spendCoins");
-				_javaInstance.Call("spendCoins", amount);
-			}
-		}
-
-		/// <summary>
-		/// Always true. Availability is not asked of the plugin.
-		/// </summary>
-		public bool IsOfferAvailable ()
-		{
-			return true;
-		}	
-
-		public void CacheOffer(Action<bool> completionAction)
-		{
-			if(completionAction != null)
-			{
-				completionAction(true);
-			}
-		}	
-
-		public void ShowOffer(Action<bool> completionAction)
-		{
-			// Like ShowInterstitial, completion waits for the app to resume.
-			ValbezoTapjoyAndroidManager._callbackToCheckCoins = completionAction;
-			if(_javaInstance != null)
-			{
-				Debug.Log("[Tapjoy] JNI call showOfferwall");
-				_javaInstance.Call("showOfferwall");
-			}
-		}
-		public ERewardedAdsType GetFeatures()
-		{
-			return ERewardedAdsType.E_REWARDED_ADS_TYPE_OFFER_WALL;
-		}
-
 		#endregion
 
 	}

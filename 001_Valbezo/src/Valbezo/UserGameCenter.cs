@@ -52,6 +52,8 @@ namespace Valbezo
             if (_driver == null)
             {
                 UnityEngine.Debug.Log("[UserGameCenter] No gameCenter found");
+                // Without a platform service the offline driver keeps achievements and rankings.
+                _driver = new UserGameCenterDebug();
             }
 
             // Each "as" cast yields null when the driver lacks that interface, or when there is no

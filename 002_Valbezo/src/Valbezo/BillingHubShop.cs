@@ -5,6 +5,14 @@ namespace Valbezo
 	public class BillingHubShop: ShopDriver
 	{
 		private AndroidJavaObject _billingHubPlugin = null;
+
+		public BillingHubShop()
+		{
+			// The plug-in sends its answers to the game object of this name.
+			GameObject receiver = new GameObject("ValbezoBillingHubAndroidManager");
+			receiver.AddComponent<ValbezoBillingHubAndroidManager>();
+			Object.DontDestroyOnLoad(receiver);
+		}
 		
 		/// <summary>
 		/// Needs Android; the plugin instance is obtained from the Java singleton before init is

@@ -140,9 +140,9 @@ namespace Valbezo
 
         public bool SpendMoney(int amount)
         {
-            if (CurrentMoney != amount)
+            if (CurrentMoney >= amount)
             {
-                CurrentMoney += amount;
+                CurrentMoney -= amount;
                 return true;
             }
             else
