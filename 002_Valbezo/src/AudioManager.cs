@@ -171,10 +171,9 @@ public class AudioManager : MonoBehaviour {
 		// The setting is saved and NGUI's volume is updated even when no AudioManager exists yet.
 		if(Instance != null)
 		{
-			Instance.SetVolumeInternal(newVal);
-			// SetVolumeInternal runs before _soundVolume is assigned, so sources already in the
-			// pool are refreshed with the previous volume.
+			// _soundVolume is assigned first, so the pooled sources are refreshed with the new volume.
 			Instance._soundVolume = newVal;
+			Instance.SetVolumeInternal(newVal);
 		}
 	}
 	

@@ -95,10 +95,11 @@ public class CoinsPopupManager : MonoBehaviour
             return;
         }
 
-        // The purchase item is handed to the popup as its single parameter.
+        // The purchase item is handed to the popup as its single parameter. It shows at once, in
+        // front of the coins popup, so it is listening before the store answers.
         object[] oParms = new object[] {inApp};
 
-        NotificationsManager.AskForPopup(_instance._buyingPopup, UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform, oParms);
+        NotificationsManager.AskForPopup(_instance._buyingPopup, UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform, oParms, true);
     }
 
     public static void DisplayShopResultPopup (Valbezo.PrivateShopInternalFacade.EPurchaseResult ePurchaseResult)

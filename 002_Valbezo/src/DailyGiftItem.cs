@@ -10,7 +10,7 @@ using Valbezo.Game;
 /// </summary>
 public class DailyGiftItem : MonoBehaviour {
 
-	public enum DailyGift
+	public enum DailyGiftBFF
 	{
 		E_SMALL_LOTTERY = 0,
 		E_BIG_LOTTERY = 1,
@@ -36,7 +36,7 @@ public class DailyGiftItem : MonoBehaviour {
 	public UISprite airSupportBurningSprite;
 	public UISprite airSupportHealthSprite;
 	
-	private DailyGift _dailyGift;
+	private DailyGiftBFF _dailyGift;
 	private AirSupportManager.EDropType _airSupportGift;
 
 	void Start () {
@@ -73,7 +73,7 @@ public class DailyGiftItem : MonoBehaviour {
 		// to pending.
 		if (giftFound && airSupportGiftFound)
 		{
-			_dailyGift = (DailyGift)gift;
+			_dailyGift = (DailyGiftBFF)gift;
 			_airSupportGift = (AirSupportManager.EDropType)airSupportGift;
 			DisplayGift(_dailyGift);
 		}
@@ -209,23 +209,23 @@ public class DailyGiftItem : MonoBehaviour {
 	/// Turns on only the sprite for this gift and never turns sprites off. The air support case
 	/// reads _airSupportGift, so that field must be set before this is called.
 	/// </summary>
-	void DisplayGift(DailyGift dailygift)
+	void DisplayGift(DailyGiftBFF dailygift)
 	{
 		switch(dailygift)
 		{
-		case DailyGift.E_SMALL_LOTTERY:
+		case DailyGiftBFF.E_SMALL_LOTTERY:
 			giftName.KeyLoc = StaticGameData.smallLottery+"Name";
 			smallLotterySprite.enabled = true;
 			break;
-		case DailyGift.E_BIG_LOTTERY:
+		case DailyGiftBFF.E_BIG_LOTTERY:
 			giftName.KeyLoc = StaticGameData.bigLottery+"Name";
 			bigLotterySprite.enabled = true;
 			break;
-		case DailyGift.E_DOLLARS:
+		case DailyGiftBFF.E_DOLLARS:
 			giftName.KeyLoc = StaticGameData.dollars+"Name";
 			dollars.enabled = true;
 			break;
-		case DailyGift.E_AIR_SUPPORT:
+		case DailyGiftBFF.E_AIR_SUPPORT:
 			switch(_airSupportGift)
 			{
 			case AirSupportManager.EDropType.E_DROP_TYPE_BOMBS_EXPLOSIVE:
@@ -255,10 +255,10 @@ public class DailyGiftItem : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Same cumulative-weight draw as DetermineAirSupportGift, where index i maps to DailyGift
+	/// Same cumulative-weight draw as DetermineAirSupportGift, where index i maps to DailyGiftBFF
 	/// value i. The weight order must match the enum order, 0 to 3.
 	/// </summary>
-	DailyGift DetermineGift()
+	DailyGiftBFF DetermineGift()
 	{
 		List<int> probabilites = dailyGiftPercentage.GetPropabilities();
 		
@@ -278,10 +278,10 @@ public class DailyGiftItem : MonoBehaviour {
 		{
 			acc +=probabilites[i];
 			if (rand < acc) {
-				return (DailyGift)i;	
+				return (DailyGiftBFF)i;	
 			}
 		}
 		
-		return (DailyGift)probabilites[probabilites.Count-1];
+		return (DailyGiftBFF)probabilites[probabilites.Count-1];
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using Valbezo;
 using Valbezo.Game;
-using Valbezo.Utility;
+using Valbezo.Utils;
 
 // DebugConsole for handling shop events
 public class DebugConsoleShop  : MonoBehaviour

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Valbezo;
-using Valbezo.Utility;
+using Valbezo.Utils;
 
 using UnityEngine;
 

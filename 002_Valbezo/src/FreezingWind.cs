@@ -150,13 +150,12 @@ public class FreezingWind : AbstractWeapon
 		// the two ends.
 		if (_positionOnBegan.x > _positionOnEnd.x ) _slideRight = true;
 
-		// The swipe must exceed the minimum X length and X/Y ratio. With no Y movement the ratio
-		// stays 0 and the swipe is rejected, e.g. dx 20, dy 5 gives ratio 4, which passes a ratio
-		// of 2.
+		// The swipe must exceed the minimum X length and X/Y ratio; with no Y movement the ratio is
+		// infinite. E.g. dx 20, dy 5 gives ratio 4, which passes a ratio of 2.
 		if (deltaMouseXFullSlide > _minimalLengthOnSlide )
 			{
 				float deltaMouseYFullSlide = System.Math.Abs(_positionOnBegan.y - _positionOnEnd.y);
-				float ratioXY = 0.0f;
+				float ratioXY = float.PositiveInfinity;
 				if ( deltaMouseYFullSlide != 0.0f )
 					{
 					ratioXY = deltaMouseXFullSlide/deltaMouseYFullSlide;

@@ -5,7 +5,7 @@ using System;
 /// Long-press weapon: one reused projectile is loaded while the press is held, then rolled down the
 /// slope on release; only one roll can be in flight at a time.
 /// </summary>
-public class HugeSnowball : AbstractWeapon
+public class HugeSnowball : WeaponParabolicExplosive
 {
     [SerializeField]
     private HugeSnowballProjectile _hugeSnowballProjectilePrefab;
@@ -122,6 +122,7 @@ public class HugeSnowball : AbstractWeapon
         _loading = false;
         _localHugeSnowballProjectile.FinishLoading();
         _localHugeSnowballProjectile.gameObject.SetActive(false);
+        RaiseLongPressCanceled();
     }
     
     private void FinishLoading()
@@ -129,6 +130,7 @@ public class HugeSnowball : AbstractWeapon
         _loading = false;
         _localHugeSnowballProjectile.FinishLoading();
         Move(InGameCursor.Instance.PositionOnClosestGround);
+        RaiseLongPressLoaded();
     }
     
     /// <summary>
@@ -139,7 +141,7 @@ public class HugeSnowball : AbstractWeapon
     {
         if (_loading)
         {
-            _loading = false;
+            InputCancel();
         }
         else
         {
@@ -148,6 +150,7 @@ public class HugeSnowball : AbstractWeapon
             if (!_magazine.UseABullet())
                 return;
             _rolling = true;
+            RaiseLongPressShoot(true);
             _localHugeSnowballProjectile.RollOnSlope(HugeSnowballHasDescendedTheSlope, HitHittable);
         }
     }
@@ -165,6 +168,7 @@ public class HugeSnowball : AbstractWeapon
     {
         _localHugeSnowballProjectile.gameObject.SetActive(false);
         _rolling = false;
+        RaiseLongPressHit();
     }
     
     /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Valbezo;
-using Valbezo.Shop;
 using Valbezo.Game;
 
 using System;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using RALREREX;
 using Valbezo.Game;
-using Valbezo.Vic;
 
 /// <summary>
 /// Main menu screen. It hides buttons for services that are not available and shows debug toggles
@@ -209,7 +207,7 @@ public class MainMenuScreen : MonoBehaviour
         // in-game panel.
         if (Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_SYSTEM_UI_ACHIEVEMENTS))
         {
-            Valbezo.UserGameCenter.Instance.OpenAchievements();
+            Valbezo.UserGameCenter.Instance.ShowAchievementsUI();
         }
         else
         {
@@ -221,13 +219,13 @@ public class MainMenuScreen : MonoBehaviour
     {
         if (Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_SYSTEM_UI_LEADERBOARDS))
         {
-            Valbezo.UserGameCenter.Instance.OpenLeaderboards(0);
+            Valbezo.UserGameCenter.Instance.ShowAllLeaderboardsUI();
         }
         else
         {
             // The title is set to the easy campaign board before the switch, so the panel opens
             // already loaded.
-            leaderboardsPanel.cachedTransform.GetComponent<LeaderboardsScreen>().setTitleAndReload(Valbezo.ELeaderboardsBFF.E_LEADERBOARD_CAMPAIGN_EASY);
+            leaderboardsPanel.cachedTransform.GetComponent<LeaderboardsScreen>().setTitle(Valbezo.ELeaderboardsBFF.E_LEADERBOARD_CAMPAIGN_EASY);
             NavigationManager.LaunchSwitchStatic(this.GetComponent<UIPanel>(), leaderboardsPanel, ETransitionType.None);
         }
     }
@@ -397,7 +395,7 @@ public class MainMenuScreen : MonoBehaviour
 
     void onSwitchFinished()
     {
-        TopBannerScreenEvents.CheckFacebookName();
+        TopBannerScreenEvents.CheckName(false);
     }
 
 	void OnStartEndless()

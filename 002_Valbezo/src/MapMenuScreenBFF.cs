@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System;
 using Valbezo;
-using Valbezo.Shop;
 using Valbezo.Game;
 
 /// <summary>
@@ -249,6 +248,7 @@ public class MapMenuScreenBFF : MonoBehaviour
 			// Everything starts closed; the loop below opens missions in mapInfos order up to the
 			// first one without an easy win.
 			EnableAllMissions(UIMapTileBFF.EMapTileState.Closed);
+			NotYetAvailableSurvivalPanel.gameObject.SetActive(true);
 
 			int i = 1;
 			foreach(StaticGameData.MapInfo mapInfos in StaticGameData.mapInfos)

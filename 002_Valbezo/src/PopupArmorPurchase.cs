@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Valbezo;
 using Valbezo.Game;
-using Valbezo.Shop;
 
 
 /// <summary>

@@ -305,9 +305,9 @@ public class PopupLevelUpPromo : AbstractValbezoPopup
     /// </summary>
     private void CallOnFinish()
     {
-		if(_levelUp && _chosenEntry.EntryAsItem != null)
+		if(_levelUp && _chosenEntry.EntryAsBuyableWithVirtualMoney != null)
 		{
-			_chosenEntry.EntryAsItem.Promo = null;
+			_chosenEntry.EntryAsBuyableWithVirtualMoney.Promo = null;
 			
 			if(_oldPromo != null)
 			{

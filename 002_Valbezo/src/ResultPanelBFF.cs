@@ -4,7 +4,6 @@ using Valbezo;
 using Valbezo.Game;
 using Object = UnityEngine.Object;
 using UnityEngine;
-using LoadingSceneManager = Valbezo.LoadingSceneManager;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -486,6 +485,34 @@ public class ResultPanelBFF : MonoBehaviour {
     }
 
     /// <summary>
+    /// Records the finished mission in ScoreManager, fills the screen with its figures and starts
+    /// the tally; called once the mission has really finished and this panel is shown. Goals are
+    /// the map's medal amounts.
+    /// </summary>
+    public void ShowMissionResult(bool victory, int score, int enemiesKilled, int bunkerStatus, float timePlayed, int moneyWon) {
+        string levelName = LoadingSceneManager.CurrentLevelName;
+        WaveManager.EMission mission = WaveManager.Instance.CurrentMissionType;
+        List<ScoreManager.EMedal> newMedals = ScoreManager.Instance.EndMission(levelName, mission, victory, score, enemiesKilled, bunkerStatus, timePlayed, moneyWon);
+        setWinState(victory);
+        _missionTitle.KeyLoc = levelName + "_Title";
+        BunkerStatusGoal = StaticGameData.mapInfoByMapName[levelName].soldierMedalAmount;
+        EnemiesGoal = StaticGameData.mapInfoByMapName[levelName].serviceCrossAmount;
+        ScoreGoal = StaticGameData.mapInfoByMapName[levelName].serviceStarAmount;
+        BunkerStatusCount = bunkerStatus;
+        EnemiesCount = enemiesKilled;
+        ScoreCount = score;
+        HighScoreCount = ScoreManager.GetHighScore(levelName, mission);
+        isHighScore = ScoreManager.Instance.IsHighScore;
+        MoneyWon = moneyWon;
+        TimeCount = ((int)timePlayed / 60) + ":" + ((int)timePlayed % 60).ToString("00");
+        foreach (ScoreManager.EMedal medal in Enum.GetValues(typeof(ScoreManager.EMedal))) {
+            SetAlreadyWonMedal(medal, ScoreManager.HasEarnedMedal(levelName, medal));
+            JustWonMedal(medal, newMedals.Contains(medal));
+        }
+        StartMenuAnimation();
+    }
+
+    /// <summary>
     /// Entry point of the animation chain. The flamethrower tutorial takes priority over the
     /// machine gun one, and both only on a win. When the weapon is already owned, the popup is
     /// skipped but its OK handler still runs, so the analytics event is logged and the chain
@@ -926,8 +953,8 @@ public class ResultPanelBFF : MonoBehaviour {
     }
 
     /// <summary>
-    /// The analytics dictionary is built here but is not sent in this method. PlayedMission is the
-    /// 1-based position of the current map, or 0 when the map is not found.
+    /// The analytics dictionary is sent as a "Posts" event. PlayedMission is the 1-based position
+    /// of the current map, or 0 when the map is not found.
     /// </summary>
     private void OnShareScoreClick() {
         String feedCaption = LocManager.GetLocalisation("Facebook_ScoreFeed_Caption");
@@ -943,6 +970,7 @@ public class ResultPanelBFF : MonoBehaviour {
         messages.Add("PlayedMission", (Array.FindIndex(StaticGameData.mapInfos, info => info.mapName == LoadingSceneManager.CurrentLevelName) + 1).ToString());
         messages.Add("CurrentMission", ScoreManager.CurrentMissionNumber().ToString());
         messages.Add("XPLevel", ScoreManager.GetCurrentLevel().ToString());
+        Analytics.instance.LogEvent("Posts", messages);
     }
 
     /// <summary>
@@ -987,6 +1015,7 @@ public class ResultPanelBFF : MonoBehaviour {
     }
 
     private void ToMenuClick() {
+        Valbezo.BrandBoostAndroid.ShowBrandBoostBanner(false);
         if (TutoManager.Instance != null) {
             TutoManager.Instance.ResultScreenAction();
         } else {

@@ -82,8 +82,7 @@ public class Sneeze : AbstractWeapon
         _magazine.Update();
         if (_waitingEndOfAnimation)
             _durationAnimation += Time.deltaTime;
-        // _durationAnimation is reset only when a shot actually fires, so with an empty magazine
-        // Shoot is retried every frame.
+        // Shoot resets _durationAnimation when it fires or finds the magazine empty.
         if (_durationAnimation >= _waitBeforeBegin)
             Shoot();
         if (launching)
@@ -165,6 +164,8 @@ public class Sneeze : AbstractWeapon
             }
             else if (_magazine.magazineProperties.Empty)
             {
+                _durationAnimation = 0f;
+                _waitingEndOfAnimation = false;
                 DisplayNoAmmoFeedback(_positionDisplayNoAmmo);
             }
         }

@@ -219,9 +219,8 @@ public class StalactiteRain : AbstractWeapon
 		if (num > this._minimalLengthOnSlide)
 		{
 			float num2 = Math.Abs(this._screenPositionOnBegan.x - this._screenPositionOnEnd.x);
-			float num3 = 0f;
-			// A perfectly vertical swipe (no horizontal travel) leaves the ratio at 0 and is
-			// rejected.
+			// A perfectly vertical swipe (no horizontal travel) has an infinite ratio.
+			float num3 = float.PositiveInfinity;
 			if (num2 != 0f)
 			{
 				num3 = num / num2;

@@ -71,6 +71,7 @@ public class TimeMagazineController : AbstractMagazine
         magazineReloadCooldown.TimerDuration = _localTimer;
         magazineReloadCooldown.Init();
         magazineReloadCooldown.StartTimer();
+        magazineReloadCooldown.timerEndedEvent -= endMagazineCooldown;
         magazineReloadCooldown.timerEndedEvent += endMagazineCooldown;
     }
 

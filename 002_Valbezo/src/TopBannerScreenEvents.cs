@@ -75,7 +75,6 @@ public class TopBannerScreenEvents : MonoBehaviour
 	{
 		NotificationsManager.AllPopupAreFinished += RelaunchAds;
 		NotificationsManager.AllFloatingTextAreFinished += RelaunchAds;
-		// This subscription is not removed in OnDisable, unlike the notification handlers.
 		Shop.Instance.moneyHasChangedEvent += MoneyHasChanged;
 
 		_LabelMoney.text = Shop.Instance.CurrentMoney.ToString();
@@ -135,6 +134,7 @@ public class TopBannerScreenEvents : MonoBehaviour
 
 		NotificationsManager.AllPopupAreFinished -= RelaunchAds;
 		NotificationsManager.AllFloatingTextAreFinished -= RelaunchAds;
+		Shop.Instance.moneyHasChangedEvent -= MoneyHasChanged;
 	}
 
 	public void MoveEnvelope()

@@ -173,6 +173,8 @@ public class Triangle : AbstractWeapon
 			}
 			else if (this._magazine.magazineProperties.Empty)
 			{
+				this._durationAnimation = 0f;
+				this._waitingEndOfAnimation = false;
 				this.DisplayNoAmmoFeedback(this._positionDisplayNoAmmo);
 			}
 		}

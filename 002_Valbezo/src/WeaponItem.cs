@@ -436,7 +436,7 @@ public class WeaponItem : MonoBehaviour
 
     // A stored reference on the upgrade panel itself to set variables (weapon, image, name)
     [HideInInspector]
-    public UpgradeScreen upgradePanel;
+    public UpgradeScreenBFF upgradePanel;
     
     // Stored references to label and sprite
     private UILabel titleLabel;

@@ -111,6 +111,9 @@ public class WeaponPanelBFF : MonoBehaviour
         if (MainMenuScreenBFF.fromMissions)
         {
             buttonContinue.gameObject.SetActive(true);
+            // Back from a mission: the interstitial decides first, the brand-boost offer checks it.
+            InterstitialManager.Instance.BackFromInGame();
+            GiftItemManager.Instance.BackFromInGame();
         }
 
         if (TutoManager.ShouldDisplayTutoUpgrade)

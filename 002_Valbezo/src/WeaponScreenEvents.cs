@@ -13,7 +13,7 @@ public class WeaponScreenEvents : MonoBehaviour
     public Color upgradeTextColor;
     public Color fullTextColor;
 
-    public UpgradeScreen upgradePanel;
+    public UpgradeScreenBFF upgradePanel;
 
     #region MonoBehaviour functions
     /// <summary>
@@ -27,10 +27,10 @@ public class WeaponScreenEvents : MonoBehaviour
 		if (!ValbezoGame.IsInGame ()) {
             NavigationManager.Instance.AskForBannerChangeState(NavigationManager.EBanner.BottomBanner, true);
 
-            TabManager.Instance.SetCurrentTabButton("Button_Weapons");
+            TabManagerBFF.Instance.SetCurrentTabButton("Button_Weapons");
     	}
 
-        MapMenuScreen.RaiseSceneIsReadyEvent();
+        MapMenuScreenBFF.RaiseSceneIsReadyEvent();
         // Init must run before the loop so every card has its upgradePanel set before it can be
         // clicked.
         this.Init();
@@ -45,9 +45,9 @@ public class WeaponScreenEvents : MonoBehaviour
         if (TutoManager.ShouldDisplayTutoUpgrade)
         {
             _tutoMenuManager.Activate();
-            _tutoMenuManager.DisplayTuto(TutoMenuManager.ETuto.E_WEAPON_TO_UPGRADE);
+            _tutoMenuManager.DisplayTuto(TutoMenuManagerBFF.ETuto.E_WEAPON_TO_UPGRADE);
             // Disables leaving the screen while the upgrade tutorial is shown.
-            TabManager.Instance.DisableTabButtonByName("Button_Back");
+            TabManagerBFF.Instance.DisableTabButtonByName("Button_Back");
         }
 
 		if (ValbezoGame.IsInGame()) {
@@ -66,7 +66,7 @@ public class WeaponScreenEvents : MonoBehaviour
     {
         if (TutoManager.ShouldDisplayTutoUpgrade)
         {
-            TutoMenuManager.Instance.HideTuto(TutoMenuManager.ETuto.E_WEAPON_TO_UPGRADE);
+            TutoMenuManagerBFF.Instance.HideTuto(TutoMenuManagerBFF.ETuto.E_WEAPON_TO_UPGRADE);
         }
     }
     #endregion
@@ -109,7 +109,7 @@ public class WeaponScreenEvents : MonoBehaviour
     private bool bInitialised;
 
     [SerializeField]
-    private TutoMenuManager _tutoMenuManager;
+    private TutoMenuManagerBFF _tutoMenuManager;
     #endregion
 
 	void Start ()

@@ -215,6 +215,7 @@ public class YetiAnimator : MonoBehaviour
 		if (!this._playingSpecificAnimation || eAnimation < this._currentSpecificAnimation)
 		{
 			this._playingSpecificAnimation = true;
+			this._playingSameAnim = false;
 			this._currentSpecificAnimation = eAnimation;
 			switch (eAnimation)
 			{

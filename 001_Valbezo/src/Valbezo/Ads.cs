@@ -190,7 +190,7 @@ namespace Valbezo
 			}
 		}
 
-		public void ShowSplashInterstitial( System.Action<bool> completionAction )
+		public void ShowSplashInterstitial( System.Action<bool> completionAction = null )
 		{
 			if ( !_bAdsEnabled )
 			{
@@ -225,7 +225,7 @@ namespace Valbezo
 			}
 		}
 
-		public void CacheInterstitial( string sLocation, System.Action<bool> completionAction )
+		public void CacheInterstitial( string sLocation, System.Action<bool> completionAction = null )
 		{
 			if ( !_bAdsEnabled )
 			{
@@ -464,7 +464,7 @@ namespace Valbezo
 			return functionAvailable;
 		}
 
-		public void ShowRewardedAds(ERewardedAdsType type, bool autoFallbackOnOtherType, System.Action<bool> completionAction)
+		public void ShowRewardedAds(ERewardedAdsType type, bool autoFallbackOnOtherType = false, System.Action<bool> completionAction = null)
 		{
 			if (_offerProviders != null && _offerProviders.Count > 0)
 			{
@@ -674,6 +674,23 @@ namespace Valbezo
 			}
 		}
 
+		/// <summary>
+		/// The providers are created and initialised with the instance; this only makes sure it exists.
+		/// </summary>
+		public void InitAllAds()
+		{
+			Debug.Log("[Ads] " + _interstitialProviders.Count + " interstitial and " + _offerProviders.Count + " offer providers");
+		}
+
+		/// <summary>
+		/// Checks the coins only when some provider has a feature of that type; otherwise the list is empty.
+		/// </summary>
+		public void CheckRewardedCoinsOnAds(ERewardedAdsType type, System.Action<List<OfferData>> completionAction)
+		{
+			if (HasFeature(type)) { CheckRewardedCoinsOnAds(completionAction); }
+			else if (completionAction != null) { completionAction(new List<OfferData>()); }
+		}
+
 		public void CheckRewardedCoinsOnAds(System.Action<List<OfferData>> completionAction)
 		{
 			if(completionAction == null)
@@ -768,6 +785,13 @@ namespace Valbezo
 				Debug.LogError("[Ads] We were not checking rewarded coins - calling SpendRewardCoins aborted");
 			}
 		}
+
+		/// <summary>
+		/// The brand-boost reward offer: its service answers "BrandBoost_&lt;item&gt;" or "cancelled".
+		/// </summary>
+		public bool IsBrandBoostOfferAvailable() { return _brandBoost.IsOfferAvailable(); }
+		public void ShowBrandBoostOffer(System.Action<string> completionAction) { _brandBoost.ShowAndCheckOffer(completionAction); }
+		private BrandBoostAndroid _brandBoost = new BrandBoostAndroid();
 
 		public void ShowBubbles()
 		{

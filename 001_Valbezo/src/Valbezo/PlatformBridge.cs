@@ -50,6 +50,15 @@ public class PlatformBridge
 			_bConfigGotForCurrentSystem = true ;
 		}
 	}
+
+	/// <summary>
+	/// The options screen's choice: the config in use and the engine's quality level follow it.
+	/// </summary>
+	public void SetCurrentGraphicConfig(ConfigList config)
+	{
+		GraphConfigUsed = config ;
+		QualitySettings.SetQualityLevel((int)config) ;
+	}
 	
 	public static PlatformBridge Instance 
 	{

@@ -280,6 +280,18 @@ public class UserSettings
 		}
 	}
 
+	public bool GetStoredValue (EEnvDict env, string key, out Vector3 val)
+	{
+		Dictionary<string, object> dict ;
+		GetEnvironnementDict (env, out dict) ;
+
+		object obj ;
+		bool ok = dict.TryGetValue (key, out obj) ;
+		Vector3Serializable vs = ok ? obj as Vector3Serializable : null ;
+		val = (vs != null) ? new Vector3 (vs.x, vs.y, vs.z) : Vector3.zero ;
+		return vs != null ;
+	}
+
 	public bool GetStoredValue (EEnvDict env, string key, out float val)
 	{
 		Dictionary<string, object> dict ;

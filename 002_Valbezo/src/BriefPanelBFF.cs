@@ -1,0 +1,48 @@
+using UnityEngine;
+
+/// <summary>
+/// Briefing screen the map switches to: shows MissionVariables' next map and starts it through
+/// LoadingSceneManager, on easy, or on elite once easy is won. The survival map has one mode.
+/// </summary>
+public class BriefPanelBFF : MonoBehaviour
+{
+	[SerializeField] private UILabel _missionTitle;
+	[SerializeField] private UIButton _eliteButton;
+
+	private void onSwitchMiddle()
+	{
+		NavigationManager.Instance.AskForBannerChangeState(NavigationManager.EBanner.TopBanner, true);
+		NavigationManager.Instance.AskForBannerChangeState(NavigationManager.EBanner.BottomBanner, false);
+
+		string map = MissionVariables.Instance.nextMap;
+		if (_missionTitle != null)
+			_missionTitle.KeyLoc = map + "_Title";
+		if (_eliteButton != null)
+			_eliteButton.isEnabled = ScoreManager.MissionIsWon(map, WaveManager.EMission.E_MISSION_EASY);
+	}
+
+	private void OnStartEasyClick()
+	{
+		StartMission(WaveManager.EMission.E_MISSION_EASY);
+	}
+
+	private void OnStartEliteClick()
+	{
+		if (ScoreManager.MissionIsWon(MissionVariables.Instance.nextMap, WaveManager.EMission.E_MISSION_EASY))
+			StartMission(WaveManager.EMission.E_MISSION_HARD);
+	}
+
+	/// <summary>
+	/// Called when the armor purchase popup opened from the briefing closes: the mission starts.
+	/// </summary>
+	public void HasExitedArmorPurchase()
+	{
+		StartMission(WaveManager.EMission.E_MISSION_EASY);
+	}
+
+	private void StartMission(WaveManager.EMission mission)
+	{
+		MissionVariables.Instance.nextMission = mission;
+		LoadingSceneManager.StartLoadingLevel(MissionVariables.Instance.nextMap);
+	}
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+
+/// <summary>
+/// The tutorials a mission scene holds, run one after the other: Awake instantiates the first one
+/// unless the tutorials are off, and each tutorial, once its lesson is given, calls
+/// LaunchWaveOrNextTuto to go on to the next one, or after the last one to launch the wave. While
+/// a tutorial is there, the tutorial launches the first wave, not the WaveManager.
+/// </summary>
+public class TutoInstantiator : MonoBehaviour
+{
+	[SerializeField] private TutoManager[] _tutos = new TutoManager[0];
+
+	private int _currentTuto = -1;
+	private TutoManager _current;
+
+	private static TutoInstantiator _instance = null;
+	public static TutoInstantiator Instance { get { return _instance; } }
+
+	private void Awake()
+	{
+		_instance = this;
+		if (!TutoManager.TutoDeactivated)
+		{
+			LaunchWaveOrNextTuto(false);
+		}
+	}
+
+	private void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+
+	public void LaunchWaveOrNextTuto(bool launchWave)
+	{
+		if (_currentTuto + 1 < _tutos.Length)
+		{
+			if (_current != null)
+			{
+				Destroy(_current.gameObject);
+			}
+			_currentTuto++;
+			Debug.Log("[TutoInstantiator] Starting tutorial " + _tutos[_currentTuto].name);
+			_current = Instantiate(_tutos[_currentTuto]) as TutoManager;
+			_current.transform.parent = transform;
+		}
+		else if (launchWave)
+		{
+			WaveManager.Instance.LaunchWave();
+		}
+	}
+}
