@@ -30,9 +30,7 @@ public class UILayerTests : IDisposable
         EngineHost.EchoToConsole = false;
         EngineHost.Reset();
         Received.Clear();
-#if UI_NAVIGATION_IN_BUILD
         ForgetUIStatics();
-#endif
     }
 
     public void Dispose()
@@ -41,7 +39,6 @@ public class UILayerTests : IDisposable
         try { Directory.Delete(_dataPath, true); } catch (IOException) { }
     }
 
-#if UI_NAVIGATION_IN_BUILD
     // NavigationManager and NotificationsManager keep their state in statics, which a new process would not have.
     static void ForgetUIStatics()
     {
@@ -194,7 +191,6 @@ public class UILayerTests : IDisposable
         Assert.True(EngineHost.QuitRequested);
     }
 
-#if UI_AUDIO_IN_BUILD
     [Fact]
     public void Audio_SoundAndMusicVolumesAreSavedAndRestoredAtTheNextStart()
     {
@@ -221,8 +217,6 @@ public class UILayerTests : IDisposable
         Assert.Contains("[AudioManager] Volume = 0.3", EngineHost.Log);
         Assert.Equal(0.3f, NGUITools.soundVolume);
     }
-#endif
-#endif
 
     [Fact]
     public void Localisation_EnglishTextMissingKeyLanguageEventsAndKeyLocLabel()

@@ -27,7 +27,6 @@ public class AirSupportManager : MonoBehaviour
 	[SerializeField] private float _strikeRadius = 15.0f;
 	[SerializeField] private DamageProperties _explosiveDamage = null;
 	[SerializeField] private DamageProperties _napalmDamage = null;
-	[SerializeField] private Crate _cratePrefab = null;
 	[SerializeField] private int _healthAmount = 50;
 
 	private bool _waiting = false;
@@ -120,7 +119,7 @@ public class AirSupportManager : MonoBehaviour
 
 	private void DropCrate(Vector3 target, params CratePattern[] patterns)
 	{
-		Crate crate = _cratePrefab != null ? (Crate)Instantiate(_cratePrefab) : new GameObject("Crate").AddComponent<Crate>();
+		Crate crate = new GameObject("Crate").AddComponent<Crate>();
 		crate.transform.position = target;
 		crate.patterns = patterns;
 		Debug.Log("[AirSupportManager] crate dropped at " + target);

@@ -17,7 +17,7 @@ public class Character : Hittable
 	{
 		public DamageProperties damage;
 		public float shootInterval = 2.0f;
-		[HideInInspector] public ShootZone shootZoneDestination;
+		[System.NonSerialized] public ShootZone shootZoneDestination;	// chosen at the path's end
 	}
 
 	public ECharacterType characterType = ECharacterType.E_CHAR_TYPE_TROOPER;

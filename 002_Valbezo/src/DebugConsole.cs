@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Valbezo;
 
 /// <summary>
 /// Developer menu built from JSON. Level 0 lists categories, level 1 lists a category's commands,

@@ -20,10 +20,10 @@ public class GameplayTimer
     public float TimerDuration
     {
         get { return _timerDuration; }
-        set { _timerDuration = value; 
+        set { bool idle = !inTimer; _timerDuration = value; 
             // A new duration resets the time only when idle, so the timer stays idle. A running
             // countdown keeps its elapsed time and runs against the new limit.
-            if(!inTimer)
+            if(idle)
             _timerTime = value;}
     }
     

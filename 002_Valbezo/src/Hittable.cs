@@ -37,11 +37,10 @@ public abstract class Hittable : MonoBehaviour {
 
 	float CoverRatio( DamageProperties info)
 	{
-		// Cover only reduces explosive damage, or damage with no info; all other ammo passes at
-		// full ratio.
+		// Cover reduces every damage but piercing ammo's, which passes at full ratio.
 		if (_covered != false)
 		{
-			if (info == null || info.ammoType == AmmoType.E_EXPLOSIVE)
+			if (info == null || info.ammoType != AmmoType.E_PIERCING)
 			{
 				return (StaticGameData.coverDamageRatio);
 			}

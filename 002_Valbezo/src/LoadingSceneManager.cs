@@ -37,6 +37,7 @@ public class LoadingSceneManager : MonoBehaviour
     {
         Debug.Log("[LoadingSceneManager] Loading " + levelName);
         _currentLevelName = levelName;
+        InGameScene.ExitInGameScene();
         Instance.StartCoroutine(Instance.LoadLevel(levelName));
     }
 

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Valbezo;
+using Game = Valbezo.Game;
 
 
 public partial class OptionsScreenEvents : MonoBehaviour

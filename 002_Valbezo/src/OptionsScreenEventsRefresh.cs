@@ -1,5 +1,6 @@
 using System;
 using Valbezo;
+using Game = Valbezo.Game;
 
 /// <summary>
 /// Shows the saved settings: volume sliders, quality slider from the graphics level in use, HUD

@@ -191,6 +191,7 @@ public class Sneeze : AbstractWeapon
         // that because it is a diameter.
         float increaseDuration = _radiusDetectionIncrease * Time.deltaTime;
         _sneeze.transform.localScale += Vector3.one * increaseDuration * 2f;
+        _detector.GetComponent<SphereCollider>().radius += increaseDuration;
         float sphereRealScale = _sphere.renderer.material.GetFloat("_Coefficient");
         // The shader coefficient falls in proportion to growth, from 1 at the start radius toward
         // 0 at the maximum: growing 17 units of radius in steps of 0.4 lowers it by 0.4/17 per

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Valbezo;
+using Game = Valbezo.Game;
 
 /// <summary>
 /// Shows "new item" and promotion badges on a tab from the listed shop items, keyed by menu name

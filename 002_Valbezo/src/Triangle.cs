@@ -199,6 +199,7 @@ public class Triangle : AbstractWeapon
 		// Radius growth this frame; scale grows by twice that because scale is a diameter.
 		float num = this._radiusDetectionIncrease * Time.deltaTime;
 		this._wave.transform.localScale += Vector3.one * num * 2f;
+		this._detector.GetComponent<SphereCollider>().radius += num;
 		float @float = this._sphere.renderer.material.GetFloat("_Coefficient");
 		// Fades _Coefficient by the fraction of remaining radius covered this frame, from 1 at the
 		// start radius toward 0 at the maximum.

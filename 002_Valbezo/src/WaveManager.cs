@@ -25,6 +25,7 @@ public class WaveManager : MonoBehaviour
 		public int enemiesKilled;
 		public int score;
 		public float missionTime;
+		public int moneyWon;		// one coin per _pointsPerCoin points
 	}
 
 	private enum EEndState { NONE, WAITING_RESCUE_TEAM, WAITING_RESULT, FINISHED }
@@ -47,6 +48,7 @@ public class WaveManager : MonoBehaviour
 	[SerializeField] private AbstractWeapon[] _weaponPrefabs = new AbstractWeapon[0];
 	[SerializeField] private float _delayBeforeResult = 2.0f;
 	[SerializeField] private float _rescueTeamDelay = 5.0f;
+	[SerializeField] private int _pointsPerCoin = 10;
 
 	private List<Character> _activeEnnemies = new List<Character>();
 	private MissionDescription _description = new MissionDescription();
@@ -110,6 +112,8 @@ public class WaveManager : MonoBehaviour
 	void Awake()
 	{
 		_instance = this;
+		// A super power cut short by the last scene's exit must not keep the enemies frozen.
+		SpeedProperties.SpeedRatioFromSuperPowerAnimation = 1.0f;
 		_description.mapName = Application.loadedLevelName;
 		_description.missionType = MissionVariables.Instance != null ? MissionVariables.Instance.nextMission : EMission.E_MISSION_EASY;
 	}
@@ -272,6 +276,7 @@ public class WaveManager : MonoBehaviour
 		_description.enemiesKilled++;
 		if (hittable.scoreProperties != null && hittable.scoreProperties.participateInScore)
 			_description.score += hittable.scoreProperties.numberOfPoint;
+		_description.moneyWon = _description.score / Mathf.Max(1, _pointsPerCoin);
 	}
 
 	private void BunkerHasFallen(Hittable bunker)

@@ -1,4 +1,3 @@
-using MyJetpack;
 using UnityEngine;
 
 /// <summary>

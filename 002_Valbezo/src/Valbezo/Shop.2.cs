@@ -126,6 +126,11 @@ namespace Valbezo
             return null;
         }
 
+        public IEnumerable<ShopEntry> ShopEntries
+        {
+            get { CheckInit(); return _shopEntries.Values; }
+        }
+
         public IEnumerable<ShopEntry> GetShopEntriesWithTag(string tag)
         {
             CheckInit();
