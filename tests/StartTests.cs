@@ -1,0 +1,84 @@
+using System.IO;
+using UnityEngine;
+using Valbezo;
+using Valbezo.Game;
+using Xunit;
+
+/// <summary>
+/// The start, as the Player runs it: the first scene's loader and ValbezoGame, then MainMenu.
+/// </summary>
+public class StartTests : GameTestBase
+{
+    static void Start()
+    {
+        Scenes.Register();
+        EngineHost.LoadScene(Scenes.First);
+    }
+
+    static void Click(string path)
+    {
+        UICamera.Notify(GameObject.Find(path), "OnClick", null);
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void Start_ReachesMainMenuWithOneGameAndRemovesTheLoader_AndQuitSaves()
+    {
+        Start();
+        Assert.True(EngineHost.RunUntil(() => GameObject.Find("LoaderNGUI") == null, 300));
+
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+        Assert.Single(Object.FindObjectsOfType<ValbezoGame>());
+        Assert.True(Logged("[ValbezoGameInitializer] ValbezoGame has already been instanciated"));
+        Assert.True(Logged("[TermsCOPPA] criteria met"));
+        Assert.True(Logged("[Ads] 0 interstitial and 0 offer providers"));
+        Assert.True(UserGameCenter.Instance.IsInitialized());
+        float volume;
+        Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.UserPreferences, "MusicVolume", out volume));
+        Assert.Equal(0.5f, volume);
+
+        Restart();
+        Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.UserPreferences, "MusicVolume", out volume));
+    }
+
+    [Fact]
+    public void Loader_LoadsAFileBundleAfterConfirming_RetriesAMissingOne_AndAbortQuits()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "valbezo-bundles-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        UseBuildConfig("valbezo.downloader.simple.base.url", "file://" + folder,
+                       "valbezo.authoring.asset.bundle.name.1", "Maps",
+                       "valbezo.authoring.asset.bundle.location.1", "web");
+        Start();
+        EngineHost.Step();
+        GameObject confirm = GameObject.Find("LoaderNGUI/UIRoot/ConfirmDownloadPopup");
+        Assert.True(confirm.activeInHierarchy);
+
+        // No file yet: the retry popup shows, and Retry tries again.
+        Click("LoaderNGUI/UIRoot/ConfirmDownloadPopup/Yes");
+        EngineHost.RunFrames(3);
+        Assert.True(GameObject.Find("LoaderNGUI/UIRoot/RetryOrAbortPopup").activeInHierarchy);
+        Assert.Equal("Loader_FirstTime_DownloadingError", GameObject.Find("LoaderNGUI/UIRoot/RetryOrAbortPopup/Label").GetComponent<UILabel>().KeyLoc);
+
+        File.WriteAllText(Path.Combine(folder, "Maps"), "bundle");
+        UIFilledSprite bar = GameObject.Find("LoaderNGUI/UIRoot/LoaderPanel/Bar").GetComponent<UIFilledSprite>();
+        Click("LoaderNGUI/UIRoot/RetryOrAbortPopup/Retry");
+        Assert.True(EngineHost.RunUntil(() => bar.fillAmount >= 1f || Application.loadedLevelName == "MainMenu", 10));
+        Assert.Equal(1f, bar.fillAmount);
+        Assert.True(EngineHost.RunUntil(() => GameObject.Find("LoaderNGUI") == null, 300));
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+
+        // A missing bundle, then Abort quits.
+        Restart();
+        UseBuildConfig("valbezo.downloader.simple.base.url", "file://" + folder,
+                       "valbezo.authoring.asset.bundle.name.1", "Missing",
+                       "valbezo.authoring.asset.bundle.location.1", "web");
+        Start();
+        EngineHost.Step();
+        Click("LoaderNGUI/UIRoot/ConfirmDownloadPopup/Yes");
+        EngineHost.RunFrames(3);
+        Click("LoaderNGUI/UIRoot/RetryOrAbortPopup/Abort");
+        Assert.True(EngineHost.QuitRequested);
+        Directory.Delete(folder, true);
+    }
+}
