@@ -1,5 +1,5 @@
 // The MainMenu scene: the menu screens under one NGUI root, the top banner, the tab bar and the
-// social bar, the popups' prefabs and the managers the screens call. The screens are siblings under
+// social bar, the popups' prefabs and their manager. The screens are siblings under
 // UIRoot, since a switch activates a screen's whole subtree; the splash and the two bars are
 // active at load.
 // Click paths read "UIRoot/<Screen>/<Button>" (popups: "UIRoot/<Popup>(Clone)/<Button>" or
@@ -25,14 +25,26 @@ public static partial class Scenes
 
 	static void BuildMainMenu()
 	{
+		PopupConfirm confirm = ConfirmPopup("PopupConfirm", true);
+		PopupConfirm message = ConfirmPopup("PopupMessage", false);
+		PopupLotteryBFF lottery = LotteryPopup(message);
+		PopupTutoBFF freeCoinsTuto = TutoPopup("PopupTutoFreeCoins");
+
+		// What the screens use as they wake is made first: the coins popups' manager, then the bars,
+		// then the screens.
+		CoinsPopupManager coins = new GameObject("CoinsPopupManager").AddComponent<CoinsPopupManager>();
+		Set(coins, "_coinsPopup", CoinsPopup(freeCoinsTuto));
+		Set(coins, "_floatingTextPrefab", FloatingText());
+		Set(coins, "_buyingPopup", BuyingPopup());
+
 		GameObject root = UIRootWithCamera(null, "CameraMainHUD");
 		AnchorCenter anchor = Widget<AnchorCenter>(root.transform.Find("CameraMainHUD").gameObject, "AnchorCenter");
 
-		PopupConfirm confirm = ConfirmPopup("PopupConfirm", true);
-		PopupConfirm warGoody = ConfirmPopup("PopupWarGoody", false);
-		PopupLotteryBFF lottery = LotteryPopup(warGoody);
-		PopupTutoBFF freeCoinsTuto = TutoPopup("PopupTutoFreeCoins");
-
+		UIPanel topBanner = Panel(root, "TopBanner", true);
+		UIPanel navigationBar = Panel(root, "NavigationBar", true);
+		GameObject socialBarObject = Child(root, "SocialBar");
+		socialBarObject.SetActive(false);
+		TutoMenuManagerBFF tuto = TutoMenu(root);
 		UIPanel splash = Panel(root, "Splash", true);
 		UIPanel mainMenu = Panel(root, "MainMenu");
 		UIPanel map = Panel(root, "Map");
@@ -48,11 +60,6 @@ public static partial class Scenes
 		UIPanel about = Panel(root, "About");
 		UIPanel credits = Panel(root, "Credits");
 		UIPanel facebook = Panel(root, "Facebook");
-		UIPanel topBanner = Panel(root, "TopBanner", true);
-		UIPanel navigationBar = Panel(root, "NavigationBar", true);
-		GameObject socialBarObject = Child(root, "SocialBar");
-		socialBarObject.SetActive(false);
-		TutoMenuManagerBFF tuto = TutoMenu(root);
 
 		NavigationManager navigation = root.GetComponent<NavigationManager>();
 		navigation.popupConfirm = ExitPopup();
@@ -108,7 +115,7 @@ public static partial class Scenes
 		Button(notYetAvailable.gameObject, "Button_Endless", mp, "OnEndlessNotYetAvailable");
 		Set(mapScreen, "NotYetAvailableSurvivalPanel", notYetAvailable);
 		Set(mapScreen, "MainMenuPanel", mainMenu);
-		Set(mapScreen, "_simpleTextPopupPrefab", confirm);
+		Set(mapScreen, "_simpleTextPopupPrefab", message);
 		Set(mapScreen, "briefingScreen", briefing);
 		Set(mapScreen, "dailyGift", DailyGiftPopup(lottery));
 		Set(mapScreen, "backNavigation", back);
@@ -132,14 +139,6 @@ public static partial class Scenes
 		AirSupport(airSupport, lottery, freeCoinsTuto);
 		Profile(profile, stats, leaderboards, achievements);
 		Options(options, about, credits, facebook, confirm);
-
-		GameObject managers = new GameObject("Managers");
-		CoinsPopupManager coins = managers.AddComponent<CoinsPopupManager>();
-		Set(coins, "_coinsPopup", CoinsPopup(freeCoinsTuto));
-		Set(coins, "_floatingTextPrefab", FloatingText());
-		Set(coins, "_buyingPopup", BuyingPopup());
-		managers.AddComponent<GiftItemManager>();
-		managers.AddComponent<InterstitialManager>();
 
 		Initializer();
 	}
