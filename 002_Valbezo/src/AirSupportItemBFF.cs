@@ -191,13 +191,12 @@ public class AirSupportItemBFF : MonoBehaviour
             {
                 AirSupportManager.Instance.LaunchAirSupport(airSupportType);
                 NavigationManager.LaunchSwitchStatic(transform.parent.GetComponent<UIPanel>(), null, ETransitionType.None);
+                // These two types unlock the achievement when their strike is launched.
+                if (airSupport.Name.Equals(StaticGameData.airSupportIncendiaryBombing) || airSupport.Name.Equals(StaticGameData.airSupportAreaBombing))
+                {
+                    UserGameCenterBFF.Instance.UnlockAchievements(EAchievementsBFF.E_ACHIEVEMENT_02);
+                }
             }
-        }
-
-        // These two types unlock the achievement even when no strike was launched.
-        if (airSupport.Name.Equals(StaticGameData.airSupportIncendiaryBombing) || airSupport.Name.Equals(StaticGameData.airSupportAreaBombing))
-        {
-            UserGameCenterBFF.Instance.UnlockAchievements(EAchievementsBFF.E_ACHIEVEMENT_02);
         }
     }
 

@@ -95,8 +95,8 @@ public class DebugConsoleGameCenter : MonoBehaviour
     {
     	int leaderboardId = int.Parse(args[0].ToString());
 
-       	// Reads the first page of up to 10 rows, starting at offset 0, over the whole population.
-       	UserGameCenter.Instance.ReadRankingPage(leaderboardId, ERankingPopulationFilter.All, 10, 0,
+       	// Reads the first page (pages count from 1) of up to 10 rows, over the whole population.
+       	UserGameCenter.Instance.ReadRankingPage(leaderboardId, ERankingPopulationFilter.All, 10, 1,
 			delegate(EUserGameCenterResult result)
 			{    		
 				Debug.Log("[DebugConsoleGameCenter] ReadRankingPage completed. Result=" + result);
@@ -107,7 +107,7 @@ public class DebugConsoleGameCenter : MonoBehaviour
 					// logged when the board is short.
 					for (int i = 0, iPageSize = UserGameCenter.Instance.GetRankingPageSize(); i < iPageSize; ++i)
 					{
-				        RankingRow? rankingRow = UserGameCenter.Instance.GetRankingAt(i);
+				        RankingRow? rankingRow = UserGameCenter.Instance.GetRankingAt(i + 1); // by rank, from 1
 				        // GetRankingAt can return null for an index, and such rows are skipped.
 				        if (rankingRow != null)
 				        {

@@ -42,8 +42,8 @@ public class ScoreManager
 		public string spriteName;
 	}
 
-	private static ScoreManager _instance = new ScoreManager();
-	public static ScoreManager Instance { get { return _instance; } }
+	private static ScoreManager _instance;
+	public static ScoreManager Instance { get { return _instance ?? (_instance = new ScoreManager()); } }
 
 	// Last mission, as EndMission left it.
 	public LevelInfo PreviousLevelInfo = GetCurrentLevelInfo(0);
@@ -139,6 +139,8 @@ public class ScoreManager
 		PreviousLevelInfo = GetCurrentLevelInfo();
 		NbXpEarned = Mathf.Max(0, score);
 		NbAllBonus = moneyWon;
+		// The mission's coins, twice with the coin doubler (the result screen counts them again as its bonus).
+		Valbezo.Shop.Instance.GetShopItem(Valbezo.Shop.Instance.MoneyName).Give(Valbezo.Shop.Instance.GetShopItem("CoinDoublerItem").IsOwned ? 2 * moneyWon : moneyWon, false);
 		settings.SetStoredValue(EEnvDict.Player, kXp, PreviousLevelInfo.currentXp + NbXpEarned);
 		int newLevel = LevelIndex;
 		HasBeenPromotedThisMission = newLevel > PreviousLevelInfo.levelIndex;

@@ -190,6 +190,7 @@ public partial class ValbezoGame : MonoBehaviour {
 			if(!bParsed)
 			{
 				Debug.Log("[Shop] Can't parse value of \"com.valbezo.game.debug.moneyOnStart\" build config variable, can't give money");
+				return; // the one-time gift stays for a valid value
 			}
 			
 			bool bAlreadyHadFreeCoins = false;

@@ -26,7 +26,7 @@ namespace Valbezo
 			}
 			
 			Debug.Log("[BillingHub] JNI call init");
-			var booInit = _billingHubPlugin.Call<bool>("init");
+			var booInit = _billingHubPlugin != null && _billingHubPlugin.Call<bool>("init");
 			return booInit;
 		}
 		

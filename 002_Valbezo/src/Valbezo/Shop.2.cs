@@ -774,8 +774,11 @@ namespace Valbezo
 
             ApplyCurrentPromos(); //After the load since it must not considerer the money item as an item!
 
+            // Unhooked first, so a second Init (debug console ShopInit) does not raise the events twice.
+            GetShopItem(MoneyName).OwnedCountHasChanged -= new Action<ShopItem, int>(RaiseMoneyHasChangedEvent);
             GetShopItem(MoneyName).OwnedCountHasChanged += new Action<ShopItem, int>(RaiseMoneyHasChangedEvent);
 
+            LocManager.EventLanguageHasChangedForPreloading -= RefreshAdditionalLanguage;
             LocManager.EventLanguageHasChangedForPreloading += RefreshAdditionalLanguage;
 
             return PrivateShopInternalFacade.Instance.Init();

@@ -1,0 +1,640 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Valbezo;
+using Valbezo.Game;
+using Xunit;
+
+/// <summary>
+/// Armory, air support, daily gifts and lotteries, promos, coin purchases and rewarded videos (issue 6),
+/// each on a scene holding the screens and popups the job needs, built as the Player's MainMenu builds them.
+/// </summary>
+public class ArmoryAndGiftsTests : GameTestBase
+{
+    Transform _anchor;
+
+    public ArmoryAndGiftsTests() { ForgetUIStatics(); }
+
+    public override void Dispose()
+    {
+        ForgetUIStatics();
+        base.Dispose();
+    }
+
+    public class Recorder : MonoBehaviour
+    {
+        public readonly List<string> received = new List<string>();
+        void OnArmory() { received.Add("OnArmory"); }
+        void OnOk() { received.Add("OnOk"); }
+    }
+
+    // The popup queue, the navigation lock, the mission flags, the offers and every static event of
+    // the game live in statics, which a new process would not have.
+    static void ForgetUIStatics()
+    {
+        foreach (string f in new[] { "_bDisplayingPopup", "_bDisplayingFloatingText" }) SetStatic(typeof(NotificationsManager), f, false);
+        foreach (string f in new[] { "_waitingPopup", "_activatedpopup", "_waitingFloatingTexts" })
+            ((IList)typeof(NotificationsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        SetStatic(typeof(NavigationManager), "_bTransitionStarted", false);
+        SetStatic(typeof(InGameScene), "_isInGame", false);
+        SetStatic(typeof(InGameScene), "_paused", false);
+        MainMenuScreenBFF.fromMissions = false;
+        BrandBoostAndroid.Offer = null;
+        UICamera.DisableAllInputs = false;
+        foreach (Type t in typeof(Shop).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            foreach (EventInfo e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                FieldInfo f = t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic);
+                if (f != null) f.SetValue(null, null);
+            }
+    }
+
+    // ---- Scene building (as Player/MainMenuScene.cs) ----
+
+    // The loader scene: the game's object (with MissionVariables) lives on across scenes.
+    void LoadGame()
+    {
+        Load(() => UnityEngine.Object.DontDestroyOnLoad(new GameObject("ValbezoGame").AddComponent<MissionVariables>().gameObject));
+    }
+
+    static ShopItem Item(string name) { return Shop.Instance.GetShopItem(name); }
+    static int Money { get { return Shop.Instance.CurrentMoney; } }
+    static GameObject Child(GameObject parent, string name) { GameObject go = new GameObject(name); go.transform.parent = parent.transform; return go; }
+    static T Widget<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
+    static UILabel Label(Transform t, string path) { return t.Find(path).GetComponent<UILabel>(); }
+    static T Shown<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault(); }
+
+    // A scene as the engine loads one (unset references get placeholders), then its first frame.
+    void Load(Action build)
+    {
+        EngineHost.RegisterScene("Test", () =>
+        {
+            GameObject root = new GameObject("UIRoot");
+            root.AddComponent<UIRoot>();
+            GameObject cam = Child(root, "Camera");
+            cam.AddComponent<Camera>();
+            cam.AddComponent<AudioSource>();
+            cam.AddComponent<UICamera>();
+            _anchor = Widget<AnchorCenter>(cam, "AnchorCenter").transform;
+            root.AddComponent<NavigationManager>().refAnchorForPopup = _anchor.gameObject;
+            GameObject managers = new GameObject("Managers");
+            CoinsPopupManager coins = managers.AddComponent<CoinsPopupManager>();
+            Set(coins, "_coinsPopup", CoinsPopup());
+            Set(coins, "_floatingTextPrefab", Prefab<SkippableFloatingText>("FloatingText", go => { Widget<UILabel>(go, "Label_Text"); go.AddComponent<SkippableFloatingText>(); }));
+            Set(coins, "_buyingPopup", Prefab<PopupBuyingInApp>("PopupBuyingInApp", go => go.AddComponent<PopupBuyingInApp>()));
+            managers.AddComponent<GiftItemManager>();
+            managers.AddComponent<InterstitialManager>();
+            build();
+        });
+        EngineHost.LoadScene("Test");
+        EngineHost.Step();
+    }
+
+    static T Prefab<T>(string name, Action<GameObject> build) where T : Component
+    {
+        return EngineHost.BuildPrefab(name, go => { go.AddComponent<UIPanel>(); build(go); }).GetComponent<T>();
+    }
+
+    static UIPanel Panel(string name, bool active)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(active);
+        go.AddComponent<UIPanelAlpha>();
+        return go.AddComponent<UIPanel>();
+    }
+
+    static T PriceEntry<T>(GameObject parent, string name, string shopEntry) where T : SerializedPriceEntry
+    {
+        GameObject go = Child(parent, name);
+        T price = go.AddComponent<T>();
+        Set(price, "_shopEntryName", shopEntry);
+        Set(price, "_priceLabel", Widget<UILabel>(go, "Label_Price"));
+        return price;
+    }
+
+    static PopupDollar CoinsPopup()
+    {
+        return Prefab<PopupDollar>("PopupDollar", go =>
+        {
+            PopupDollar popup = go.AddComponent<PopupDollar>();
+            GameObject inApps = Child(go, "InApps");
+            foreach (string inApp in new[] { "coins_small", "coins_medium" })
+                Set(Child(inApps, inApp).AddComponent<DollarPurchaseItem>(), "inAppName", inApp);
+            Set(popup, "_inAppGameObject", inApps);
+        });
+    }
+
+    static PopupLotteryBFF LotteryPopup(LotteryProbablity small, LotteryProbablity big)
+    {
+        AbstractValbezoPopup warGoody = Prefab<PopupConfirm>("PopupWarGoody", go => go.AddComponent<PopupConfirm>());
+        return Prefab<PopupLotteryBFF>("PopupLottery", go =>
+        {
+            PopupLotteryBFF popup = go.AddComponent<PopupLotteryBFF>();
+            popup.smallLotteryProbability = small;
+            popup.bigLotteryProbability = big;
+            Set(popup, "_warGoodiesPopup", new[] { warGoody, warGoody, warGoody });
+        });
+    }
+
+    // The armory (one card per weapon), the upgrade screen a card opens and the tab bar.
+    static WeaponPanelBFF Armory(params AbstractWeapon.EWeapon[] weapons)
+    {
+        UIPanel armory = Panel("Armory", true), upgrade = Panel("Upgrade", false);
+        WeaponPanelBFF panel = armory.gameObject.AddComponent<WeaponPanelBFF>();
+        panel.upgradePanel = upgrade.gameObject.AddComponent<UpgradeScreenBFF>();
+        for (int i = 1; i <= 4; i++)
+            PriceEntry<SerializedPriceEntry>(upgrade.gameObject, "Upgrade_" + i, string.Empty);
+        foreach (AbstractWeapon.EWeapon weapon in weapons)
+        {
+            GameObject card = Child(armory.gameObject, weapon.ToString());
+            WeaponItemBFF item = card.AddComponent<WeaponItemBFF>();
+            item.weaponScreenEvents = panel;
+            item.parentPanel = armory;
+            Set(item, "eWeapon", weapon);
+            Widget<UILabel>(card, "Label_BoxTitle");
+            Widget<UISprite>(card, "Sprite_Weapon");
+            Widget<UISprite>(card, "SlicedSprite_BoxBG");
+            Widget<UISprite>(card, "Sprite_Checked");
+            GameObject action = Widget<UIButton>(card, "Button_Action").gameObject;
+            Widget<UISprite>(action, "BgButton_BoxTitle");
+            Widget<UILabel>(action, "Label_Action");
+            GameObject stars = Child(card, "Stars");
+            stars.AddComponent<WeaponItemStarButtonBFF>();
+            for (int i = 1; i <= 4; i++)
+            {
+                Widget<UISprite>(stars, "Sprite_Weapon" + i);
+                Widget<UISprite>(stars, "Sprite_EmptyStar" + i);
+            }
+            Locked(card);
+            PriceEntry<SerializedPriceEntry>(card, "Price", string.Empty);
+            item.hiddingPanel = Widget<UIPanel>(card, "HiddingPanel");
+        }
+        new GameObject("NavigationBar").AddComponent<TabManagerBFF>();
+        return panel;
+    }
+
+    static void Locked(GameObject parent)
+    {
+        GameObject locked = Child(parent, "Locked");
+        locked.AddComponent<WeaponItemLockedBFF>();
+        Widget<UILabel>(locked, "Label_Rank");
+        Widget<UILabel>(locked, "Label_RemainingRankNumber");
+    }
+
+    // ---- Jobs ----
+
+    [Fact]
+    public void WeaponCard_LockedShowsItsRankBuyingOwnsAndAutoEquipsTooFewCoinsOpenTheCoinsPopup()
+    {
+        Item("Coins").Give(600, false);
+        WeaponPanelBFF armory = null;
+        LoadGame();
+        Load(() => { armory = Armory(AbstractWeapon.EWeapon.E_SIMPLERIFLE, AbstractWeapon.EWeapon.E_SHOTGUN, AbstractWeapon.EWeapon.E_MORTAR); });
+        Transform shotgun = armory.transform.Find("E_SHOTGUN"), rifle = armory.transform.Find("E_SIMPLERIFLE");
+
+        Assert.Equal("Level_Sergeant", Label(shotgun, "Locked/Label_Rank").KeyLoc); // playerLevelIndex >= 2
+        Assert.Equal("2", Label(shotgun, "Locked/Label_RemainingRankNumber").text);
+        Assert.False(shotgun.Find("Button_Action").gameObject.activeSelf);
+
+        Assert.Equal("Menu_Buy", Label(rifle, "Button_Action/Label_Action").KeyLoc);
+        Assert.Equal("500", Label(rifle, "Price/Label_Price").text);
+        rifle.SendMessage("ActionButtonClick");
+        Assert.Equal(100, Money);
+        Assert.True(Item("PowerRifle").IsOwned);
+        Assert.Equal(AbstractWeapon.EWeapon.E_SIMPLERIFLE, MissionVariables.GetCurrentEquippedWeapon(AbstractWeapon.EWeaponType.E_TAP)); // the tap slot was empty
+        Assert.Equal("Menu_Upgrade", Label(rifle, "Button_Action/Label_Action").KeyLoc);
+
+        armory.transform.Find("E_MORTAR").SendMessage("ActionButtonClick"); // 800 coins
+        Assert.NotNull(Shown<PopupDollar>());
+        Assert.False(Item("PowerMortar").IsOwned);
+        Assert.Equal(100, Money);
+    }
+
+    [Fact]
+    public void WeaponCard_EquipSavesAndRefreshesEveryCardStarsShowUpgradesAndUpgradeOpensItsScreen()
+    {
+        foreach (string owned in new[] { "PowerXM8", "PowerRifle", "PowerRifleDamage", "PowerRifleReloadSpeed" })
+            Item(owned).SetOwnedCount(1);
+        Item("Coins").Give(1000, false);
+        WeaponPanelBFF armory = null;
+        LoadGame();
+        Load(() => { armory = Armory(AbstractWeapon.EWeapon.E_SIMPLERIFLE, AbstractWeapon.EWeapon.E_XM8); });
+        NavigationManager.SetInitialScreen(armory.GetComponent<UIPanel>());
+        Transform rifle = armory.transform.Find("E_SIMPLERIFLE"), xm8 = armory.transform.Find("E_XM8");
+
+        // The XM8 comes first among the owned tap weapons.
+        Assert.Equal("Menu_Upgrade", Label(xm8, "Button_Action/Label_Action").KeyLoc);
+        Assert.Equal("Menu_Equip", Label(rifle, "Button_Action/Label_Action").KeyLoc);
+        Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(1, 4).Select(i => rifle.Find("Stars/Sprite_Weapon" + i).GetComponent<UISprite>().enabled));
+
+        rifle.SendMessage("ActionButtonClick");
+        int saved;
+        Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Progress, "EquippedTapWeapon", out saved));
+        Assert.Equal(AbstractWeapon.EWeapon.E_SIMPLERIFLE, (AbstractWeapon.EWeapon)saved);
+        Assert.Equal("Menu_Upgrade", Label(rifle, "Button_Action/Label_Action").KeyLoc);
+        Assert.Equal("Menu_Equip", Label(xm8, "Button_Action/Label_Action").KeyLoc);
+
+        rifle.SendMessage("ActionButtonClick");
+        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
+        UpgradeScreenBFF upgrade = armory.upgradePanel;
+        Assert.Same(upgrade.GetComponent<UIPanel>(), NavigationManager.CurrentScreen);
+        SerializedPriceEntry[] rows = upgrade.GetComponentsInChildren<SerializedPriceEntry>();
+        Assert.Equal(new[] { "PowerRifleDamage", "PowerRifleReloadSpeed", "PowerRifleMagazine", "PowerRiflePiercingBullets" }, rows.Select(r => r.ShopEntryName));
+        Assert.Equal("600", Label(rows[2].transform, "Label_Price").text);
+        rows[2].SendMessage("OnBuyButtonClick");
+        Assert.True(Item("PowerRifleMagazine").IsOwned);
+        Assert.Equal(400, Money);
+    }
+
+    [Fact]
+    public void AirSupport_BuyAddsOneInAMissionCallUsesOneAndLaunchesAndBuyAndCallDoesBoth()
+    {
+        UserSettings.Instance.SetStoredValue(EEnvDict.Player, "playerLevelIndex", 1);
+        Item("Coins").Give(1000, false);
+        GameObject air = null;
+        Load(() =>
+        {
+            UIPanel panel = Panel("AirSupport", true);
+            air = panel.gameObject;
+            air.AddComponent<AirSupportPanelBFF>();
+            foreach (string name in new[] { StaticGameData.airSupportSupplies, StaticGameData.airSupportFieldRepair })
+            {
+                GameObject entry = Child(air, name);
+                AirSupportItemBFF item = entry.AddComponent<AirSupportItemBFF>();
+                item.airSupportName = name;
+                item.airSupportType = name == StaticGameData.airSupportSupplies ? AirSupportManager.EDropType.E_DROP_TYPE_CRATE_NORMAL : AirSupportManager.EDropType.E_DROP_TYPE_CRATE_HEALTH;
+                Widget<UILabel>(Widget<UIButton>(entry, "Button_Action").gameObject, "Label_ActionText");
+                Widget<UISprite>(entry, "Sprite_Crate");
+                PriceEntry<SerializedPriceEntry>(entry, "Price", name);
+                Locked(entry);
+            }
+            NavigationManager.SetInitialScreen(panel);
+        });
+        Transform supplies = air.transform.Find(StaticGameData.airSupportSupplies), repair = air.transform.Find(StaticGameData.airSupportFieldRepair);
+        Func<Transform, string> action = entry => Label(entry, "Button_Action/Label_ActionText").KeyLoc;
+        Action open = () => { NavigationManager.SetActiveState(air.transform, true); air.SendMessage("onSwitchMiddle"); };
+        open();
+        Assert.Equal("Menu_Buy", action(repair));
+        repair.SendMessage("ActionButtonClick");
+        repair.SendMessage("ActionButtonClick");
+        Assert.Equal(2, Item(StaticGameData.airSupportFieldRepair).OwnedCount);
+        Assert.Equal(600, Money);
+
+        new GameObject("Mission").AddComponent<InGameScene>();
+        AirSupportManager strikes = new GameObject("AirSupportManager").AddComponent<AirSupportManager>();
+        open();
+        Assert.Equal("Menu_Call", action(repair));
+        Assert.Equal("Menu_BuyAndCall", action(supplies));
+        repair.SendMessage("ActionButtonClick");
+        Assert.Equal(1, Item(StaticGameData.airSupportFieldRepair).OwnedCount);
+        Assert.True(strikes.LaunchedOrWaiting);
+        Assert.True(Logged("E_DROP_TYPE_CRATE_HEALTH launched"));
+        Assert.False(air.activeSelf); // the call closes the panel
+        open();
+        repair.SendMessage("ActionButtonClick"); // a strike is on its way: none is used
+        Assert.Equal(1, Item(StaticGameData.airSupportFieldRepair).OwnedCount);
+
+        Assert.True(EngineHost.RunUntil(() => !strikes.LaunchedOrWaiting, 100));
+        open();
+        supplies.SendMessage("ActionButtonClick");
+        Assert.Equal(450, Money);
+        Assert.Equal(0, Item(StaticGameData.airSupportSupplies).OwnedCount);
+        Assert.True(Logged("E_DROP_TYPE_CRATE_NORMAL launched"));
+    }
+
+    [Fact]
+    public void DailyGift_OneGiftADayIsDrawnByItsWeightsSavedAndCollectedOnce()
+    {
+        DailyGiftBFF daily = null;
+        Load(() =>
+        {
+            PopupLotteryBFF lottery = LotteryPopup(new LotteryProbablity(), new LotteryProbablity());
+            daily = Prefab<DailyGiftBFF>("PopupDailyGift", go =>
+            {
+                DailyGiftBFF popup = go.AddComponent<DailyGiftBFF>();
+                DailyGiftItem[] days = new DailyGiftItem[3];
+                for (int i = 0; i < days.Length; i++)
+                {
+                    DailyGiftItemBFF day = Widget<DailyGiftItemBFF>(go, "Day_" + (i + 1));
+                    day.dailyGiftName = "DailyGiftDay" + (i + 1);
+                    // Day 1 an air support (ammo), the others coins.
+                    day.dailyGiftPercentage = i == 0 ? new DailyGiftProbability { airSupport = 100 } : new DailyGiftProbability { dollars = 100 };
+                    day.airSupportPercentage = new AirSupportDailyGiftProbablity { ammoRecovery = 100 };
+                    days[i] = day;
+                }
+                Set(popup, "_days", days);
+                Set(popup, "_giftPopup", lottery);
+            });
+        });
+        Func<string, int> stored = key => { int v; Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_ME_ONLY, key, out v)); return v; };
+
+        Assert.False(daily.AlreadyCameThatDay());
+        NotificationsManager.AskForPopup(daily, _anchor); // as the map does on the first visit of a day
+        Assert.Equal((int)DailyGiftItem.DailyGiftBFF.E_AIR_SUPPORT, stored("DailyGiftDay1"));
+        Assert.Equal((int)AirSupportManager.EDropType.E_DROP_TYPE_CRATE_AMMO, stored("DailyGiftDay1AirSupport"));
+        Assert.Equal((int)DailyGiftItem.DailyGiftBFF.E_DOLLARS, stored("DailyGiftDay2"));
+        Assert.Equal(-1, stored("DailyGiftDay1Given"));
+        Assert.Equal(StaticGameData.airSupportAmmoRecovery, Shown<DailyGiftBFF>().transform.Find("Day_1").GetComponent<DailyGiftItem>().giftName.KeyLoc);
+
+        Shown<DailyGiftBFF>().SendMessage("OnCollectClick");
+        Assert.Equal(1, stored("DailyGiftDay1Given"));
+        Assert.Equal(1, Item(StaticGameData.airSupportAmmoRecovery).OwnedCount); // the reveal grants it
+        Assert.True(daily.AlreadyCameThatDay());
+        Shown<PopupLotteryBFF>().SendMessage("OnOpenClick");
+        EngineHost.Step();
+        Assert.False(NotificationsManager.DisplayingPopup);
+
+        NotificationsManager.AskForPopup(daily, _anchor);
+        Shown<DailyGiftBFF>().SendMessage("OnCollectClick");
+        EngineHost.Step();
+        Assert.False(NotificationsManager.DisplayingPopup);
+        Assert.Equal(1, Item(StaticGameData.airSupportAmmoRecovery).OwnedCount);
+        Assert.Equal(0, Money);
+
+        // The next day the next slot's gift is given.
+        UserSettings.Instance.SetStoredValue(EEnvDict.E_ME_ONLY, "DailyGiftLastDay", stored("DailyGiftLastDay") - 1);
+        NotificationsManager.AskForPopup(daily, _anchor);
+        Shown<DailyGiftBFF>().SendMessage("OnCollectClick");
+        Assert.Equal(1, stored("DailyGiftDay2Given"));
+        Assert.InRange(Money, 75, 300);
+        Assert.Contains(Money.ToString(), Shown<PopupLotteryBFF>().description.text);
+        Shown<PopupLotteryBFF>().SendMessage("OnOpenClick");
+        EngineHost.Step();
+
+        // A missed day starts the row again with new gifts.
+        UserSettings.Instance.SetStoredValue(EEnvDict.E_ME_ONLY, "DailyGiftLastDay", stored("DailyGiftLastDay") - 2);
+        NotificationsManager.AskForPopup(daily, _anchor);
+        Assert.Equal(-1, stored("DailyGiftDay1Given"));
+        Assert.Equal(0, stored("DailyGiftDayIndex"));
+    }
+
+    [Fact]
+    public void Lottery_OpenGivesTheDrawnPrizeTheBigLotteryEntryOpensOnePerTicketAndTheFreeGiftGivesOne()
+    {
+        Item("Coins").Give(600, false);
+        Item("BigLottery").Give(1, false);
+        PopupLotteryBFF lottery = null;
+        BigLotteryPriceItemBFF ticket = null;
+        PopupFreeAirSupportGiftBFF free = null;
+        Load(() =>
+        {
+            lottery = LotteryPopup(new LotteryProbablity { dollar = 100 }, new LotteryProbablity { wargoodie = 100 });
+            ticket = PriceEntry<BigLotteryPriceItemBFF>(Panel("AirSupport", true).gameObject, "BigLottery", "BigLottery");
+            Set(ticket, "popupLottery", lottery);
+            free = Prefab<PopupFreeAirSupportGiftBFF>("PopupFreeAirSupportGift", go => go.AddComponent<PopupFreeAirSupportGiftBFF>());
+        });
+
+        NotificationsManager.AskForPopup(free, _anchor, new object[] { "Title", "Desc", "E_DROP_TYPE_BOMBS_NAPALM" });
+        Assert.Equal(1, Item(StaticGameData.airSupportIncendiaryBombing).OwnedCount);
+        Shown<PopupFreeAirSupportGiftBFF>().SendMessage("OnClickOK");
+        EngineHost.Step();
+
+        // A small lottery (a daily gift): Open draws coins by the formula, Ok closes.
+        NotificationsManager.AskForPopup(lottery, _anchor, new object[] { 0, 0 });
+        PopupLotteryBFF shown = Shown<PopupLotteryBFF>();
+        Assert.Equal("Menu_Open", shown.buttonLabel.KeyLoc);
+        shown.SendMessage("OnOpenClick");
+        int won = Money - 600;
+        Assert.InRange(won, 75, 300);
+        Assert.Equal(0, (won - 50) % 25);
+        Assert.Contains(won.ToString(), shown.description.text);
+        Assert.Equal("Menu_Ok", shown.buttonLabel.KeyLoc);
+        shown.SendMessage("OnOpenClick");
+        EngineHost.Step();
+        Assert.False(NotificationsManager.DisplayingPopup);
+
+        // A bought ticket and the owned one: two big lotteries.
+        int coins = Money;
+        ticket.SendMessage("OnBuyButtonClick");
+        Assert.Equal(coins - 500, Money);
+        Assert.Equal(0, Item("BigLottery").OwnedCount);
+        PopupLotteryBFF first = Shown<PopupLotteryBFF>();
+        first.SendMessage("OnOpenClick");
+        Assert.Single(EngineHost.Log, l => l.Contains("[WarGoodies] Earned goody"));
+
+        // Once every war goodie is collected the draw leaves it out.
+        for (int c = 0; c < WarGoodiesManager.goodiesByCollection.Length; c++)
+            for (int g = 0; g < WarGoodiesManager.goodiesByCollection[c]; g++)
+                UserSettings.Instance.SetStoredValue(EEnvDict.Progress, "WarGoody_" + c + "_" + g, true);
+        lottery.bigLotteryProbability = new LotteryProbablity { supplies = 1, wargoodie = 99 };
+        first.SendMessage("OnOpenClick");
+        EngineHost.Step();
+        PopupLotteryBFF second = Shown<PopupLotteryBFF>();
+        Assert.NotNull(second);
+        Assert.NotSame(first, second);
+        second.SendMessage("OnOpenClick");
+        Assert.Equal(1, Item(StaticGameData.airSupportSupplies).OwnedCount);
+        Assert.Single(EngineHost.Log, l => l.Contains("[WarGoodies] Earned goody"));
+    }
+
+    [Fact]
+    public void CoinsPopup_PacksShowAmountBonusAndPriceAnUnpaidBuyShowsTheErrorAndAPaidAnswerAddsTheCoins()
+    {
+        UseBuildConfig("com.valbezo.billinghub", "true");
+        Load(() => { });
+        CoinsPopupManager.DisplayCoinsPopup(); // the top banner's cash button
+        PopupDollar coins = Shown<PopupDollar>();
+        Transform medium = coins.transform.Find("InApps/coins_medium");
+        Assert.Equal("2500", Label(medium, "_amountLabel").text);
+        Assert.Equal("+250", Label(medium, "_freeAmountLabel").text);
+        Assert.False(Label(coins.transform, "InApps/coins_small/_freeLabel").gameObject.activeSelf);
+
+        medium.SendMessage("ActionClick");
+        PopupBuyingInApp buying = Shown<PopupBuyingInApp>();
+        Assert.NotNull(buying); // in front of the coins popup, listening before the store answers
+        Assert.Equal("Menu_InAppPopup_ErrorUnknown", Label(buying.transform, "_label").KeyLoc);
+        Assert.True(buying.transform.Find("_button").gameObject.activeSelf);
+        buying.SendMessage("OnClick");
+        EngineHost.Step();
+        Assert.Null(Shown<PopupBuyingInApp>());
+        Assert.Equal(new Vector3(0, 0, -50), coins.transform.localPosition);
+        Assert.Equal(0, Money);
+
+        PrivateShopInternalFacade.Instance.OnPurchaseCompleted("coins_medium", (int)PrivateShopInternalFacade.EPurchaseResult.SUCCESS);
+        Assert.Equal(2750, Money);
+    }
+
+    [Fact]
+    public void CoinsPopup_WithoutAStoreAPackSaysThereIsNoShop()
+    {
+        Load(() => { });
+        CoinsPopupManager.DisplayCoinsPopup();
+        Shown<PopupDollar>().transform.Find("InApps/coins_small").SendMessage("ActionClick");
+        Assert.Null(Shown<PopupBuyingInApp>());
+        Assert.Equal(LocManager.GetLocalisation("Menu_InAppPopup_ErrorNoShop"), Shown<SkippableFloatingText>().GetComponentInChildren<UILabel>().text);
+        Assert.Equal(0, Money);
+    }
+
+    [Fact]
+    public void LevelUpPromo_DiscountsATaggedEntryWhileShownAndRestoresItsPromoRetryOffersWithoutDiscount()
+    {
+        PopupLevelUpPromo promo = null;
+        Recorder target = null;
+        Load(() =>
+        {
+            target = new GameObject("ResultPanel").AddComponent<Recorder>();
+            promo = Prefab<PopupLevelUpPromo>("PopupLevelUpPromo", go =>
+            {
+                PopupLevelUpPromo popup = go.AddComponent<PopupLevelUpPromo>();
+                GameObject item = Child(go, "PromoItem");
+                foreach (string label in new[] { "Label_Title", "Label_SubTitle", "Label_Desc" })
+                    Widget<UILabel>(item, label);
+                PriceEntry<SerializedPriceEntry>(item, "Price", string.Empty);
+                Set(popup, "_promoItem", item.AddComponent<PromoItem>());
+            });
+        });
+        ShopPack pack = Shop.Instance.GetShopPack("AllAirSupportX5PromoLevelUp");
+        new PercentagePricePromo(90).SetPromo(pack);
+        Assert.Equal(4500, pack.Price);
+
+        // Level up with no coins: the pack (field repair is left out on level up) at half price.
+        NotificationsManager.AskForPopup(promo, _anchor, new object[] { target.gameObject, "OnArmory", true, "OnOk" });
+        Transform shown = Shown<PopupLevelUpPromo>().transform;
+        Assert.Equal("AllAirSupportX5PromoLevelUp_Title", Label(shown, "PromoItem/Label_Title").KeyLoc);
+        Assert.Equal(2500, pack.Price);
+        Assert.Equal("2500", Label(shown, "PromoItem/Price/Label_Price").text);
+        shown.SendMessage("OnClickOk");
+        Assert.Equal(new[] { "OnOk" }, target.received);
+        Assert.Equal(4500, pack.Price); // its own promo is back
+        EngineHost.Step();
+
+        // Retry: field repair, at its price; Armory sends the armory method.
+        NotificationsManager.AskForPopup(promo, _anchor, new object[] { target.gameObject, "OnArmory", false, "OnOk" });
+        shown = Shown<PopupLevelUpPromo>().transform;
+        Assert.Equal("AirSupportFieldRepair_Desc", Label(shown, "PromoItem/Label_Desc").KeyLoc);
+        Assert.Equal("200", Label(shown, "PromoItem/Price/Label_Price").text);
+        shown.SendMessage("OnClickArmory");
+        Assert.Equal(new[] { "OnOk", "OnArmory" }, target.received);
+    }
+
+    class RewardedVideo : IAdsOfferProvider
+    {
+        public int shown, spent;
+        public bool IsOfferAvailable() { return true; }
+        public void CacheOffer(Action<bool> completionAction) { if (completionAction != null) completionAction(true); }
+        public ERewardedAdsType GetFeatures() { return ERewardedAdsType.E_REWARDED_ADS_TYPE_OFFER_VIDEO; }
+        public void ShowOfferwall(Action<bool> completionAction) { ShowOffer(completionAction); }
+        public void ShowOffer(Action<bool> completionAction) { shown++; completionAction(true); }
+        public void CheckOfferwallCoins(Action<OfferData> completionAction) { completionAction(new OfferData(120, string.Empty, this, "video")); }
+        public void SpendCoins(string context, int amount) { spent += amount; }
+    }
+
+    [Fact]
+    public void WatchVideo_TheFirstTimeShowsItsTutorialThenTheAdsCoinsAreGivenCountedAndSaved()
+    {
+        GameObject button = null;
+        Load(() =>
+        {
+            button = new GameObject("Button_FreeCoins");
+            Set(button.AddComponent<WatchVideo>(), "_tutoFree", Prefab<PopupTutoBFF>("PopupTutoFreeCoins", go => go.AddComponent<PopupTutoBFF>()));
+        });
+        Func<string, int> stored = key => { int v; UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, key, out v); return v; };
+
+        button.SendMessage("OnWatchVideoClick");
+        PopupTutoBFF tuto = Shown<PopupTutoBFF>();
+        Assert.NotNull(tuto);
+        tuto.SendMessage("OnClickOK"); // no ad from the stand-in: no coins
+        bool seen;
+        Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, "HasAlreadyWatchFreeCoinsTuto", out seen) && seen);
+        Assert.Equal(0, Money);
+        EngineHost.Step();
+
+        RewardedVideo video = new RewardedVideo();
+        ((List<IAdsOfferProvider>)typeof(Ads).GetField("_offerProviders", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ads.Instance)).Add(video);
+        button.SendMessage("OnWatchVideoClick");
+        Assert.Null(Shown<PopupTutoBFF>());
+        Assert.Equal(1, video.shown);
+        Assert.Equal(120, Money);
+        Assert.Equal(1, stored("totalNumberOfFreeTransactions"));
+        Assert.Equal(120, stored("totalNumberOfCoinsEarnedInFreeTransactions"));
+        Assert.Contains("120", Shown<SkippableFloatingText>().GetComponentInChildren<UILabel>().text);
+        Assert.Equal(120, video.spent); // spent once saved
+        Restart();
+        Assert.Equal(120, Money);
+    }
+
+    class Interstitial : IAdsInterstialProvider
+    {
+        public int shown;
+        public void CacheInterstitial(string sLocation, Action<bool> completionAction) { }
+        public bool IsInterstitialCached(string sLocation) { return true; }
+        public void ShowInterstitial(string sLocation, Action<bool> completionAction) { shown++; completionAction(true); }
+    }
+
+    [Fact]
+    public void AfterAMission_InterstitialEverySecondMissionOnceTheTutorialIsDoneAndTheBrandBoostOfferOtherwise()
+    {
+        WeaponPanelBFF armory = null;
+        Load(() => armory = Armory());
+        Interstitial ads = new Interstitial();
+        ((List<IAdsInterstialProvider>)typeof(Ads).GetField("_interstitialProviders", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ads.Instance)).Add(ads);
+        Action backFromMission = () =>
+        {
+            MainMenuScreenBFF.fromMissions = true;
+            armory.SendMessage("onSwitchMiddle");
+            armory.SendMessage("onSwitchStartExit");
+        };
+
+        BrandBoostAndroid.Offer = "BrandBoost_FreeCoins300";
+        backFromMission(); // tutorials not done
+        Assert.Equal(0, ads.shown);
+        Assert.Equal(0, Money);
+
+        UserSettings.Instance.SetStoredValue(EEnvDict.USER, "hasFinishTuto3", true);
+        TutoManager.ShouldDisplayTutoUpgrade = false; // the upgrade tutorial's end, as TutoManager writes it
+        bool read;
+        Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_LOCAL_USER, "hasFinishTutoUpgrade", out read) && read); // as ResultPanelBFF reads it
+        backFromMission();
+        Assert.Equal(0, ads.shown);
+        Assert.Equal(300, Money);
+        Assert.Null(BrandBoostAndroid.Offer);
+
+        BrandBoostAndroid.Offer = "BrandBoost_ArmorRepair";
+        backFromMission();
+        Assert.Equal(1, ads.shown);
+        Assert.NotNull(BrandBoostAndroid.Offer); // not on top of an interstitial
+        backFromMission();
+        Assert.Equal(1, ads.shown);
+        Assert.Equal(1, Item("ArmorRepair").OwnedCount);
+    }
+
+    [Fact]
+    public void ArmorRepairAndRescueTeam_BuyingUsesTheConsumablesAndRepairsOrContinues()
+    {
+        Item("Coins").Give(1000, false);
+        Item("ArmorRepairTuto").Give(1, false);
+        Bunker bunker = null;
+        SerializedPriceEntry armor = null;
+        GameObject rescue = null;
+        Load(() =>
+        {
+            new GameObject("Mission").AddComponent<InGameScene>();
+            bunker = new GameObject("Bunker").AddComponent<Bunker>();
+            new GameObject("ShieldManager").AddComponent<ShieldManager>();
+            new GameObject("WaveManager").AddComponent<WaveManager>();
+            GameObject hud = new GameObject("HUD");
+            armor = PriceEntry<ArmorRepairSerializedPriceEntry>(hud, "ArmorRepair", "ArmorRepair");
+            rescue = PriceEntry<RescueTeamSerializedPriceItemBFF>(hud, "RescueTeam", "RescueTeam").gameObject;
+            Set(hud.AddComponent<HUDInGameBFFControl>(), "_rescueTeamOffers", new[] { rescue });
+        });
+
+        bunker.Hit(new DamageProperties { Damage = 60 });
+        armor.SendMessage("OnBuyButtonClick");
+        Assert.Equal(900, Money);
+        Assert.Equal(0, Item("ArmorRepair").OwnedCount);
+        Assert.Equal(0, Item("ArmorRepairTuto").OwnedCount);
+        Assert.Equal(bunker.shieldPointProperties.maxHitPoint, bunker.shieldPointProperties.hitPoint);
+
+        bunker.Hit(new DamageProperties { Damage = bunker.shieldPointProperties.hitPoint });
+        Assert.True(rescue.activeSelf); // offered once the bunker has fallen
+        rescue.SendMessage("OnTryToBuyRescueTeam");
+        Assert.Equal(650, Money);
+        Assert.Equal(0, Item("RescueTeam").OwnedCount);
+        Assert.False(rescue.activeSelf);
+        Assert.True(bunker.IsAlive);
+        Assert.True(Logged("[WaveManager] Rescue team: the mission continues"));
+    }
+}
