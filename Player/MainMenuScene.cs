@@ -196,8 +196,18 @@ public static partial class Scenes
 	static void TopBanner(UIPanel panel, AbstractValbezoPopup freeCoinsTuto)
 	{
 		GameObject tb = panel.gameObject;
+		TopBannerScreenEvents banner = TopBannerWithXp(tb, Button(tb, "Button_Cash", tb, "CashClick"));
+		GameObject promo = Child(tb, "Button_Promo");
+		promo.AddComponent<BoxCollider>();
+		Set(banner, "_promoButton", promo.AddComponent<UIButton>());
+		banner.offerButton = FreeCoinsButton(tb, "Button_Offer", freeCoinsTuto, true).AddComponent<UIButton>();
+	}
+
+	// The top banner's money, grade, profile and XP display, and its ads strip.
+	static TopBannerScreenEvents TopBannerWithXp(GameObject tb, GameObject moneyParent)
+	{
 		TopBannerScreenEvents banner = tb.AddComponent<TopBannerScreenEvents>();
-		banner._LabelMoney = Widget<UILabel>(Button(tb, "Button_Cash", tb, "CashClick"), "Label_Money");
+		banner._LabelMoney = Widget<UILabel>(moneyParent, "Label_Money");
 		banner.labelGrade = Widget<UILabel>(tb, "Label_Grade");
 		Set(banner, "_gradeSprite", Widget<UISprite>(tb, "Sprite_Grade"));
 		Set(banner, "_profileName", Widget<UILabel>(tb, "Label_ProfileName"));
@@ -211,11 +221,8 @@ public static partial class Scenes
 		UILabel xpWon = Widget<UILabel>(tb, "Label_XpWon");
 		xpWon.gameObject.AddComponent<TweenScale>().enabled = false;
 		Set(banner, "_xpWon", xpWon);
-		GameObject promo = Child(tb, "Button_Promo");
-		promo.AddComponent<BoxCollider>();
-		Set(banner, "_promoButton", promo.AddComponent<UIButton>());
-		banner.offerButton = FreeCoinsButton(tb, "Button_Offer", freeCoinsTuto, true).AddComponent<UIButton>();
 		Set(banner, "_bannerAds", EngineHost.BuildPrefab("BannerAds", go => go.AddComponent<TopBannerAdsBFF>()));
+		return banner;
 	}
 
 	// The tutorial overlays of the menus, one inactive panel per ETuto.
