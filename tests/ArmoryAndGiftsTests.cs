@@ -10,11 +10,11 @@ using Xunit;
 
 /// <summary>
 /// Armory, air support, daily gifts and lotteries, promos, coin purchases and rewarded videos (issue 6),
-/// each on a scene holding the screens and popups the job needs, built as the Player's MainMenu builds them.
+/// each on the Player's scene holding the job's screens and popups: MainMenu, or a map for the in-mission ones.
 /// </summary>
 public class ArmoryAndGiftsTests : GameTestBase
 {
-    Transform _anchor;
+    Transform _root, _anchor;
 
     public ArmoryAndGiftsTests() { ForgetUIStatics(); }
 
@@ -52,137 +52,34 @@ public class ArmoryAndGiftsTests : GameTestBase
             }
     }
 
-    // ---- Scene building (as Player/MainMenuScene.cs) ----
+    // ---- The Player's scenes ----
 
-    // The loader scene: the game's object (with MissionVariables) lives on across scenes.
-    void LoadGame()
+    /// <summary>A scene of the Player (MainMenu or a map), loaded as the game loads it, and its first frames.</summary>
+    void Load(string scene)
     {
-        Load(() => UnityEngine.Object.DontDestroyOnLoad(new GameObject("ValbezoGame").AddComponent<MissionVariables>().gameObject));
+        Scenes.Register();
+        EngineHost.LoadScene(scene);
+        EngineHost.RunFrames(2);
+        _root = GameObject.Find("UIRoot").transform;
+        _anchor = T("CameraMainHUD/AnchorCenter");
     }
 
-    static ShopItem Item(string name) { return Shop.Instance.GetShopItem(name); }
-    static int Money { get { return Shop.Instance.CurrentMoney; } }
-    static GameObject Child(GameObject parent, string name) { GameObject go = new GameObject(name); go.transform.parent = parent.transform; return go; }
-    static T Widget<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
-    static UILabel Label(Transform t, string path) { return t.Find(path).GetComponent<UILabel>(); }
-    static T Shown<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault(); }
+    Transform T(string path) { return _root.Find(path); }
 
-    // A scene as the engine loads one (unset references get placeholders), then its first frame.
-    void Load(Action build)
+    /// <summary>MainMenu, switched to a screen by its tab (Button_Weapons, Button_AirSupport).</summary>
+    void OpenTab(string tab)
     {
-        EngineHost.RegisterScene("Test", () =>
-        {
-            GameObject root = new GameObject("UIRoot");
-            root.AddComponent<UIRoot>();
-            GameObject cam = Child(root, "Camera");
-            cam.AddComponent<Camera>();
-            cam.AddComponent<AudioSource>();
-            cam.AddComponent<UICamera>();
-            _anchor = Widget<AnchorCenter>(cam, "AnchorCenter").transform;
-            root.AddComponent<NavigationManager>().refAnchorForPopup = _anchor.gameObject;
-            GameObject managers = new GameObject("Managers");
-            CoinsPopupManager coins = managers.AddComponent<CoinsPopupManager>();
-            Set(coins, "_coinsPopup", CoinsPopup());
-            Set(coins, "_floatingTextPrefab", Prefab<SkippableFloatingText>("FloatingText", go => { Widget<UILabel>(go, "Label_Text"); go.AddComponent<SkippableFloatingText>(); }));
-            Set(coins, "_buyingPopup", Prefab<PopupBuyingInApp>("PopupBuyingInApp", go => go.AddComponent<PopupBuyingInApp>()));
-            managers.AddComponent<GiftItemManager>();
-            managers.AddComponent<InterstitialManager>();
-            build();
-        });
-        EngineHost.LoadScene("Test");
+        Load("MainMenu");
+        UICamera.Notify(T("NavigationBar/" + tab).gameObject, "OnClick", null);
+        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
         EngineHost.Step();
     }
 
-    static T Prefab<T>(string name, Action<GameObject> build) where T : Component
-    {
-        return EngineHost.BuildPrefab(name, go => { go.AddComponent<UIPanel>(); build(go); }).GetComponent<T>();
-    }
-
-    static UIPanel Panel(string name, bool active)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(active);
-        go.AddComponent<UIPanelAlpha>();
-        return go.AddComponent<UIPanel>();
-    }
-
-    static T PriceEntry<T>(GameObject parent, string name, string shopEntry) where T : SerializedPriceEntry
-    {
-        GameObject go = Child(parent, name);
-        T price = go.AddComponent<T>();
-        Set(price, "_shopEntryName", shopEntry);
-        Set(price, "_priceLabel", Widget<UILabel>(go, "Label_Price"));
-        return price;
-    }
-
-    static PopupDollar CoinsPopup()
-    {
-        return Prefab<PopupDollar>("PopupDollar", go =>
-        {
-            PopupDollar popup = go.AddComponent<PopupDollar>();
-            GameObject inApps = Child(go, "InApps");
-            foreach (string inApp in new[] { "coins_small", "coins_medium" })
-                Set(Child(inApps, inApp).AddComponent<DollarPurchaseItem>(), "inAppName", inApp);
-            Set(popup, "_inAppGameObject", inApps);
-        });
-    }
-
-    static PopupLotteryBFF LotteryPopup(LotteryProbablity small, LotteryProbablity big)
-    {
-        AbstractValbezoPopup warGoody = Prefab<PopupConfirm>("PopupWarGoody", go => go.AddComponent<PopupConfirm>());
-        return Prefab<PopupLotteryBFF>("PopupLottery", go =>
-        {
-            PopupLotteryBFF popup = go.AddComponent<PopupLotteryBFF>();
-            popup.smallLotteryProbability = small;
-            popup.bigLotteryProbability = big;
-            Set(popup, "_warGoodiesPopup", new[] { warGoody, warGoody, warGoody });
-        });
-    }
-
-    // The armory (one card per weapon), the upgrade screen a card opens and the tab bar.
-    static WeaponPanelBFF Armory(params AbstractWeapon.EWeapon[] weapons)
-    {
-        UIPanel armory = Panel("Armory", true), upgrade = Panel("Upgrade", false);
-        WeaponPanelBFF panel = armory.gameObject.AddComponent<WeaponPanelBFF>();
-        panel.upgradePanel = upgrade.gameObject.AddComponent<UpgradeScreenBFF>();
-        for (int i = 1; i <= 4; i++)
-            PriceEntry<SerializedPriceEntry>(upgrade.gameObject, "Upgrade_" + i, string.Empty);
-        foreach (AbstractWeapon.EWeapon weapon in weapons)
-        {
-            GameObject card = Child(armory.gameObject, weapon.ToString());
-            WeaponItemBFF item = card.AddComponent<WeaponItemBFF>();
-            item.weaponScreenEvents = panel;
-            item.parentPanel = armory;
-            Set(item, "eWeapon", weapon);
-            Widget<UILabel>(card, "Label_BoxTitle");
-            Widget<UISprite>(card, "Sprite_Weapon");
-            Widget<UISprite>(card, "SlicedSprite_BoxBG");
-            Widget<UISprite>(card, "Sprite_Checked");
-            GameObject action = Widget<UIButton>(card, "Button_Action").gameObject;
-            Widget<UISprite>(action, "BgButton_BoxTitle");
-            Widget<UILabel>(action, "Label_Action");
-            GameObject stars = Child(card, "Stars");
-            stars.AddComponent<WeaponItemStarButtonBFF>();
-            for (int i = 1; i <= 4; i++)
-            {
-                Widget<UISprite>(stars, "Sprite_Weapon" + i);
-                Widget<UISprite>(stars, "Sprite_EmptyStar" + i);
-            }
-            Locked(card);
-            PriceEntry<SerializedPriceEntry>(card, "Price", string.Empty);
-            item.hiddingPanel = Widget<UIPanel>(card, "HiddingPanel");
-        }
-        new GameObject("NavigationBar").AddComponent<TabManagerBFF>();
-        return panel;
-    }
-
-    static void Locked(GameObject parent)
-    {
-        GameObject locked = Child(parent, "Locked");
-        locked.AddComponent<WeaponItemLockedBFF>();
-        Widget<UILabel>(locked, "Label_Rank");
-        Widget<UILabel>(locked, "Label_RemainingRankNumber");
-    }
+    static T Field<T>(object target, string name) { return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target); }
+    static ShopItem Item(string name) { return Shop.Instance.GetShopItem(name); }
+    static int Money { get { return Shop.Instance.CurrentMoney; } }
+    static UILabel Label(Transform t, string path) { return t.Find(path).GetComponent<UILabel>(); }
+    static T Shown<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().LastOrDefault(); }
 
     // ---- Jobs ----
 
@@ -190,10 +87,8 @@ public class ArmoryAndGiftsTests : GameTestBase
     public void WeaponCard_LockedShowsItsRankBuyingOwnsAndAutoEquipsTooFewCoinsOpenTheCoinsPopup()
     {
         Item("Coins").Give(600, false);
-        WeaponPanelBFF armory = null;
-        LoadGame();
-        Load(() => { armory = Armory(AbstractWeapon.EWeapon.E_SIMPLERIFLE, AbstractWeapon.EWeapon.E_SHOTGUN, AbstractWeapon.EWeapon.E_MORTAR); });
-        Transform shotgun = armory.transform.Find("E_SHOTGUN"), rifle = armory.transform.Find("E_SIMPLERIFLE");
+        OpenTab("Button_Weapons");
+        Transform shotgun = T("Armory/Weapon_E_SHOTGUN"), rifle = T("Armory/Weapon_E_SIMPLERIFLE");
 
         Assert.Equal("Level_Sergeant", Label(shotgun, "Locked/Label_Rank").KeyLoc); // playerLevelIndex >= 2
         Assert.Equal("2", Label(shotgun, "Locked/Label_RemainingRankNumber").text);
@@ -207,7 +102,7 @@ public class ArmoryAndGiftsTests : GameTestBase
         Assert.Equal(AbstractWeapon.EWeapon.E_SIMPLERIFLE, MissionVariables.GetCurrentEquippedWeapon(AbstractWeapon.EWeaponType.E_TAP)); // the tap slot was empty
         Assert.Equal("Menu_Upgrade", Label(rifle, "Button_Action/Label_Action").KeyLoc);
 
-        armory.transform.Find("E_MORTAR").SendMessage("ActionButtonClick"); // 800 coins
+        T("Armory/Weapon_E_MORTAR").SendMessage("ActionButtonClick"); // 800 coins
         Assert.NotNull(Shown<PopupDollar>());
         Assert.False(Item("PowerMortar").IsOwned);
         Assert.Equal(100, Money);
@@ -219,11 +114,8 @@ public class ArmoryAndGiftsTests : GameTestBase
         foreach (string owned in new[] { "PowerXM8", "PowerRifle", "PowerRifleDamage", "PowerRifleReloadSpeed" })
             Item(owned).SetOwnedCount(1);
         Item("Coins").Give(1000, false);
-        WeaponPanelBFF armory = null;
-        LoadGame();
-        Load(() => { armory = Armory(AbstractWeapon.EWeapon.E_SIMPLERIFLE, AbstractWeapon.EWeapon.E_XM8); });
-        NavigationManager.SetInitialScreen(armory.GetComponent<UIPanel>());
-        Transform rifle = armory.transform.Find("E_SIMPLERIFLE"), xm8 = armory.transform.Find("E_XM8");
+        OpenTab("Button_Weapons");
+        Transform rifle = T("Armory/Weapon_E_SIMPLERIFLE"), xm8 = T("Armory/Weapon_E_XM8");
 
         // The XM8 comes first among the owned tap weapons.
         Assert.Equal("Menu_Upgrade", Label(xm8, "Button_Action/Label_Action").KeyLoc);
@@ -239,7 +131,7 @@ public class ArmoryAndGiftsTests : GameTestBase
 
         rifle.SendMessage("ActionButtonClick");
         Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
-        UpgradeScreenBFF upgrade = armory.upgradePanel;
+        UpgradeScreenBFF upgrade = T("Upgrade").GetComponent<UpgradeScreenBFF>();
         Assert.Same(upgrade.GetComponent<UIPanel>(), NavigationManager.CurrentScreen);
         SerializedPriceEntry[] rows = upgrade.GetComponentsInChildren<SerializedPriceEntry>();
         Assert.Equal(new[] { "PowerRifleDamage", "PowerRifleReloadSpeed", "PowerRifleMagazine", "PowerRiflePiercingBullets" }, rows.Select(r => r.ShopEntryName));
@@ -254,37 +146,22 @@ public class ArmoryAndGiftsTests : GameTestBase
     {
         UserSettings.Instance.SetStoredValue(EEnvDict.Player, "playerLevelIndex", 1);
         Item("Coins").Give(1000, false);
-        GameObject air = null;
-        Load(() =>
-        {
-            UIPanel panel = Panel("AirSupport", true);
-            air = panel.gameObject;
-            air.AddComponent<AirSupportPanelBFF>();
-            foreach (string name in new[] { StaticGameData.airSupportSupplies, StaticGameData.airSupportFieldRepair })
-            {
-                GameObject entry = Child(air, name);
-                AirSupportItemBFF item = entry.AddComponent<AirSupportItemBFF>();
-                item.airSupportName = name;
-                item.airSupportType = name == StaticGameData.airSupportSupplies ? AirSupportManager.EDropType.E_DROP_TYPE_CRATE_NORMAL : AirSupportManager.EDropType.E_DROP_TYPE_CRATE_HEALTH;
-                Widget<UILabel>(Widget<UIButton>(entry, "Button_Action").gameObject, "Label_ActionText");
-                Widget<UISprite>(entry, "Sprite_Crate");
-                PriceEntry<SerializedPriceEntry>(entry, "Price", name);
-                Locked(entry);
-            }
-            NavigationManager.SetInitialScreen(panel);
-        });
-        Transform supplies = air.transform.Find(StaticGameData.airSupportSupplies), repair = air.transform.Find(StaticGameData.airSupportFieldRepair);
+        OpenTab("Button_AirSupport");
+        Transform repair = T("AirSupport/" + StaticGameData.airSupportFieldRepair);
         Func<Transform, string> action = entry => Label(entry, "Button_Action/Label_ActionText").KeyLoc;
-        Action open = () => { NavigationManager.SetActiveState(air.transform, true); air.SendMessage("onSwitchMiddle"); };
-        open();
         Assert.Equal("Menu_Buy", action(repair));
         repair.SendMessage("ActionButtonClick");
         repair.SendMessage("ActionButtonClick");
         Assert.Equal(2, Item(StaticGameData.airSupportFieldRepair).OwnedCount);
         Assert.Equal(600, Money);
 
-        new GameObject("Mission").AddComponent<InGameScene>();
-        AirSupportManager strikes = new GameObject("AirSupportManager").AddComponent<AirSupportManager>();
+        Load("Map_02b");
+        UICamera.Notify(T("MainMenuYetiScreen/Button_Launch").gameObject, "OnClick", null); // the mission starts
+        GameObject air = T("AirSupport").gameObject;
+        Transform supplies = air.transform.Find(StaticGameData.airSupportSupplies);
+        repair = air.transform.Find(StaticGameData.airSupportFieldRepair);
+        AirSupportManager strikes = UnityEngine.Object.FindObjectOfType<AirSupportManager>();
+        Action open = () => { NavigationManager.SetActiveState(air.transform, true); air.SendMessage("onSwitchMiddle"); };
         open();
         Assert.Equal("Menu_Call", action(repair));
         Assert.Equal("Menu_BuyAndCall", action(supplies));
@@ -308,27 +185,14 @@ public class ArmoryAndGiftsTests : GameTestBase
     [Fact]
     public void DailyGift_OneGiftADayIsDrawnByItsWeightsSavedAndCollectedOnce()
     {
-        DailyGiftBFF daily = null;
-        Load(() =>
+        Load("MainMenu");
+        DailyGiftBFF daily = Field<DailyGiftBFF>(T("Map").GetComponent<MapMenuScreenBFF>(), "dailyGift");
+        foreach (DailyGiftItemBFF day in daily.GetComponentsInChildren<DailyGiftItemBFF>(true))
         {
-            PopupLotteryBFF lottery = LotteryPopup(new LotteryProbablity(), new LotteryProbablity());
-            daily = Prefab<DailyGiftBFF>("PopupDailyGift", go =>
-            {
-                DailyGiftBFF popup = go.AddComponent<DailyGiftBFF>();
-                DailyGiftItem[] days = new DailyGiftItem[3];
-                for (int i = 0; i < days.Length; i++)
-                {
-                    DailyGiftItemBFF day = Widget<DailyGiftItemBFF>(go, "Day_" + (i + 1));
-                    day.dailyGiftName = "DailyGiftDay" + (i + 1);
-                    // Day 1 an air support (ammo), the others coins.
-                    day.dailyGiftPercentage = i == 0 ? new DailyGiftProbability { airSupport = 100 } : new DailyGiftProbability { dollars = 100 };
-                    day.airSupportPercentage = new AirSupportDailyGiftProbablity { ammoRecovery = 100 };
-                    days[i] = day;
-                }
-                Set(popup, "_days", days);
-                Set(popup, "_giftPopup", lottery);
-            });
-        });
+            // Day 1 an air support (ammo), the others coins.
+            day.dailyGiftPercentage = day.name == "Day_1" ? new DailyGiftProbability { airSupport = 100 } : new DailyGiftProbability { dollars = 100 };
+            day.airSupportPercentage = new AirSupportDailyGiftProbablity { ammoRecovery = 100 };
+        }
         Func<string, int> stored = key => { int v; Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_ME_ONLY, key, out v)); return v; };
 
         Assert.False(daily.AlreadyCameThatDay());
@@ -376,16 +240,13 @@ public class ArmoryAndGiftsTests : GameTestBase
     {
         Item("Coins").Give(600, false);
         Item("BigLottery").Give(1, false);
-        PopupLotteryBFF lottery = null;
-        BigLotteryPriceItemBFF ticket = null;
-        PopupFreeAirSupportGiftBFF free = null;
-        Load(() =>
-        {
-            lottery = LotteryPopup(new LotteryProbablity { dollar = 100 }, new LotteryProbablity { wargoodie = 100 });
-            ticket = PriceEntry<BigLotteryPriceItemBFF>(Panel("AirSupport", true).gameObject, "BigLottery", "BigLottery");
-            Set(ticket, "popupLottery", lottery);
-            free = Prefab<PopupFreeAirSupportGiftBFF>("PopupFreeAirSupportGift", go => go.AddComponent<PopupFreeAirSupportGiftBFF>());
-        });
+        OpenTab("Button_AirSupport");
+        BigLotteryPriceItemBFF ticket = T("AirSupport/BigLottery").GetComponent<BigLotteryPriceItemBFF>();
+        PopupLotteryBFF lottery = Field<PopupLotteryBFF>(ticket, "popupLottery");
+        lottery.smallLotteryProbability = new LotteryProbablity { dollar = 100 };
+        lottery.bigLotteryProbability = new LotteryProbablity { wargoodie = 100 };
+        // No scene of the Player holds this popup.
+        PopupFreeAirSupportGiftBFF free = EngineHost.BuildPrefab("PopupFreeAirSupportGift", go => { go.AddComponent<UIPanel>(); go.AddComponent<PopupFreeAirSupportGiftBFF>(); }).GetComponent<PopupFreeAirSupportGiftBFF>();
 
         NotificationsManager.AskForPopup(free, _anchor, new object[] { "Title", "Desc", "E_DROP_TYPE_BOMBS_NAPALM" });
         Assert.Equal(1, Item(StaticGameData.airSupportIncendiaryBombing).OwnedCount);
@@ -434,19 +295,19 @@ public class ArmoryAndGiftsTests : GameTestBase
     public void CoinsPopup_PacksShowAmountBonusAndPriceAnUnpaidBuyShowsTheErrorAndAPaidAnswerAddsTheCoins()
     {
         UseBuildConfig("com.valbezo.billinghub", "true");
-        Load(() => { });
+        Load("MainMenu");
         CoinsPopupManager.DisplayCoinsPopup(); // the top banner's cash button
         PopupDollar coins = Shown<PopupDollar>();
-        Transform medium = coins.transform.Find("InApps/coins_medium");
-        Assert.Equal("2500", Label(medium, "_amountLabel").text);
-        Assert.Equal("+250", Label(medium, "_freeAmountLabel").text);
-        Assert.False(Label(coins.transform, "InApps/coins_small/_freeLabel").gameObject.activeSelf);
+        Transform medium = coins.transform.Find("InApps/Pack_coins_medium");
+        Assert.Equal("2500", Label(medium, "Label_Amount").text);
+        Assert.Equal("+250", Label(medium, "Label_FreeAmount").text);
+        Assert.False(Label(coins.transform, "InApps/Pack_coins_small/Label_Free").gameObject.activeSelf);
 
         medium.SendMessage("ActionClick");
         PopupBuyingInApp buying = Shown<PopupBuyingInApp>();
         Assert.NotNull(buying); // in front of the coins popup, listening before the store answers
-        Assert.Equal("Menu_InAppPopup_ErrorUnknown", Label(buying.transform, "_label").KeyLoc);
-        Assert.True(buying.transform.Find("_button").gameObject.activeSelf);
+        Assert.Equal("Menu_InAppPopup_ErrorUnknown", Label(buying.transform, "Label_Status").KeyLoc);
+        Assert.True(buying.transform.Find("Button_Close").gameObject.activeSelf);
         buying.SendMessage("OnClick");
         EngineHost.Step();
         Assert.Null(Shown<PopupBuyingInApp>());
@@ -460,9 +321,9 @@ public class ArmoryAndGiftsTests : GameTestBase
     [Fact]
     public void CoinsPopup_WithoutAStoreAPackSaysThereIsNoShop()
     {
-        Load(() => { });
+        Load("MainMenu");
         CoinsPopupManager.DisplayCoinsPopup();
-        Shown<PopupDollar>().transform.Find("InApps/coins_small").SendMessage("ActionClick");
+        Shown<PopupDollar>().transform.Find("InApps/Pack_coins_small").SendMessage("ActionClick");
         Assert.Null(Shown<PopupBuyingInApp>());
         Assert.Equal(LocManager.GetLocalisation("Menu_InAppPopup_ErrorNoShop"), Shown<SkippableFloatingText>().GetComponentInChildren<UILabel>().text);
         Assert.Equal(0, Money);
@@ -471,21 +332,9 @@ public class ArmoryAndGiftsTests : GameTestBase
     [Fact]
     public void LevelUpPromo_DiscountsATaggedEntryWhileShownAndRestoresItsPromoRetryOffersWithoutDiscount()
     {
-        PopupLevelUpPromo promo = null;
-        Recorder target = null;
-        Load(() =>
-        {
-            target = new GameObject("ResultPanel").AddComponent<Recorder>();
-            promo = Prefab<PopupLevelUpPromo>("PopupLevelUpPromo", go =>
-            {
-                PopupLevelUpPromo popup = go.AddComponent<PopupLevelUpPromo>();
-                GameObject item = Child(go, "PromoItem");
-                foreach (string label in new[] { "Label_Title", "Label_SubTitle", "Label_Desc" })
-                    Widget<UILabel>(item, label);
-                PriceEntry<SerializedPriceEntry>(item, "Price", string.Empty);
-                Set(popup, "_promoItem", item.AddComponent<PromoItem>());
-            });
-        });
+        Load("Map_02b");
+        PopupLevelUpPromo promo = Field<PopupLevelUpPromo>(T("ResultPanel").GetComponent<ResultPanelBFF>(), "_levelUpPromo");
+        Recorder target = new GameObject("Recorder").AddComponent<Recorder>();
         ShopPack pack = Shop.Instance.GetShopPack("AllAirSupportX5PromoLevelUp");
         new PercentagePricePromo(90).SetPromo(pack);
         Assert.Equal(4500, pack.Price);
@@ -525,12 +374,9 @@ public class ArmoryAndGiftsTests : GameTestBase
     [Fact]
     public void WatchVideo_TheFirstTimeShowsItsTutorialThenTheAdsCoinsAreGivenCountedAndSaved()
     {
-        GameObject button = null;
-        Load(() =>
-        {
-            button = new GameObject("Button_FreeCoins");
-            Set(button.AddComponent<WatchVideo>(), "_tutoFree", Prefab<PopupTutoBFF>("PopupTutoFreeCoins", go => go.AddComponent<PopupTutoBFF>()));
-        });
+        Load("MainMenu");
+        CoinsPopupManager.DisplayCoinsPopup();
+        GameObject button = Shown<PopupDollar>().transform.Find("Button_FreeCoins").gameObject;
         Func<string, int> stored = key => { int v; UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, key, out v); return v; };
 
         button.SendMessage("OnWatchVideoClick");
@@ -567,8 +413,8 @@ public class ArmoryAndGiftsTests : GameTestBase
     [Fact]
     public void AfterAMission_InterstitialEverySecondMissionOnceTheTutorialIsDoneAndTheBrandBoostOfferOtherwise()
     {
-        WeaponPanelBFF armory = null;
-        Load(() => armory = Armory());
+        OpenTab("Button_Weapons");
+        WeaponPanelBFF armory = T("Armory").GetComponent<WeaponPanelBFF>();
         Interstitial ads = new Interstitial();
         ((List<IAdsInterstialProvider>)typeof(Ads).GetField("_interstitialProviders", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ads.Instance)).Add(ads);
         Action backFromMission = () =>
@@ -606,20 +452,10 @@ public class ArmoryAndGiftsTests : GameTestBase
     {
         Item("Coins").Give(1000, false);
         Item("ArmorRepairTuto").Give(1, false);
-        Bunker bunker = null;
-        SerializedPriceEntry armor = null;
-        GameObject rescue = null;
-        Load(() =>
-        {
-            new GameObject("Mission").AddComponent<InGameScene>();
-            bunker = new GameObject("Bunker").AddComponent<Bunker>();
-            new GameObject("ShieldManager").AddComponent<ShieldManager>();
-            new GameObject("WaveManager").AddComponent<WaveManager>();
-            GameObject hud = new GameObject("HUD");
-            armor = PriceEntry<ArmorRepairSerializedPriceEntry>(hud, "ArmorRepair", "ArmorRepair");
-            rescue = PriceEntry<RescueTeamSerializedPriceItemBFF>(hud, "RescueTeam", "RescueTeam").gameObject;
-            Set(hud.AddComponent<HUDInGameBFFControl>(), "_rescueTeamOffers", new[] { rescue });
-        });
+        Load("Map_02b");
+        Bunker bunker = GameObject.Find("Bunker").GetComponent<Bunker>();
+        SerializedPriceEntry armor = T("HUD/Button_ArmorRepair").GetComponent<SerializedPriceEntry>();
+        GameObject rescue = T("HUD/RescueTeam").gameObject;
 
         bunker.Hit(new DamageProperties { Damage = 60 });
         armor.SendMessage("OnBuyButtonClick");

@@ -8,8 +8,7 @@ using Valbezo.Game;
 using Xunit;
 
 /// <summary>
-/// The MainMenu scene's screens (issue 5). Each job runs on a MainMenu scene built as the Player's
-/// is (only what these jobs use; the engine gives placeholders to the rest), driven by NGUI's messages.
+/// The MainMenu scene's screens (issue 5). Each job runs on the Player's MainMenu scene, driven by NGUI's messages.
 /// </summary>
 public class MenuScreensTests : GameTestBase
 {
@@ -47,246 +46,13 @@ public class MenuScreensTests : GameTestBase
 
     // ---- The scene ----
 
+    /// <summary>The Player's MainMenu scene, with its maps' scenes registered.</summary>
     void LoadMenu()
     {
-        EngineHost.RegisterScene("MainMenu", BuildMenu);
-        foreach (StaticGameData.MapInfo m in StaticGameData.mapInfos) EngineHost.RegisterScene(m.mapName, () => { });
+        Scenes.Register();
         EngineHost.LoadScene("MainMenu");
         EngineHost.RunFrames(2);
-    }
-
-    void BuildMenu()
-    {
-        _root = new GameObject("UIRoot");
-        _root.AddComponent<UIRoot>();
-        NavigationManager nav = _root.AddComponent<NavigationManager>();
-        GameObject cam = Child(_root, "CameraMainHUD");
-        cam.AddComponent<Camera>();
-        cam.AddComponent<UICamera>();
-        cam.AddComponent<AudioSource>();
-        AnchorCenter anchor = Widget<AnchorCenter>(cam, "AnchorCenter");
-        nav.refAnchorForPopup = anchor.gameObject;
-        PopupConfirm confirm = EngineHost.BuildPrefab("PopupConfirm", go =>
-        {
-            go.AddComponent<UIPanel>();
-            Fields(go.AddComponent<PopupConfirm>(), "titleLabel", Widget<UILabel>(go, "Label_Title"), "descLabel", Widget<UILabel>(go, "Label_Desc"));
-            Button(go, "Button_Yes", "OnClickYes");
-            Button(go, "Button_No", "OnClickNo");
-        }).GetComponent<PopupConfirm>();
-
-        UIPanel splash = Panel(_root, "Splash", true), main = Panel(_root, "MainMenu"), map = Panel(_root, "Map"), briefing = Panel(_root, "Briefing"),
-            armory = Panel(_root, "Armory"), profile = Panel(_root, "Profile"), stats = Panel(_root, "Stats"), leaderboards = Panel(_root, "Leaderboards"),
-            achievements = Panel(_root, "Achievements"), options = Panel(_root, "Options"), about = Panel(_root, "About"), credits = Panel(_root, "Credits"),
-            facebook = Panel(_root, "Facebook"), top = Panel(_root, "TopBanner", true), bar = Panel(_root, "NavigationBar", true);
-        Fields(nav, "_topBanner", top, "_botBanner", bar);
-        splash.gameObject.AddComponent<SplashPanelBFF>()._GoDirectlyToThatPanel = main;
-        Nav(splash.gameObject, "Button_Start", splash, main);
-
-        // Tab bar, social bar, top banner
-        bar.gameObject.AddComponent<NavigationBarBFF>();
-        Fields(bar.gameObject.AddComponent<TabManagerBFF>(), "_defaultTabColor", Color.white, "_disableTabColor", Color.gray);
-        UINavigation back = Tab(bar, "Button_Back", main);
-        Tab(bar, "Button_Weapons", armory, "PowerXM8", "PowerRifle");
-        Tab(bar, "Button_AirSupport", Panel(_root, "AirSupport"));
-        Tab(bar, "Button_Cup", profile);
-        Tab(bar, "Button_Option", options);
-        GameObject social = Child(_root, "SocialBar");
-        social.SetActive(false);
-        UINavigation optionNav = Nav(social, "Button_Options", main, options), facebookNav = Nav(social, "Button_Facebook", main, facebook);
-        SocialBarBFF socialBar = social.AddComponent<SocialBarBFF>();
-        Fields(socialBar, "optionsButton", optionNav.gameObject.AddComponent<UIButton>(), "facebookButton", facebookNav.gameObject.AddComponent<UIButton>());
-        GameObject tb = top.gameObject;
-        Fields(tb.AddComponent<TopBannerScreenEvents>(), "_LabelMoney", Widget<UILabel>(tb, "Label_Money"), "labelGrade", Widget<UILabel>(tb, "Label_Grade"),
-            "_gradeSprite", Widget<UISprite>(tb, "Sprite_Grade"), "_xpBar", Widget<UIFilledSprite>(tb, "Sprite_XpBar"), "_xpStats", Widget<UILabel>(tb, "Label_XpStats"),
-            "_xpLevelThreshold", Widget<UILabel>(tb, "Label_XpThreshold"), "_promoButton", Button(tb, "Button_Promo", "OnPromoClick").AddComponent<UIButton>(),
-            "offerButton", Button(tb, "Button_Offer", "OnOfferClick").AddComponent<UIButton>());
-
-        // Main menu
-        GameObject m = main.gameObject;
-        MainMenuScreenBFF menu = m.AddComponent<MainMenuScreenBFF>();
-        Button(m, "Button_Play", "GoToMapOrGame");
-        Fields(menu, "nextPanel", armory, "mapPanel", map, "achievementsPanel", achievements, "leaderboardsPanel", leaderboards, "backNavigation", back,
-            "optionNavigation", optionNav, "facebookNavigation", facebookNav, "socialBar", socialBar, "panelGoogleRegisterPopup", confirm, "anchorCenter", anchor,
-            "achievementsBtn", Button(m, "Button_Achievements", "OnGoToAchievements", true), "leaderboardsBtn", Button(m, "Button_Leaderboards", "OnGoToLeaderboards", true),
-            "_unlockAllMissions", Button(m, "Button_UnlockAllMissions", "OnUnlockAllMissionsClick", true),
-            "_unlockAllWeapons", Button(m, "Button_UnlockAllWeapons", "OnUnlockAllWeaponsClick", true), "_enableTuto", Button(m, "Button_EnableTuto", "OnEnableTutoClick", true));
-
-        // Map (its map prefab, one tile per mission but the survival map, is instantiated in Awake), briefing
-        GameObject mp = map.gameObject;
-        UIPanel notYet = Panel(mp, "NotYetAvailableSurvivalPanel", true);
-        Button(notYet.gameObject, "Button_Endless", "OnEndlessNotYetAvailable", false, mp);
-        Fields(mp.AddComponent<MapMenuScreenBFF>(), "StartPanel", Recap(mp, "StartPanel", "Button_Start", "onStartGame"),
-            "SurvivalPanel", Recap(mp, "SurvivalPanel", "Button_StartEndless", "OnStartEndless"), "NotYetAvailableSurvivalPanel", notYet,
-            "MainMenuPanel", main, "_simpleTextPopupPrefab", confirm, "briefingScreen", briefing, "backNavigation", back, "optionNavigation", optionNav,
-            "facebookNavigation", facebookNav, "socialBar", socialBar, "dailyGift", EngineHost.BuildPrefab("PopupDailyGift", go =>
-            {
-                go.AddComponent<UIPanel>();
-                DailyGiftItemBFF day = Widget<DailyGiftItemBFF>(go, "Day_1");
-                day.dailyGiftName = "DailyGiftDay1";
-                Fields(go.AddComponent<DailyGiftBFF>(), "_days", new DailyGiftItem[] { day });
-                Button(go, "Button_Collect", "OnCollectClick");
-            }).GetComponent<DailyGiftBFF>(), "_europeMap", EngineHost.BuildPrefab("EuropeMap", go =>
-            {
-                go.AddComponent<UIPanel>();
-                GameObject drag = Child(go, "Drag");
-                drag.AddComponent<UIDraggablePanel>();
-                Widget<UITiledSprite>(drag, "TiledSprite_MapBg");
-                Widget<ArrowInvasionBFF>(drag, "Arrow");
-                foreach (StaticGameData.MapInfo info in StaticGameData.mapInfos.Take(StaticGameData.mapInfos.Length - 1))
-                {
-                    GameObject tile = Child(drag, info.mapName);
-                    tile.AddComponent<BoxCollider>();
-                    UIMapTileBFF mapTile = tile.AddComponent<UIMapTileBFF>();
-                    mapTile.LevelName = tile.name;
-                    Fields(mapTile, "_stateObjects", Enum.GetNames(typeof(UIMapTileBFF.EMapTileState)).Select(st => Child(tile, "Sprite_" + st)).ToArray());
-                }
-            }).GetComponent<UIPanel>());
-        GameObject br = briefing.gameObject;
-        Button(br, "Button_Easy", "OnStartEasyClick");
-        Fields(br.AddComponent<BriefPanelBFF>(), "_missionTitle", Widget<UILabel>(br, "Label_MissionTitle"), "_eliteButton", Button(br, "Button_Elite", "OnStartEliteClick").AddComponent<UIButton>());
-
-        // Profile, stats, leaderboards, achievements
-        GameObject pr = profile.gameObject;
-        ProfileScreenBFF hub = pr.AddComponent<ProfileScreenBFF>();
-        Fields(hub, "_statsButton", Nav(pr, "Button_Stats", profile, stats).gameObject,
-            "_deactivateOnAndroid", new List<GameObject> { Button(pr, "Button_Achievements", "OnOpenAchievements", true), Button(pr, "Button_LeaderboardElite", "OnOpenLeaderboardElite", true) },
-            "_deactivateOnAndroidKeyLoc", new List<string> { "ProfileMenu_Achievements", "ProfileMenu_HardLeaderboard" });
-        GameObject st = stats.gameObject;
-        st.AddComponent<StatsMenuBFF>();
-        Fields(st.AddComponent<TotalStatsBFF>(), "_totalTimePlayed", Widget<UILabel>(st, "Label_TotalTimePlayed"), "_totalScore", Widget<UILabel>(st, "Label_TotalScore"),
-            "_totalSoldiersKilled", Widget<UILabel>(st, "Label_TotalSoldiersKilled"));
-        Type format = typeof(StatsFormater).GetNestedType("EFormat", System.Reflection.BindingFlags.NonPublic);
-        foreach (string[] f in new[] { new[] { "FreeCoins", "totalNumberOfCoinsEarnedInFreeTransactions", "E_MONEY" }, new[] { "Score", "TotalScore", "E_INT" }, new[] { "TimePlayed", "TotalTimePlayed", "E_TIME" } })
-            Fields(Widget<UILabel>(st, "Label_" + f[0]).gameObject.AddComponent<StatsFormater>(), "_saveEntry", f[1], "_format", Enum.Parse(format, f[2]));
-        GameObject lb = leaderboards.gameObject, sliding = Child(lb, "SlidingPanel");
-        sliding.AddComponent<UIDraggablePanel>();
-        LeaderboardsScreen board = lb.AddComponent<LeaderboardsScreen>();
-        Fields(board, "_SlidingPanel", sliding, "_UIGrid", Widget<UIGrid>(sliding, "Grid"), "_Title", Widget<UILabel>(lb, "Label_Title"),
-            "_LeaderboardsMenuPrefab", EngineHost.BuildPrefab("LeaderboardItem", go => { foreach (string l in new[] { "Label_Gamer", "Label_Rank", "Label_Score" }) Widget<UILabel>(go, l); }));
-        GameObject cells = Child(achievements.gameObject, "Grid");
-        for (int i = 1; i <= 4; i++)
-        {
-            GameObject row = Child(cells, "Row_" + i);
-            for (int j = 1; j <= 3; j++)
-            {
-                GameObject cell = Child(row, "Cell_" + j);
-                Widget<UISprite>(cell, "Sprite_AchievementUnlocked");
-                Widget<UISprite>(cell, "SlicedSprite_AchievementLocked");
-            }
-        }
-        AchievementsScreenBFF grid = achievements.gameObject.AddComponent<AchievementsScreenBFF>();
-        Fields(grid, "_UIGrid", cells.AddComponent<UIGrid>());
-        Fields(hub, "_leaderboardsScreen", board, "_achievementsScreen", grid);
-
-        // Options, about, credits, Facebook
-        GameObject op = options.gameObject;
-        foreach (string b in new[] { "MusicOff", "MusicPlus", "MusicMinus", "SoundOff", "SoundPlus", "SoundMinus", "QualityPlus", "QualityMinus" })
-            Button(op, "Button_" + b, "On" + b + "Click");
-        Button(op, "Button_Support", "OnSupportGARTAROClick");
-        Nav(op, "Button_About", options, about);
-        Fields(op.AddComponent<OptionsScreenEvents>(), "MusicSlide", Slider(op, "Slider_Music", "OnSliderMusicChange", 0), "SoundSlide", Slider(op, "Slider_Sound", "OnSliderSoundChange", 0),
-            "_QualitySlide", Slider(op, "Slider_Quality", "OnSliderQualityChange", Enum.GetValues(typeof(ConfigList)).Length), "_QualityText", Widget<UILabel>(op, "Label_Quality"),
-            "HUDOrientControlText", Label(Button(op, "Button_HudControl", "onClickHudControl", true)), "_androidNotificationLabel", Label(Button(op, "Button_Notification", "OnNotificationClick", true)),
-            "_aboutMenu", about);
-        GameObject ab = about.gameObject;
-        ab.AddComponent<AboutMenu>();
-        foreach (string b in new[] { "Eula", "PrivacyPolicy", "Tos" }) Button(ab, "Button_" + b, "On" + b + "Click");
-        Nav(ab, "Button_Credits", about, credits);
-        Fields(credits.gameObject.AddComponent<CreditsMenu>(), "_creditsPanel", Widget<UIPanel>(credits.gameObject, "Roll"));
-        GameObject fb = facebook.gameObject;
-        FacebookMenu fbMenu = fb.AddComponent<FacebookMenu>();
-        Fields(fbMenu, "popupConfirm", confirm, "_connectButton", Button(fb, "Button_Connect", "OnConnectClick", true).AddComponent<UIButton>());
-        foreach (string page in new[] { "HOG", "GARTARO", "Valbezo" })
-        {
-            GameObject like = Button(fb, "Button_Like" + page, "On" + page + "LikeClick");
-            Fields(fbMenu, "_" + page + "Like", Widget<UISprite>(like, "Sprite_Like"), "_" + page + "LikeAmount", Widget<UILabel>(like, "Label_Amount"));
-        }
-        foreach (UIPanel screen in new[] { stats, leaderboards, achievements, options, about, credits, facebook }) Nav(screen.gameObject, "Button_Back", screen, null);
-
-        new GameObject("ValbezoGameInitializer").AddComponent<ValbezoGameInitializer>().valbezoGamePrefab =
-            EngineHost.BuildPrefab("ValbezoGame", go => { go.AddComponent<ValbezoGame>(); go.AddComponent<MissionVariables>(); });
-    }
-
-    static void Fields(object target, params object[] nameValues)
-    {
-        for (int i = 0; i < nameValues.Length; i += 2) Set(target, (string)nameValues[i], nameValues[i + 1]);
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go;
-    }
-
-    static T Widget<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
-
-    static UILabel Label(GameObject button) { return button.transform.Find("Label").GetComponent<UILabel>(); }
-
-    static UIPanel Panel(GameObject parent, string name, bool active = false)
-    {
-        GameObject go = Child(parent, name);
-        go.AddComponent<UIPanelAlpha>();
-        go.SetActive(active);
-        return go.AddComponent<UIPanel>();
-    }
-
-    // A button as NGUI wires it: OnClick sends the function to the target (by default its parent), with a child "Label" if asked.
-    static GameObject Button(GameObject parent, string name, string function, bool labeled = false, GameObject target = null)
-    {
-        GameObject go = Child(parent, name);
-        go.AddComponent<BoxCollider>();
-        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-        message.target = target ?? parent;
-        message.functionName = function;
-        if (labeled) Widget<UILabel>(go, "Label");
-        return go;
-    }
-
-    // A navigation button: a null source is the screen last switched to, a null destination goes back.
-    static UINavigation Nav(GameObject parent, string name, UIPanel source, UIPanel destination)
-    {
-        GameObject go = Child(parent, name);
-        go.AddComponent<BoxCollider>();
-        UINavigation nav = go.AddComponent<UINavigation>();
-        nav._Source = source;
-        nav._Destination = destination;
-        if (source == null) EngineHost.LeaveUnset(nav, "_Source");
-        if (destination == null) EngineHost.LeaveUnset(nav, "_Destination");
-        return nav;
-    }
-
-    static UINavigation Tab(UIPanel bar, string name, UIPanel destination, params string[] items)
-    {
-        UINavigation nav = Nav(bar.gameObject, name, null, destination);
-        GameObject tab = nav.gameObject;
-        tab.AddComponent<TabButtonBFF>();
-        Widget<UISprite>(tab, "Sprite_HighLight");
-        if (items.Length > 0)
-            Fields(tab.AddComponent<TabButtonNewItemsOrPromoBFF>(), "_menu", "Armory", "_shopItems", items.ToList(),
-                "_displayedSpriteNewItem", Widget<UISprite>(tab, "Sprite_NewItem"), "_displayedSpritePromo", Widget<UISprite>(tab, "Sprite_Promo"));
-        return nav;
-    }
-
-    // The map's recap of the selected mission, with its start button.
-    static UIPanel Recap(GameObject screen, string name, string button, string function)
-    {
-        UIPanel panel = Panel(screen, name, true);
-        Widget<UILabel>(panel.gameObject, "Label_StartMission");
-        GameObject medals = Child(panel.gameObject, "MedalsRecap");
-        foreach (string sprite in new[] { "Sprite_ServiceCross", "Sprite_ServiceStar", "Sprite_SoldierMedal", "SlicedSprite_ForeGround", "SlicedSprite_BackGround" })
-            Widget<UISprite>(medals, sprite);
-        Button(panel.gameObject, button, function, false, screen);
-        return panel;
-    }
-
-    static UISlider Slider(GameObject screen, string name, string function, int steps)
-    {
-        UISlider slider = Widget<UISlider>(screen, name);
-        slider.eventReceiver = screen;
-        slider.functionName = function;
-        slider.numberOfSteps = steps;
-        return slider;
+        _root = GameObject.Find("UIRoot");
     }
 
     // ---- Driving it ----
@@ -581,9 +347,9 @@ public class MenuScreensTests : GameTestBase
         Saves.SetStoredValue(EEnvDict.Player, "playerXp", 700);
         TutorialsDone();
         LoadMenu();
-        Assert.Equal("0", Text("TopBanner/Label_Money"));
+        Assert.Equal("0", Text("TopBanner/Button_Cash/Label_Money"));
         Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(250, false);
-        Assert.Equal("250", Text("TopBanner/Label_Money"));
+        Assert.Equal("250", Text("TopBanner/Button_Cash/Label_Money"));
         Assert.Equal(0.2f, T("TopBanner/Sprite_XpBar").GetComponent<UIFilledSprite>().fillAmount, 4);
         Assert.Equal("200 / 1000", Text("TopBanner/Label_XpStats") + Text("TopBanner/Label_XpThreshold"));
         Assert.Equal("Level_Corporal", Key("TopBanner/Label_Grade"));
@@ -640,23 +406,24 @@ public class MenuScreensTests : GameTestBase
     public void Map_WithSurvivalLockedTheNotYetAvailablePanelShowsAndOpensTheRequirementPopup()
     {
         TutorialsDone();
+        OpenMap(); // the day's first visit: the daily gift and its reveal would hold the popup back
+        Restart();
+        Clean();
         OpenMap();
         Assert.True(Shown("Map/NotYetAvailableSurvivalPanel"));
-        UICamera.Notify(Popup("PopupDailyGift").Find("Button_Collect").gameObject, "OnClick", null);
-        EngineHost.Step();
         Click("Map/NotYetAvailableSurvivalPanel/Button_Endless");
-        Assert.NotNull(Popup("PopupConfirm"));
+        Assert.NotNull(Popup("PopupMessage"));
     }
 
     [Fact]
     public void TopBanner_AfterTheSceneIsLoadedAgainOnlyTheNewBannerFollowsTheMoney()
     {
         LoadMenu();
-        UILabel old = T("TopBanner/Label_Money").GetComponent<UILabel>();
+        UILabel old = T("TopBanner/Button_Cash/Label_Money").GetComponent<UILabel>();
         LoadMenu();
         Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(300, false);
         Assert.Equal("0", old.text);
-        Assert.Equal("300", Text("TopBanner/Label_Money"));
+        Assert.Equal("300", Text("TopBanner/Button_Cash/Label_Money"));
     }
 
     static float Volume(string key)

@@ -8,15 +8,14 @@ using Valbezo;
 using Xunit;
 
 /// <summary>
-/// Playing a mission (issue 7) on a mission scene made of the game's own components: the yeti's
-/// menu and pause screens, the waves walking their paths to the shoot zones, the bunker and its
-/// shield, the air support, and the HUD with its result panel.
+/// Playing a mission (issue 7) on the Player's mission scene: the yeti's menu and pause screens,
+/// the waves walking their paths to the shoot zones, the bunker and its shield, the air support,
+/// and the HUD with its result panel.
 /// </summary>
 public class MissionTests : GameTestBase
 {
     const string Map = "Map_01";
     readonly List<string> _events = new List<string>();
-    bool _yeti;
     int _perWave = 1;
     Wave.ENextWaveCondition[] _conditions = { Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT };
 
@@ -31,201 +30,46 @@ public class MissionTests : GameTestBase
         SetStatic(typeof(InGameScene), "_paused", false);
         SetStatic(typeof(InGameScene), "_isInGame", false);
         SetStatic(typeof(InGameScene), "_accessorCount", 0);
+        SetStatic(typeof(SplashPanelBFF), "_bSplashScreenDisplayed", false);
         SetStatic(typeof(ScoreManager), "_instance", new ScoreManager()); // made with its class, not on demand
         SpeedProperties.SpeedRatioFromSuperPowerAnimation = 1f;
         EngineHost.DefaultAnimationClipLength = 1f;
         WaveManager.MissionHasFinishedEvent += (v, d) => _events.Add("finished " + v);
         WaveManager.MissionHasReallyFinishedEvent += (v, d) => _events.Add("really " + v);
         WaveManager.RescueTeamHasFinishedEvent += (v, d) => _events.Add("rescue " + v);
+        BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "true");
+        Scenes.Register();
     }
 
     // ---- The mission scene ----
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go;
-    }
-
-    static GameObject Button(GameObject parent, string name, GameObject target, string functionName)
-    {
-        GameObject go = Child(parent, name);
-        go.AddComponent<BoxCollider>();
-        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-        message.target = target;
-        message.functionName = functionName;
-        return go;
-    }
-
-    static void Click(string name) { UICamera.Notify(GameObject.Find(name), "OnClick", null); EngineHost.Step(); }
-    static bool Active(string name) { GameObject go = GameObject.Find(name); return go != null && go.activeInHierarchy; }
-
-    static Pool PoolOf(GameObject prefab)
-    {
-        Pool pool = new Pool();
-        Set(pool, "_prefab", prefab);
-        Set(pool, "_size", 3);
-        return pool;
-    }
-
-    static GameObject Fx(string name)
-    {
-        return EngineHost.BuildPrefab(name, g => { g.AddComponent<SimpleFx>(); g.AddComponent<AutoDisposablePooledObject>(); });
-    }
-
-    static ValbezoPath Path(float x, Vector3 zone)
-    {
-        ValbezoPath path = new GameObject("Path").AddComponent<ValbezoPath>();
-        path.transform.position = new Vector3(x, 0, 0);
-        Set(path, "_spline", new BaseSpline { points = new[] { new Vector3(0, 0, 40), new Vector3(0, 0, 10) } });
-        new GameObject("ShootZone").AddComponent<ShootZone>().transform.position = zone;
-        return path;
-    }
+    static void Click(string path) { UICamera.Notify(GameObject.Find(path), "OnClick", null); EngineHost.Step(); }
+    static bool Active(string path) { GameObject go = GameObject.Find(path); return go != null && go.activeInHierarchy; }
 
     /// <summary>
-    /// The mission's scene, registered under Map: troopers (20 hit points, light armor, 10 points)
-    /// walk 30 units of path at 20/s, then to the closest shoot zone, and shoot the bunker every
-    /// 0.5 s. The camera looks at (0,0,-10), the first zone and the centre of an air strike; a
-    /// second path and zone lie 60 units aside. With the yeti, the scene opens on its menu.
+    /// The Player's Map, its tutorial off, opening on the yeti's menu (Launch starts play unless
+    /// launch is false). Its troopers made light-armored, shooting the bunker 10 points every 0.5 s
+    /// and walking 20 units/s; its waves as the test sets them, along the centre path and one 60
+    /// units aside with its own shoot zone.
     /// </summary>
-    void RegisterMission()
+    void Load(bool launch = true, Action start = null)
     {
-        Character trooper = EngineHost.BuildPrefab("Trooper", go =>
-        {
-            Character c = go.AddComponent<Character>();
-            c.hitPointProperties = new HittableProperties { maxHitPoint = 20, armorType = HittableProperties.EArmorType.E_LIGHT };
-            c.scoreProperties = new Hittable.ScoreProperties();
-            c.shootProperties.damage = new DamageProperties { Damage = 10 };
-            c.shootProperties.shootInterval = 0.5f;
-            c.speedProperties.speed = 20;
-            go.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
-        }).GetComponent<Character>();
-        Pool bullets = PoolOf(EngineHost.BuildPrefab("Bullet", g =>
-        {
-            g.AddComponent<SimpleProjectile>();
-            Set(g.AddComponent<SnowballElement>(), "_snowball", Child(g, "Ball"));
-        }));
-        Pool explosions = PoolOf(EngineHost.BuildPrefab("Explosion", g => g.AddComponent<TriggersAreaDetection>()));
-        Pool[] fxs = { PoolOf(Fx("TapFeedback")), PoolOf(Fx("GroundHit")), PoolOf(Fx("ShotFx")) };
-        Snowball snowball = EngineHost.BuildPrefab("Snowball", go =>
-        {
-            Snowball s = go.AddComponent<Snowball>();
-            Set(s, "_bulletPool", bullets);
-            Set(s, "_explosionDetectionPool", explosions);
-            Set(s, "_tapFeedbackPool", fxs[0]);
-            Set(s, "_groundHitPool", fxs[1]);
-            Set(s, "_shotFxPool", fxs[2]);
-        }).GetComponent<Snowball>();
-        EngineHost.RegisterScene(Map, () =>
-        {
-            new GameObject("InGameScene").AddComponent<InGameScene>();
-            GameObject cam = new GameObject("MainCamera");
-            cam.AddComponent<Camera>();
-            cam.AddComponent<CameraController>();
-            cam.transform.position = new Vector3(0, 30, -40);
-            cam.transform.rotation = Quaternion.Euler(45, 0, 0);
-            if (_yeti)
-            {
-                cam.AddComponent<MenuYeti>();
-                GameObject yeti = new GameObject("Yeti");
-                yeti.AddComponent<Animation>();
-                YetiAnimator animator = yeti.AddComponent<YetiAnimator>();
-                Set(animator, "_idleAnimationNames", new List<string> { "Idle01", "Idle02" });
-                Set(animator, "_triangleAnimation", Child(yeti, "Triangle").AddComponent<Animation>());
-            }
-            new GameObject("Ground").AddComponent<BoxCollider>().size = new Vector3(200, 0.1f, 200);
-            Bunker bunker = new GameObject("Bunker").AddComponent<Bunker>();
-            bunker.hitPointProperties = new HittableProperties { maxHitPoint = 100 };
-            bunker.transform.position = new Vector3(0, 0, -30);
-            new GameObject("ShieldManager").AddComponent<ShieldManager>();
-            ValbezoPath[] paths = { Path(0, new Vector3(0, 0, -10)), Path(60, new Vector3(60, 0, -10)) };
-            new GameObject("Cursor").AddComponent<InGameCursor>();
-            Set(new GameObject("NoShootFeedback").AddComponent<NoShootFeedback>(), "_noAmmoPool", PoolOf(Fx("NoAmmo")));
-            new GameObject("Input").AddComponent<InGameInputController>();
-            Set(new GameObject("AirSupportManager").AddComponent<AirSupportManager>(), "_explosiveDamage", new DamageProperties { Damage = 100, ammoType = AmmoType.E_EXPLOSIVE });
-
-            GameObject ui = new GameObject("UIRoot");
-            ui.AddComponent<UIRoot>();
-            ui.AddComponent<NavigationManager>();
-            GameObject uiCam = Child(ui, "Camera");
-            uiCam.AddComponent<Camera>();
-            uiCam.AddComponent<UICamera>();
-            if (_yeti)
-            {
-                GameObject menu = Child(uiCam, "YetiMenu");
-                Set(menu.AddComponent<MainMenuYetiScreen>(), "_mainMenu", menu.AddComponent<UIPanel>());
-                Button(menu, "Button_Launch", menu, "LaunchGame");
-            }
-            GameObject inGame = Child(uiCam, "InGame");
-            InGamePauseYetiScreen pause = inGame.AddComponent<InGamePauseYetiScreen>();
-            Set(pause, "_pause", Button(inGame, "Button_Pause", inGame, "OnPause"));
-            GameObject pausePanel = Child(inGame, "PausePanel");
-            Set(pause, "_menuPause", pausePanel.AddComponent<UIPanel>());
-            Button(pausePanel, "Button_Resume", inGame, "OnResume");
-            GameObject glow = Child(inGame, "AirSupportGlow");
-            glow.AddComponent<UISprite>();
-            glow.AddComponent<AirSupportButtonGlow>();
-            HUDInGameBFFControl hud = inGame.AddComponent<HUDInGameBFFControl>();
-            Set(hud, "_rescueTeamOffers", new[] { Child(inGame, "RescueTeamOffer") });
-            TopBannerAndResultPanel(uiCam, hud);
-
-            WaveManager wm = new GameObject("WaveManager").AddComponent<WaveManager>();
-            Set(wm, "_waves", _conditions.Select(c => new Wave { nextWaveCondition = c, nextWaveDelay = 1, spawnInterval = 0.2f,
-                characters = Enumerable.Repeat(trooper, _perWave).ToArray(), paths = paths }).ToList());
-            Set(wm, "_weaponPrefabs", new AbstractWeapon[] { snowball });
-        });
-    }
-
-    // The result screen and the top banner it counts the XP on, with the children they look up by name.
-    static readonly string[] ResultLabels = { "Label_BunkerStatusCount", "Label_EnemiesCount", "Label_ScoreCount", "Label_MoneyWon", "Label_MoneyWonBonus",
-        "Label_TimeTitleD", "Label_TimeCountD", "Label_HighScoreCount", "Label_HighScoreTitle", "Label_Difficulty", "Label_BunkerStatusTitle",
-        "Label_BunkerStatusGoal", "Label_EnemiesGoal", "Label_ScoreGoal", "Label_MissionTitle" };
-    static readonly string[] ResultSprites = { "Sprite_BonusGold", "Sprite_x2", "SlicedSprite_ScoreBackground", "Sprite_Check", "SlicedSprite_Dollar",
-        "SlicedSprite_ServiceCross", "SlicedSprite_ServiceCrossNo", "SlicedSprite_ServiceStar", "SlicedSprite_ServiceStarNo", "SlicedSprite_SoldierMedal",
-        "SlicedSprite_SoldierMedalNo", "Sprite_MissionTitleBG" };
-
-    static UILabel Counted(GameObject parent, string name)
-    {
-        UILabel label = Child(parent, name).AddComponent<UILabel>();
-        Set(label.gameObject.AddComponent<TextCounter>(), "_counterLabel", label);
-        return label;
-    }
-
-    static void TopBannerAndResultPanel(GameObject uiCam, HUDInGameBFFControl hud)
-    {
-        GameObject tb = Child(uiCam, "TopBanner");
-        tb.AddComponent<UIPanel>();
-        TopBannerScreenEvents banner = tb.AddComponent<TopBannerScreenEvents>();
-        Set(banner, "_xpStats", Counted(tb, "Label_XpStats"));
-        UIFilledSprite bar = Child(tb, "Sprite_XpBar").AddComponent<UIFilledSprite>();
-        bar.gameObject.AddComponent<FillTween>();
-        Set(banner, "_xpBar", bar);
-        UILabel won = Child(tb, "Label_XpWon").AddComponent<UILabel>();
-        won.gameObject.AddComponent<TweenScale>();
-        Set(banner, "_xpWon", won);
-
-        GameObject r = Child(uiCam, "ResultPanel");
-        r.AddComponent<UIPanel>();
-        Set(hud, "_resultPanel", r.AddComponent<ResultPanelBFF>());
-        for (int i = 0; i < ResultLabels.Length; i++)
-            if (i < 5) Counted(r, ResultLabels[i]); else Child(r, ResultLabels[i]).AddComponent<UILabel>();
-        foreach (string name in ResultSprites) Child(r, name).AddComponent<UISprite>();
-        foreach (string name in new[] { "Button_Action", "Button_Navigation", "Button_ShareScore", "Button_Buy" })
-        {
-            GameObject button = Button(r, name, r, null);
-            button.AddComponent<UIButton>();
-            Child(button, "Label").AddComponent<UILabel>();
-        }
-        r.SetActive(false);
-    }
-
-    void Load()
-    {
-        RegisterMission();
-        LoadingSceneManager.StartLoadingLevel(Map);
-        Assert.True(EngineHost.RunUntil(() => WaveManager.Instance != null, 5));
+        WaveManager old = Waves;
+        (start ?? (() => LoadingSceneManager.StartLoadingLevel(Map)))();
+        Assert.True(EngineHost.RunUntil(() => Waves != null && Waves != old, 5));
         EngineHost.Step();
+        Character trooper = ((List<Wave>)typeof(WaveManager).GetField("_waves", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Waves))[0].characters[0];
+        trooper.hitPointProperties.armorType = HittableProperties.EArmorType.E_LIGHT;
+        trooper.shootProperties.damage.Damage = 10;
+        trooper.shootProperties.shootInterval = 0.5f;
+        trooper.speedProperties.speed = 20;
+        GameObject centre = GameObject.Find("Path_Center"), aside = UnityEngine.Object.Instantiate(centre);
+        aside.transform.position += new Vector3(60, 0, 0);
+        new GameObject("ShootZone_Aside").AddComponent<ShootZone>().transform.position = new Vector3(60, 39, -33);
+        ValbezoPath[] paths = { centre.GetComponent<ValbezoPath>(), aside.GetComponent<ValbezoPath>() };
+        Set(Waves, "_waves", _conditions.Select(c => new Wave { nextWaveCondition = c, nextWaveDelay = 1, spawnInterval = 0.2f,
+            characters = Enumerable.Repeat(trooper, _perWave).ToArray(), paths = paths }).ToList());
+        if (launch) { Click("UIRoot/MainMenuYetiScreen/Button_Launch"); Assert.True(EngineHost.RunUntil(() => Waves.SceneIsReady, 100)); }
     }
 
     static WaveManager Waves { get { return WaveManager.Instance; } }
@@ -238,24 +82,18 @@ public class MissionTests : GameTestBase
     [Fact]
     public void BriefingLoadsTheMission_TheYetisMenuShows_LaunchStartsPlayAndTurnsTheWeaponsInputOn()
     {
-        _yeti = true;
-        RegisterMission();
         MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE; // saved, read by MissionVariables.Start
-        GameObject game = new GameObject("ValbezoGame");
-        game.AddComponent<MissionVariables>();
-        UnityEngine.Object.DontDestroyOnLoad(game);
-        GameObject briefing = new GameObject("Briefing");
-        briefing.AddComponent<BriefPanelBFF>();
-        EngineHost.Step();
+        EngineHost.LoadScene("MainMenu");
+        EngineHost.RunFrames(2);
         MissionVariables.Instance.nextMap = Map;
-        briefing.SendMessage("OnStartEasyClick");
-        Assert.True(EngineHost.RunUntil(() => WaveManager.Instance != null, 5));
+        GameObject.Find("UIRoot").transform.Find("Briefing").gameObject.SetActive(true);
+        Load(false, () => Click("UIRoot/Briefing/Button_Easy"));
         Assert.Equal(Map, Application.loadedLevelName);
         Assert.Equal(WaveManager.EMission.E_MISSION_EASY, Waves.CurrentMissionType);
 
         EngineHost.RunSeconds(1);
-        Assert.True(MenuYeti.Instance.InMenu && InGameScene.Paused && Active("YetiMenu"));
-        Assert.False(Waves.SceneIsReady || Active("Button_Pause"));
+        Assert.True(MenuYeti.Instance.InMenu && InGameScene.Paused && Active("UIRoot/MainMenuYetiScreen"));
+        Assert.False(Waves.SceneIsReady || Active("UIRoot/HUD/Button_Pause"));
         Snowball snowball = (Snowball)AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SIMPLERIFLE);
         var shots = new List<Snowball.ENoShootCause>();
         snowball.tapShoot += shots.Add;
@@ -264,10 +102,10 @@ public class MissionTests : GameTestBase
         Assert.Empty(shots);
         Assert.Empty(Waves.ActiveEnnemies);
 
-        Click("Button_Launch");
+        Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         EngineHost.RunSeconds(1);
-        Assert.True(MenuYeti.Instance.InGame && Waves.SceneIsReady && Active("Button_Pause"));
-        Assert.False(InGameScene.Paused || Active("YetiMenu"));
+        Assert.True(MenuYeti.Instance.InGame && Waves.SceneIsReady && Active("UIRoot/HUD/Button_Pause"));
+        Assert.False(InGameScene.Paused || Active("UIRoot/MainMenuYetiScreen"));
         Assert.Single(Waves.ActiveEnnemies);
         EngineHost.ClickMouse(0, new Vector3(300, 200, 0));
         EngineHost.RunFrames(2);
@@ -287,10 +125,10 @@ public class MissionTests : GameTestBase
         Character trooper = Waves.ActiveEnnemies.Single();
         EngineHost.RunSeconds(0.5f);
         Assert.Equal(0, trooper.transform.position.x);
-        Assert.InRange(trooper.transform.position.z, 15, 35); // on its path, from z 40 to 10
+        Assert.InRange(trooper.transform.position.z, -21, -5); // on its path, from z 0 to -26
         Assert.False(trooper.Covered);
         Assert.True(EngineHost.RunUntil(() => trooper.Covered, 90));
-        Assert.Equal(new Vector3(0, 0, -10), trooper.transform.position);
+        Assert.Equal(new Vector3(0, 39, -33), trooper.transform.position);
         EngineHost.RunSeconds(1.1f);
         Assert.Equal(80, TheBunker.hitPointProperties.hitPoint);
 
@@ -318,7 +156,7 @@ public class MissionTests : GameTestBase
     {
         _perWave = 4;
         Load();
-        UISprite glow = GameObject.Find("AirSupportGlow").GetComponent<UISprite>();
+        UISprite glow = GameObject.Find("UIRoot/HUD/Button_AirSupport").GetComponent<UISprite>();
         Assert.True(EngineHost.RunUntil(() => Waves.ActiveEnnemies.Count == 4, 30));
         EngineHost.Step();
         Assert.True(glow.enabled);                                  // all the wave's enemies are on
@@ -360,7 +198,7 @@ public class MissionTests : GameTestBase
 
         Assert.True(EngineHost.RunUntil(() => !TheBunker.IsAlive, 150));
         Assert.Equal(new[] { "finished False" }, _events);
-        Assert.True(Active("RescueTeamOffer"));
+        Assert.True(Active("UIRoot/HUD/RescueTeam"));
         Waves.Continue();
         Assert.Equal(new[] { "finished False", "rescue True" }, _events);
         Assert.Equal(100, TheBunker.hitPointProperties.hitPoint);
@@ -388,41 +226,25 @@ public class MissionTests : GameTestBase
         Load();
         ShopItem bombing = Shop.Instance.GetShopItem(StaticGameData.airSupportAreaBombing);
         bombing.Give(1);
-        GameObject panel = Child(GameObject.Find("Camera"), "AirSupportPanel");
-        panel.AddComponent<UIPanel>();
-        GameObject entry = Child(panel, "AreaBombing");
-        AirSupportItemBFF item = entry.AddComponent<AirSupportItemBFF>();
-        item.airSupportName = StaticGameData.airSupportAreaBombing;
-        item.airSupportType = AirSupportManager.EDropType.E_DROP_TYPE_BOMBS_EXPLOSIVE;
-        Child(entry, "Price").AddComponent<SerializedPriceEntry>();
-        GameObject locked = Child(entry, "Locked");
-        locked.AddComponent<WeaponItemLockedBFF>();
-        Child(locked, "Label_Rank").AddComponent<UILabel>();
-        Child(locked, "Label_RemainingRankNumber").AddComponent<UILabel>();
-        GameObject button = Button(entry, "Button_Action", entry, "ActionButtonClick");
-        button.AddComponent<UIButton>();
-        Child(button, "Label_ActionText").AddComponent<UILabel>();
-        Child(entry, "Sprite_Crate").AddComponent<UISprite>();
-        EngineHost.FillPlaceholders(panel);
-        EngineHost.Step();
-        item.Init();
+        Click("UIRoot/HUD/Button_AirSupport");
+        string action = "UIRoot/AirSupport/" + StaticGameData.airSupportAreaBombing + "/Button_Action";
         Assert.True(EngineHost.RunUntil(() => AllInCover(2), 150));
 
         // A crate on its way: the call launches nothing and uses nothing, and earns no achievement.
         AirSupportManager.Instance.LaunchAirSupport(AirSupportManager.EDropType.E_DROP_TYPE_CRATE_AMMO);
-        Click("Button_Action");
+        Click(action);
         Assert.Equal(1, bombing.OwnedCount);
-        Assert.False(Logged("[UserGameCenter]Driver not initialized")); // what an achievement's unlock logs offline
+        Assert.False(UserGameCenter.Instance.IsAchievementUnlocked((int)EAchievementsBFF.E_ACHIEVEMENT_02));
         AbstractMagazine magazine = AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SIMPLERIFLE).Magazine;
         magazine.magazineProperties.currentNbShells = 1;
         EngineHost.RunSeconds(2.1f);                                // the strike's delay, then the crate lands
         Assert.Equal(magazine.magazineProperties.maxShells, magazine.magazineProperties.currentNbShells);
         Assert.False(AirSupportManager.Instance.LaunchedOrWaiting);
 
-        Click("Button_Action");
+        Click(action);
         Assert.Equal(0, bombing.OwnedCount);
         Assert.True(AirSupportManager.Instance.LaunchedOrWaiting);
-        Assert.True(Logged("[UserGameCenter]Driver not initialized"));
+        Assert.True(UserGameCenter.Instance.IsAchievementUnlocked((int)EAchievementsBFF.E_ACHIEVEMENT_02));
         EngineHost.RunSeconds(1.1f);
         Character left = Waves.ActiveEnnemies.Single();             // the one 60 units aside
         Assert.Equal(60, left.transform.position.x);
@@ -433,8 +255,7 @@ public class MissionTests : GameTestBase
     [Fact]
     public void Pause_ThePauseButtonFreezesTheSceneAndTheYeti_ResumeRestartsThem()
     {
-        _yeti = true;
-        Load();
+        Load(false);
         var raised = new List<string>();
         InGameScene.PauseEvent += () => raised.Add("pause");
         InGameScene.ResumeEvent += () => raised.Add("resume");
@@ -442,22 +263,22 @@ public class MissionTests : GameTestBase
         Func<bool> yetiMoves = () => yeti.Cast<AnimationState>().All(s => s.speed == 1f);
         EngineHost.RunSeconds(1);
         Assert.True(InGameScene.Paused && yetiMoves());             // the menu's pause leaves the yeti moving
-        Click("Button_Launch");
+        Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         EngineHost.RunSeconds(1);
         Character trooper = Waves.ActiveEnnemies.Single();
 
-        Click("Button_Pause");
-        Assert.True(InGameScene.Paused && Active("PausePanel"));
-        Assert.False(Active("Button_Pause") || yetiMoves());
+        Click("UIRoot/HUD/Button_Pause");
+        Assert.True(InGameScene.Paused && Active("UIRoot/PauseMenu"));
+        Assert.False(Active("UIRoot/HUD/Button_Pause") || yetiMoves());
         Vector3 at = trooper.transform.position;
         float time = Waves.Description.missionTime;
         EngineHost.RunSeconds(1);
         Assert.Equal(at, trooper.transform.position);
         Assert.Equal(time, Waves.Description.missionTime);
 
-        Click("Button_Resume");
-        Assert.False(InGameScene.Paused || Active("PausePanel"));
-        Assert.True(Active("Button_Pause") && yetiMoves());
+        Click("UIRoot/PauseMenu/Button_Resume");
+        Assert.False(InGameScene.Paused || Active("UIRoot/PauseMenu"));
+        Assert.True(Active("UIRoot/HUD/Button_Pause") && yetiMoves());
         EngineHost.RunSeconds(0.2f);
         Assert.NotEqual(at, trooper.transform.position);
         Assert.Equal(new[] { "resume", "pause", "resume" }, raised);
@@ -471,7 +292,7 @@ public class MissionTests : GameTestBase
         Load();
         Assert.True(EngineHost.RunUntil(() => Waves.ActiveEnnemies.Count == 2, 30));
         foreach (Character c in Waves.ActiveEnnemies.ToArray()) c.Hit(new DamageProperties { Damage = 100 });
-        Assert.True(EngineHost.RunUntil(() => Active("ResultPanel"), 200));
+        Assert.True(EngineHost.RunUntil(() => Active("UIRoot/ResultPanel"), 200));
         Assert.Equal(new[] { "finished True", "really True" }, _events);
 
         Restart();
