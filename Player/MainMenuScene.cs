@@ -353,11 +353,9 @@ public static partial class Scenes
 		return price;
 	}
 
-	// The air supports (the action button is each entry's first button), the big lottery ticket and
-	// the rewarded video.
-	static void AirSupport(UIPanel airSupport, AbstractValbezoPopup lottery, AbstractValbezoPopup freeCoinsTuto)
+	// The air support entries in EDropType order (the action button is each entry's first button).
+	static AirSupportPanelBFF AirSupportEntries(GameObject air)
 	{
-		GameObject air = airSupport.gameObject;
 		AirSupportPanelBFF panel = air.AddComponent<AirSupportPanelBFF>();
 		for (int i = 0; i < AirSupports.Length; i++)
 		{
@@ -374,6 +372,15 @@ public static partial class Scenes
 			PriceEntry<SerializedPriceEntry>(entry, "Price", AirSupports[i], false);
 			Locked(entry);
 		}
+		return panel;
+	}
+
+	// The air supports (the action button is each entry's first button), the big lottery ticket and
+	// the rewarded video.
+	static void AirSupport(UIPanel airSupport, AbstractValbezoPopup lottery, AbstractValbezoPopup freeCoinsTuto)
+	{
+		GameObject air = airSupport.gameObject;
+		AirSupportPanelBFF panel = AirSupportEntries(air);
 		Set(PriceEntry<BigLotteryPriceItemBFF>(air, "BigLottery", "BigLottery", true), "popupLottery", lottery);
 		UIPanel video = Panel(air, "WatchVideo", true);
 		FreeCoinsButton(video.gameObject, "Button_WatchVideo", freeCoinsTuto, false);
