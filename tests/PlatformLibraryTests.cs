@@ -12,64 +12,11 @@ using Xunit;
 /// The platform library (001_Valbezo) on the desktop player: one test per job, then its slips.
 /// Each test starts a new game in its own data folder (VALBEZO_DATA_PATH).
 /// </summary>
-public class PlatformLibraryTests : IDisposable
+public class PlatformLibraryTests : GameTestBase
 {
-    readonly string _dataPath = Path.Combine(Path.GetTempPath(), "valbezo-tests-" + Guid.NewGuid().ToString("N"));
-    readonly string _previousDataPath = Environment.GetEnvironmentVariable("VALBEZO_DATA_PATH");
-
-    public PlatformLibraryTests()
-    {
-        Environment.SetEnvironmentVariable("VALBEZO_DATA_PATH", _dataPath);
-        EngineHost.EchoToConsole = false;
-        EngineHost.Reset();
-        ForgetLibrarySingletons();
-    }
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        ForgetLibrarySingletons();
-        Environment.SetEnvironmentVariable("VALBEZO_DATA_PATH", _previousDataPath);
-        try { Directory.Delete(_dataPath, true); } catch (IOException) { }
-    }
-
-    /// <summary>Quits the game (PlayerPrefs saved) and starts it again.</summary>
-    static void Restart()
-    {
-        EngineHost.Quit();
-        EngineHost.Reset();
-        ForgetLibrarySingletons();
-    }
-
-    /// <summary>The library keeps its state in lazily created statics, which a new process would not have.</summary>
-    static void ForgetLibrarySingletons()
-    {
-        foreach (Type t in new[] { typeof(PlatformBridge), typeof(UserSettings), typeof(Ads), typeof(Chartboost), typeof(UserGameCenter),
-                                   typeof(Analytics), typeof(LocalNotification), typeof(GoogleCloudMessaging), typeof(GetMoreGames),
-                                   typeof(RateThisApp), typeof(PocketChange), typeof(ChillingoOfferSDK), typeof(DistantSaveCloud),
-                                   typeof(GameCircleSingleton), typeof(BuildConfigVariables) })
-            SetStatic(t, "_instance", null);
-        SetStatic(typeof(Ads), "_bAdsEnabled", true);
-        SetStatic(typeof(Ads), "_bAutoCache", false);
-    }
-
-    static void SetStatic(Type t, string field, object value)
-    {
-        t.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-    }
-
     static TextAsset Text(string text)
     {
         return new TextAsset("test", System.Text.Encoding.UTF8.GetBytes(text));
-    }
-
-    /// <summary>Replaces the shipped desktop build config (name, value pairs).</summary>
-    static void UseBuildConfig(params string[] nameValues)
-    {
-        string xml = "<BuildConfig>";
-        for (int i = 0; i < nameValues.Length; i += 2)
-            xml += "<Entry name=\"" + nameValues[i] + "\" value=\"" + nameValues[i + 1] + "\"/>";
-        EngineHost.RegisterResource("Win32BuildConfigVariables", Text(xml + "</BuildConfig>"));
     }
 
     [Fact]
@@ -120,7 +67,7 @@ public class PlatformLibraryTests : IDisposable
         Assert.Equal("false", BuildConfigVariables.Instance["com.valbezo.game.debug.displayConsole"]);
         Assert.True(BuildConfigVariables.Instance.GetVariableAsBool("com.valbezo.game.debug.displayConsole"));
 
-        ForgetLibrarySingletons();
+        ForgetSingletons();
         UseBuildConfig("com.valbezo.tapjoy.enabled", "true", "com.valbezo.flurry", "true", "com.valbezo.mopub.enabled", "false", "com.valbezo.x.count", "12");
         Assert.True(PlatformBridge.Instance.IsPluginEnabled("com.valbezo.tapjoy"));
         Assert.True(PlatformBridge.Instance.IsPluginEnabled("com.valbezo.flurry"));
