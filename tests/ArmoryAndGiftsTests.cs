@@ -292,9 +292,8 @@ public class ArmoryAndGiftsTests : GameTestBase
     }
 
     [Fact]
-    public void CoinsPopup_PacksShowAmountBonusAndPriceAnUnpaidBuyShowsTheErrorAndAPaidAnswerAddsTheCoins()
+    public void CoinsPopup_PacksShowAmountAndBonus_TheStoresUnpaidAnswerClosesTheBuyingPopupAndAPaidOneAddsTheCoins()
     {
-        UseBuildConfig("com.valbezo.billinghub", "true");
         Load("MainMenu");
         CoinsPopupManager.DisplayCoinsPopup(); // the top banner's cash button
         PopupDollar coins = Shown<PopupDollar>();
@@ -306,21 +305,24 @@ public class ArmoryAndGiftsTests : GameTestBase
         medium.SendMessage("ActionClick");
         PopupBuyingInApp buying = Shown<PopupBuyingInApp>();
         Assert.NotNull(buying); // in front of the coins popup, listening before the store answers
-        Assert.Equal("Menu_InAppPopup_ErrorUnknown", Label(buying.transform, "Label_Status").KeyLoc);
-        Assert.True(buying.transform.Find("Button_Close").gameObject.activeSelf);
-        buying.SendMessage("OnClick");
-        EngineHost.Step();
+        Assert.Equal("Menu_InAppPopup_Busy", Label(buying.transform, "Label_Status").KeyLoc);
+        EngineHost.Step(); // the store answers a frame later: unpaid
+        Assert.Equal("Menu_InAppPopup_Cancel", Label(buying.transform, "Label_Status").KeyLoc);
+        EngineHost.RunSeconds(2.1f);
         Assert.Null(Shown<PopupBuyingInApp>());
         Assert.Equal(new Vector3(0, 0, -50), coins.transform.localPosition);
         Assert.Equal(0, Money);
 
-        PrivateShopInternalFacade.Instance.OnPurchaseCompleted("coins_medium", (int)PrivateShopInternalFacade.EPurchaseResult.SUCCESS);
+        com.valbezo.billinghub.BillingHubPlugin.NextAnswer = PrivateShopInternalFacade.EPurchaseResult.SUCCESS;
+        medium.SendMessage("ActionClick");
+        EngineHost.Step();
         Assert.Equal(2750, Money);
     }
 
     [Fact]
     public void CoinsPopup_WithoutAStoreAPackSaysThereIsNoShop()
     {
+        UseBuildConfig("com.valbezo.billinghub", "false");
         Load("MainMenu");
         CoinsPopupManager.DisplayCoinsPopup();
         Shown<PopupDollar>().transform.Find("InApps/Pack_coins_small").SendMessage("ActionClick");

@@ -110,8 +110,9 @@ public class DebugConsoleTests : GameTestBase
         Assert.Equal(Categories, Menu().Take(6)); // back to the categories after a command
 
         Press("Shop", "ShopBuy", "no_advertisement");
-        Assert.True(Logged("Shop.BuyItem() returned: False"));
-        Assert.True(Logged("Item no_advertisement purchase has completed with result: FAILED"));
+        Assert.True(Logged("Shop.BuyItem() returned: True"));
+        EngineHost.Step(); // the store's answer
+        Assert.True(Logged("Item no_advertisement purchase has completed with result: CANCEL"));
         Assert.False(Shop.Instance.GetShopItem("NoAdvertisementItem").IsOwned);
         Assert.Equal(1000, Shop.Instance.CurrentMoney);
     }
@@ -122,7 +123,7 @@ public class DebugConsoleTests : GameTestBase
         Spawn();
         Assert.Equal("Coins", Shop.Instance.MoneyName);
         Press("Debug", "Shop", "ShopInit");
-        Assert.True(Logged("Shop.Init() returned: False")); // no billing on the desktop
+        Assert.True(Logged("Shop.Init() returned: True")); // the billing stand-in
         int raised = 0;
         Shop.Instance.moneyHasChangedEvent += m => raised++;
         Shop.Instance.GetShopItem("Coins").Give(10, false);

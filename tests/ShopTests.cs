@@ -174,26 +174,27 @@ public class ShopTests
     [Fact]
     public void InAppPurchasesGoThroughTheStore()
     {
+        new GameObject("ValbezoBillingHubAndroidManager").AddComponent<ValbezoBillingHubAndroidManager>(); // the store's receiver, as BillingHubShop makes it
         ShopInApp coins = S.GetShopInApp("coins_medium");
         var results = new List<PrivateShopInternalFacade.EPurchaseResult>();
         coins.PurchaseCompleteEvent += (inApp, result) => results.Add(result);
 
-        Assert.False(coins.Buy()); // no store here: unpaid
-        Assert.Equal(new[] { PrivateShopInternalFacade.EPurchaseResult.FAILED }, results);
+        Assert.True(coins.Buy()); // the store takes the request
+        EngineHost.Step();        // and answers a frame later: unpaid
+        Assert.Equal(new[] { PrivateShopInternalFacade.EPurchaseResult.CANCEL }, results);
         Assert.Equal(0, S.CurrentMoney);
 
         S.ReInit(); // the entries of the earlier load must not answer too
         S.GetShopInApp("coins_medium").PurchaseCompleteEvent += (inApp, result) => results.Add(result);
-        PrivateShopInternalFacade.Instance.OnPurchaseCompleted("coins_medium", (int)PrivateShopInternalFacade.EPurchaseResult.SUCCESS);
+        com.valbezo.billinghub.BillingHubPlugin.NextAnswer = PrivateShopInternalFacade.EPurchaseResult.SUCCESS;
+        Assert.True(S.GetShopInApp("coins_medium").Buy());
+        EngineHost.Step();
         Assert.Equal(2750, S.CurrentMoney);
-        Assert.Equal(new[] { PrivateShopInternalFacade.EPurchaseResult.FAILED, PrivateShopInternalFacade.EPurchaseResult.SUCCESS }, results);
+        Assert.Equal(new[] { PrivateShopInternalFacade.EPurchaseResult.CANCEL, PrivateShopInternalFacade.EPurchaseResult.SUCCESS }, results);
 
-        new GameObject("ValbezoBillingHubAndroidManager").AddComponent<ValbezoBillingHubAndroidManager>().OnPurchaseCompleted("coins_small/0");
-        Assert.Equal(3750, S.CurrentMoney);
-
-        PrivateShopInternalFacade.Instance.OnPurchaseCompleted("no_advertisement", (int)PrivateShopInternalFacade.EPurchaseResult.ALREADY_BOUGHT);
+        PrivateShopInternalFacade.Instance.OnPurchaseCompleted("no_advertisement", (int)PrivateShopInternalFacade.EPurchaseResult.ALREADY_BOUGHT); // unasked: a restore
         Assert.True(Item("NoAdvertisementItem").IsOwned);
-        Assert.Equal(3750, S.CurrentMoney);
+        Assert.Equal(2750, S.CurrentMoney);
     }
 
     [Fact]
