@@ -357,10 +357,9 @@ public class MenuScreensTests : GameTestBase
         TopBannerScreenEvents.Instance.ManageXp(ScoreManager.GetCurrentLevelInfo(20000)); // the last level: its threshold as x / x
         Assert.Equal("12000 / 12000", Text("TopBanner/Label_XpStats") + Text("TopBanner/Label_XpThreshold"));
         Assert.False(Shown("TopBanner/Button_Offer"));
-        Assert.False(T("TopBanner/Button_Promo").GetComponent<UIButton>().isEnabled);
+        Assert.True(T("TopBanner/Button_Promo").GetComponent<UIButton>().isEnabled); // the shop's machine-gun promo
 
         Click("Splash/Button_Start"); // the title screen hides the banner
-        new PercentagePricePromo(50).SetPromo(Shop.Instance.GetShopItem("PowerRifle"));
         OfferWall.Add();
         Click("MainMenu/Button_Play"); // the map shows it again
         Assert.True(Shown("TopBanner/Button_Offer"));
@@ -383,12 +382,11 @@ public class MenuScreensTests : GameTestBase
         Assert.Equal(UIMapTileBFF.EMapTileState.CurrentSelected, Tile("Map_02b").CurrentState);
         Assert.Equal(UIMapTileBFF.EMapTileState.FinishedButForcedClosed, Tile("Map_01").CurrentState);
         Assert.True(Shown("NavigationBar/Button_Weapons/Sprite_NewItem"));
-        Assert.False(Shown("NavigationBar/Button_Weapons/Sprite_Promo"));
+        Assert.True(Shown("NavigationBar/Button_Weapons/Sprite_Promo")); // the shop's machine-gun promo
 
         Won("Map_02b"); // tutorial over: every tab is open
         Restart();
         NewProcess();
-        new PercentagePricePromo(50).SetPromo(Shop.Instance.GetShopItem("PowerRifle"));
         OpenMap();
         Assert.Equal(TabButtonBFF.EButtonState.E_CLICKABLE, TabState("Button_Weapons"));
         Click("NavigationBar/Button_Weapons");
@@ -398,6 +396,7 @@ public class MenuScreensTests : GameTestBase
         Assert.Equal(TabButtonBFF.EButtonState.E_CLICKABLE, TabState("Button_Back"));
         Assert.False(Shown("NavigationBar/Button_Weapons/Sprite_NewItem")); // visited at this level
         Assert.True(Shown("NavigationBar/Button_Weapons/Sprite_Promo"));
+        Assert.Equal("3000", Text("Armory/Weapon_E_MACHINEGUN/Price/Label_Price")); // 75 % of its 4000
     }
 
     // ---- Slips mended this session ----
