@@ -127,6 +127,15 @@ public class PlatformLibraryTests : GameTestBase
     }
 
     [Fact]
+    public void Ads_TheAdsPluginIsTheBannerProvider()
+    {
+        UseBuildConfig("com.valbezo.ads", "true");
+        Ads.Instance.ShowBanner("menu");
+        Assert.True(Ads.DisplayingBanner);
+        Ads.Instance.HideBanner(); // a static: left as found
+    }
+
+    [Fact]
     public void Ads_TheBuildFlagDisablesAdsThoughThePlayerNeverDid()
     {
         UseBuildConfig("valbezo.ads.disable", "true");

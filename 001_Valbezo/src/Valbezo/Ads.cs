@@ -77,6 +77,7 @@ namespace Valbezo
 				GartaroAdsAndroid gartaroAdsAndroid = new GartaroAdsAndroid();
 				_interstitialProviders.Add(gartaroAdsAndroid);
 				_splashInterstitialProvider = gartaroAdsAndroid;
+				_bannerProvider = gartaroAdsAndroid;
 			}
 
 			if ( PlatformBridge.Instance.IsPluginEnabled("com.valbezo.tapjoy") )
@@ -115,8 +116,9 @@ namespace Valbezo
 			{
 				Debug.Log("[Ads] MoPub enabled");
 				MoPubAndroid mopub = new MoPubAndroid();
-				// MoPub is used only for the splash and is never added to the rotation list.
+				// MoPub is used for the splash and the banner only and is never added to the rotation list.
 				_splashInterstitialProvider = mopub;
+				_bannerProvider = mopub;
 			}
 
 			if ( PlatformBridge.Instance.IsPluginEnabled("com.valbezo.flurry") )
