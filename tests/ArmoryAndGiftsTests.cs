@@ -385,6 +385,7 @@ public class ArmoryAndGiftsTests : GameTestBase
         PopupTutoBFF tuto = Shown<PopupTutoBFF>();
         Assert.NotNull(tuto);
         tuto.SendMessage("OnClickOK"); // no ad from the stand-in: no coins
+        Assert.False(Logged("We were not checking rewarded coins"));
         bool seen;
         Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, "HasAlreadyWatchFreeCoinsTuto", out seen) && seen);
         Assert.Equal(0, Money);

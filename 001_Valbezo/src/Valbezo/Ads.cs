@@ -685,12 +685,13 @@ namespace Valbezo
 		}
 
 		/// <summary>
-		/// Checks the coins only when some provider has a feature of that type; otherwise the list is empty.
+		/// Checks the coins only when some provider has a feature of that type; otherwise the list is empty,
+		/// and the check runs until SpendRewardCoins as any other.
 		/// </summary>
 		public void CheckRewardedCoinsOnAds(ERewardedAdsType type, System.Action<List<OfferData>> completionAction)
 		{
 			if (HasFeature(type)) { CheckRewardedCoinsOnAds(completionAction); }
-			else if (completionAction != null) { completionAction(new List<OfferData>()); }
+			else if (completionAction != null) { _isAlreadyCheckingCoinsOnAds = true; completionAction(new List<OfferData>()); }
 		}
 
 		public void CheckRewardedCoinsOnAds(System.Action<List<OfferData>> completionAction)
