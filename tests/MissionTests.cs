@@ -253,6 +253,19 @@ public class MissionTests : GameTestBase
     }
 
     [Fact]
+    public void Hud_AWeaponsLoadingBarFollowsItsReload()
+    {
+        MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
+        Load();
+        UIFilledSprite bar = GameObject.Find("UIRoot/HUD/Weapon_Tap/Sprite_LoadingBar").GetComponent<UIFilledSprite>();
+        EngineHost.ClickMouse(0, new Vector3(300, 200, 0)); // a shot starts the reload
+        EngineHost.RunSeconds(1);
+        Assert.InRange(bar.fillAmount, 0.4f, 0.6f);
+        EngineHost.RunSeconds(1.5f);
+        Assert.Equal(0, bar.fillAmount);                   // reloaded
+    }
+
+    [Fact]
     public void Pause_ThePauseButtonFreezesTheSceneAndTheYeti_ResumeRestartsThem()
     {
         Load(false);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Valbezo.Game;
 
@@ -21,6 +22,8 @@ public class HUDInGameBFFControl : MonoBehaviour
 	[SerializeField] private ResultPanelBFF _resultPanel = null;
 	[SerializeField] private UIPanel _armoryPanel = null;
 	[SerializeField] private float _hudWidth = 200.0f;
+	// The magazines whose reload progress fills their slot's loading bar.
+	private HashSet<AbstractMagazine> _loadingMagazines = new HashSet<AbstractMagazine>();
 
 	public bool HUDLeft
 	{
@@ -72,6 +75,11 @@ public class HUDInGameBFFControl : MonoBehaviour
 			AbstractWeapon weapon = AbstractWeapon.GetInstanceByType((AbstractWeapon.EWeaponType)(i + 1));
 			if (weaponHUDs[i] != null && weaponHUDs[i].AmmoCount != null && weapon != null && weapon.Magazine != null)
 				weaponHUDs[i].AmmoCount.text = weapon.Magazine.magazineProperties.currentNbShells.ToString();
+			if (weaponHUDs[i] != null && weaponHUDs[i].WeaponLoadingBar != null && weapon != null && weapon.Magazine != null && _loadingMagazines.Add(weapon.Magazine))
+			{
+				UIFilledSprite bar = weaponHUDs[i].WeaponLoadingBar;
+				weapon.Magazine.cooldownProgress += ratio => bar.fillAmount = ratio;
+			}
 		}
 	}
 
