@@ -77,6 +77,7 @@ namespace Valbezo
 				GartaroAdsAndroid gartaroAdsAndroid = new GartaroAdsAndroid();
 				_interstitialProviders.Add(gartaroAdsAndroid);
 				_splashInterstitialProvider = gartaroAdsAndroid;
+				_bannerProvider = gartaroAdsAndroid;
 			}
 
 			if ( PlatformBridge.Instance.IsPluginEnabled("com.valbezo.tapjoy") )
@@ -115,8 +116,9 @@ namespace Valbezo
 			{
 				Debug.Log("[Ads] MoPub enabled");
 				MoPubAndroid mopub = new MoPubAndroid();
-				// MoPub is used only for the splash and is never added to the rotation list.
+				// MoPub is used for the splash and the banner only and is never added to the rotation list.
 				_splashInterstitialProvider = mopub;
+				_bannerProvider = mopub;
 			}
 
 			if ( PlatformBridge.Instance.IsPluginEnabled("com.valbezo.flurry") )
@@ -683,12 +685,13 @@ namespace Valbezo
 		}
 
 		/// <summary>
-		/// Checks the coins only when some provider has a feature of that type; otherwise the list is empty.
+		/// Checks the coins only when some provider has a feature of that type; otherwise the list is empty,
+		/// and the check runs until SpendRewardCoins as any other.
 		/// </summary>
 		public void CheckRewardedCoinsOnAds(ERewardedAdsType type, System.Action<List<OfferData>> completionAction)
 		{
 			if (HasFeature(type)) { CheckRewardedCoinsOnAds(completionAction); }
-			else if (completionAction != null) { completionAction(new List<OfferData>()); }
+			else if (completionAction != null) { _isAlreadyCheckingCoinsOnAds = true; completionAction(new List<OfferData>()); }
 		}
 
 		public void CheckRewardedCoinsOnAds(System.Action<List<OfferData>> completionAction)
