@@ -126,8 +126,9 @@ public class ScoreManager
 	}
 
 	/// <summary>
-	/// Records a finished mission. The score becomes XP; a win saves the mission as won; medals
-	/// count on a win, or on any end of the survival map, whose soldier medal is a survival time.
+	/// Records a finished mission. The score becomes XP; a win saves the mission as won (a tutorial
+	/// mission as the map's easy one); medals count on a win, or on any end of the survival map,
+	/// whose soldier medal is a survival time.
 	/// Returns the medals earned for the first time.
 	/// </summary>
 	public System.Collections.Generic.List<EMedal> EndMission(string mapName, WaveManager.EMission mission, bool won,
@@ -149,8 +150,9 @@ public class ScoreManager
 		IsHighScore = score > GetHighScore(mapName, mission);
 		if (IsHighScore)
 			settings.SetStoredValue(EEnvDict.E_LEVEL_SCORE, mapName + mission + "HighScore", score);
+		// A won tutorial mission clears its map as an easy win.
 		if (won)
-			settings.SetStoredValue(EEnvDict.E_LEVEL_SCORE, mapName + mission, true);
+			settings.SetStoredValue(EEnvDict.E_LEVEL_SCORE, mapName + (mission == WaveManager.EMission.E_MISSION_TUTO ? WaveManager.EMission.E_MISSION_EASY : mission), true);
 
 		StaticGameData.MapInfo info;
 		bool endless = mapName == StaticGameData.mapInfos[StaticGameData.mapInfos.Length - 1].mapName;

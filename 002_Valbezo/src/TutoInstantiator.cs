@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The tutorials a mission scene holds, run one after the other: Awake instantiates the first one
-/// unless the tutorials are off, and each tutorial, once its lesson is given, calls
-/// LaunchWaveOrNextTuto to go on to the next one, or after the last one to launch the wave. While
-/// a tutorial is there, the tutorial launches the first wave, not the WaveManager.
+/// unless the tutorials are off or a tutorial mission's map is played from the map, and each
+/// tutorial, once its lesson is given, calls LaunchWaveOrNextTuto to go on to the next one, or after
+/// the last one to launch the wave. While a tutorial is there, the tutorial launches the first
+/// wave, not the WaveManager.
 /// </summary>
 public class TutoInstantiator : MonoBehaviour
 {
@@ -19,7 +20,10 @@ public class TutoInstantiator : MonoBehaviour
 	private void Awake()
 	{
 		_instance = this;
-		if (!TutoManager.TutoDeactivated)
+		// The menus launch the first and the cover missions as E_MISSION_TUTO; from the map their
+		// maps play as missions, without the lesson.
+		bool tutoMission = System.Array.Exists(_tutos, t => t is TutoFirstMission || t is TutoCover);
+		if (!TutoManager.TutoDeactivated && (!tutoMission || MissionVariables.Instance.nextMission == WaveManager.EMission.E_MISSION_TUTO))
 		{
 			LaunchWaveOrNextTuto(false);
 		}

@@ -238,7 +238,9 @@ public class WaveManager : MonoBehaviour
 			return;
 		if (_waveIndex + 1 >= Waves.Count)
 			Finish(true);
-		else if (wave.nextWaveCondition == Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT)
+		// An on-demand wave is asked for by the tutorial; with none, it comes as the wave is cleared.
+		else if (wave.nextWaveCondition == Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT
+			|| (wave.nextWaveCondition == Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_ON_DEMAND && TutoManager.Instance == null))
 			LaunchWave();
 	}
 
