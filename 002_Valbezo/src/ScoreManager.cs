@@ -150,6 +150,9 @@ public class ScoreManager
 		IsHighScore = score > GetHighScore(mapName, mission);
 		if (IsHighScore)
 			settings.SetStoredValue(EEnvDict.E_LEVEL_SCORE, mapName + mission + "HighScore", score);
+		// The map tutorial, the last of the tutorial chain, ends with Map_02b's win.
+		if (won && mapName == "Map_02b" && TutoManager.ShouldDisplayTutoMap)
+			settings.SetStoredValue(EEnvDict.USER, "hasFinishTuto3", true);
 		// A won tutorial mission clears its map as an easy win.
 		if (won)
 			settings.SetStoredValue(EEnvDict.E_LEVEL_SCORE, mapName + (mission == WaveManager.EMission.E_MISSION_TUTO ? WaveManager.EMission.E_MISSION_EASY : mission), true);
