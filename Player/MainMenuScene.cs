@@ -133,7 +133,11 @@ public static partial class Scenes
 		Set(brief, "_missionTitle", Widget<UILabel>(br, "Label_MissionTitle"));
 		Button(br, "Button_Easy", br, "OnStartEasyClick");
 		Set(brief, "_eliteButton", Button(br, "Button_Elite", br, "OnStartEliteClick").AddComponent<UIButton>());
+		Set(brief, "_armorPurchasePopup", ArmorPurchasePopup());
 		Back(briefing);
+		// The bunker behind the menus, whose armor the armor tutorial repairs, and its armor service.
+		new GameObject("Bunker").AddComponent<Bunker>().hitPointProperties = new HittableProperties { maxHitPoint = 100 };
+		new GameObject("ShieldManager").AddComponent<ShieldManager>();
 
 		Armory(armory, upgrade, map, tuto);
 		AirSupport(airSupport, lottery, freeCoinsTuto);
@@ -275,6 +279,20 @@ public static partial class Scenes
 					stateObjects[s] = Widget<UISprite>(tile, "Sprite_" + states[s]).gameObject;
 				Set(mapTile, "_stateObjects", stateObjects);
 			}
+		});
+	}
+
+	// The armor repair popup: its tutorial and in-app views, the repair's price and buy button, and OK.
+	static PopupArmorPurchase ArmorPurchasePopup()
+	{
+		return Prefab<PopupArmorPurchase>("PopupArmorPurchase", go =>
+		{
+			go.AddComponent<UIPanel>();
+			PopupArmorPurchase popup = go.AddComponent<PopupArmorPurchase>();
+			Set(popup, "_tutoObject", Widget<UILabel>(go, "Label_Tuto").gameObject);
+			Set(popup, "_inAppObject", Widget<UILabel>(go, "Label_InApp").gameObject);
+			PriceEntry<ArmorRepairSerializedPriceEntry>(go, "Price", "ArmorRepair", true);
+			Set(popup, "_buttonOk", Button(go, "Button_Ok", go, "OnClickOK").AddComponent<UIButton>());
 		});
 	}
 

@@ -2,12 +2,14 @@ using UnityEngine;
 
 /// <summary>
 /// Briefing screen the map switches to: shows MissionVariables' next map and starts it through
-/// LoadingSceneManager, on easy, or on elite once easy is won. The survival map has one mode.
+/// LoadingSceneManager, on easy (after the armor tutorial's popup when due), or on elite once easy
+/// is won. The survival map has one mode.
 /// </summary>
 public class BriefPanelBFF : MonoBehaviour
 {
 	[SerializeField] private UILabel _missionTitle;
 	[SerializeField] private UIButton _eliteButton;
+	[SerializeField] private PopupArmorPurchase _armorPurchasePopup;
 
 	private void onSwitchMiddle()
 	{
@@ -21,9 +23,18 @@ public class BriefPanelBFF : MonoBehaviour
 			_eliteButton.isEnabled = ScoreManager.MissionIsWon(map, WaveManager.EMission.E_MISSION_EASY);
 	}
 
+	/// <summary>
+	/// During the map tutorial the armor tutorial comes first: its popup's OK starts the mission.
+	/// </summary>
 	private void OnStartEasyClick()
 	{
-		StartMission(WaveManager.EMission.E_MISSION_EASY);
+		if (TutoManager.ShouldDisplayTutoMap)
+		{
+			PopupArmorPurchase.fakeBrief = this;
+			NotificationsManager.AskForPopup(_armorPurchasePopup, transform.parent, new object[] { "tuto" });
+		}
+		else
+			StartMission(WaveManager.EMission.E_MISSION_EASY);
 	}
 
 	private void OnStartEliteClick()

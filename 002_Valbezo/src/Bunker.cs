@@ -43,12 +43,13 @@ public class Bunker : Hittable
 	}
 
 	/// <summary>
-	/// Heals up to the maximum; a fallen bunker is not healed.
+	/// Heals up to the maximum; a fallen bunker is not healed. A whole one still tells its listeners
+	/// (the armor tutorial's popup waits for a full shield).
 	/// </summary>
 	public void Repair(int amount)
 	{
 		int missing = hitPointProperties.maxHitPoint - hitPointProperties.hitPoint;
-		if (IsAlive && missing > 0)
+		if (IsAlive)
 			Heal(Mathf.Min(amount, missing));
 	}
 
