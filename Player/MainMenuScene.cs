@@ -9,9 +9,10 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	// The armory's cards: the weapons a mission creates (the six yeti weapons; XM8 and shotgun have none).
 	static readonly AbstractWeapon.EWeapon[] Weapons =
 	{
-		AbstractWeapon.EWeapon.E_SIMPLERIFLE, AbstractWeapon.EWeapon.E_SHOTGUN, AbstractWeapon.EWeapon.E_XM8,
+		AbstractWeapon.EWeapon.E_SIMPLERIFLE,
 		AbstractWeapon.EWeapon.E_MACHINEGUN, AbstractWeapon.EWeapon.E_MORTAR, AbstractWeapon.EWeapon.E_NAPALM,
 		AbstractWeapon.EWeapon.E_FLAMETHROWER, AbstractWeapon.EWeapon.E_BOMBTRAIL,
 	};

@@ -88,11 +88,11 @@ public class ArmoryAndGiftsTests : GameTestBase
     {
         Item("Coins").Give(600, false);
         OpenTab("Button_Weapons");
-        Transform shotgun = T("Armory/Weapon_E_SHOTGUN"), rifle = T("Armory/Weapon_E_SIMPLERIFLE");
+        Transform napalm = T("Armory/Weapon_E_NAPALM"), rifle = T("Armory/Weapon_E_SIMPLERIFLE");
 
-        Assert.Equal("Level_Sergeant", Label(shotgun, "Locked/Label_Rank").KeyLoc); // playerLevelIndex >= 2
-        Assert.Equal("2", Label(shotgun, "Locked/Label_RemainingRankNumber").text);
-        Assert.False(shotgun.Find("Button_Action").gameObject.activeSelf);
+        Assert.Equal("Level_Lieutenant", Label(napalm, "Locked/Label_Rank").KeyLoc); // playerLevelIndex >= 3
+        Assert.Equal("3", Label(napalm, "Locked/Label_RemainingRankNumber").text);
+        Assert.False(napalm.Find("Button_Action").gameObject.activeSelf);
 
         Assert.Equal("Menu_Buy", Label(rifle, "Button_Action/Label_Action").KeyLoc);
         Assert.Equal("500", Label(rifle, "Price/Label_Price").text);
@@ -111,23 +111,23 @@ public class ArmoryAndGiftsTests : GameTestBase
     [Fact]
     public void WeaponCard_EquipSavesAndRefreshesEveryCardStarsShowUpgradesAndUpgradeOpensItsScreen()
     {
-        foreach (string owned in new[] { "PowerXM8", "PowerRifle", "PowerRifleDamage", "PowerRifleReloadSpeed" })
+        foreach (string owned in new[] { "PowerMachineGun", "PowerFlamethrower", "PowerRifle", "PowerRifleDamage", "PowerRifleReloadSpeed" })
             Item(owned).SetOwnedCount(1);
         Item("Coins").Give(1000, false);
         OpenTab("Button_Weapons");
-        Transform rifle = T("Armory/Weapon_E_SIMPLERIFLE"), xm8 = T("Armory/Weapon_E_XM8");
+        Transform rifle = T("Armory/Weapon_E_SIMPLERIFLE"), machineGun = T("Armory/Weapon_E_MACHINEGUN"), flamethrower = T("Armory/Weapon_E_FLAMETHROWER");
 
-        // The XM8 comes first among the owned tap weapons.
-        Assert.Equal("Menu_Upgrade", Label(xm8, "Button_Action/Label_Action").KeyLoc);
-        Assert.Equal("Menu_Equip", Label(rifle, "Button_Action/Label_Action").KeyLoc);
+        // The machine gun comes first among the owned double-long-press weapons.
+        Assert.Equal("Menu_Upgrade", Label(machineGun, "Button_Action/Label_Action").KeyLoc);
+        Assert.Equal("Menu_Equip", Label(flamethrower, "Button_Action/Label_Action").KeyLoc);
         Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(1, 4).Select(i => rifle.Find("Stars/Sprite_Weapon" + i).GetComponent<UISprite>().enabled));
 
-        rifle.SendMessage("ActionButtonClick");
+        flamethrower.SendMessage("ActionButtonClick");
         int saved;
-        Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Progress, "EquippedTapWeapon", out saved));
-        Assert.Equal(AbstractWeapon.EWeapon.E_SIMPLERIFLE, (AbstractWeapon.EWeapon)saved);
-        Assert.Equal("Menu_Upgrade", Label(rifle, "Button_Action/Label_Action").KeyLoc);
-        Assert.Equal("Menu_Equip", Label(xm8, "Button_Action/Label_Action").KeyLoc);
+        Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Progress, "EquippedDoubleLongPressWeapon", out saved));
+        Assert.Equal(AbstractWeapon.EWeapon.E_FLAMETHROWER, (AbstractWeapon.EWeapon)saved);
+        Assert.Equal("Menu_Upgrade", Label(flamethrower, "Button_Action/Label_Action").KeyLoc);
+        Assert.Equal("Menu_Equip", Label(machineGun, "Button_Action/Label_Action").KeyLoc);
 
         rifle.SendMessage("ActionButtonClick");
         Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));

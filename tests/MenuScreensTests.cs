@@ -370,7 +370,7 @@ public class MenuScreensTests : GameTestBase
     [Fact]
     public void Tabs_HighlightTheCurrentScreen_TheMapTutorialDisablesTabs_BadgesShowNewItemsAndPromos()
     {
-        Saves.SetStoredValue(EEnvDict.Player, "playerXp", 600); // level 1, which unlocks the XM8
+        Saves.SetStoredValue(EEnvDict.Player, "playerXp", 3000); // level 3, which unlocks the napalm
         Saves.SetStoredValue(EEnvDict.USER, "hasFinishTuto1", true);
         Saves.SetStoredValue(EEnvDict.DICT_TYPE_GENERAL, "hasFinishTutoCover", true); // the map tutorial is due
         OpenMap();
