@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Valbezo;
+using Valbezo.Game;
 using Xunit;
 
 /// <summary>
@@ -31,6 +32,12 @@ public class MissionTests : GameTestBase
         SetStatic(typeof(InGameScene), "_isInGame", false);
         SetStatic(typeof(InGameScene), "_accessorCount", 0);
         SetStatic(typeof(SplashPanelBFF), "_bSplashScreenDisplayed", false);
+        SetStatic(typeof(MainMenuScreenBFF), "_hasAlreadySeenMainScreen", false);
+        SetStatic(typeof(NavigationManager), "_bTransitionStarted", false);
+        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false);
+        UICamera.DisableAllInputs = false;
+        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
+            ((IList)typeof(NotificationsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         SetStatic(typeof(ScoreManager), "_instance", new ScoreManager()); // made with its class, not on demand
         SpeedProperties.SpeedRatioFromSuperPowerAnimation = 1f;
         EngineHost.DefaultAnimationClipLength = 1f;
@@ -140,6 +147,7 @@ public class MissionTests : GameTestBase
         EngineHost.RunSeconds(1.1f);
         Assert.Equal(2, Waves.ActiveEnnemies.Count);                // the timer's wave, its enemy still alive
         Assert.Single(cleared);
+        new GameObject("Tuto").AddComponent<TutoManager>();          // a tutorial asks for the on-demand wave
         KillAll();
         EngineHost.RunSeconds(1);
         Assert.Equal(2, cleared.Count);
@@ -300,6 +308,119 @@ public class MissionTests : GameTestBase
         Assert.True(Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_LEVEL_SCORE, Map + WaveManager.EMission.E_MISSION_EASY, out won) && won);
         Assert.Equal(20, ScoreManager.GetHighScore(Map, WaveManager.EMission.E_MISSION_EASY));
         Assert.Equal(2, ScoreManager.CurrentMissionNumber());       // the map moves on to the next mission
+    }
+
+    // ---- The tutorial chain and the map (issue 13) ----
+
+    /// <summary>The title screen's Play, the tutorials on; saved: the tutorial steps done and the maps won.</summary>
+    void Play(string[] done, params string[] won)
+    {
+        BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "false");
+        foreach (string key in done)
+            UserSettings.Instance.SetStoredValue(key == "hasFinishTutoCover" ? EEnvDict.DICT_TYPE_GENERAL : EEnvDict.USER, key, true);
+        foreach (string map in won)
+            UserSettings.Instance.SetStoredValue(EEnvDict.E_LEVEL_SCORE, map + WaveManager.EMission.E_MISSION_EASY, true);
+        EngineHost.LoadScene("MainMenu");
+        EngineHost.RunFrames(2);
+        Go("UIRoot/Splash/Button_Start");
+        Go("UIRoot/MainMenu/Button_Play");
+    }
+
+    static void Go(string path) { Click(path); Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100)); EngineHost.Step(); }
+
+    /// <summary>The mission loaded, launched, its enemies killed as they come (once its lesson has launched a wave), and its result left.</summary>
+    void Win(string map)
+    {
+        Assert.True(EngineHost.RunUntil(() => Waves != null && Application.loadedLevelName == map, 10));
+        EngineHost.Step();
+        Click("UIRoot/MainMenuYetiScreen/Button_Launch");
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            GameObject ok = GameObject.Find("UIRoot/CameraMainHUD/AnchorCenter/PopupTutoCover(Clone)/Button_Ok");
+            if (ok != null) UICamera.Notify(ok, "OnClick", null);
+            if (Logged("Wave 0 launched")) foreach (Character c in Waves.ActiveEnnemies.ToArray()) c.Kill(null);
+            return _events.Contains("really True");
+        }, 3000));
+        _events.Clear();
+        EngineHost.Log.Clear();
+        Assert.True(EngineHost.RunUntil(() => { Click("UIRoot/ResultPanel/Button_Action"); return Application.loadedLevelName == "MainMenu"; }, 3000));
+        EngineHost.RunFrames(2);
+    }
+
+    [Fact]
+    public void TheCoverTutorialMissionWon_ClearsItsMapAsAnEasyWin()
+    {
+        Play(new[] { "hasFinishTuto1" }, "Map_01");
+        Win("Map_02a");                                             // launched by Play as the tutorial mission
+        Assert.True(ScoreManager.MissionIsWon("Map_02a", WaveManager.EMission.E_MISSION_EASY));
+    }
+
+    [Fact]
+    public void AClearedTutorialMapFromTheMap_PlaysItsMissionWithoutItsTutorial_AndItsWavesEndIt()
+    {
+        Play(new[] { "hasFinishTuto1", "hasFinishTutoCover" }, "Map_01", "Map_02a", "Map_02b");
+        Go("UIRoot/Map/EuropeMap(Clone)/Drag/Map_01");
+        Go("UIRoot/Map/EuropeMap(Clone)/Drag/Map_01");              // a second tap starts it
+        Click("UIRoot/Briefing/Button_Easy");
+        Win("Map_01");
+        Assert.False(Logged("[TutoInstantiator] Starting tutorial"));
+        Assert.True(ScoreManager.MissionIsWon("Map_01", WaveManager.EMission.E_MISSION_EASY));
+    }
+
+    [Fact]
+    public void TheMapTutorialsBriefing_OpensTheArmorTutorial_ItsBuyThenOkOrItsSkipGoOnToTheMission()
+    {
+        Play(new[] { "hasFinishTuto1", "hasFinishTutoCover" }, "Map_01", "Map_02a");
+        Go("UIRoot/Map/StartPanel/Button_Start");                   // Map_02b, the map tutorial's mission
+        Click("UIRoot/Briefing/Button_Easy");
+        EngineHost.RunFrames(2);
+        UIButton ok = GameObject.Find("UIRoot/PopupArmorPurchase(Clone)/Button_Ok").GetComponent<UIButton>();
+        Assert.False(ok.isEnabled);                                 // until the shield is full
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+        Click("UIRoot/PopupArmorPurchase(Clone)/Price/Button_Buy");
+        Assert.True(ok.isEnabled);
+        Assert.Equal(0, Shop.Instance.GetShopItem("ArmorRepairTuto").OwnedCount);
+        Click("UIRoot/PopupArmorPurchase(Clone)/Button_Ok");
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Map_02b", 10));
+
+        Play(new string[0]);                                        // the back key skips it
+        Go("UIRoot/Map/StartPanel/Button_Start");
+        Click("UIRoot/Briefing/Button_Easy");
+        EngineHost.SetKeyDown(KeyCode.Escape);
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Map_02b", 10));
+    }
+
+    [Fact]
+    public void TheMapTutorialsWin_EndsTheTutorials_Map03aOpens_AndTheSecondReturnAfterReachesTheInterstitial()
+    {
+        Play(new[] { "hasFinishTuto1", "hasFinishTutoCover" }, "Map_01", "Map_02a");
+        Go("UIRoot/Map/StartPanel/Button_Start");
+        Click("UIRoot/Briefing/Button_Easy");
+        EngineHost.SetKeyDown(KeyCode.Escape);
+        Win("Map_02b");
+        Assert.True(Logged("[Ads] Mission is not pair"));
+        Go("UIRoot/Armory/Button_Continue");
+        Assert.Equal(UIMapTileBFF.EMapTileState.CurrentSelected, GameObject.Find("UIRoot/Map/EuropeMap(Clone)/Drag/Map_03a").GetComponent<UIMapTileBFF>().CurrentState);
+        Go("UIRoot/Map/StartPanel/Button_Start");
+        Click("UIRoot/Briefing/Button_Easy");
+        Win("Map_03a");
+        Assert.True(Logged("[Ads] Show interstitial after end tuto and for pair missions"));
+        Assert.True(Logged("[Ads] Could not find any interstitial provider"));
+    }
+
+    [Fact]
+    public void EveryWeaponTheArmoryEquips_IsCreatedInTheMission()
+    {
+        foreach (AbstractWeapon.EWeapon weapon in AbstractWeapon.GetNonNullWeapons())
+            Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[(int)weapon].name).SetOwnedCount(1);
+        EngineHost.LoadScene("MainMenu");
+        EngineHost.RunFrames(2);
+        Go("UIRoot/NavigationBar/Button_Weapons");
+        foreach (WeaponItemBFF card in GameObject.Find("UIRoot").transform.Find("Armory").GetComponentsInChildren<WeaponItemBFF>(true))
+            card.SendMessage("ActionButtonClick");                  // equips it: the last card of each gesture stays
+        Load(false);
+        Assert.True(Logged("E_SIMPLERIFLE created as E_TAP"));
+        Assert.False(Logged("No prefab for the equipped weapon"));
     }
 
     // ---- Rules and slips ----
