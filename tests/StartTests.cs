@@ -46,21 +46,24 @@ public class StartTests : GameTestBase
     {
         string folder = Path.Combine(Path.GetTempPath(), "valbezo-bundles-" + System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "Maps"), "bundle");
         UseBuildConfig("valbezo.downloader.simple.base.url", "file://" + folder,
                        "valbezo.authoring.asset.bundle.name.1", "Maps",
-                       "valbezo.authoring.asset.bundle.location.1", "web");
+                       "valbezo.authoring.asset.bundle.location.1", "web",
+                       "valbezo.authoring.asset.bundle.name.2", "Units",
+                       "valbezo.authoring.asset.bundle.location.2", "web");
         Start();
         EngineHost.Step();
         GameObject confirm = GameObject.Find("LoaderNGUI/UIRoot/ConfirmDownloadPopup");
         Assert.True(confirm.activeInHierarchy);
 
-        // No file yet: the retry popup shows, and Retry tries again.
+        // The second bundle has no file yet: the retry popup shows, and Retry goes on from it.
         Click("LoaderNGUI/UIRoot/ConfirmDownloadPopup/Yes");
         EngineHost.RunFrames(3);
         Assert.True(GameObject.Find("LoaderNGUI/UIRoot/RetryOrAbortPopup").activeInHierarchy);
         Assert.Equal("Loader_FirstTime_DownloadingError", GameObject.Find("LoaderNGUI/UIRoot/RetryOrAbortPopup/Label").GetComponent<UILabel>().KeyLoc);
 
-        File.WriteAllText(Path.Combine(folder, "Maps"), "bundle");
+        File.WriteAllText(Path.Combine(folder, "Units"), "bundle 2");
         UIFilledSprite bar = GameObject.Find("LoaderNGUI/UIRoot/LoaderPanel/Bar").GetComponent<UIFilledSprite>();
         Click("LoaderNGUI/UIRoot/RetryOrAbortPopup/Retry");
         Assert.True(EngineHost.RunUntil(() => bar.fillAmount >= 1f || Application.loadedLevelName == "MainMenu", 10));

@@ -185,7 +185,7 @@ public class Loader : MonoBehaviour
 
     /// <summary>
     /// Loads bundles one at a time in config order and stops at the first failure with the retry or
-    /// quit popup; a retry starts again from the first bundle.
+    /// quit popup; a retry goes on from the bundle that failed, skipping those already loaded.
     /// </summary>
     IEnumerator LoadBundle()
     {
@@ -203,6 +203,8 @@ public class Loader : MonoBehaviour
         {            
             foreach (AssetBundleData data in _bundles)
             {
+                if (data._assetBundle != null)
+                    continue;
                 // Remembered so a retry uses the driver of the bundle that failed.
                 _lastAssetBundle = data;
                 AssetBundleInfo info = data._info;
@@ -356,6 +358,8 @@ public class Loader : MonoBehaviour
         {
             foreach (AssetBundleData data in _bundles)
             {
+                if (data._assetBundle != null)
+                    continue;
                 if (data._download != null)
                 {
                     if (data._download.error == null)
