@@ -18,9 +18,11 @@ public class PopupConfirm : AbstractValbezoPopup
 	
 	void OnClickYes()
 	{
-		// The popup finishes before the message is sent, so the receiver runs after it has closed.
+		// The popup finishes before the message is sent, so the receiver runs after it has closed;
+		// a message asked with a title and a text alone has no target.
 		OnFinish();
-		_target.gameObject.SendMessage(_targetFunctionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		if(_target != null)
+			_target.gameObject.SendMessage(_targetFunctionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 	
 	public override void ShowPopup(params object[] args)
@@ -28,8 +30,9 @@ public class PopupConfirm : AbstractValbezoPopup
 		if(args == null)
 			return;
 		
-		// Expects exactly: title key, description key, target GameObject name, method name.
-		if(args.Length != 4)
+		// Expects: title key, description key, then a target GameObject name and a method name, or
+		// nothing more for a message that only closes.
+		if(args.Length != 4 && args.Length != 2)
 		{
 			Debug.Log("I need a title, a desc key loc, a target name, and a function target name.");
 			return;
@@ -40,6 +43,9 @@ public class PopupConfirm : AbstractValbezoPopup
 		
 		if(descLabel != null)
 			descLabel.KeyLoc = args[1] as string;
+
+		if(args.Length == 2)
+			return;
 
 		// GameObject.Find only finds active objects and returns null when none matches.
 		_target = GameObject.Find(args[2] as string);
