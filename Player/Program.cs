@@ -2,7 +2,8 @@
 // loads, loads the first scene, runs frames until Application.Quit or the frame count given, then
 // quits as the engine does. Input comes from the command line, each at a frame:
 //   --frames N                 frames to run (default 300)
-//   FRAME:click:PATH           NGUI's OnClick on the object at PATH (GameObject.Find)
+//   FRAME:click:PATH           NGUI's OnClick on the object at PATH (GameObject.Find); as NGUI's
+//                              raycast, it misses an object whose collider is off or that is under the open popup
 //   FRAME:send:PATH:MESSAGE    another NGUI message (OnPress, OnSubmit...) sent to the object
 //   FRAME:key:KEYCODE          a key pressed for one frame (Escape, Space...)
 //   FRAME:touch:X,Y            a tap at a screen point (touch and mouse)
@@ -12,6 +13,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 
 public static class Program
@@ -56,6 +58,8 @@ public static class Program
 			case "send":
 				GameObject target = GameObject.Find(input[2]);
 				if (target == null) { Console.WriteLine("[Player] no object at " + input[2]); return; }
+				string miss = input[1] == "click" ? Missed(target) : null;
+				if (miss != null) { Console.WriteLine("[Player] click skipped, " + miss + ": " + input[2]); return; }
 				UICamera.Notify(target, input[1] == "click" ? "OnClick" : input[3], null);
 				break;
 			case "key":
@@ -86,6 +90,18 @@ public static class Program
 				EngineHost.PressGUIButton(input[2]);
 				break;
 		}
+	}
+
+	// Why NGUI's raycast would not hit the object: no enabled collider, or the click blocker of the
+	// popup NotificationsManager shows in front of it.
+	static string Missed(GameObject target)
+	{
+		Collider collider = target.GetComponent<Collider>();
+		if (collider == null || !collider.enabled) return "collider off";
+		var popup = (AbstractValbezoPopup)typeof(NotificationsManager).GetField("_CurrentPopup", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		if (NotificationsManager.DisplayingPopup && popup != null && popup.GetComponent<BoxCollider>() != null && !target.transform.IsChildOf(popup.transform))
+			return "under " + popup.name;
+		return null;
 	}
 
 	static void Touch(Vector2 at, TouchPhase phase)
