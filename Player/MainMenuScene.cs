@@ -32,13 +32,11 @@ public static partial class Scenes
 
 		// What the screens use as they wake is made first: the coins popups' manager, then the bars,
 		// then the screens.
-		CoinsPopupManager coins = new GameObject("CoinsPopupManager").AddComponent<CoinsPopupManager>();
-		Set(coins, "_coinsPopup", CoinsPopup(freeCoinsTuto));
-		Set(coins, "_floatingTextPrefab", FloatingText());
-		Set(coins, "_buyingPopup", BuyingPopup());
+		CoinsPopups(freeCoinsTuto);
 
 		GameObject root = UIRootWithCamera(null, "CameraMainHUD");
 		AnchorCenter anchor = Widget<AnchorCenter>(root.transform.Find("CameraMainHUD").gameObject, "AnchorCenter");
+		Music(root.transform.Find("CameraMainHUD").gameObject, "Music_Menu");
 
 		UIPanel topBanner = Panel(root, "TopBanner", true);
 		UIPanel navigationBar = Panel(root, "NavigationBar", true);
@@ -143,6 +141,15 @@ public static partial class Scenes
 		Initializer();
 	}
 
+	// The coins popup, the shop's floating texts and the buying popup, which CoinsPopupManager shows.
+	static void CoinsPopups(AbstractValbezoPopup freeCoinsTuto)
+	{
+		CoinsPopupManager coins = new GameObject("CoinsPopupManager").AddComponent<CoinsPopupManager>();
+		Set(coins, "_coinsPopup", CoinsPopup(freeCoinsTuto));
+		Set(coins, "_floatingTextPrefab", FloatingText());
+		Set(coins, "_buyingPopup", BuyingPopup());
+	}
+
 	// The tab bar: Back (the map, then where the screens point it), Weapons, AirSupport, Cup (profile), Option.
 	static UINavigation NavigationBar(UIPanel bar, UIPanel mainMenu, UIPanel armory, UIPanel airSupport, UIPanel profile, UIPanel options)
 	{
@@ -155,6 +162,7 @@ public static partial class Scenes
 		for (int i = 0; i < Weapons.Length; i++)
 			weaponItems[i] = AbstractWeapon.weaponInfoByWeaponType[(int)Weapons[i]].name;
 		UINavigation back = Tab(go, "Button_Back", mainMenu, null);
+		back._isExitButton = true;
 		Tab(go, "Button_Weapons", armory, "Armory", weaponItems);
 		Tab(go, "Button_AirSupport", airSupport, "AirSupport", AirSupports);
 		Tab(go, "Button_Cup", profile, null);
@@ -278,7 +286,8 @@ public static partial class Scenes
 		});
 	}
 
-	// The loadout (one card per weapon) and the upgrade screen a card opens.
+	// The loadout (one card per weapon) and the upgrade screen a card opens; in a mission (no map to
+	// continue to, no menu tutorial) only the equipped weapons' cards show.
 	static void Armory(UIPanel armory, UIPanel upgrade, UIPanel map, TutoMenuManagerBFF tuto)
 	{
 		GameObject ar = armory.gameObject;
@@ -388,13 +397,16 @@ public static partial class Scenes
 		panel.backButton = Back(airSupport).GetComponent<UIButton>();
 	}
 
-	// A rewarded-video button (offer wall or free video); the first click shows its tutorial.
+	// A rewarded-video button (offer wall or free video); the first click shows its tutorial. A free
+	// video button hides itself when no video is to be had; the top banner shows and hides its offer wall one.
 	static GameObject FreeCoinsButton(GameObject parent, string name, AbstractValbezoPopup tuto, bool offerWall)
 	{
 		GameObject go = Button(parent, name, null, "OnWatchVideoClick");
 		WatchVideo video = go.AddComponent<WatchVideo>();
 		Set(video, "_offerWall", offerWall);
 		Set(video, "_tutoFree", tuto);
+		if (offerWall) EngineHost.LeaveUnset(video, "_toBeSetInactiveIfNoFreeCoins");
+		else Set(video, "_toBeSetInactiveIfNoFreeCoins", go);
 		return go;
 	}
 
