@@ -375,6 +375,8 @@ public class ArmoryAndGiftsTests : GameTestBase
     public void WatchVideo_TheFirstTimeShowsItsTutorialThenTheAdsCoinsAreGivenCountedAndSaved()
     {
         Load("MainMenu");
+        RewardedVideo video = new RewardedVideo(); // a video to be had: the coins popup keeps its free-coins button
+        ((List<IAdsOfferProvider>)typeof(Ads).GetField("_offerProviders", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ads.Instance)).Add(video);
         CoinsPopupManager.DisplayCoinsPopup();
         GameObject button = Shown<PopupDollar>().transform.Find("Button_FreeCoins").gameObject;
         Func<string, int> stored = key => { int v; UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, key, out v); return v; };
@@ -382,24 +384,22 @@ public class ArmoryAndGiftsTests : GameTestBase
         button.SendMessage("OnWatchVideoClick");
         PopupTutoBFF tuto = Shown<PopupTutoBFF>();
         Assert.NotNull(tuto);
-        tuto.SendMessage("OnClickOK"); // no ad from the stand-in: no coins
+        tuto.SendMessage("OnClickOK"); // then the ad
         bool seen;
         Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, "HasAlreadyWatchFreeCoinsTuto", out seen) && seen);
-        Assert.Equal(0, Money);
+        Assert.Equal(1, video.shown);
         EngineHost.Step();
 
-        RewardedVideo video = new RewardedVideo();
-        ((List<IAdsOfferProvider>)typeof(Ads).GetField("_offerProviders", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ads.Instance)).Add(video);
         button.SendMessage("OnWatchVideoClick");
         Assert.Null(Shown<PopupTutoBFF>());
-        Assert.Equal(1, video.shown);
-        Assert.Equal(120, Money);
-        Assert.Equal(1, stored("totalNumberOfFreeTransactions"));
-        Assert.Equal(120, stored("totalNumberOfCoinsEarnedInFreeTransactions"));
+        Assert.Equal(2, video.shown);
+        Assert.Equal(240, Money);
+        Assert.Equal(2, stored("totalNumberOfFreeTransactions"));
+        Assert.Equal(240, stored("totalNumberOfCoinsEarnedInFreeTransactions"));
         Assert.Contains("120", Shown<SkippableFloatingText>().GetComponentInChildren<UILabel>().text);
-        Assert.Equal(120, video.spent); // spent once saved
+        Assert.Equal(240, video.spent); // spent once saved
         Restart();
-        Assert.Equal(120, Money);
+        Assert.Equal(240, Money);
     }
 
     class Interstitial : IAdsInterstialProvider

@@ -130,6 +130,23 @@ public class DebugConsoleTests : GameTestBase
     }
 
     [Fact]
+    public void UtilsAskForPopupOpensThePopupsTheGamesPrefabHolds()
+    {
+        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false); // no popup left shown or waiting by an earlier test
+        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
+            ((System.Collections.IList)typeof(NotificationsManager).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+        SetStatic(typeof(MainMenuScreenBFF), "_hasAlreadySeenMainScreen", false); // a first start: the menu opens on its title screen
+        Scenes.Register();
+        EngineHost.LoadScene("MainMenu");
+        EngineHost.RunFrames(2);
+        Press("Debug", "Utils", "AskForPopup", "Popup2");
+        Assert.NotNull(GameObject.Find("UIRoot/CameraMainHUD/AnchorCenter/PopupTutoFreeCoins(Clone)"));
+        Press("Debug", "Debug", "Utils", "AskForPopup", "PopupMoney"); // a priority popup: over the first
+        Assert.NotNull(GameObject.Find("UIRoot/CameraMainHUD/AnchorCenter/PopupDollar(Clone)"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void UtilsCommandsSwitchLanguageStoreSaveLoadAndDelete()
     {
         Spawn();

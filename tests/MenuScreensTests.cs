@@ -277,6 +277,12 @@ public class MenuScreensTests : GameTestBase
         float y = roll.localPosition.y;
         EngineHost.RunFrames(30);
         Assert.True(roll.localPosition.y > y);
+
+        Escape(); // the back key goes back as the screens' back buttons do
+        AtScreen("About");
+        Escape();
+        AtScreen("Options");
+        Assert.Null(Popup("PopupConfirmExitGame"));
     }
 
     [Fact]
@@ -358,6 +364,9 @@ public class MenuScreensTests : GameTestBase
         Assert.Equal("12000 / 12000", Text("TopBanner/Label_XpStats") + Text("TopBanner/Label_XpThreshold"));
         Assert.False(Shown("TopBanner/Button_Offer"));
         Assert.False(T("TopBanner/Button_Promo").GetComponent<UIButton>().isEnabled);
+        Click("TopBanner/Button_Cash"); // no video to be had: the coins popup shows no free-coins button
+        Assert.False(Popup("PopupDollar").Find("Button_FreeCoins").gameObject.activeSelf);
+        Click(Popup("PopupDollar").Find("Button_Close"));
 
         Click("Splash/Button_Start"); // the title screen hides the banner
         new PercentagePricePromo(50).SetPromo(Shop.Instance.GetShopItem("PowerRifle"));
@@ -412,7 +421,23 @@ public class MenuScreensTests : GameTestBase
         OpenMap();
         Assert.True(Shown("Map/NotYetAvailableSurvivalPanel"));
         Click("Map/NotYetAvailableSurvivalPanel/Button_Endless");
-        Assert.NotNull(Popup("PopupMessage"));
+        Transform popup = Popup("PopupMessage"); // asked with a title and a text alone
+        Assert.Equal(new[] { "Survival mode", "Finish more missions to unlock the survival mode." }, new[] { "Label_Title", "Label_Desc" }.Select(l => popup.Find(l).GetComponent<UILabel>().text));
+        Click(popup.Find("Button_Ok"));
+        Assert.Null(Popup("PopupMessage"));
+    }
+
+    [Fact]
+    public void Player_AClickOnADisabledTabIsSkippedAsNGUIsRaycastMissesIt()
+    {
+        Saves.SetStoredValue(EEnvDict.USER, "hasFinishTuto1", true);
+        Saves.SetStoredValue(EEnvDict.DICT_TYPE_GENERAL, "hasFinishTutoCover", true); // the map tutorial disables the tabs
+        System.IO.StringWriter output = new System.IO.StringWriter();
+        System.IO.TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try { Program.Main(new[] { "--frames", "110", "60:click:UIRoot/Splash/Button_Start", "70:click:UIRoot/MainMenu/Button_Play", "100:click:UIRoot/NavigationBar/Button_Weapons" }); }
+        finally { Console.SetOut(console); }
+        Assert.Contains("[Player] click skipped, collider off: UIRoot/NavigationBar/Button_Weapons", output.ToString());
     }
 
     [Fact]
@@ -424,6 +449,13 @@ public class MenuScreensTests : GameTestBase
         Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(300, false);
         Assert.Equal("0", old.text);
         Assert.Equal("300", Text("TopBanner/Button_Cash/Label_Money"));
+    }
+
+    static void Escape()
+    {
+        EngineHost.SetKeyDown(KeyCode.Escape);
+        EngineHost.Step();
+        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
     }
 
     static float Volume(string key)

@@ -327,4 +327,46 @@ public class MissionTests : GameTestBase
         Assert.True(magazine.CanShoot());
         magazine.Destroy();
     }
+
+    [Fact]
+    public void Sound_TheMusicAndTheVictorySoundPlayAtTheSavedVolumes()
+    {
+        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.UserPreferences, "MusicVolume", 0.3f);
+        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.UserPreferences, "SoundVolume", 0.4f);
+        Load();
+        AudioSource music = GameObject.Find("UIRoot/CameraMainHUD").GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        Assert.Equal(0.3f, music.volume);
+        Assert.True(EngineHost.RunUntil(() => Waves.ActiveEnnemies.Count == 1, 30));
+        KillAll();
+        Assert.True(EngineHost.RunUntil(() => Active("UIRoot/ResultPanel"), 200));
+        AudioSource victory = GameObject.Find("AudioManager").GetComponentsInChildren<AudioSource>().Single(s => s.isPlaying);
+        Assert.Equal("Victory", victory.clip.name);
+        Assert.Equal(0.4f, victory.volume);
+    }
+
+    [Fact]
+    public void CoverTutorial_ItsArmoryShortcutSellsPiercingBullets_TheRescueTeamWithoutCoinsOpensTheCoinsPopup()
+    {
+        BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "false");
+        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false); // no popup left shown or waiting by an earlier test
+        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
+            ((System.Collections.IList)typeof(NotificationsManager).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+        Shop.Instance.GetShopItem("PowerRifle").SetOwnedCount(1);
+        MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
+        Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(1000, false);
+        Load(true, () => LoadingSceneManager.StartLoadingLevel("Map_02a"));
+        string popup = "UIRoot/CameraMainHUD/AnchorCenter/PopupTutoCover(Clone)/Button_Piercing";
+        foreach (Character c in Waves.ActiveEnnemies) c.shootProperties.damage.Damage = 0; // the tutorial's trooper leaves the bunker up
+        Assert.True(EngineHost.RunUntil(() => Active(popup), 400));
+        Click(popup);
+        Click("UIRoot/Armory/Weapon_E_SIMPLERIFLE/Button_Action"); // the equipped rifle's upgrades
+        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
+        Click("UIRoot/Upgrade/Upgrade_4/Button_Buy");
+        Assert.True(Shop.Instance.GetShopItem("PowerRiflePiercingBullets").IsOwned);
+
+        TheBunker.Hit(new DamageProperties { Damage = 1000 }); // fallen, no coins left
+        Click("UIRoot/HUD/RescueTeam");
+        Assert.NotNull(GameObject.Find("UIRoot/CameraMainHUD/AnchorCenter/PopupDollar(Clone)"));
+    }
 }
