@@ -377,22 +377,25 @@ public class ArmoryAndGiftsTests : GameTestBase
     public void WatchVideo_TheFirstTimeShowsItsTutorialThenTheAdsCoinsAreGivenCountedAndSaved()
     {
         Load("MainMenu");
+        RewardedVideo video = new RewardedVideo();
+        List<IAdsOfferProvider> providers = (List<IAdsOfferProvider>)typeof(Ads).GetField("_offerProviders", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ads.Instance);
+        providers.Add(video); // a video to be had: the coins popup keeps its free-coins button
         CoinsPopupManager.DisplayCoinsPopup();
+        providers.Remove(video); // then none for the first watch
         GameObject button = Shown<PopupDollar>().transform.Find("Button_FreeCoins").gameObject;
         Func<string, int> stored = key => { int v; UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, key, out v); return v; };
 
         button.SendMessage("OnWatchVideoClick");
         PopupTutoBFF tuto = Shown<PopupTutoBFF>();
         Assert.NotNull(tuto);
-        tuto.SendMessage("OnClickOK"); // no ad from the stand-in: no coins
+        tuto.SendMessage("OnClickOK"); // no ad: no coins, and no error
         Assert.False(Logged("We were not checking rewarded coins"));
         bool seen;
         Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, "HasAlreadyWatchFreeCoinsTuto", out seen) && seen);
         Assert.Equal(0, Money);
         EngineHost.Step();
 
-        RewardedVideo video = new RewardedVideo();
-        ((List<IAdsOfferProvider>)typeof(Ads).GetField("_offerProviders", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ads.Instance)).Add(video);
+        providers.Add(video);
         button.SendMessage("OnWatchVideoClick");
         Assert.Null(Shown<PopupTutoBFF>());
         Assert.Equal(1, video.shown);
