@@ -11,13 +11,7 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { }
         public ReturnType Call<ReturnType>(string methodName, params object[] args) => default(ReturnType);
-        public void CallStatic(string methodName, params object[] args) { }
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => default(ReturnType);
-        public FieldType Get<FieldType>(string fieldName) => default(FieldType);
-        public void Set<FieldType>(string fieldName, FieldType val) { }
-        public FieldType GetStatic<FieldType>(string fieldName) => default(FieldType);
-        public void SetStatic<FieldType>(string fieldName, FieldType val) { }
-        public IntPtr GetRawObject() => IntPtr.Zero;
         public void Dispose() { }
     }
 
@@ -29,20 +23,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Assertions
 {
-    /// <summary>Development-build assertions: a failure is logged as an error, not thrown.</summary>
-    public static class Assert
-    {
-        static void Check(bool ok, string what, string message)
-        {
-            if (!ok) Debug.LogAssertion("Assertion failed. " + what + (string.IsNullOrEmpty(message) ? "" : "\n" + message));
-        }
-
-        public static void IsTrue(bool condition, string message = null) { Check(condition, "Value was False", message); }
-        public static void IsFalse(bool condition, string message = null) { Check(!condition, "Value was True", message); }
-        public static void IsNull(object value, string message = null) { Check(IsNullish(value), "Value was not Null", message); }
-        public static void IsNotNull(object value, string message = null) { Check(!IsNullish(value), "Value was Null", message); }
-        public static void AreEqual<T>(T expected, T actual, string message = null) { Check(Equals(expected, actual), "Expected: " + expected + " == " + actual, message); }
-        public static void AreNotEqual<T>(T expected, T actual, string message = null) { Check(!Equals(expected, actual), "Expected: " + expected + " != " + actual, message); }
-        static bool IsNullish(object value) => value == null || (value is Object o && !o);
-    }
+    /// <summary>The game imports this namespace but calls none of its assertions.</summary>
+    public static class Assert { }
 }

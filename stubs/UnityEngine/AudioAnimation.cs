@@ -20,13 +20,11 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         [NonSerialized] bool m_Playing;
         [NonSerialized] float m_Time, m_OneShotLeft;
 
         public bool isPlaying => m_Playing || m_OneShotLeft > 0;
-        public float time { get { return m_Time; } set { m_Time = value; } }
 
         internal override void OnAttached() { EngineHost.s_Tickers.Add(this); }
 
@@ -38,8 +36,6 @@ namespace UnityEngine
 
         public void Play() { m_Playing = clip != null; m_Time = 0; }
         public void Stop() { m_Playing = false; m_Time = 0; m_OneShotLeft = 0; }
-        public void Pause() { m_Playing = false; }
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) m_OneShotLeft = Math.Max(m_OneShotLeft, clip.length); }
 
         void ITicker.Tick(float deltaTime)
@@ -54,12 +50,6 @@ namespace UnityEngine
             if (loop && length > 0) m_Time %= length;
             else Stop();
         }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
@@ -87,8 +77,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public AnimationBlendMode blendMode { get; set; }
         public float length => clip.length;
-        public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
-        public void AddMixingTransform(Transform mix) { }
     }
 
     /// <summary>Legacy animation: playing states advance with time; Once/Default states stop at their end, the others go on.</summary>
@@ -127,8 +115,6 @@ namespace UnityEngine
         public AnimationState this[string name] => Find(name, true);
         public bool isPlaying => States.Any(s => s.enabled);
         public bool IsPlaying(string name) => Find(name, false)?.enabled == true;
-        public int GetClipCount() => States.Count;
-        public AnimationClip GetClip(string name) => Find(name, false)?.clip;
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -165,23 +151,10 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string animation) { Play(animation); }
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
-        {
-            AnimationState s = Find(animation, true);
-            if (s == null) return;
-            if (!s.enabled) s.time = 0;
-            s.enabled = true;
-            s.weight = targetWeight;
-        }
 
         public void Stop() { foreach (AnimationState s in States) { s.enabled = false; s.time = 0; } }
-        public void Stop(string name) { AnimationState s = Find(name, false); if (s != null) { s.enabled = false; s.time = 0; } }
         public void Rewind() { foreach (AnimationState s in States) s.time = 0; }
-        public void Rewind(string name) { AnimationState s = Find(name, false); if (s != null) s.time = 0; }
-        public void Sample() { }
 
         public IEnumerator GetEnumerator() => States.ToList().GetEnumerator();
 

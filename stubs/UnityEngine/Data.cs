@@ -51,15 +51,10 @@ namespace UnityEngine
             File.WriteAllText(FilePath, sb.ToString(), Encoding.UTF8);
         }
 
-        public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
     }
 
     public class TextAsset : Object
@@ -123,14 +118,6 @@ namespace UnityEngine
             return s_Loaded[path] = new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
         }
 
-        public static Object Load(string path, Type type)
-        {
-            Object o = Load(path);
-            return o != null && type.IsInstanceOfType(o) ? o : null;
-        }
-
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-
         /// <summary>Every object of the type: inactive ones and non-scene objects (prefabs, textures...) included.</summary>
         public static Object[] FindObjectsOfTypeAll(Type type) => EngineHost.FindObjects(type, true, false);
 
@@ -138,52 +125,22 @@ namespace UnityEngine
         {
             foreach (string key in s_Loaded.Where(kv => kv.Value == (object)asset).Select(kv => kv.Key).ToList()) s_Loaded.Remove(key);
         }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
     }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         internal void Complete() { isDone = true; }
     }
 
-    /// <summary>A bundle read from a file. Its content is not Unity data here: the file's bytes are its main asset (a TextAsset),
-    /// and the host can add named objects with AddAsset.</summary>
+    /// <summary>A bundle read from a file. Its content is not Unity data here: nothing is loaded from it.</summary>
     public class AssetBundle : Object
     {
-        readonly Dictionary<string, Object> m_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        readonly string m_Url;
-
-        internal AssetBundle(string url, byte[] bytes)
+        internal AssetBundle(string url)
         {
-            m_Url = url ?? "";
-            name = Path.GetFileNameWithoutExtension(m_Url);
-            mainAsset = new TextAsset(name, bytes);
+            name = Path.GetFileNameWithoutExtension(url ?? "");
         }
-
-        public Object mainAsset { get; }
-        public void AddAsset(string assetName, Object asset) { m_Assets[assetName] = asset; }
-        public bool Contains(string assetName) => m_Assets.ContainsKey(assetName);
-        public Object Load(string assetName) => m_Assets.TryGetValue(assetName, out Object o) ? o : null;
-        public Object Load(string assetName, Type type) { Object o = Load(assetName); return o != null && type.IsInstanceOfType(o) ? o : null; }
-        public Object LoadAsset(string assetName) => Load(assetName);
-        public Object[] LoadAll() => m_Assets.Values.ToArray();
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            m_Destroyed = true;
-            Caching.s_Loaded.Remove(m_Url);
-        }
-
-        public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? new AssetBundle(path, File.ReadAllBytes(path)) : null;
     }
 
     /// <summary>What WWW.LoadFromCacheOrDownload has loaded, by address and version.</summary>
@@ -195,7 +152,6 @@ namespace UnityEngine
         internal static void ResetState() { s_Cached.Clear(); s_Loaded.Clear(); }
 
         public static bool ready => true;
-        public static bool enabled { get; set; } = true;
         public static bool IsVersionCached(string url, int version) => url != null && s_Cached.TryGetValue(url, out int v) && v == version;
         public static bool CleanCache() { s_Cached.Clear(); return true; }
     }
@@ -220,7 +176,6 @@ namespace UnityEngine
             else error = "Cannot connect to destination host (no network)";
         }
 
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData) { }
         public WWW(string url, byte[] postData, System.Collections.Hashtable headers) : this(url, postData) { }
 
         public string url { get; }
@@ -229,7 +184,6 @@ namespace UnityEngine
         public float progress => 1f;
         public byte[] bytes { get; }
         public string text => error == null ? Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF') : "";
-        public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 
         /// <summary>The downloaded file as a bundle; null on error or while a bundle from the same address is loaded.</summary>
         public AssetBundle assetBundle
@@ -242,13 +196,8 @@ namespace UnityEngine
                     Debug.LogError("The AssetBundle '" + url + "' can't be loaded because another AssetBundle with the same files is already loaded.");
                     return null;
                 }
-                return m_Bundle = new AssetBundle(url, bytes);
+                return m_Bundle = new AssetBundle(url);
             }
-        }
-
-        public Texture2D texture
-        {
-            get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; }
         }
 
         public static WWW LoadFromCacheOrDownload(string url, int version)
@@ -258,8 +207,6 @@ namespace UnityEngine
             return www;
         }
 
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
         public void Dispose() { }
     }
 }

@@ -46,18 +46,6 @@ namespace UnityEngine
             foreach (Transform t in go.transform.SelfAndDescendants()) t.m_GameObject.m_Asset = true;
         }
 
-        internal static Type FindType(string name)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                foreach (Type t in types)
-                    if ((t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) return t;
-            }
-            return null;
-        }
-
         // ---- Components and activation ----
 
         internal static Component AddComponent(GameObject go, Type type, bool addRequired)
@@ -114,7 +102,7 @@ namespace UnityEngine
                 mb.m_Live = false;
                 CallMessage(mb, "OnDisable", null, true);
             }
-            if (!active) StopCoroutines(mb, null);
+            if (!active) StopCoroutines(mb);
         }
 
         internal static void SyncEngineBehaviour(Behaviour b)
@@ -209,8 +197,7 @@ namespace UnityEngine
 
         static void ForgetBehaviour(MonoBehaviour mb)
         {
-            StopCoroutines(mb, null);
-            CancelInvoke(mb, null);
+            StopCoroutines(mb);
         }
 
         static void Compact()
@@ -281,7 +268,7 @@ namespace UnityEngine
             MethodInfo m = Pick(methods, value, noArgument);
             if (m == null) return false;
             object result = Invoke(mb, m, value);
-            if (result is IEnumerator routine && mb.m_GameObject != null && !mb.m_Destroyed) StartCoroutine(mb, routine, null);
+            if (result is IEnumerator routine && mb.m_GameObject != null && !mb.m_Destroyed) StartCoroutine(mb, routine);
             return true;
         }
 
@@ -308,7 +295,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Engine components that advance with time (animation, audio, particles).</summary>
+    /// <summary>Engine components that advance with time (animation, audio).</summary>
     internal interface ITicker
     {
         void Tick(float deltaTime);

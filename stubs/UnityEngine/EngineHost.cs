@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Drives the stand-in engine. The host registers scene builders, loads a scene and steps frames.
-    /// Each frame: Start for new scripts, FixedUpdate, Update, coroutines, Invoke timers, animation/audio,
+    /// Each frame: Start for new scripts, FixedUpdate, Update, coroutines, animation/audio,
     /// LateUpdate, OnGUI, end-of-frame coroutines, destroys, pending level loads, then time advances.
     /// </summary>
     public static partial class EngineHost
@@ -16,7 +16,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         static readonly List<string> s_SceneOrder = new List<string>();
         static string s_PendingLevel;
-        static bool s_PendingAdditive;
         static AsyncOperation s_PendingOp;
         internal static bool s_InFrame;
 
@@ -38,9 +37,6 @@ namespace UnityEngine
         /// <summary>URLs that the game asked to open with Application.OpenURL.</summary>
         public static readonly List<string> OpenedURLs = new List<string>();
 
-        /// <summary>Names of the registered scenes, in their build order (Application.loadedLevel is an index here).</summary>
-        public static IList<string> SceneNames => s_SceneOrder.AsReadOnly();
-
         /// <summary>When above zero, playing an unknown animation name creates a clip of this length instead of failing.</summary>
         public static float DefaultAnimationClipLength { get; set; }
 
@@ -58,10 +54,10 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             if (!HasScene(name)) { Debug.LogError("Level '" + name + "' couldn't be loaded because it is not registered."); return; }
-            LoadNow(name, false, null);
+            LoadNow(name, null);
         }
 
-        internal static void RequestLoad(string name, bool additive, AsyncOperation op)
+        internal static void RequestLoad(string name, AsyncOperation op)
         {
             if (!HasScene(name))
             {
@@ -72,33 +68,27 @@ namespace UnityEngine
             {
                 // At the end of the frame, as Unity does (a load asked while loading waits for the next frame's end).
                 s_PendingLevel = name;
-                s_PendingAdditive = additive;
                 s_PendingOp = op;
                 Application.s_IsLoadingLevel = true;
             }
-            else LoadNow(name, additive, op);
+            else LoadNow(name, op);
         }
 
-        static void LoadNow(string name, bool additive, AsyncOperation op)
+        static void LoadNow(string name, AsyncOperation op)
         {
             Application.s_IsLoadingLevel = true;
-            if (!additive)
-            {
-                ProcessDestroys();
-                foreach (GameObject go in s_Objects.ToArray())
-                    if (!go.m_Destroyed && !go.m_Asset && go.transform.m_Parent == null && !go.m_DontDestroyOnLoad)
-                        DestroyNow(go);
-                Compact();
-                Application.s_LoadedLevelName = name;
-                Application.s_LoadedLevel = s_SceneOrder.IndexOf(name);
-                Time.s_LevelLoadTime = Time.s_Time;
-            }
+            ProcessDestroys();
+            foreach (GameObject go in s_Objects.ToArray())
+                if (!go.m_Destroyed && !go.m_Asset && go.transform.m_Parent == null && !go.m_DontDestroyOnLoad)
+                    DestroyNow(go);
+            Compact();
+            Application.s_LoadedLevelName = name;
+            Application.s_LoadedLevel = s_SceneOrder.IndexOf(name);
             BuildScene(s_Scenes[name]);
             Application.s_IsLoadingLevel = false;
             op?.Complete();
-            if (!additive)
-                foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                    if (!mb.m_Destroyed && mb.m_Awoken) CallMessage(mb, "OnLevelWasLoaded", Application.s_LoadedLevel);
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+                if (!mb.m_Destroyed && mb.m_Awoken) CallMessage(mb, "OnLevelWasLoaded", Application.s_LoadedLevel);
         }
 
         /// <summary>Runs a builder with Awake deferred, fills unset references with placeholders, then wakes the new objects.</summary>
@@ -150,7 +140,6 @@ namespace UnityEngine
                 ForEachLive("FixedUpdate");
                 ForEachLive("Update");
                 RunCoroutines(false);
-                RunInvokes();
                 foreach (ITicker t in s_Tickers.ToArray()) if (!((Component)t).m_Destroyed) t.Tick(Time.deltaTime);
                 ProcessDestroys();
                 ForEachLive("LateUpdate");
@@ -165,7 +154,7 @@ namespace UnityEngine
                 {
                     string level = s_PendingLevel;
                     s_PendingLevel = null;
-                    LoadNow(level, s_PendingAdditive, s_PendingOp);
+                    LoadNow(level, s_PendingOp);
                 }
                 Compact();
                 Input.EndFrame();
@@ -236,15 +225,6 @@ namespace UnityEngine
             Compact();
         }
 
-        /// <summary>Sends OnApplicationPause(paused) and OnApplicationFocus(!paused) to every live script.</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (!mb.m_Destroyed && mb.m_Awoken) CallMessage(mb, "OnApplicationPause", paused);
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (!mb.m_Destroyed && mb.m_Awoken) CallMessage(mb, "OnApplicationFocus", !paused);
-        }
-
         /// <summary>
         /// Starts clean: every object dropped (without messages), scenes, resources, time, input, GUI presses, log and
         /// the PlayerPrefs cache cleared. The PlayerPrefs file stays, so a reset is also a restart of the game.
@@ -262,7 +242,6 @@ namespace UnityEngine
             s_Assets.Clear();
             s_Tickers.Clear();
             s_DestroyQueue.Clear();
-            s_Invokes.Clear();
             s_Coroutines.Clear();
             s_Scenes.Clear();
             s_SceneOrder.Clear();
@@ -289,7 +268,7 @@ namespace UnityEngine
 
         // ---- Test inputs ----
 
-        /// <summary>The first GUI.Button (or toggle) drawn with this text in the next OnGUI pass answers true; unmatched, the press is dropped.</summary>
+        /// <summary>The first GUI.Button drawn with this text in the next OnGUI pass answers true; unmatched, the press is dropped.</summary>
         public static void PressGUIButton(string text) { GUI.s_PressedButton = text; }
 
         /// <summary>Texts of the GUI buttons drawn in the last OnGUI pass.</summary>
@@ -314,43 +293,27 @@ namespace UnityEngine
 
         /// <summary>The touches seen in the next frame only.</summary>
         public static void SetTouches(params Touch[] touches) { Input.s_PendingTouches = touches ?? new Touch[0]; }
-
-        public static void SetScreenSize(int width, int height) { Screen.SetResolution(width, height, Screen.fullScreen); }
-
-        public static void SetPlatform(RuntimePlatform platform) { Application.s_Platform = platform; }
-
-        public static void SetSystemLanguage(SystemLanguage language) { Application.s_SystemLanguage = language; }
     }
 
     public static class Time
     {
-        internal static double s_Time, s_UnscaledTime, s_LevelLoadTime;
+        internal static double s_Time, s_UnscaledTime;
         internal static float s_DeltaTime = 1f / 30f;
         internal static int s_FrameCount;
         static float s_TimeScale = 1f;
 
         internal static void ResetState()
         {
-            s_Time = s_UnscaledTime = s_LevelLoadTime = 0;
+            s_Time = s_UnscaledTime = 0;
             s_FrameCount = 0;
             s_TimeScale = 1f;
             s_DeltaTime = EngineHost.FrameStep;
-            fixedDeltaTime = 0.02f;
         }
 
         public static float time => (float)s_Time;
         public static float deltaTime => s_DeltaTime;
-        public static float smoothDeltaTime => s_DeltaTime;
-        public static float unscaledDeltaTime => EngineHost.FrameStep;
-        public static float unscaledTime => (float)s_UnscaledTime;
         public static float realtimeSinceStartup => (float)s_UnscaledTime;
-        public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
-        public static float fixedTime => (float)s_Time;
         public static int frameCount => s_FrameCount;
-        public static int renderedFrameCount => s_FrameCount;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static int captureFramerate { get; set; }
 
         public static float timeScale
         {

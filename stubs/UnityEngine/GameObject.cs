@@ -31,11 +31,6 @@ namespace UnityEngine
             EngineHost.RegisterGameObject(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
 
@@ -51,13 +46,6 @@ namespace UnityEngine
             }
         }
 
-        [Obsolete("Use activeSelf, activeInHierarchy or SetActive")]
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
-        }
-
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value || m_Destroyed) return;
@@ -65,32 +53,14 @@ namespace UnityEngine
             EngineHost.SyncHierarchy(this);
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         // Unity 4 shortcuts.
         public Renderer renderer => GetComponent<Renderer>();
-        public Collider collider => GetComponent<Collider>();
-        public Camera camera => GetComponent<Camera>();
         public AudioSource audio => GetComponent<AudioSource>();
-        public Animation animation => GetComponent<Animation>();
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
 
         // ---- Components ----
 
         public Component AddComponent(Type componentType) => EngineHost.AddComponent(this, componentType, true);
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-
-        public Component AddComponent(string className)
-        {
-            Type t = EngineHost.FindType(className);
-            if (t == null) { Debug.LogError("AddComponent: no script class named '" + className + "'."); return null; }
-            return AddComponent(t);
-        }
-
-        internal IEnumerable<Component> LiveComponents()
-        {
-            foreach (Component c in m_Components.ToArray()) if (!c.m_Destroyed) yield return c;
-        }
 
         public Component GetComponent(Type type)
         {
@@ -107,10 +77,7 @@ namespace UnityEngine
             return null;
         }
 
-        public Component[] GetComponents(Type type) => Collect(new[] { this }, type);
         public T[] GetComponents<T>() => (T[])CollectArray(new[] { this }, typeof(T));
-
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -125,12 +92,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-            => Collect(m_Transform.SelfAndDescendants().Select(t => t.m_GameObject)
-                .Where(g => includeInactive || g.activeInHierarchy), type);
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
@@ -150,13 +111,6 @@ namespace UnityEngine
         }
 
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-
-        /// <summary>The matching components as an array whose element type is the asked type.</summary>
-        static Component[] Collect(IEnumerable<GameObject> gos, Type type)
-        {
-            Array arr = CollectArray(gos, type);
-            return arr as Component[] ?? arr.Cast<Component>().ToArray();
-        }
 
         static Array CollectArray(IEnumerable<GameObject> gos, Type type)
         {
@@ -182,19 +136,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (Transform t in m_Transform.SelfAndDescendants().ToList())
-                received |= EngineHost.Deliver(t.m_GameObject, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
         // ---- Static lookup ----
 
         /// <summary>An active game object by name, or by a "parent/child" path ("/root/child" anchors at a root).</summary>
@@ -218,14 +159,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-            => EngineHost.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-            => EngineHost.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 
     }
 }

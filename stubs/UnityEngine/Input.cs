@@ -1,6 +1,5 @@
 // Part of the Unity engine stand-in: Unity is the game's host and is not rebuilt here.
 // Input: keys, mouse and touches as the host sets them through EngineHost.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,14 +24,11 @@ namespace UnityEngine
             this.fingerId = fingerId;
             this.position = position;
             this.phase = phase;
-            tapCount = 1;
         }
 
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -75,34 +71,13 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-
-        static KeyCode KeyFromName(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return KeyCode.None;
-            if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
-            name = name.Replace(" ", "");
-            if (name == "enter") return KeyCode.Return;
-            if (Enum.TryParse(name + "Arrow", true, out KeyCode arrow) && name.Length > 1) return arrow;
-            return Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
-        }
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => s_Held.Count > 0;
-        public static bool anyKeyDown => s_Down.Count > 0;
-        public static string inputString => "";
         public static Vector3 mousePosition { get; internal set; }
 
-        public static float GetAxis(string axisName) => 0f;
-
-        /// <summary>The touches the host set for this frame.</summary>
-        public static Touch[] touches => (Touch[])s_Touches.Clone();
         public static int touchCount => s_Touches.Length;
         public static Touch GetTouch(int index) => s_Touches[index];
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 acceleration => Vector3.zero;
     }
 }
