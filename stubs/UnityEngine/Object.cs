@@ -32,8 +32,6 @@ namespace UnityEngine
         /// <summary>Alive: not destroyed, and for a component, attached to a game object.</summary>
         internal virtual bool Exists => !m_Destroyed;
 
-        public int GetInstanceID() => m_InstanceID;
-
         public override string ToString() => Exists ? name + " (" + GetType().FullName + ")" : "null";
 
         public override bool Equals(object other)
@@ -70,31 +68,15 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        public static Object Instantiate(Object original) => EngineHost.Clone(original, null, null, null, false);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-            => EngineHost.Clone(original, position, rotation, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => EngineHost.Clone(original, null, null, parent, false);
-
         public static T Instantiate<T>(T original) where T : Object => (T)EngineHost.Clone(original, null, null, null, false);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)EngineHost.Clone(original, position, rotation, null, false);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-            => (T)EngineHost.Clone(original, null, null, parent, false);
-
         // ---- Destroy ----
 
-        /// <summary>Destroys the object at the end of the frame (or after t seconds); until then it stays usable.</summary>
-        public static void Destroy(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
-
+        /// <summary>Destroys the object at the end of the frame; until then it stays usable.</summary>
         public static void Destroy(Object obj) { EngineHost.QueueDestroy(obj, 0f); }
-
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
 
         /// <summary>Keeps the object's root game object (and its children) through level loads.</summary>
         public static void DontDestroyOnLoad(Object target)
@@ -118,11 +100,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type) => EngineHost.FindObjects(type, false, false);
 
         public static T[] FindObjectsOfType<T>() where T : Object => (T[])EngineHost.FindObjects(typeof(T), false, false);
-
-        public static Object[] FindObjectsOfTypeAll(Type type) => EngineHost.FindObjects(type, true, false);
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
-    public enum Space { World = 0, Self = 1 }
 }

@@ -10,11 +10,8 @@ namespace UnityEngine
     {
         internal Collider m_Collider;
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
-        public Rigidbody rigidbody => m_Collider?.attachedRigidbody;
     }
 
     /// <summary>A convex shape known by its closest point to any point; queried while enabled on an active scene object.</summary>
@@ -23,7 +20,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
 
-        public Rigidbody attachedRigidbody => m_GameObject?.GetComponentInParent<Rigidbody>();
         internal bool IsQueryable => !m_Destroyed && enabled && m_GameObject != null && !m_GameObject.m_Asset && m_GameObject.activeInHierarchy;
         public abstract Bounds bounds { get; }
         internal abstract Vector3 Closest(Vector3 point);
@@ -39,14 +35,11 @@ namespace UnityEngine
                 Vector3 p = ray.GetPoint(t);
                 float gap = (p - Closest(p)).magnitude;
                 if (gap > 1e-4f) { t += gap; continue; }
-                Vector3 back = ray.GetPoint(t - 1e-3f), normal = back - Closest(back);
-                hitInfo = new RaycastHit { m_Collider = this, distance = t, point = p, normal = normal.sqrMagnitude > 0 ? normal.normalized : -ray.direction };
+                hitInfo = new RaycastHit { m_Collider = this, distance = t, point = p };
                 return true;
             }
             return false;
         }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
 
         internal static Vector3 OnSphere(Vector3 point, Vector3 center, float radius)
         {
@@ -134,17 +127,6 @@ namespace UnityEngine
         }
     }
 
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity;
-        public float mass = 1f;
-        public bool useGravity = true;
-        public bool isKinematic;
-
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void AddForce(Vector3 force) { }
-    }
-
     /// <summary>Queries over the colliders of active scene objects whose layer is in the mask.</summary>
     public static class Physics
     {
@@ -170,11 +152,6 @@ namespace UnityEngine
             hitInfo = hits.Length > 0 ? hits[0] : default(RaycastHit);
             return hits.Length > 0;
         }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 
         /// <summary>Colliders whose shape comes within radius of the position.</summary>
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)

@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in: Unity is the game's host and is not rebuilt here.
-// Cameras (with their projection maths), renderers, materials, textures, lights and particles: state only, nothing is drawn.
+// Cameras (with their projection maths), renderers, materials and textures: state only, nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,12 +13,8 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Rect rect = new Rect(0, 0, 1, 1);
         float m_Aspect = -1f;
 
@@ -29,15 +25,11 @@ namespace UnityEngine
             set { m_Aspect = value; }
         }
 
-        public void ResetAspect() { m_Aspect = -1f; }
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main => LiveCameras().FirstOrDefault(c => c.m_GameObject.tag == "MainCamera");
         public static Camera[] allCameras => LiveCameras().ToArray();
-        public static int allCamerasCount => LiveCameras().Count();
 
         static IEnumerable<Camera> LiveCameras()
             => EngineHost.SceneObjects().Where(g => g.activeInHierarchy)
@@ -63,7 +55,6 @@ namespace UnityEngine
         public Vector3 ViewportToScreenPoint(Vector3 p) { Rect r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
         public Vector3 ScreenToViewportPoint(Vector3 p) { Rect r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
         /// <summary>A ray from the near plane through the viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)
@@ -74,20 +65,13 @@ namespace UnityEngine
         }
 
         public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
-        public void Render() { }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        public bool castShadows = true;
-        public bool receiveShadows = true;
-        public int sortingOrder;
         Material[] m_Materials = new Material[0];
         [NonSerialized] bool m_Instanced;
-
-        public bool isVisible => enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
 
         public Material sharedMaterial
         {
@@ -112,7 +96,7 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Materials.Length == 0) m_Materials = new[] { new Material((Shader)null) { name = "Default-Material" } };
+                if (m_Materials.Length == 0) m_Materials = new[] { new Material { name = "Default-Material" } };
                 if (!m_Instanced)
                 {
                     for (int i = 0; i < m_Materials.Length; i++)
@@ -127,31 +111,17 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Transform rootBone;
-    }
+    public class SkinnedMeshRenderer : Renderer { }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
-    /// <summary>A material's shader and named properties (floats, colours, textures).</summary>
+    /// <summary>A material's named float properties.</summary>
     public class Material : Object
     {
         [NonSerialized] Dictionary<string, object> m_Properties = new Dictionary<string, object>();
-        public Shader shader;
-        public int renderQueue = 2000;
-
-        public Material(Shader shader) { this.shader = shader; }
 
         internal Material() { }
 
         public Material(Material source)
         {
-            shader = source.shader;
-            renderQueue = source.renderQueue;
             name = source.name;
             m_Properties = new Dictionary<string, object>(source.m_Properties);
         }
@@ -165,15 +135,8 @@ namespace UnityEngine
 
         T Get<T>(string name, T fallback) => m_Properties.TryGetValue(name, out object v) && v is T t ? t : fallback;
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public bool HasProperty(string name) => true;
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
         public float GetFloat(string name) => Get(name, 0f);
-        public void SetColor(string name, Color value) { m_Properties[name] = value; }
-        public Color GetColor(string name) => Get(name, Color.white);
-        public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
-        public Texture GetTexture(string name) => Get<Texture>(name, null);
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
@@ -193,7 +156,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            this.format = format;
             Resize(width, height);
         }
 
@@ -206,8 +168,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public TextureFormat format { get; private set; }
-
         public bool Resize(int w, int h)
         {
             base.width = Math.Max(1, w);
@@ -216,24 +176,13 @@ namespace UnityEngine
             return true;
         }
 
-        public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
-        public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-        public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         public void ReadPixels(Rect source, int destX, int destY)
         {
             for (int y = 0; y < (int)source.height; y++)
                 for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.black);
-        }
-
-        /// <summary>Takes the size of a PNG; the pixels stay blank.</summary>
-        public bool LoadImage(byte[] data)
-        {
-            if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
-            return Resize((data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19], (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23]);
         }
 
         public byte[] EncodeToPNG()
@@ -278,49 +227,6 @@ namespace UnityEngine
             }
             BigEndian(buf, 0, crc ^ 0xFFFFFFFFu);
             s.Write(buf, 0, 4);
-        }
-    }
-
-    /// <summary>A particle system's play state: it plays on activation when playOnAwake, and a non-looping one stops after its duration.</summary>
-    public class ParticleSystem : Component, ITicker
-    {
-        public float duration = 5f;
-        public bool loop = true;
-        public bool playOnAwake = true;
-        public float playbackSpeed = 1f;
-        [NonSerialized] bool m_Playing, m_WasActive;
-        [NonSerialized] float m_Time;
-
-        public bool isPlaying => m_Playing;
-        public bool isStopped => !m_Playing;
-        public float time => m_Time;
-        public bool IsAlive() => m_Playing;
-
-        internal override void OnAttached() { EngineHost.s_Tickers.Add(this); }
-
-        public void Play() { Play(true); }
-        public void Play(bool withChildren) { ForEach(withChildren, p => { p.m_Playing = true; p.m_Time = 0; }); }
-        public void Stop() { Stop(true); }
-        public void Stop(bool withChildren) { ForEach(withChildren, p => p.m_Playing = false); }
-        public void Clear() { }
-        public void Emit(int count) { }
-
-        void ForEach(bool withChildren, Action<ParticleSystem> action)
-        {
-            action(this);
-            if (withChildren && m_GameObject != null)
-                foreach (ParticleSystem p in m_GameObject.GetComponentsInChildren<ParticleSystem>(true)) if (p != this) action(p);
-        }
-
-        void ITicker.Tick(float deltaTime)
-        {
-            bool active = m_GameObject.activeInHierarchy;
-            if (active && !m_WasActive && playOnAwake) Play(false);
-            if (!active) m_Playing = false;
-            m_WasActive = active;
-            if (!m_Playing) return;
-            m_Time += deltaTime * playbackSpeed;
-            if (!loop && m_Time >= duration) m_Playing = false;
         }
     }
 
