@@ -74,11 +74,6 @@ public class CharacterControllerManager
 		_character = character;
 	}
 
-	public AbstractCharacterController Current
-	{
-		get { return _current; }
-	}
-
 	public T GetController<T>() where T : AbstractCharacterController, new()
 	{
 		foreach (AbstractCharacterController c in _controllers)

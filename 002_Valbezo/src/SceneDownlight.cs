@@ -27,16 +27,6 @@ public class SceneDownlight : MonoBehaviour
 		set { _enable = value; }
 	}
 
-	public List<GameObject> Highlighted
-	{
-		get { return _highlighted; }
-	}
-
-	public List<Pastille> Pastilles
-	{
-		get { return _pastilles; }
-	}
-
 	public void AddHighlighted(GameObject go)
 	{
 		if (!_highlighted.Contains(go))
