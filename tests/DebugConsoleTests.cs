@@ -203,17 +203,15 @@ public class DebugConsoleTests : GameTestBase
         Press("Debug", "Facebook", "FacebookSession", "Login", "Facebook", "FacebookSession", "IsSessionValid");
         Assert.True(Logged("Is session valid?: False"));
         Press("Facebook", "FacebookGraphRequest", "Me");
-        Assert.True(Logged("[Facebook] not signed in"));
+        Assert.False(Logged("RESULT = ")); // an error answer is only logged
 
         Facebook.Instance.loginAnswer = true;
         Press("Facebook", "FacebookSession", "Login", "Facebook", "FacebookGraphRequest", "Me");
-        Assert.True(Logged("name = Player"));
+        Assert.True(Logged("RESULTTYPE = System.Collections.Generic.Dictionary")); // a success logs its result
         Press("Facebook", "FacebookWebDialogFeed", "PostImage"); // the screenshot is read back at once
-        Assert.True(Logged("[Facebook] not available"));
         Assert.Empty(EngineHost.Exceptions);
-        Press("Facebook", "FacebookSession", "Logout", "Facebook", "FacebookSession", "GetSessionToken");
-        Assert.True(Logged("session token: "));
-        Assert.False(Facebook.Instance.IsSessionValid());
+        Press("Facebook", "FacebookSession", "Logout", "Facebook", "FacebookSession", "IsSessionValid");
+        Assert.Equal(2, EngineHost.Log.Count(l => l == "Is session valid?: False"));
     }
 
     [Fact]

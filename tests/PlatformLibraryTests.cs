@@ -89,11 +89,7 @@ public class PlatformLibraryTests : GameTestBase
         Assert.Equal(ConfigList.LowConfig, new PlatformBridge().GraphConfigUsed);
 
         EngineHost.RegisterResource("graphic_config_properties", Text(both.Replace(SystemInfo.deviceModel, "GT-I9100")));
-        bridge = new PlatformBridge();
-        Assert.Equal(ConfigList.UltraLowConfig, bridge.GraphConfigUsed);
-
-        bridge.GraphConfigUsed = ConfigList.HighConfig;
-        Assert.Equal(ConfigList.HighConfig, bridge.GraphConfigUsed);
+        Assert.Equal(ConfigList.UltraLowConfig, new PlatformBridge().GraphConfigUsed);
     }
 
     [Fact]

@@ -7,20 +7,11 @@ using Valbezo;
 using Valbezo.Game;
 using Xunit;
 
-public class ShopTests
+public class ShopTests : GameTestBase
 {
     static Shop S { get { return Shop.Instance; } }
     static ShopItem Item(string name) { return S.GetShopItem(name); }
     static int Saved(string key) { int v; UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_RUN, key, out v); return v; }
-
-    public ShopTests()
-    {
-        Environment.SetEnvironmentVariable("VALBEZO_DATA_PATH", Directory.CreateTempSubdirectory("shop").FullName);
-        EngineHost.EchoToConsole = false;
-        EngineHost.Reset();
-        UserSettings.Instance.SaveDataObject = new SaveData();
-        S.ReInit(); // a fresh data folder: the bundled Resources/Shop.xml
-    }
 
     static void LoadShopFile(string xml)
     {
@@ -202,10 +193,7 @@ public class ShopTests
         Item("Coins").Give(300);
         Assert.True(Item("ArmorRepair").Buy()); // a purchase saves the settings file
 
-        EngineHost.Quit(); // PlayerPrefs written
-        EngineHost.Reset();
-        UserSettings.Instance.SaveDataObject = new SaveData();
-        UserSettings.Instance.Restore();
+        Restart();
         Assert.Equal(200, S.CurrentMoney);
         Assert.Equal(1, Item("ArmorRepair").OwnedCount);
     }

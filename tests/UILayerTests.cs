@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The UI layer (NGUI stand-in, navigation, popups, localisation, audio) through the game's own
-/// classes, on scenes made of plain objects. Each test starts a new game in its own data folder.
+/// classes, on the UI root of the Player's MainMenu scene and screens made of plain objects.
 /// </summary>
-public class UILayerTests : IDisposable
+public class UILayerTests : GameTestBase
 {
-    readonly string _dataPath = Path.Combine(Path.GetTempPath(), "valbezo-tests-" + Guid.NewGuid().ToString("N"));
-
     /// <summary>What the screens and targets received, in order ("A:onSwitchStart"...).</summary>
     static readonly List<string> Received = new List<string>();
 
@@ -24,51 +21,15 @@ public class UILayerTests : IDisposable
         void OnYes(GameObject popup) { Received.Add(name + ":OnYes"); }
     }
 
-    public UILayerTests()
-    {
-        Environment.SetEnvironmentVariable("VALBEZO_DATA_PATH", _dataPath);
-        EngineHost.EchoToConsole = false;
-        EngineHost.Reset();
-        Received.Clear();
-        ForgetUIStatics();
-    }
+    public UILayerTests() { Received.Clear(); }
 
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        try { Directory.Delete(_dataPath, true); } catch (IOException) { }
-    }
-
-    // NavigationManager and NotificationsManager keep their state in statics, which a new process would not have.
-    static void ForgetUIStatics()
-    {
-        foreach (string f in new[] { "_bDisplayingPopup", "_bDisplayingFloatingText" }) Static(typeof(NotificationsManager), f).SetValue(null, false);
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup", "_waitingFloatingTexts" }) ((System.Collections.IList)Static(typeof(NotificationsManager), f).GetValue(null)).Clear();
-        Static(typeof(NavigationManager), "_bTransitionStarted").SetValue(null, false);
-        UICamera.DisableAllInputs = false;
-    }
-
-    static System.Reflection.FieldInfo Static(Type t, string name)
-    {
-        return t.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-    }
-
-    /// <summary>The UI root as the scenes hold it: NavigationManager, UI camera and the popups' anchor.</summary>
+    /// <summary>The Player's MainMenu scene: its UI root's NavigationManager, UI camera and the popups' anchor.</summary>
     static NavigationManager BuildUIRoot()
     {
-        GameObject root = new GameObject("UI Root");
-        root.AddComponent<UIRoot>();
-        GameObject cam = new GameObject("Camera");
-        cam.transform.parent = root.transform;
-        cam.AddComponent<Camera>();
-        cam.AddComponent<AudioSource>();
-        cam.AddComponent<UICamera>();
-        GameObject anchor = new GameObject("Anchor");
-        anchor.transform.parent = cam.transform;
-        anchor.AddComponent<AnchorCenter>();
-        NavigationManager nav = root.AddComponent<NavigationManager>();
-        nav.refAnchorForPopup = anchor;
-        return nav;
+        Scenes.Register();
+        EngineHost.LoadScene("MainMenu");
+        EngineHost.Step();
+        return GameObject.Find("UIRoot").GetComponent<NavigationManager>();
     }
 
     static UIPanel NewScreen(string name)
@@ -201,9 +162,7 @@ public class UILayerTests : IDisposable
         Assert.Equal(0.2f, menuMusic.volume);
         Valbezo.Game.UserSettings.Instance.Synchronize();
 
-        EngineHost.Quit();
-        EngineHost.Reset();
-        Static(typeof(Valbezo.Game.UserSettings), "_instance").SetValue(null, null);
+        Restart();
         EngineHost.RegisterScene("Audio", () =>
         {
             new GameObject("Sound").AddComponent<AudioManager>();
