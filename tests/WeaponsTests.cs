@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -7,104 +6,54 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The weapons (issue 8) fired through their own code in a mission scene built as the game's is:
-/// the in-game input controller reads the mouse, the cursor casts the camera's ray into the slope
-/// (y = 6 - z, where the weapons aim), NoShootFeedback shows the no-ammo effects.
+/// The weapons (issue 8) fired through their own code on the Player's mission scene: WaveManager
+/// creates the equipped ones from the scene's weapon prefabs, the in-game input controller reads
+/// the mouse, the cursor casts the camera's ray into the slope (y = 6 - z, where the weapons aim),
+/// NoShootFeedback shows the no-ammo effects.
 /// </summary>
 public class WeaponsTests : GameTestBase
 {
     public WeaponsTests()
     {
-        ForgetWeaponStatics();
         EngineHost.DefaultAnimationClipLength = 1f;
-    }
-
-    public override void Dispose()
-    {
-        ForgetWeaponStatics(); // the reset sends no OnDisable: the weapons would stay registered
-        base.Dispose();
-    }
-
-    /// <summary>Statics a new process would not have: the live weapons and the scene's static events.</summary>
-    static void ForgetWeaponStatics()
-    {
-        ((IList)typeof(AbstractWeapon).GetField("_instances", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-        foreach (string e in new[] { "PauseEvent", "ResumeEvent", "StartExitInGameSceneEvent" }) SetStatic(typeof(InGameScene), e, null);
-        SetStatic(typeof(InGameScene), "_paused", false);
-        SetStatic(typeof(InGameScene), "_isInGame", false);
-        SetStatic(typeof(InGameScene), "_accessorCount", 0);
-        SetStatic(typeof(YetiAnimator), "_accessor", null);
-        SetStatic(typeof(AudioManager), "_accessor", null);
-        SetStatic(typeof(Crate), "RewardHasBeenEarnedEvent", null);
-        SpeedProperties.SpeedRatioFromSuperPowerAnimation = 1f;
+        Scenes.Register();
     }
 
     // ---- The scene ----
 
-    static Pool PoolOf(GameObject prefab, int size = 10)
+    /// <summary>
+    /// Map_02b with these weapons equipped, played from the yeti's menu; no enemy comes (one empty
+    /// wave, the next on demand): the tests place their own targets.
+    /// </summary>
+    static void Mission(params AbstractWeapon.EWeapon[] weapons)
     {
-        Pool pool = new Pool();
-        Set(pool, "_prefab", prefab);
-        Set(pool, "_size", size);
-        return pool;
-    }
-
-    static GameObject Fx(string name, float duration = 1f)
-    {
-        return EngineHost.BuildPrefab(name, g => { Set(g.AddComponent<SimpleFx>(), "_duration", duration); g.AddComponent<AutoDisposablePooledObject>(); });
-    }
-
-    static Vector3 Slope(float x, float z) { return new Vector3(x, 6 - z, z); }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go;
-    }
-
-    /// <summary>InGameScene, the camera facing the slope, the ground, cursor and input controller, NoShootFeedback, then the
-    /// weapon's objects; the weapons' inputs are enabled as WaveManager does when a wave starts.</summary>
-    static void Mission(Action build)
-    {
-        EngineHost.RegisterScene("Mission", () =>
-        {
-            new GameObject("InGameScene").AddComponent<InGameScene>();
-            GameObject cam = new GameObject("Camera");
-            cam.AddComponent<Camera>();
-            cam.AddComponent<CameraController>();
-            cam.transform.position = new Vector3(0, 70, 40);
-            cam.transform.LookAt(Slope(0, -24));
-            GameObject ground = new GameObject("Slope");
-            ground.transform.rotation = Quaternion.Euler(45, 0, 0);
-            ground.transform.position = Slope(0, -24) - ground.transform.up * 0.5f;
-            ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 140);
-            GameObject input = new GameObject("Input");
-            input.AddComponent<InGameCursor>();
-            input.AddComponent<InGameInputController>();
-            Set(new GameObject("NoShootFeedback").AddComponent<NoShootFeedback>(), "_noAmmoPool", PoolOf(Fx("NoAmmo"), 3));
-            build();
-        });
-        EngineHost.LoadScene("Mission");
+        foreach (AbstractWeapon.EWeapon w in weapons) MissionVariables.SetCurrentEquippedWeapon(AbstractWeapon.GetWeaponTypeByWeapon(w), w);
+        LoadingSceneManager.StartLoadingLevel("Map_02b");
+        Assert.True(EngineHost.RunUntil(() => WaveManager.Instance != null, 5));
         EngineHost.Step();
-        AbstractWeapon.EnableInputs(true);
+        Set(WaveManager.Instance, "_waves", new List<Wave> { new Wave { nextWaveCondition = Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_ON_DEMAND }, new Wave() });
+        UICamera.Notify(GameObject.Find("UIRoot/MainMenuYetiScreen/Button_Launch"), "OnClick", null);
+        Assert.True(EngineHost.RunUntil(() => WaveManager.Instance.SceneIsReady, 100));
     }
+
+    static T Weapon<T>() where T : AbstractWeapon { return UnityEngine.Object.FindObjectOfType<T>(); }
 
     static HittableTarget Enemy(Vector3 at, int hitPoints = 100)
     {
         GameObject go = new GameObject("Enemy");
+        go.SetActive(false);
         go.transform.position = at;
         go.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
         HittableTarget enemy = go.AddComponent<HittableTarget>();
         enemy.hitPointProperties = new HittableProperties { maxHitPoint = hitPoints };
+        go.SetActive(true);
         return enemy;
     }
 
+    static Vector3 Slope(float x, float z) { return new Vector3(x, 6 - z, z); }
     static int Lost(Hittable h) { return h.hitPointProperties.maxHitPoint - h.hitPointProperties.hitPoint; }
-
     static int NoAmmoShown() { return GameObject.Find("NoShootFeedback").GetComponentsInChildren<SimpleFx>().Count(fx => fx.Playing); }
-
-    static SimpleMagazineController Mag(AbstractWeapon w) { return (SimpleMagazineController)w.Magazine; }
+    static int Shells(AbstractWeapon w) { return w.Magazine.magazineProperties.currentNbShells; }
 
     // ---- Input, as the player's finger (mouse) gives it ----
 
@@ -131,96 +80,54 @@ public class WeaponsTests : GameTestBase
 
     static void Release() { EngineHost.SetMouseButton(0, false); EngineHost.Step(); }
 
+    static void PressGUI(string button) { EngineHost.PressGUIButton(button); EngineHost.Step(); }
+
     // ---- Jobs ----
 
     [Fact]
     public void Snowball_TapOnAnEnemyOrTheGroundFiresAndExplodes_EmptyMagazineShowsNoAmmo()
     {
-        Snowball snowball = null;
-        HittableTarget a = null, b = null;
-        Mission(() =>
-        {
-            a = Enemy(Slope(0, -20) + Vector3.up);
-            b = Enemy(Slope(3, -20) + Vector3.up);
-            snowball = SnowballScene();
-            Set(snowball, "_explosionDetectionRadius", 5f);
-        });
+        Mission(AbstractWeapon.EWeapon.E_SIMPLERIFLE);
+        Snowball snowball = Weapon<Snowball>();
+        HittableTarget a = Enemy(Slope(0, -20) + Vector3.up), b = Enemy(Slope(3, -20) + Vector3.up);
         var causes = new List<Snowball.ENoShootCause>();
         snowball.tapShoot += causes.Add;
 
         Tap(a.transform.position);
-        Assert.Equal(4, snowball.Magazine.magazineProperties.currentNbShells);
+        Assert.Equal(4, Shells(snowball));
         SimpleProjectile flying = snowball.GetComponentsInChildren<SimpleProjectile>().Single();
         Assert.True(flying.transform.position.y > a.transform.position.y + 5); // dropping from above the screen
         Assert.Equal(0, Lost(a));
         Assert.True(EngineHost.RunUntil(() => Lost(a) > 0, 30));
         EngineHost.RunFrames(3);
-        Assert.Equal(20, Lost(a)); // the direct hit, then the explosion's nearest
+        Assert.Equal(40, Lost(a)); // the direct hit, then the explosion's nearest
         Assert.Equal(0, Lost(b)); // in the blast, but only the nearest one is hit
 
-        // On bare ground 3.5 from a: no direct hit, the explosion hits a.
+        // On the ground 2.5 from a the tap aims at a; 6 from it the explosion reaches nobody.
         EngineHost.RunSeconds(0.3f);
-        Tap(Slope(-4.5f, -20));
+        Tap(Slope(-2.5f, -20));
+        EngineHost.RunSeconds(0.3f);
+        Tap(Slope(-6, -20));
         EngineHost.RunSeconds(0.5f);
-        Assert.Equal(30, Lost(a));
+        Assert.Equal(80, Lost(a));
         Assert.Equal(0, Lost(b));
 
         snowball.Magazine.magazineProperties.currentNbShells = 0;
         EngineHost.RunSeconds(0.3f);
         Tap(a.transform.position);
-        EngineHost.RunSeconds(0.5f);
-        Assert.Equal(30, Lost(a));
         Assert.Equal(1, NoAmmoShown());
-        Assert.Equal(new[] { Snowball.ENoShootCause.E_NONE, Snowball.ENoShootCause.E_NONE, Snowball.ENoShootCause.E_NO_AMMO }, causes);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(80, Lost(a));
+        Assert.Equal(new[] { Snowball.ENoShootCause.E_NONE, Snowball.ENoShootCause.E_NONE, Snowball.ENoShootCause.E_NONE, Snowball.ENoShootCause.E_NO_AMMO }, causes);
         Assert.Empty(EngineHost.Exceptions);
-    }
-
-    static Snowball SnowballScene()
-    {
-        Snowball snowball = new GameObject("Snowball").AddComponent<Snowball>();
-        Set(snowball, "_bulletPool", PoolOf(EngineHost.BuildPrefab("Bullet", g =>
-        {
-            g.AddComponent<SimpleProjectile>();
-            Set(g.AddComponent<SnowballElement>(), "_snowball", Child(g, "Ball"));
-        })));
-        Set(snowball, "_explosionDetectionPool", PoolOf(EngineHost.BuildPrefab("Explosion", g => g.AddComponent<TriggersAreaDetection>())));
-        foreach (string fx in new[] { "_tapFeedbackPool", "_groundHitPool", "_shotFxPool" }) Set(snowball, fx, PoolOf(Fx(fx)));
-        return snowball;
-    }
-
-    static HugeSnowball HugeSnowballScene()
-    {
-        GameObject prefab = EngineHost.BuildPrefab("HugeSnowballProjectile", g =>
-        {
-            Animation roll = g.AddComponent<Animation>();
-            roll.AddClip(new AnimationClip { name = "Take 001", length = 1.5f }, "Take 001");
-            HugeSnowballProjectile p = g.AddComponent<HugeSnowballProjectile>();
-            Set(p, "_animation", roll);
-            Set(p, "_bounceTimes", new[] { 0.5f, 1f });
-            foreach (string fx in new[] { "_loadingFx", "_loadedFx", "_pathFeedback", "_continuousFx", "_onBounceFx" })
-            {
-                SimpleFx simpleFx = Child(g, fx).AddComponent<SimpleFx>();
-                Set(simpleFx, "_duration", fx == "_continuousFx" ? 0f : 0.2f);
-                Set(p, fx, simpleFx);
-            }
-            Child(g, "Detector").AddComponent<ContinuousTriggerAreaDetection>().GetComponent<SphereCollider>().radius = 3;
-        });
-        HugeSnowball weapon = new GameObject("HugeSnowball").AddComponent<HugeSnowball>();
-        Set(weapon, "_hugeSnowballProjectilePrefab", prefab.GetComponent<HugeSnowballProjectile>());
-        return weapon;
     }
 
     [Fact]
     public void HugeSnowball_LongPressLoadsReleaseRolls_EarlyReleaseOrCancelSpendsNothing()
     {
-        HugeSnowball weapon = null;
-        HittableTarget near = null, away = null;
-        Mission(() =>
-        {
-            weapon = HugeSnowballScene();
-            near = Enemy(new Vector3(0, 51, -45)); // on the ball's path: it starts at (aim x, 53, -46)
-            away = Enemy(new Vector3(20, 51, -45));
-        });
+        Mission(AbstractWeapon.EWeapon.E_MORTAR);
+        HugeSnowball weapon = Weapon<HugeSnowball>();
+        HittableTarget near = Enemy(Slope(0, -20) + Vector3.up), away = Enemy(Slope(45, -20) + Vector3.up);
         // The tutorial's mortar is this weapon, found by its type.
         WeaponParabolicExplosive mortar = (WeaponParabolicExplosive)AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_MORTAR);
         Assert.Same(weapon, mortar);
@@ -244,7 +151,7 @@ public class WeaponsTests : GameTestBase
         Assert.Equal(1, used);
         EngineHost.RunSeconds(2f);
         Assert.Equal(new[] { "loaded", "shoot True", "hit" }, events);
-        Assert.Equal(10, Lost(near));
+        Assert.Equal(20, Lost(near));
         Assert.Equal(0, Lost(away));
         Assert.False(ball.gameObject.activeSelf);
 
@@ -267,38 +174,19 @@ public class WeaponsTests : GameTestBase
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    static FreezingWind FreezingWindScene()
-    {
-        GameObject wind = EngineHost.BuildPrefab("Wind", g =>
-        {
-            g.AddComponent<SimpleProjectile>();
-            Child(g, "Detector").AddComponent<ContinuousTriggerAreaDetection>().GetComponent<SphereCollider>().radius = 5;
-        });
-        FreezingWind weapon = new GameObject("FreezingWind").AddComponent<FreezingWind>();
-        Set(weapon, "_windProjectilePrefab", wind.GetComponent<SimpleProjectile>());
-        Set(weapon, "_shotFxPool", PoolOf(Fx("WindShot")));
-        Set(weapon, "_groundHitPool", PoolOf(Fx("WindGround")));
-        return weapon;
-    }
-
     [Fact]
     public void FreezingWind_SidewaysSwipeCrossesTheField_ShortSlowOrSteepSwipesDoNothing()
     {
-        FreezingWind weapon = null;
-        HittableTarget onLine = null, away = null;
-        Mission(() =>
-        {
-            weapon = FreezingWindScene();
-            onLine = Enemy(Slope(-25, -18) + Vector3.up); // the gust runs at the swipe's z + 2, from x -32 to 32
-            away = Enemy(Slope(0, -36) + Vector3.up);
-        });
+        Mission(AbstractWeapon.EWeapon.E_FLAMETHROWER);
+        FreezingWind weapon = Weapon<FreezingWind>();
+        HittableTarget onLine = Enemy(Slope(-25, -18) + Vector3.up), away = Enemy(Slope(0, -36) + Vector3.up); // the gust runs at the swipe's z + 2, from x -32 to 32
         int used = 0;
         weapon.Magazine.bulletHasBeenUsed += () => used++;
 
         Swipe(OnScreen(Slope(10, -20)), OnScreen(Slope(-10, -22)), 3);
         Assert.Equal(1, used);
         EngineHost.RunSeconds(0.5f);
-        Assert.Equal(10, Lost(onLine));
+        Assert.Equal(20, Lost(onLine));
         Assert.Equal(0, Lost(away));
 
         Swipe(OnScreen(Slope(-3, -20)), OnScreen(Slope(3, -21)), 3); // 6 units: too short
@@ -306,53 +194,7 @@ public class WeaponsTests : GameTestBase
         Swipe(OnScreen(Slope(-6, -14)), OnScreen(Slope(6, -26)), 3); // as much down as across
         EngineHost.RunSeconds(0.5f);
         Assert.Equal(1, used);
-        Assert.Equal(10, Lost(onLine));
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    static StalactiteRain StalactiteRainScene(float blastRadius)
-    {
-        StalactiteRain weapon = new GameObject("StalactiteRain").AddComponent<StalactiteRain>();
-        Set(weapon, "_bulletPool", PoolOf(EngineHost.BuildPrefab("Stalactite", g => g.AddComponent<SimpleProjectile>())));
-        Set(weapon, "_explosionDetectionPool", PoolOf(EngineHost.BuildPrefab("Explosion", g => g.AddComponent<TriggersAreaDetection>())));
-        Set(weapon, "_groundHitPool", PoolOf(Fx("GroundHit", 0.5f)));
-        Set(weapon, "_shotFxPool", PoolOf(Fx("RainShot")));
-        Set(weapon, "_explosionDetectionRadius", blastRadius);
-        return weapon;
-    }
-
-    [Fact]
-    public void StalactiteRain_DownwardSwipeSpendsOneShellForABurstEachHittingWhereItLands()
-    {
-        StalactiteRain weapon = null;
-        HittableTarget left = null, right = null;
-        Mission(() =>
-        {
-            weapon = StalactiteRainScene(200f); // every landing point reaches an enemy
-            left = Enemy(Slope(-16, -24) + Vector3.up, 1000);
-            right = Enemy(Slope(16, -24) + Vector3.up, 1000);
-        });
-        int used = 0;
-        weapon.Magazine.bulletHasBeenUsed += () => used++;
-        var landings = new List<Vector3>();
-        foreach (SimpleProjectile s in weapon.GetComponentsInChildren<SimpleProjectile>(true))
-            s.gameObject.AddComponent<LandingRecorder>().landings = landings;
-
-        Swipe(new Vector3(600, 500, 0), new Vector3(620, 300, 0), 3);
-        Assert.Equal(1, used);
-        EngineHost.RunSeconds(3f);
-        Assert.Equal(10, landings.Count);
-        Assert.All(landings, p => { Assert.InRange(p.x, -32f, 32f); Assert.InRange(p.z, -48f, 0f); Assert.Equal(6 - p.z, p.y, 3); });
-        int toLeft = landings.Count(p => (p - left.transform.position).sqrMagnitude < (p - right.transform.position).sqrMagnitude);
-        Assert.Equal(10 * toLeft, Lost(left)); // each one hits the enemy nearest to where it landed
-        Assert.Equal(10 * (10 - toLeft), Lost(right));
-
-        // Sideways, short or upward swipes do nothing.
-        Swipe(new Vector3(500, 500, 0), new Vector3(700, 450, 0), 3);
-        Swipe(new Vector3(600, 500, 0), new Vector3(600, 480, 0), 3);
-        Swipe(new Vector3(600, 300, 0), new Vector3(600, 500, 0), 3);
-        EngineHost.RunSeconds(1f);
-        Assert.Equal(1, used);
+        Assert.Equal(20, Lost(onLine));
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -363,97 +205,84 @@ public class WeaponsTests : GameTestBase
         void OnDisable() { landings.Add(transform.position); }
     }
 
-    /// <summary>Sneeze and Triangle with their waves, effects and detectors at the wave's start, and the yeti.</summary>
-    static void SuperPowersScene(Action<Sneeze, Triangle> configure)
+    [Fact]
+    public void StalactiteRain_DownwardSwipeSpendsOneShellForABurstEachHittingWhereItLands()
     {
-        Vector3 start = new Vector3(17, 36, -67);
-        GameObject yeti = new GameObject("Yeti");
-        yeti.AddComponent<Animation>();
-        GameObject prop = Child(yeti, "TriangleProp");
-        YetiAnimator animator = yeti.AddComponent<YetiAnimator>();
-        Set(animator, "_triangleAnimation", prop.AddComponent<Animation>());
-        Set(animator, "_idleAnimationNames", new List<string> { "Idle01" });
+        Mission(AbstractWeapon.EWeapon.E_BOMBTRAIL);
+        StalactiteRain weapon = Weapon<StalactiteRain>();
+        int used = 0;
+        weapon.Magazine.bulletHasBeenUsed += () => used++;
+        var landings = new List<Vector3>();
+        foreach (SimpleProjectile s in weapon.GetComponentsInChildren<SimpleProjectile>(true))
+            s.gameObject.AddComponent<LandingRecorder>().landings = landings;
+        foreach (TriggersAreaDetection blast in weapon.GetComponentsInChildren<TriggersAreaDetection>(true))
+            blast.GetComponent<SphereCollider>().radius = 200f; // every landing point reaches an enemy
+        HittableTarget left = Enemy(Slope(-16, -24) + Vector3.up, 1000), right = Enemy(Slope(16, -24) + Vector3.up, 1000);
 
-        Sneeze sneeze = Weapon<Sneeze>(start);
-        Set(sneeze, "_sneezePrefab", Wave<SneezeWave>("SneezeWave"));
-        Set(sneeze, "_sneezeAnimationPrefab", Fx("SneezeFx"));
-        Triangle triangle = Weapon<Triangle>(start);
-        Set(triangle, "_wavePrefab", Wave<TriangleSoundWave>("TriangleWave"));
-        Set(triangle, "_triangleAnimationPrefab", Fx("TriangleFx"));
-        configure(sneeze, triangle);
-    }
+        Swipe(new Vector3(600, 500, 0), new Vector3(620, 300, 0), 3);
+        Assert.Equal(1, used);
+        EngineHost.RunSeconds(3f);
+        Assert.Equal(10, landings.Count);
+        Assert.All(landings, p => { Assert.InRange(p.x, -32f, 32f); Assert.InRange(p.z, -48f, 0f); Assert.Equal(6 - p.z, p.y, 3); });
+        int toLeft = landings.Count(p => (p - left.transform.position).sqrMagnitude < (p - right.transform.position).sqrMagnitude);
+        Assert.Equal(20 * toLeft, Lost(left)); // each one hits the enemy nearest to where it landed
+        Assert.Equal(20 * (10 - toLeft), Lost(right));
 
-    static T Weapon<T>(Vector3 detectorAt) where T : AbstractWeapon
-    {
-        T weapon = new GameObject(typeof(T).Name).AddComponent<T>();
-        GameObject detector = Child(weapon.gameObject, "Detector");
-        detector.transform.position = detectorAt;
-        detector.AddComponent<ContinuousTriggerAreaDetection>();
-        return weapon;
-    }
-
-    static GameObject Wave<T>(string name) where T : MonoBehaviour
-    {
-        return EngineHost.BuildPrefab(name, g =>
-        {
-            GameObject sphere = Child(g, "Sphere");
-            sphere.AddComponent<MeshRenderer>();
-            Set(g.AddComponent<T>(), "_sphere", sphere);
-        });
+        // Sideways, short or upward swipes do nothing.
+        Swipe(new Vector3(500, 500, 0), new Vector3(700, 450, 0), 3);
+        Swipe(new Vector3(600, 500, 0), new Vector3(600, 480, 0), 3);
+        Swipe(new Vector3(600, 300, 0), new Vector3(600, 500, 0), 3);
+        EngineHost.RunSeconds(1f);
+        Assert.Equal(1, used);
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
     public void SneezeAndTriangle_ButtonPlaysTheYetiThenTheWaveGrowsAndHitsByItsPercentage()
     {
-        Sneeze sneeze = null;
-        Triangle triangle = null;
-        HittableTarget near = null, beyond20 = null;
-        Mission(() =>
-        {
-            SuperPowersScene((s, t) => { sneeze = s; triangle = t; });
-            Set(sneeze, "_radiusDetectionIncrease", 10f);
-            Set(triangle, "_radiusDetectionIncrease", 10f);
-            Set(triangle, "_percentCharacterHit", 0f);
-            near = Enemy(new Vector3(17, 36, -58));
-            beyond20 = Enemy(new Vector3(17, 36, -42));
-        });
+        Mission(AbstractWeapon.EWeapon.E_MACHINEGUN, AbstractWeapon.EWeapon.E_NAPALM);
+        Sneeze sneeze = Weapon<Sneeze>();
+        Triangle triangle = Weapon<Triangle>();
+        HittableTarget near = Enemy(new Vector3(0, 48, -35)), beyond = Enemy(new Vector3(0, 48, -9));
         Animation yeti = GameObject.Find("Yeti").GetComponent<Animation>();
         Assert.Contains("sneeze", EngineHost.LastGUIButtons);
 
-        EngineHost.PressGUIButton("sneeze");
-        EngineHost.Step();
+        PressGUI("sneeze");
         Assert.True(yeti.IsPlaying("Sneeze"));
         Assert.True(Logged("cutscene Sneeze"));
         Assert.Equal(0f, SpeedProperties.SpeedRatioFromSuperPowerAnimation); // the enemies stop while the yeti sneezes
         EngineHost.RunSeconds(6.3f);
-        Assert.Equal(5, sneeze.Magazine.magazineProperties.currentNbShells);
+        Assert.Equal(5, Shells(sneeze));
         EngineHost.RunSeconds(0.3f); // 6.5 s after the button
-        Assert.Equal(4, sneeze.Magazine.magazineProperties.currentNbShells);
+        Assert.Equal(4, Shells(sneeze));
         Assert.Equal(1f, SpeedProperties.SpeedRatioFromSuperPowerAnimation);
-        EngineHost.RunSeconds(0.3f);
         Assert.Equal(0, Lost(near)); // 9 away: not reached yet
-        EngineHost.RunSeconds(2f);
-        Assert.Equal(10, Lost(near));
-        Assert.Equal(0, Lost(beyond20)); // the wave stops at radius 20
+        EngineHost.RunSeconds(3f);
+        Assert.Equal(20, Lost(near));
+        Assert.Equal(0, Lost(beyond)); // the wave stops at radius 30
         Assert.False(sneeze.GetComponentInChildren<SneezeWave>(true).gameObject.activeSelf);
 
-        EngineHost.PressGUIButton("triangle");
-        EngineHost.Step();
+        Set(triangle, "_percentCharacterHit", 0f);
+        PressGUI("triangle");
         Assert.True(yeti.IsPlaying("Triangle"));
-        Assert.True(GameObject.Find("TriangleProp").activeSelf);
+        Assert.True(GameObject.Find("Yeti/TriangleProp").activeSelf);
         Assert.True(Logged("cutscene TriangleCam"));
         EngineHost.RunSeconds(4.5f);
-        Assert.Equal(4, triangle.Magazine.magazineProperties.currentNbShells);
+        Assert.Equal(4, Shells(triangle));
         EngineHost.RunSeconds(3.5f);
-        Assert.Equal(10, Lost(near)); // reached, but its percentage is 0
+        Assert.Equal(20, Lost(near)); // reached, but its percentage is 0
+        Set(triangle, "_percentCharacterHit", 100f);
+        PressGUI("triangle");
+        EngineHost.RunSeconds(8f);
+        Assert.Equal(40, Lost(near)); // Triangle.cs:202: its detector grows with the wave
         Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
-    public void Magazines_CooldownReloadOneByOneHudEventsCrateRefill_TimeMagazineReloadsInProportion()
+    public void Magazines_CooldownReloadOneByOneHudEventsCrateRefillUntilSceneExit_TimeMagazineReloadsInProportion()
     {
-        Snowball snowball = null;
-        Mission(() => snowball = SnowballScene());
+        Mission(AbstractWeapon.EWeapon.E_SIMPLERIFLE);
+        Snowball snowball = Weapon<Snowball>();
         AbstractMagazine magazine = snowball.Magazine;
         int used = 0;
         var progress = new List<float>();
@@ -466,26 +295,33 @@ public class WeaponsTests : GameTestBase
         EngineHost.RunSeconds(0.2f);
         Tap(Slope(0, -20));
         Assert.Equal(2, used);
-        Assert.Equal(3, magazine.magazineProperties.currentNbShells);
+        Assert.Equal(3, Shells(snowball));
         progress.Clear();
         EngineHost.RunSeconds(1.5f); // 2 s after the first shot
-        Assert.Equal(3, magazine.magazineProperties.currentNbShells);
+        Assert.Equal(3, Shells(snowball));
         Assert.True(progress.Last() > 0.85f && progress.SequenceEqual(progress.OrderBy(r => r)));
         EngineHost.RunSeconds(0.2f);
-        Assert.Equal(4, magazine.magazineProperties.currentNbShells); // one by one
+        Assert.Equal(4, Shells(snowball)); // one by one
         EngineHost.RunSeconds(2f);
-        Assert.Equal(5, magazine.magazineProperties.currentNbShells);
+        Assert.Equal(5, Shells(snowball));
         Assert.Equal(0f, progress.Last()); // full: the loop has stopped
 
         Tap(Slope(0, -20));
-        Crate crate = new GameObject("Crate").AddComponent<Crate>();
-        crate.patterns = new[] { new CratePattern(CratePattern.ERewardType.REWARD_TYPE_AMMO, 1) };
+        AirSupportManager.Instance.LaunchAirSupport(AirSupportManager.EDropType.E_DROP_TYPE_CRATE_AMMO);
         EngineHost.RunSeconds(0.9f);
-        Assert.Equal(4, magazine.magazineProperties.currentNbShells);
-        EngineHost.RunSeconds(0.2f); // landed: the magazine is refilled before its reload
-        Assert.Equal(5, magazine.magazineProperties.currentNbShells);
-        Assert.False(Mag(snowball).IsInMagazineCooldown());
+        Assert.Equal(4, Shells(snowball));
+        Assert.True(EngineHost.RunUntil(() => Shells(snowball) == 5, 60)); // landed: the magazine is refilled before its reload
+        Assert.False(((SimpleMagazineController)magazine).IsInMagazineCooldown());
         Assert.Equal(0f, progress.Last());
+
+        // Once the scene is left the weapons let go of the input and the crates.
+        InGameScene.ExitInGameScene();
+        Tap(Slope(0, -20));
+        Assert.Equal(5, Shells(snowball));
+        snowball.Magazine.magazineProperties.currentNbShells = 2;
+        new GameObject("Crate").AddComponent<Crate>().patterns = new[] { new CratePattern() };
+        EngineHost.RunSeconds(1.1f);
+        Assert.Equal(2, Shells(snowball));
 
         // The time magazine: fire at will, then one reload as long as the share missing.
         TimeMagazineController time = new TimeMagazineController();
@@ -516,19 +352,14 @@ public class WeaponsTests : GameTestBase
     // ---- Rules and branches ----
 
     [Fact]
-    public void Pause_FreezesShotsReloadAndTheRollingBall_AndDropsALongPress()
+    public void Pause_FreezesShotsReloadAndTheRollingBall_AndDropsALongPress_LongPressRefusedWhileRollingOrEmpty()
     {
-        Snowball snowball = null;
-        HugeSnowball huge = null;
-        HittableTarget a = null, onPath = null;
-        Mission(() =>
-        {
-            snowball = SnowballScene();
-            huge = HugeSnowballScene();
-            a = Enemy(Slope(0, -20) + Vector3.up);
-            onPath = Enemy(new Vector3(10, 51, -45));
-        });
+        Mission(AbstractWeapon.EWeapon.E_SIMPLERIFLE, AbstractWeapon.EWeapon.E_MORTAR);
+        Snowball snowball = Weapon<Snowball>();
+        HugeSnowball huge = Weapon<HugeSnowball>();
+        HittableTarget a = Enemy(Slope(-20, -30) + Vector3.up), onPath = Enemy(Slope(10, -20) + Vector3.up);
         var events = new List<string>();
+        huge.longPressLoaded += () => events.Add("loaded");
         huge.longPressCanceled += () => events.Add("canceled");
         huge.longPressHit += () => events.Add("hit");
 
@@ -536,107 +367,89 @@ public class WeaponsTests : GameTestBase
         InGameScene.Pause();
         EngineHost.RunSeconds(2.5f);
         Assert.Equal(0, Lost(a));
-        Assert.Equal(4, snowball.Magazine.magazineProperties.currentNbShells); // no reload while paused
+        Assert.Equal(4, Shells(snowball)); // no reload while paused
         InGameScene.Resume();
         EngineHost.RunSeconds(0.5f);
-        Assert.Equal(20, Lost(a));
+        Assert.Equal(40, Lost(a));
 
         Press(OnScreen(Slope(10, -20)), 1.5f);
         Release();
-        EngineHost.RunSeconds(0.3f);
+        Press(OnScreen(Slope(10, -20)), 0.5f); // while the ball rolls: refused, and it is not the magazine's fault
+        Assert.Equal(0, NoAmmoShown());
+        Release();
         InGameScene.Paused = true;
         EngineHost.RunSeconds(3f);
-        Assert.Empty(events); // the roll waits
+        Assert.Equal(new[] { "loaded" }, events); // the roll waits
         InGameScene.Paused = false;
         EngineHost.RunSeconds(2f);
-        Assert.Equal(new[] { "hit" }, events);
-        Assert.Equal(10, Lost(onPath));
+        Assert.Equal(new[] { "loaded", "hit" }, events);
+        Assert.Equal(20, Lost(onPath));
 
+        huge.Magazine.magazineProperties.currentNbShells = 0;
+        Press(OnScreen(Slope(0, -20)), 0);
+        Assert.True(EngineHost.RunUntil(() => NoAmmoShown() == 1, 20));
+        Assert.False(huge.GetComponentInChildren<HugeSnowballProjectile>(true).gameObject.activeSelf);
+        Release();
+
+        huge.Magazine.magazineProperties.currentNbShells = 1;
         Press(OnScreen(Slope(10, -20)), 0.6f);
         InGameScene.Pause();
         EngineHost.Step();
-        Assert.Equal(new[] { "hit", "canceled" }, events);
+        Assert.Equal(new[] { "loaded", "hit", "canceled" }, events);
         Assert.False(huge.GetComponentInChildren<HugeSnowballProjectile>(true).gameObject.activeSelf);
         Release();
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    [Fact]
-    public void LongPressRefusedWhileRollingOrEmpty_WeaponsLetGoOfInputsAndCratesOnSceneExit()
-    {
-        Snowball snowball = null;
-        HugeSnowball huge = null;
-        Mission(() => { snowball = SnowballScene(); huge = HugeSnowballScene(); });
-        HugeSnowballProjectile ball = huge.GetComponentInChildren<HugeSnowballProjectile>(true);
-        int loads = 0;
-        huge.longPressLoaded += () => loads++;
-
-        Press(OnScreen(Slope(0, -20)), 1.5f);
-        Release();
-        Press(OnScreen(Slope(0, -20)), 1.5f); // while the ball rolls: refused, and it is not the magazine's fault
-        Assert.Equal(1, loads);
-        Assert.Equal(0, NoAmmoShown());
-        Release();
-        EngineHost.RunSeconds(2f);
-        huge.Magazine.magazineProperties.currentNbShells = 0;
-        Press(OnScreen(Slope(0, -20)), 0.5f);
-        Assert.Equal(1, NoAmmoShown());
-        Assert.False(ball.gameObject.activeSelf);
-        Release();
-
-        InGameScene.ExitInGameScene();
-        Tap(Slope(0, -20));
-        Assert.Equal(5, snowball.Magazine.magazineProperties.currentNbShells);
-        snowball.Magazine.magazineProperties.currentNbShells = 2;
-        new GameObject("Crate").AddComponent<Crate>().patterns = new[] { new CratePattern() };
-        EngineHost.RunSeconds(1.1f);
-        Assert.Equal(2, snowball.Magazine.magazineProperties.currentNbShells); // the old mission's magazines take nothing
         Assert.Empty(EngineHost.Exceptions);
     }
 
     // ---- Slips mended this session ----
 
     [Fact]
-    public void MendedSlips_EmptySuperPowerTriesOnce_StraightSwipesFire_VolumeAndYetiReplay()
+    public void MendedSlips_EmptySuperPowerTriesOnce_YetiReplay()
     {
-        Sneeze sneeze = null;
-        Triangle triangle = null;
-        FreezingWind wind = null;
-        StalactiteRain rain = null;
-        Mission(() =>
+        Mission(AbstractWeapon.EWeapon.E_MACHINEGUN, AbstractWeapon.EWeapon.E_NAPALM);
+        Sneeze sneeze = Weapon<Sneeze>();
+        Triangle triangle = Weapon<Triangle>();
+        foreach (AbstractWeapon w in new AbstractWeapon[] { sneeze, triangle })
         {
-            SuperPowersScene((s, t) => { sneeze = s; triangle = t; });
-            foreach (AbstractWeapon w in new AbstractWeapon[] { sneeze, triangle })
-            {
-                Set(w, "_waitBeforeBegin", 0.5f);
-                Set(w, "_radiusDetectionIncrease", 20f);
-                Mag(w).magazineProperties.maxShells = 1;
-                Set(Mag(w), "reloadTime", 3f);
-            }
-            wind = FreezingWindScene();
-            rain = StalactiteRainScene(1f);
-        });
+            Set(w, "_waitBeforeBegin", 0.5f);
+            Set(w, "_radiusDetectionIncrease", 20f);
+            w.Magazine.magazineProperties.maxShells = w.Magazine.magazineProperties.currentNbShells = 1;
+            ((SimpleMagazineController)w.Magazine).ReloadTime = 3f;
+            ((SimpleMagazineController)w.Magazine).ResetForUpgrade();
+        }
 
         // Sneeze.cs:87-88, Triangle.cs:93-97: an empty magazine shows no-ammo once and the wave does not fire by itself later.
-        EngineHost.PressGUIButton("sneeze");
-        EngineHost.Step();
-        EngineHost.PressGUIButton("triangle");
-        EngineHost.Step();
+        PressGUI("sneeze");
+        PressGUI("triangle");
         EngineHost.RunSeconds(2f); // both waves fired and gone; their shells come back 3 s after the shot
-        EngineHost.PressGUIButton("sneeze");
-        EngineHost.Step();
-        EngineHost.PressGUIButton("triangle");
-        EngineHost.Step();
-        EngineHost.RunSeconds(0.5f + 0.3f);
+        PressGUI("sneeze");
+        PressGUI("triangle");
+        Assert.True(EngineHost.RunUntil(() => NoAmmoShown() == 2, 30));
+        EngineHost.RunFrames(5);
         Assert.Equal(2, NoAmmoShown());
-        EngineHost.RunSeconds(0.8f); // the shells are back
-        Assert.Equal(1, sneeze.Magazine.magazineProperties.currentNbShells);
-        Assert.Equal(1, triangle.Magazine.magazineProperties.currentNbShells);
+        EngineHost.RunSeconds(1.5f); // the shells are back
+        Assert.Equal(1, Shells(sneeze));
+        Assert.Equal(1, Shells(triangle));
 
+        // YetiAnimator.cs:101-105: a special clip started while an idle waits to replay itself is played whole.
+        YetiAnimator animator = YetiAnimator.Instance;
+        Assert.True(EngineHost.RunUntil(() => (bool)typeof(YetiAnimator).GetField("_playingSameAnim", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(animator), 900));
+        animator.PlaySpecificAnimation(YetiAnimator.EYetiAnimation.FLAG);
+        Animation yeti = GameObject.Find("Yeti").GetComponent<Animation>();
+        EngineHost.RunSeconds(2.2f);
+        Assert.False(yeti.IsPlaying("Flag"));
+        Assert.True(yeti.IsPlaying("Idle01") || yeti.IsPlaying("Idle02"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void MendedSlips_StraightSwipesFire_VolumeReachesPlayingSounds()
+    {
         // FreezingWind.cs:159-166, StalactiteRain.cs:222-231: a perfectly straight swipe fires.
+        Mission(AbstractWeapon.EWeapon.E_FLAMETHROWER, AbstractWeapon.EWeapon.E_BOMBTRAIL);
         int used = 0;
-        wind.Magazine.bulletHasBeenUsed += () => used++;
-        rain.Magazine.bulletHasBeenUsed += () => used += 10;
+        Weapon<FreezingWind>().Magazine.bulletHasBeenUsed += () => used++;
+        Weapon<StalactiteRain>().Magazine.bulletHasBeenUsed += () => used += 10;
         Vector3 from = new Vector3(440, 200, 0), to = new Vector3(840, 200, 0); // mirror points: the same height on the slope
         InGameCursor.Instance.SetScreenPosition(from);
         float y = InGameCursor.Instance.PositionOnClosestGround.y;
@@ -649,20 +462,15 @@ public class WeaponsTests : GameTestBase
 
         // AudioManager.cs:172-177: a new volume reaches the sounds already playing.
         AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
-        Set(audio, "audioSourcePool", PoolOf(EngineHost.BuildPrefab("Source", g => g.AddComponent<AudioSource>()), 2));
+        Pool pool = new Pool();
+        Set(pool, "_prefab", EngineHost.BuildPrefab("Source", g => g.AddComponent<AudioSource>()));
+        Set(pool, "_size", 2);
+        Set(audio, "audioSourcePool", pool);
         Set(audio, "_audioConfig", new List<AudioConfiguration>());
         EngineHost.Step();
         AudioSource loop = audio.PlaySoundAtPos(new AudioClip(), Vector3.zero, true);
         AudioManager.SetVolume(0f);
         Assert.Equal(0f, loop.volume);
-
-        // YetiAnimator.cs:101-105: a special clip started while an idle waits to replay itself is played once.
-        Animation yeti = GameObject.Find("Yeti").GetComponent<Animation>();
-        Assert.True(EngineHost.RunUntil(() => yeti["Idle01"].time > 0.75f, 60)); // the same idle picked again: it waits for the end
-        YetiAnimator.Instance.PlaySpecificAnimation(YetiAnimator.EYetiAnimation.FLAG);
-        EngineHost.RunSeconds(1.2f);
-        Assert.False(yeti.IsPlaying("Flag"));
-        Assert.True(yeti.IsPlaying("Idle01"));
         Assert.Empty(EngineHost.Exceptions);
     }
 }
