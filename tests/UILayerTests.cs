@@ -141,6 +141,8 @@ public class UILayerTests : GameTestBase
         NavigationManager nav = BuildUIRoot();
         nav.popupConfirm = NewPopup<PopupConfirmExitGame>("PopupConfirmExitGame");
         Transform anchor = nav.refAnchorForPopup.transform;
+        UICamera.Notify(GameObject.Find("UIRoot/Splash/Button_Start"), "OnClick", null); // the title screen: no back button shown
+        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
 
         Frame(KeyCode.Escape);
         Assert.Equal("Quit", Title(anchor.GetChild(0)));

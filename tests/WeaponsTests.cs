@@ -23,7 +23,7 @@ public class WeaponsTests : GameTestBase
 
     /// <summary>
     /// Map_02b with these weapons equipped, played from the yeti's menu; no enemy comes (one empty
-    /// wave, the next on demand): the tests place their own targets.
+    /// wave, the next on a timer that never ends): the tests place their own targets.
     /// </summary>
     static void Mission(params AbstractWeapon.EWeapon[] weapons)
     {
@@ -31,7 +31,7 @@ public class WeaponsTests : GameTestBase
         LoadingSceneManager.StartLoadingLevel("Map_02b");
         Assert.True(EngineHost.RunUntil(() => WaveManager.Instance != null, 5));
         EngineHost.Step();
-        Set(WaveManager.Instance, "_waves", new List<Wave> { new Wave { nextWaveCondition = Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_ON_DEMAND }, new Wave() });
+        Set(WaveManager.Instance, "_waves", new List<Wave> { new Wave { nextWaveCondition = Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_TIMER, nextWaveDelay = float.MaxValue }, new Wave() });
         UICamera.Notify(GameObject.Find("UIRoot/MainMenuYetiScreen/Button_Launch"), "OnClick", null);
         Assert.True(EngineHost.RunUntil(() => WaveManager.Instance.SceneIsReady, 100));
     }
