@@ -178,7 +178,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Gives every script under root a value for each serialized field left unset: a blank child game object named after
+        /// Gives every script under root a value for each serialized field left unset (not those [HideInInspector] marks): a blank child game object named after
         /// the field carrying a component of the field's type, a blank asset, an empty array or list, an empty string, or a
         /// new serializable object. Awake of the new objects comes after the walk.
         /// </summary>
@@ -202,6 +202,7 @@ namespace UnityEngine
             {
                 if (f.DeclaringType.Assembly == s_EngineAssembly) continue;
                 if (target is Object o && s_LeftUnset.Contains((o, f.Name))) continue;
+                if (f.IsDefined(typeof(HideInInspector), false)) continue;
                 Type ft = f.FieldType;
                 object v = f.GetValue(target);
                 if (v == null)
