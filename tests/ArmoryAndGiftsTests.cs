@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -31,25 +30,11 @@ public class ArmoryAndGiftsTests : GameTestBase
         void OnOk() { received.Add("OnOk"); }
     }
 
-    // The popup queue, the navigation lock, the mission flags, the offers and every static event of
-    // the game live in statics, which a new process would not have.
+    // The offers and the return from a mission live in statics, which a new process would not have.
     static void ForgetUIStatics()
     {
-        foreach (string f in new[] { "_bDisplayingPopup", "_bDisplayingFloatingText" }) SetStatic(typeof(NotificationsManager), f, false);
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup", "_waitingFloatingTexts" })
-            ((IList)typeof(NotificationsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-        SetStatic(typeof(NavigationManager), "_bTransitionStarted", false);
-        SetStatic(typeof(InGameScene), "_isInGame", false);
-        SetStatic(typeof(InGameScene), "_paused", false);
         MainMenuScreenBFF.fromMissions = false;
         BrandBoostAndroid.Offer = null;
-        UICamera.DisableAllInputs = false;
-        foreach (Type t in typeof(Shop).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-            foreach (EventInfo e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                FieldInfo f = t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic);
-                if (f != null) f.SetValue(null, null);
-            }
     }
 
     // ---- The Player's scenes ----

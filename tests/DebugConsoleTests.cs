@@ -15,7 +15,6 @@ public class DebugConsoleTests : GameTestBase
 
     public override void Dispose()
     {
-        UICamera.DisableAllInputs = false;
         LocManager.ForceCurrentLanguage(LocManager.AvailableLanguages.English, false);
         base.Dispose();
     }
@@ -133,10 +132,6 @@ public class DebugConsoleTests : GameTestBase
     [Fact]
     public void UtilsAskForPopupOpensThePopupsTheGamesPrefabHolds()
     {
-        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false); // no popup left shown or waiting by an earlier test
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
-            ((System.Collections.IList)typeof(NotificationsManager).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
-        SetStatic(typeof(MainMenuScreenBFF), "_hasAlreadySeenMainScreen", false); // a first start: the menu opens on its title screen
         Scenes.Register();
         EngineHost.LoadScene("MainMenu");
         EngineHost.RunFrames(2);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -13,36 +12,6 @@ using Xunit;
 public class MenuScreensTests : GameTestBase
 {
     GameObject _root;
-
-    public MenuScreensTests() { Clean(); }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Clean();
-    }
-
-    // UI statics and static events a new process starts without; left clean for the next tests too.
-    static void Clean()
-    {
-        SetStatic(typeof(NavigationManager), "_bTransitionStarted", false);
-        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false);
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
-            ((IList)typeof(NotificationsManager).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
-        foreach (var e in new[] { (typeof(ValbezoGame), "onInitializationDone"), (typeof(TermsCOPPA), "OnCriteriaMetEvent"), (typeof(FacebookManager), "loginSucceededEvent"),
-            (typeof(FacebookManager), "loggedOutEvent"), (typeof(NotificationsManager), "AllPopupAreFinished"), (typeof(NotificationsManager), "AllFloatingTextAreFinished") })
-            SetStatic(e.Item1, e.Item2, null);
-        NewProcess();
-    }
-
-    // The statics a new process starts with.
-    static void NewProcess()
-    {
-        UICamera.DisableAllInputs = false;
-        SetStatic(typeof(MainMenuScreenBFF), "_hasAlreadySeenMainScreen", false);
-        SetStatic(typeof(SplashPanelBFF), "_bSplashScreenDisplayed", false);
-        SetStatic(typeof(TopBannerScreenEvents), "_NameAsked", false);
-    }
 
     // ---- The scene ----
 
@@ -64,7 +33,7 @@ public class MenuScreensTests : GameTestBase
     string Key(string path) { return T(path).GetComponent<UILabel>().KeyLoc; }
 
     /// <summary>NGUI's click on the object at that path, then frames until any switch it started has ended.</summary>
-    void Click(string path) { Click(T(path)); }
+    new void Click(string path) { Click(T(path)); }
 
     static void Click(Transform t)
     {
@@ -133,7 +102,6 @@ public class MenuScreensTests : GameTestBase
         Assert.False(MainMenuScreenBFF.fromMissions);
 
         Restart(); // the next launch shows the splash interstitial instead
-        NewProcess();
         LoadMenu();
         Click("Splash/Button_Start");
         Assert.True(Logged("Requested ShowSplashInterstitial"));
@@ -194,7 +162,6 @@ public class MenuScreensTests : GameTestBase
         Won("Map_03a", "Map_03b"); // the fifth mission opens survival
         Saves.SetStoredValue(EEnvDict.USER, "hasFinishTutoUpgrade", true);
         Restart();
-        NewProcess();
         OpenMap();
         Assert.Null(Popup("PopupDailyGift")); // already came today
         Assert.True(Shown("Map/SurvivalPanel"));
@@ -395,7 +362,6 @@ public class MenuScreensTests : GameTestBase
 
         Won("Map_02b"); // tutorial over: every tab is open
         Restart();
-        NewProcess();
         OpenMap();
         Assert.Equal(TabButtonBFF.EButtonState.E_CLICKABLE, TabState("Button_Weapons"));
         Click("NavigationBar/Button_Weapons");
@@ -416,7 +382,6 @@ public class MenuScreensTests : GameTestBase
         TutorialsDone();
         OpenMap(); // the day's first visit: the daily gift and its reveal would hold the popup back
         Restart();
-        Clean();
         OpenMap();
         Assert.True(Shown("Map/NotYetAvailableSurvivalPanel"));
         Click("Map/NotYetAvailableSurvivalPanel/Button_Endless");

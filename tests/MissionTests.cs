@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -22,24 +21,7 @@ public class MissionTests : GameTestBase
 
     public MissionTests()
     {
-        // The scene's statics as a new process has them: static events, accessors, live weapons.
-        foreach (Type t in new[] { typeof(WaveManager), typeof(InGameScene), typeof(MenuYeti), typeof(YetiAnimator), typeof(Hittable), typeof(Crate), typeof(AudioManager) })
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.Name == "_accessor") f.SetValue(null, null);
-        ((IList)typeof(AbstractWeapon).GetField("_instances", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-        ShootZone.All.Clear();
-        SetStatic(typeof(InGameScene), "_paused", false);
-        SetStatic(typeof(InGameScene), "_isInGame", false);
-        SetStatic(typeof(InGameScene), "_accessorCount", 0);
-        SetStatic(typeof(SplashPanelBFF), "_bSplashScreenDisplayed", false);
-        SetStatic(typeof(MainMenuScreenBFF), "_hasAlreadySeenMainScreen", false);
-        SetStatic(typeof(NavigationManager), "_bTransitionStarted", false);
-        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false);
-        UICamera.DisableAllInputs = false;
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
-            ((IList)typeof(NotificationsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         SetStatic(typeof(ScoreManager), "_instance", new ScoreManager()); // made with its class, not on demand
-        SpeedProperties.SpeedRatioFromSuperPowerAnimation = 1f;
         EngineHost.DefaultAnimationClipLength = 1f;
         WaveManager.MissionHasFinishedEvent += (v, d) => _events.Add("finished " + v);
         WaveManager.MissionHasReallyFinishedEvent += (v, d) => _events.Add("really " + v);
@@ -49,9 +31,6 @@ public class MissionTests : GameTestBase
     }
 
     // ---- The mission scene ----
-
-    static void Click(string path) { UICamera.Notify(GameObject.Find(path), "OnClick", null); EngineHost.Step(); }
-    static bool Active(string path) { GameObject go = GameObject.Find(path); return go != null && go.activeInHierarchy; }
 
     /// <summary>
     /// The Player's Map, its tutorial off, opening on the yeti's menu (Launch starts play unless
@@ -389,6 +368,7 @@ public class MissionTests : GameTestBase
         EngineHost.RunFrames(2);
         UIButton ok = GameObject.Find("UIRoot/PopupArmorPurchase(Clone)/Button_Ok").GetComponent<UIButton>();
         Assert.False(ok.isEnabled);                                 // until the shield is full
+        Assert.True(Active("UIRoot/PopupArmorPurchase(Clone)/Label_Tuto") && !Active("UIRoot/PopupArmorPurchase(Clone)/Label_InApp"));
         Assert.Equal("MainMenu", Application.loadedLevelName);
         Click("UIRoot/PopupArmorPurchase(Clone)/Price/Button_Buy");
         Assert.True(ok.isEnabled);
@@ -483,9 +463,6 @@ public class MissionTests : GameTestBase
     public void CoverTutorial_ItsArmoryShortcutSellsPiercingBullets_TheRescueTeamWithoutCoinsOpensTheCoinsPopup()
     {
         BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "false");
-        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false); // no popup left shown or waiting by an earlier test
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
-            ((System.Collections.IList)typeof(NotificationsManager).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
         Shop.Instance.GetShopItem("PowerRifle").SetOwnedCount(1);
         MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
         Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(1000, false);

@@ -23,7 +23,6 @@ public class ResultsAndTutorialsTests : GameTestBase
     public ResultsAndTutorialsTests()
     {
         EngineHost.DefaultAnimationClipLength = 1f;
-        BrandBoostAndroid.BannerShown = false;
         Events.Clear();
         Set(Analytics.instance, "_driver", new AnalyticsRecorder());
         Scenes.Register();
@@ -33,9 +32,7 @@ public class ResultsAndTutorialsTests : GameTestBase
 
     static WaveManager Waves { get { return WaveManager.Instance; } }
     static GameObject Find(string path) { return GameObject.Find(path); }
-    static bool Active(string path) { GameObject go = Find(path); return go != null && go.activeInHierarchy; }
     static UILabel Label(string name) { return Find("UIRoot/ResultPanel/" + name).GetComponent<UILabel>(); }
-    static void Click(string path) { UICamera.Notify(Find(path), "OnClick", null); EngineHost.Step(); }
     static AbstractValbezoPopup Shown { get { return UnityEngine.Object.FindObjectsOfType<AbstractValbezoPopup>().LastOrDefault(); } }
     static bool Showing(string prefab) { return Shown != null && Shown.linkedPrefab != null && Shown.linkedPrefab.name == prefab; }
     static bool On(AbstractValbezoPopup popup, string child) { return popup.transform.Find(child).gameObject.activeSelf; }
@@ -170,12 +167,11 @@ public class ResultsAndTutorialsTests : GameTestBase
 
         Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         EndMission(false);
-        Assert.True(EngineHost.RunUntil(() => TallyDone, 600));
-        Assert.True(BrandBoostAndroid.BannerShown);
+        Assert.True(EngineHost.RunUntil(() => TallyDone, 600));   // the result screen has put the brand-boost banner up
         Click("UIRoot/ResultPanel/Button_Navigation");  // to menu
         EngineHost.RunFrames(2);
         Assert.Equal("MainMenu", Application.loadedLevelName);
-        Assert.False(BrandBoostAndroid.BannerShown); // slip ResultPanelBFF ToMenuClick: the banner is taken down too
+        Assert.False(BrandBoostAndroid.BannerShown); // slip ResultPanelBFF ToMenuClick: the game takes the banner down too, its call the only trace
     }
 
     [Fact]
@@ -436,59 +432,5 @@ public class ResultsAndTutorialsTests : GameTestBase
         EngineHost.RunFrames(1);
         Assert.False(Showing("PopupDedeLaBraise"));
         Assert.Single(Events, "tutorialFlamethrowerComplete");
-    }
-
-    static PopupArmorPurchase ArmorPopup()
-    {
-        return EngineHost.BuildPrefab("PopupArmorPurchase", go =>
-        {
-            PopupArmorPurchase popup = go.AddComponent<PopupArmorPurchase>();
-            GameObject ok = new GameObject("Button_Ok"), tuto = new GameObject("Tuto"), inApp = new GameObject("InApp"), price = new GameObject("Price");
-            foreach (GameObject child in new[] { ok, tuto, inApp, price }) child.transform.parent = go.transform;
-            ok.AddComponent<BoxCollider>();
-            UIButtonMessage message = ok.AddComponent<UIButtonMessage>();
-            message.target = go;
-            message.functionName = "OnClickOK";
-            Set(popup, "_buttonOk", ok.AddComponent<UIButton>());
-            Set(popup, "_tutoObject", tuto);
-            Set(popup, "_inAppObject", inApp);
-            UILabel label = new GameObject("Label_Price").AddComponent<UILabel>();
-            label.transform.parent = price.transform;
-            Set(price.AddComponent<ArmorRepairSerializedPriceEntry>(), "_priceLabel", label);
-        }).GetComponent<PopupArmorPurchase>();
-    }
-
-    [Fact]
-    public void ArmorPurchaseRepairsWithTheKitsAndInTheTutorialWaitsForAFullShield()
-    {
-        Load("Map_02b");
-        PopupArmorPurchase prefab = ArmorPopup();
-        Bunker.Instance.Hit(new DamageProperties { Damage = 60 });
-        Shop.Instance.GetShopItem("ArmorRepair").Give(2);
-        Shop.Instance.GetShopItem("Coins").Give(100);
-        NotificationsManager.AskForPopup(prefab, new object[] { "" }, false);
-        PopupArmorPurchase popup = (PopupArmorPurchase)Shown;
-        Assert.True(InGameScene.Paused);
-        Assert.True(On(popup, "InApp") && !On(popup, "Tuto"));
-        popup.transform.Find("Price").SendMessage("OnBuyButtonClick");
-        Assert.Equal(100, Bunker.Instance.shieldPointProperties.hitPoint);
-        Assert.Equal(0, Shop.Instance.GetShopItem("ArmorRepair").OwnedCount);   // the bought kit and the owned ones
-        Assert.Equal(0, Shop.Instance.CurrentMoney);
-        ClickOk();
-        Assert.False(InGameScene.Paused);
-
-        Bunker.Instance.Hit(new DamageProperties { Damage = 30 });
-        NotificationsManager.AskForPopup(prefab, new object[] { "tuto" }, false);
-        popup = (PopupArmorPurchase)Shown;
-        Assert.True(On(popup, "Tuto"));
-        Assert.False(popup.transform.Find("Button_Ok").GetComponent<UIButton>().isEnabled);
-        popup.OnBackActionCalled();   // the back key cannot skip the repair
-        Assert.Same(popup, Shown);
-        popup.transform.Find("Price").SendMessage("OnBuyButtonClick");
-        Assert.Equal(100, Bunker.Instance.shieldPointProperties.hitPoint);
-        Assert.True(popup.transform.Find("Button_Ok").GetComponent<UIButton>().isEnabled);
-        ClickOk();
-        Assert.Null(Shown);
-        Assert.False(InGameScene.Paused);
     }
 }

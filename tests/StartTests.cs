@@ -15,12 +15,6 @@ public class StartTests : GameTestBase
         EngineHost.LoadScene(Scenes.First);
     }
 
-    static void Click(string path)
-    {
-        UICamera.Notify(GameObject.Find(path), "OnClick", null);
-        EngineHost.Step();
-    }
-
     [Fact]
     public void Start_ReachesMainMenuWithOneGameAndRemovesTheLoader_AndQuitSaves()
     {

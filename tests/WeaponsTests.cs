@@ -32,7 +32,7 @@ public class WeaponsTests : GameTestBase
         Assert.True(EngineHost.RunUntil(() => WaveManager.Instance != null, 5));
         EngineHost.Step();
         Set(WaveManager.Instance, "_waves", new List<Wave> { new Wave { nextWaveCondition = Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_TIMER, nextWaveDelay = float.MaxValue }, new Wave() });
-        UICamera.Notify(GameObject.Find("UIRoot/MainMenuYetiScreen/Button_Launch"), "OnClick", null);
+        Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         Assert.True(EngineHost.RunUntil(() => WaveManager.Instance.SceneIsReady, 100));
     }
 
