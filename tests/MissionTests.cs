@@ -285,23 +285,6 @@ public class MissionTests : GameTestBase
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    [Fact]
-    public void MissionEnd_VictorySavesResultAndScore_TheMapReadsTheMissionAsWon()
-    {
-        _perWave = 2;
-        Load();
-        Assert.True(EngineHost.RunUntil(() => Waves.ActiveEnnemies.Count == 2, 30));
-        foreach (Character c in Waves.ActiveEnnemies.ToArray()) c.Hit(new DamageProperties { Damage = 100 });
-        Assert.True(EngineHost.RunUntil(() => Active("UIRoot/ResultPanel"), 200));
-        Assert.Equal(new[] { "finished True", "really True" }, _events);
-
-        Restart();
-        bool won;
-        Assert.True(Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_LEVEL_SCORE, Map + WaveManager.EMission.E_MISSION_EASY, out won) && won);
-        Assert.Equal(20, ScoreManager.GetHighScore(Map, WaveManager.EMission.E_MISSION_EASY));
-        Assert.Equal(2, ScoreManager.CurrentMissionNumber());       // the map moves on to the next mission
-    }
-
     // ---- The tutorial chain and the map (issue 13) ----
 
     /// <summary>The title screen's Play, the tutorials on; saved: the tutorial steps done and the maps won.</summary>
@@ -460,26 +443,10 @@ public class MissionTests : GameTestBase
     }
 
     [Fact]
-    public void CoverTutorial_ItsArmoryShortcutSellsPiercingBullets_TheRescueTeamWithoutCoinsOpensTheCoinsPopup()
+    public void RescueTeam_WithoutCoins_OpensTheCoinsPopup()
     {
-        BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "false");
-        Shop.Instance.GetShopItem("PowerRifle").SetOwnedCount(1);
-        MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
-        Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(1000, false);
-        EngineHost.LoadScene("MainMenu");
-        EngineHost.RunFrames(2);
-        MissionVariables.Instance.nextMission = WaveManager.EMission.E_MISSION_TUTO; // as the menus launch it
-        Load(true, () => LoadingSceneManager.StartLoadingLevel("Map_02a"));
-        string popup = "UIRoot/CameraMainHUD/AnchorCenter/PopupTutoCover(Clone)/Button_Piercing";
-        foreach (Character c in Waves.ActiveEnnemies) c.shootProperties.damage.Damage = 0; // the tutorial's trooper leaves the bunker up
-        Assert.True(EngineHost.RunUntil(() => Active(popup), 400));
-        Click(popup);
-        Click("UIRoot/Armory/Weapon_E_SIMPLERIFLE/Button_Action"); // the equipped rifle's upgrades
-        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
-        Click("UIRoot/Upgrade/Upgrade_4/Button_Buy");
-        Assert.True(Shop.Instance.GetShopItem("PowerRiflePiercingBullets").IsOwned);
-
-        TheBunker.Hit(new DamageProperties { Damage = 1000 }); // fallen, no coins left
+        Load();
+        TheBunker.Hit(new DamageProperties { Damage = 1000 });
         Click("UIRoot/HUD/RescueTeam");
         Assert.NotNull(GameObject.Find("UIRoot/CameraMainHUD/AnchorCenter/PopupDollar(Clone)"));
     }

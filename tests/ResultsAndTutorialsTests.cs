@@ -136,11 +136,13 @@ public class ResultsAndTutorialsTests : GameTestBase
         Assert.Equal(26, Shop.Instance.CurrentMoney);
         Assert.True(r.soldierMedalButton.enabled && r.serviceCrossButton.enabled && r.serviceStarButton.enabled);
         Assert.False(Active("UIRoot/ResultPanel/Button_ShareScore"));   // no Facebook session
-        Assert.True(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
 
         Click("UIRoot/ResultPanel/Button_Action");  // continue: back to the main menu
         EngineHost.RunFrames(2);
         Assert.Equal("MainMenu", Application.loadedLevelName);
+        Restart();  // the win and the high score are saved
+        Assert.True(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
+        Assert.Equal(260, ScoreManager.GetHighScore("Map_02b", WaveManager.EMission.E_MISSION_EASY));
     }
 
     [Fact]
@@ -365,6 +367,8 @@ public class ResultsAndTutorialsTests : GameTestBase
     public void CoverTutorial_ShowsItsTrooperThenItsPopup_ThePopupShowsTheInputsHintAndLeadsToTheArmory()
     {
         UserSettings.Instance.SetStoredValue(EEnvDict.USER, "hasFinishTuto1", true);
+        Shop.Instance.GetShopItem("PowerRifle").SetOwnedCount(1);
+        Shop.Instance.GetShopItem("Coins").Give(1000);
         Load(null);
         Assert.Equal("Map_02a", Application.loadedLevelName);
         Character trooper = Waves.ActiveEnnemies.Single();   // the one the lesson shows
@@ -392,8 +396,12 @@ public class ResultsAndTutorialsTests : GameTestBase
         Assert.True(Logged("Wave 0 launched"));
         Assert.False(TutoManager.ShouldLaunchTutoMission2);
 
+        Click("UIRoot/Armory/Weapon_E_SIMPLERIFLE/Button_Action");   // the in-mission armory: the equipped rifle's upgrades
+        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
+        Click("UIRoot/Upgrade/Upgrade_4/Button_Buy");
+        Assert.True(Shop.Instance.GetShopItem("PowerRiflePiercingBullets").IsOwned);
+
         AbstractValbezoPopup prefab = popup.linkedPrefab;
-        Shop.Instance.GetShopItem("PowerRiflePiercingBullets").SetOwnedCount(1);
         InGameScene.Pause();   // a pause already there stays after OK
         NotificationsManager.AskForPopup(prefab);
         Assert.False(On(Shown, "Button_Piercing"));
