@@ -42,7 +42,6 @@ public class ArmoryAndGiftsTests : GameTestBase
     /// <summary>A scene of the Player (MainMenu or a map), loaded as the game loads it, and its first frames.</summary>
     void Load(string scene)
     {
-        Scenes.Register();
         EngineHost.LoadScene(scene);
         EngineHost.RunFrames(2);
         _root = GameObject.Find("UIRoot").transform;

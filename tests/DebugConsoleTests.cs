@@ -132,7 +132,6 @@ public class DebugConsoleTests : GameTestBase
     [Fact]
     public void UtilsAskForPopupOpensThePopupsTheGamesPrefabHolds()
     {
-        Scenes.Register();
         EngineHost.LoadScene("MainMenu");
         EngineHost.RunFrames(2);
         Press("Debug", "Utils", "AskForPopup", "Popup2");

@@ -15,10 +15,9 @@ public class MenuScreensTests : GameTestBase
 
     // ---- The scene ----
 
-    /// <summary>The Player's MainMenu scene, with its maps' scenes registered.</summary>
+    /// <summary>The Player's MainMenu scene.</summary>
     void LoadMenu()
     {
-        Scenes.Register();
         EngineHost.LoadScene("MainMenu");
         EngineHost.RunFrames(2);
         _root = GameObject.Find("UIRoot");

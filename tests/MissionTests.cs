@@ -27,7 +27,6 @@ public class MissionTests : GameTestBase
         WaveManager.MissionHasReallyFinishedEvent += (v, d) => _events.Add("really " + v);
         WaveManager.RescueTeamHasFinishedEvent += (v, d) => _events.Add("rescue " + v);
         BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "true");
-        Scenes.Register();
     }
 
     // ---- The mission scene ----

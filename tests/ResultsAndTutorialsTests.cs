@@ -25,7 +25,6 @@ public class ResultsAndTutorialsTests : GameTestBase
         EngineHost.DefaultAnimationClipLength = 1f;
         Events.Clear();
         Set(Analytics.instance, "_driver", new AnalyticsRecorder());
-        Scenes.Register();
     }
 
     // ---- Playing the Player's mission scenes ----

@@ -9,11 +9,7 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTestBase
 {
-    static void Start()
-    {
-        Scenes.Register();
-        EngineHost.LoadScene(Scenes.First);
-    }
+    static void Start() { EngineHost.LoadScene(Scenes.First); }
 
     [Fact]
     public void Start_ReachesMainMenuWithOneGameAndRemovesTheLoader_AndQuitSaves()

@@ -26,7 +26,6 @@ public class UILayerTests : GameTestBase
     /// <summary>The Player's MainMenu scene: its UI root's NavigationManager, UI camera and the popups' anchor.</summary>
     static NavigationManager BuildUIRoot()
     {
-        Scenes.Register();
         EngineHost.LoadScene("MainMenu");
         EngineHost.Step();
         return GameObject.Find("UIRoot").GetComponent<NavigationManager>();

@@ -13,11 +13,7 @@ using Xunit;
 /// </summary>
 public class WeaponsTests : GameTestBase
 {
-    public WeaponsTests()
-    {
-        EngineHost.DefaultAnimationClipLength = 1f;
-        Scenes.Register();
-    }
+    public WeaponsTests() { EngineHost.DefaultAnimationClipLength = 1f; }
 
     // ---- The scene ----
 
