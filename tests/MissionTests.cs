@@ -205,10 +205,9 @@ public class MissionTests : GameTestBase
     }
 
     [Fact]
-    public void AirSupport_TheCallLaunchesAStrikeOnTheEnemiesInItsArea_ACratesAmmoRefillsTheMagazine()
+    public void AirSupport_TheCallLaunchesAStrikeOnTheEnemiesInItsArea_NothingWhileACrateIsOnItsWay()
     {
         _perWave = 2;
-        MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
         Load();
         ShopItem bombing = Shop.Instance.GetShopItem(StaticGameData.airSupportAreaBombing);
         bombing.Give(1);
@@ -221,10 +220,7 @@ public class MissionTests : GameTestBase
         Click(action);
         Assert.Equal(1, bombing.OwnedCount);
         Assert.False(UserGameCenter.Instance.IsAchievementUnlocked((int)EAchievementsBFF.E_ACHIEVEMENT_02));
-        AbstractMagazine magazine = AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SIMPLERIFLE).Magazine;
-        magazine.magazineProperties.currentNbShells = 1;
         EngineHost.RunSeconds(2.1f);                                // the strike's delay, then the crate lands
-        Assert.Equal(magazine.magazineProperties.maxShells, magazine.magazineProperties.currentNbShells);
         Assert.False(AirSupportManager.Instance.LaunchedOrWaiting);
 
         Click(action);

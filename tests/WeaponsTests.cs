@@ -303,9 +303,10 @@ public class WeaponsTests : GameTestBase
         Assert.Equal(0f, progress.Last()); // full: the loop has stopped
 
         Tap(Slope(0, -20));
+        snowball.Magazine.magazineProperties.currentNbShells = 1;
         AirSupportManager.Instance.LaunchAirSupport(AirSupportManager.EDropType.E_DROP_TYPE_CRATE_AMMO);
         EngineHost.RunSeconds(0.9f);
-        Assert.Equal(4, Shells(snowball));
+        Assert.Equal(1, Shells(snowball));
         Assert.True(EngineHost.RunUntil(() => Shells(snowball) == 5, 60)); // landed: the magazine is refilled before its reload
         Assert.False(((SimpleMagazineController)magazine).IsInMagazineCooldown());
         Assert.Equal(0f, progress.Last());
