@@ -438,29 +438,31 @@ public class ArmoryAndGiftsTests : GameTestBase
     }
 
     [Fact]
-    public void ArmorRepairAndRescueTeam_BuyingUsesTheConsumablesAndRepairsOrContinues()
+    public void ArmorRepairAndRescueTeam_BuyingUsesTheConsumablesAndRepairsOrContinues_WithoutCoinsTheCoinsPopupOpens()
     {
-        Item("Coins").Give(1000, false);
         Item("ArmorRepairTuto").Give(1, false);
         Load("Map_02b");
         Bunker bunker = GameObject.Find("Bunker").GetComponent<Bunker>();
         SerializedPriceEntry armor = T("HUD/Button_ArmorRepair").GetComponent<SerializedPriceEntry>();
         GameObject rescue = T("HUD/RescueTeam").gameObject;
 
-        bunker.Hit(new DamageProperties { Damage = 60 });
-        armor.SendMessage("OnBuyButtonClick");
-        Assert.Equal(900, Money);
-        Assert.Equal(0, Item("ArmorRepair").OwnedCount);
-        Assert.Equal(0, Item("ArmorRepairTuto").OwnedCount);
-        Assert.Equal(bunker.shieldPointProperties.maxHitPoint, bunker.shieldPointProperties.hitPoint);
-
         bunker.Hit(new DamageProperties { Damage = bunker.shieldPointProperties.hitPoint });
         Assert.True(rescue.activeSelf); // offered once the bunker has fallen
         rescue.SendMessage("OnTryToBuyRescueTeam");
-        Assert.Equal(650, Money);
+        Shown<PopupDollar>().OnBackActionCalled(); // without coins: the coins popup, closed
+        Item("Coins").Give(1000, false);
+        rescue.SendMessage("OnTryToBuyRescueTeam");
+        Assert.Equal(750, Money);
         Assert.Equal(0, Item("RescueTeam").OwnedCount);
         Assert.False(rescue.activeSelf);
         Assert.True(bunker.IsAlive);
         Assert.True(Logged("[WaveManager] Rescue team: the mission continues"));
+
+        bunker.Hit(new DamageProperties { Damage = 60 });
+        armor.SendMessage("OnBuyButtonClick");
+        Assert.Equal(650, Money);
+        Assert.Equal(0, Item("ArmorRepair").OwnedCount);
+        Assert.Equal(0, Item("ArmorRepairTuto").OwnedCount);
+        Assert.Equal(bunker.shieldPointProperties.maxHitPoint, bunker.shieldPointProperties.hitPoint);
     }
 }

@@ -436,13 +436,4 @@ public class MissionTests : GameTestBase
         Assert.Equal("Victory", victory.clip.name);
         Assert.Equal(0.4f, victory.volume);
     }
-
-    [Fact]
-    public void RescueTeam_WithoutCoins_OpensTheCoinsPopup()
-    {
-        Load();
-        TheBunker.Hit(new DamageProperties { Damage = 1000 });
-        Click("UIRoot/HUD/RescueTeam");
-        Assert.NotNull(GameObject.Find("UIRoot/CameraMainHUD/AnchorCenter/PopupDollar(Clone)"));
-    }
 }
