@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -31,25 +30,11 @@ public class ArmoryAndGiftsTests : GameTestBase
         void OnOk() { received.Add("OnOk"); }
     }
 
-    // The popup queue, the navigation lock, the mission flags, the offers and every static event of
-    // the game live in statics, which a new process would not have.
+    // The offers and the return from a mission live in statics, which a new process would not have.
     static void ForgetUIStatics()
     {
-        foreach (string f in new[] { "_bDisplayingPopup", "_bDisplayingFloatingText" }) SetStatic(typeof(NotificationsManager), f, false);
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup", "_waitingFloatingTexts" })
-            ((IList)typeof(NotificationsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-        SetStatic(typeof(NavigationManager), "_bTransitionStarted", false);
-        SetStatic(typeof(InGameScene), "_isInGame", false);
-        SetStatic(typeof(InGameScene), "_paused", false);
         MainMenuScreenBFF.fromMissions = false;
         BrandBoostAndroid.Offer = null;
-        UICamera.DisableAllInputs = false;
-        foreach (Type t in typeof(Shop).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-            foreach (EventInfo e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                FieldInfo f = t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic);
-                if (f != null) f.SetValue(null, null);
-            }
     }
 
     // ---- The Player's scenes ----
@@ -57,7 +42,6 @@ public class ArmoryAndGiftsTests : GameTestBase
     /// <summary>A scene of the Player (MainMenu or a map), loaded as the game loads it, and its first frames.</summary>
     void Load(string scene)
     {
-        Scenes.Register();
         EngineHost.LoadScene(scene);
         EngineHost.RunFrames(2);
         _root = GameObject.Find("UIRoot").transform;
@@ -454,29 +438,31 @@ public class ArmoryAndGiftsTests : GameTestBase
     }
 
     [Fact]
-    public void ArmorRepairAndRescueTeam_BuyingUsesTheConsumablesAndRepairsOrContinues()
+    public void ArmorRepairAndRescueTeam_BuyingUsesTheConsumablesAndRepairsOrContinues_WithoutCoinsTheCoinsPopupOpens()
     {
-        Item("Coins").Give(1000, false);
         Item("ArmorRepairTuto").Give(1, false);
         Load("Map_02b");
         Bunker bunker = GameObject.Find("Bunker").GetComponent<Bunker>();
         SerializedPriceEntry armor = T("HUD/Button_ArmorRepair").GetComponent<SerializedPriceEntry>();
         GameObject rescue = T("HUD/RescueTeam").gameObject;
 
-        bunker.Hit(new DamageProperties { Damage = 60 });
-        armor.SendMessage("OnBuyButtonClick");
-        Assert.Equal(900, Money);
-        Assert.Equal(0, Item("ArmorRepair").OwnedCount);
-        Assert.Equal(0, Item("ArmorRepairTuto").OwnedCount);
-        Assert.Equal(bunker.shieldPointProperties.maxHitPoint, bunker.shieldPointProperties.hitPoint);
-
         bunker.Hit(new DamageProperties { Damage = bunker.shieldPointProperties.hitPoint });
         Assert.True(rescue.activeSelf); // offered once the bunker has fallen
         rescue.SendMessage("OnTryToBuyRescueTeam");
-        Assert.Equal(650, Money);
+        Shown<PopupDollar>().OnBackActionCalled(); // without coins: the coins popup, closed
+        Item("Coins").Give(1000, false);
+        rescue.SendMessage("OnTryToBuyRescueTeam");
+        Assert.Equal(750, Money);
         Assert.Equal(0, Item("RescueTeam").OwnedCount);
         Assert.False(rescue.activeSelf);
         Assert.True(bunker.IsAlive);
         Assert.True(Logged("[WaveManager] Rescue team: the mission continues"));
+
+        bunker.Hit(new DamageProperties { Damage = 60 });
+        armor.SendMessage("OnBuyButtonClick");
+        Assert.Equal(650, Money);
+        Assert.Equal(0, Item("ArmorRepair").OwnedCount);
+        Assert.Equal(0, Item("ArmorRepairTuto").OwnedCount);
+        Assert.Equal(bunker.shieldPointProperties.maxHitPoint, bunker.shieldPointProperties.hitPoint);
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -22,36 +21,15 @@ public class MissionTests : GameTestBase
 
     public MissionTests()
     {
-        // The scene's statics as a new process has them: static events, accessors, live weapons.
-        foreach (Type t in new[] { typeof(WaveManager), typeof(InGameScene), typeof(MenuYeti), typeof(YetiAnimator), typeof(Hittable), typeof(Crate), typeof(AudioManager) })
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.Name == "_accessor") f.SetValue(null, null);
-        ((IList)typeof(AbstractWeapon).GetField("_instances", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-        ShootZone.All.Clear();
-        SetStatic(typeof(InGameScene), "_paused", false);
-        SetStatic(typeof(InGameScene), "_isInGame", false);
-        SetStatic(typeof(InGameScene), "_accessorCount", 0);
-        SetStatic(typeof(SplashPanelBFF), "_bSplashScreenDisplayed", false);
-        SetStatic(typeof(MainMenuScreenBFF), "_hasAlreadySeenMainScreen", false);
-        SetStatic(typeof(NavigationManager), "_bTransitionStarted", false);
-        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false);
-        UICamera.DisableAllInputs = false;
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
-            ((IList)typeof(NotificationsManager).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         SetStatic(typeof(ScoreManager), "_instance", new ScoreManager()); // made with its class, not on demand
-        SpeedProperties.SpeedRatioFromSuperPowerAnimation = 1f;
         EngineHost.DefaultAnimationClipLength = 1f;
         WaveManager.MissionHasFinishedEvent += (v, d) => _events.Add("finished " + v);
         WaveManager.MissionHasReallyFinishedEvent += (v, d) => _events.Add("really " + v);
         WaveManager.RescueTeamHasFinishedEvent += (v, d) => _events.Add("rescue " + v);
         BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "true");
-        Scenes.Register();
     }
 
     // ---- The mission scene ----
-
-    static void Click(string path) { UICamera.Notify(GameObject.Find(path), "OnClick", null); EngineHost.Step(); }
-    static bool Active(string path) { GameObject go = GameObject.Find(path); return go != null && go.activeInHierarchy; }
 
     /// <summary>
     /// The Player's Map, its tutorial off, opening on the yeti's menu (Launch starts play unless
@@ -227,10 +205,9 @@ public class MissionTests : GameTestBase
     }
 
     [Fact]
-    public void AirSupport_TheCallLaunchesAStrikeOnTheEnemiesInItsArea_ACratesAmmoRefillsTheMagazine()
+    public void AirSupport_TheCallLaunchesAStrikeOnTheEnemiesInItsArea_NothingWhileACrateIsOnItsWay()
     {
         _perWave = 2;
-        MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
         Load();
         ShopItem bombing = Shop.Instance.GetShopItem(StaticGameData.airSupportAreaBombing);
         bombing.Give(1);
@@ -243,10 +220,7 @@ public class MissionTests : GameTestBase
         Click(action);
         Assert.Equal(1, bombing.OwnedCount);
         Assert.False(UserGameCenter.Instance.IsAchievementUnlocked((int)EAchievementsBFF.E_ACHIEVEMENT_02));
-        AbstractMagazine magazine = AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SIMPLERIFLE).Magazine;
-        magazine.magazineProperties.currentNbShells = 1;
         EngineHost.RunSeconds(2.1f);                                // the strike's delay, then the crate lands
-        Assert.Equal(magazine.magazineProperties.maxShells, magazine.magazineProperties.currentNbShells);
         Assert.False(AirSupportManager.Instance.LaunchedOrWaiting);
 
         Click(action);
@@ -304,23 +278,6 @@ public class MissionTests : GameTestBase
         Assert.NotEqual(at, trooper.transform.position);
         Assert.Equal(new[] { "resume", "pause", "resume" }, raised);
         Assert.Empty(EngineHost.Exceptions);
-    }
-
-    [Fact]
-    public void MissionEnd_VictorySavesResultAndScore_TheMapReadsTheMissionAsWon()
-    {
-        _perWave = 2;
-        Load();
-        Assert.True(EngineHost.RunUntil(() => Waves.ActiveEnnemies.Count == 2, 30));
-        foreach (Character c in Waves.ActiveEnnemies.ToArray()) c.Hit(new DamageProperties { Damage = 100 });
-        Assert.True(EngineHost.RunUntil(() => Active("UIRoot/ResultPanel"), 200));
-        Assert.Equal(new[] { "finished True", "really True" }, _events);
-
-        Restart();
-        bool won;
-        Assert.True(Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_LEVEL_SCORE, Map + WaveManager.EMission.E_MISSION_EASY, out won) && won);
-        Assert.Equal(20, ScoreManager.GetHighScore(Map, WaveManager.EMission.E_MISSION_EASY));
-        Assert.Equal(2, ScoreManager.CurrentMissionNumber());       // the map moves on to the next mission
     }
 
     // ---- The tutorial chain and the map (issue 13) ----
@@ -389,6 +346,7 @@ public class MissionTests : GameTestBase
         EngineHost.RunFrames(2);
         UIButton ok = GameObject.Find("UIRoot/PopupArmorPurchase(Clone)/Button_Ok").GetComponent<UIButton>();
         Assert.False(ok.isEnabled);                                 // until the shield is full
+        Assert.True(Active("UIRoot/PopupArmorPurchase(Clone)/Label_Tuto") && !Active("UIRoot/PopupArmorPurchase(Clone)/Label_InApp"));
         Assert.Equal("MainMenu", Application.loadedLevelName);
         Click("UIRoot/PopupArmorPurchase(Clone)/Price/Button_Buy");
         Assert.True(ok.isEnabled);
@@ -477,33 +435,5 @@ public class MissionTests : GameTestBase
         AudioSource victory = GameObject.Find("AudioManager").GetComponentsInChildren<AudioSource>().Single(s => s.isPlaying);
         Assert.Equal("Victory", victory.clip.name);
         Assert.Equal(0.4f, victory.volume);
-    }
-
-    [Fact]
-    public void CoverTutorial_ItsArmoryShortcutSellsPiercingBullets_TheRescueTeamWithoutCoinsOpensTheCoinsPopup()
-    {
-        BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.DeactivateTuto", "false");
-        SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false); // no popup left shown or waiting by an earlier test
-        foreach (string f in new[] { "_waitingPopup", "_activatedpopup" })
-            ((System.Collections.IList)typeof(NotificationsManager).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
-        Shop.Instance.GetShopItem("PowerRifle").SetOwnedCount(1);
-        MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
-        Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(1000, false);
-        EngineHost.LoadScene("MainMenu");
-        EngineHost.RunFrames(2);
-        MissionVariables.Instance.nextMission = WaveManager.EMission.E_MISSION_TUTO; // as the menus launch it
-        Load(true, () => LoadingSceneManager.StartLoadingLevel("Map_02a"));
-        string popup = "UIRoot/CameraMainHUD/AnchorCenter/PopupTutoCover(Clone)/Button_Piercing";
-        foreach (Character c in Waves.ActiveEnnemies) c.shootProperties.damage.Damage = 0; // the tutorial's trooper leaves the bunker up
-        Assert.True(EngineHost.RunUntil(() => Active(popup), 400));
-        Click(popup);
-        Click("UIRoot/Armory/Weapon_E_SIMPLERIFLE/Button_Action"); // the equipped rifle's upgrades
-        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
-        Click("UIRoot/Upgrade/Upgrade_4/Button_Buy");
-        Assert.True(Shop.Instance.GetShopItem("PowerRiflePiercingBullets").IsOwned);
-
-        TheBunker.Hit(new DamageProperties { Damage = 1000 }); // fallen, no coins left
-        Click("UIRoot/HUD/RescueTeam");
-        Assert.NotNull(GameObject.Find("UIRoot/CameraMainHUD/AnchorCenter/PopupDollar(Clone)"));
     }
 }

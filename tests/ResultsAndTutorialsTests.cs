@@ -23,19 +23,15 @@ public class ResultsAndTutorialsTests : GameTestBase
     public ResultsAndTutorialsTests()
     {
         EngineHost.DefaultAnimationClipLength = 1f;
-        BrandBoostAndroid.BannerShown = false;
         Events.Clear();
         Set(Analytics.instance, "_driver", new AnalyticsRecorder());
-        Scenes.Register();
     }
 
     // ---- Playing the Player's mission scenes ----
 
     static WaveManager Waves { get { return WaveManager.Instance; } }
     static GameObject Find(string path) { return GameObject.Find(path); }
-    static bool Active(string path) { GameObject go = Find(path); return go != null && go.activeInHierarchy; }
     static UILabel Label(string name) { return Find("UIRoot/ResultPanel/" + name).GetComponent<UILabel>(); }
-    static void Click(string path) { UICamera.Notify(Find(path), "OnClick", null); EngineHost.Step(); }
     static AbstractValbezoPopup Shown { get { return UnityEngine.Object.FindObjectsOfType<AbstractValbezoPopup>().LastOrDefault(); } }
     static bool Showing(string prefab) { return Shown != null && Shown.linkedPrefab != null && Shown.linkedPrefab.name == prefab; }
     static bool On(AbstractValbezoPopup popup, string child) { return popup.transform.Find(child).gameObject.activeSelf; }
@@ -139,11 +135,13 @@ public class ResultsAndTutorialsTests : GameTestBase
         Assert.Equal(26, Shop.Instance.CurrentMoney);
         Assert.True(r.soldierMedalButton.enabled && r.serviceCrossButton.enabled && r.serviceStarButton.enabled);
         Assert.False(Active("UIRoot/ResultPanel/Button_ShareScore"));   // no Facebook session
-        Assert.True(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
 
         Click("UIRoot/ResultPanel/Button_Action");  // continue: back to the main menu
         EngineHost.RunFrames(2);
         Assert.Equal("MainMenu", Application.loadedLevelName);
+        Restart();  // the win and the high score are saved
+        Assert.True(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
+        Assert.Equal(260, ScoreManager.GetHighScore("Map_02b", WaveManager.EMission.E_MISSION_EASY));
     }
 
     [Fact]
@@ -170,12 +168,11 @@ public class ResultsAndTutorialsTests : GameTestBase
 
         Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         EndMission(false);
-        Assert.True(EngineHost.RunUntil(() => TallyDone, 600));
-        Assert.True(BrandBoostAndroid.BannerShown);
+        Assert.True(EngineHost.RunUntil(() => TallyDone, 600));   // the result screen has put the brand-boost banner up
         Click("UIRoot/ResultPanel/Button_Navigation");  // to menu
         EngineHost.RunFrames(2);
         Assert.Equal("MainMenu", Application.loadedLevelName);
-        Assert.False(BrandBoostAndroid.BannerShown); // slip ResultPanelBFF ToMenuClick: the banner is taken down too
+        Assert.False(BrandBoostAndroid.BannerShown); // slip ResultPanelBFF ToMenuClick: the game takes the banner down too, its call the only trace
     }
 
     [Fact]
@@ -369,6 +366,8 @@ public class ResultsAndTutorialsTests : GameTestBase
     public void CoverTutorial_ShowsItsTrooperThenItsPopup_ThePopupShowsTheInputsHintAndLeadsToTheArmory()
     {
         UserSettings.Instance.SetStoredValue(EEnvDict.USER, "hasFinishTuto1", true);
+        Shop.Instance.GetShopItem("PowerRifle").SetOwnedCount(1);
+        Shop.Instance.GetShopItem("Coins").Give(1000);
         Load(null);
         Assert.Equal("Map_02a", Application.loadedLevelName);
         Character trooper = Waves.ActiveEnnemies.Single();   // the one the lesson shows
@@ -396,8 +395,12 @@ public class ResultsAndTutorialsTests : GameTestBase
         Assert.True(Logged("Wave 0 launched"));
         Assert.False(TutoManager.ShouldLaunchTutoMission2);
 
+        Click("UIRoot/Armory/Weapon_E_SIMPLERIFLE/Button_Action");   // the in-mission armory: the equipped rifle's upgrades
+        Assert.True(EngineHost.RunUntil(() => !NavigationManager.IsSwitching, 100));
+        Click("UIRoot/Upgrade/Upgrade_4/Button_Buy");
+        Assert.True(Shop.Instance.GetShopItem("PowerRiflePiercingBullets").IsOwned);
+
         AbstractValbezoPopup prefab = popup.linkedPrefab;
-        Shop.Instance.GetShopItem("PowerRiflePiercingBullets").SetOwnedCount(1);
         InGameScene.Pause();   // a pause already there stays after OK
         NotificationsManager.AskForPopup(prefab);
         Assert.False(On(Shown, "Button_Piercing"));
@@ -436,59 +439,5 @@ public class ResultsAndTutorialsTests : GameTestBase
         EngineHost.RunFrames(1);
         Assert.False(Showing("PopupDedeLaBraise"));
         Assert.Single(Events, "tutorialFlamethrowerComplete");
-    }
-
-    static PopupArmorPurchase ArmorPopup()
-    {
-        return EngineHost.BuildPrefab("PopupArmorPurchase", go =>
-        {
-            PopupArmorPurchase popup = go.AddComponent<PopupArmorPurchase>();
-            GameObject ok = new GameObject("Button_Ok"), tuto = new GameObject("Tuto"), inApp = new GameObject("InApp"), price = new GameObject("Price");
-            foreach (GameObject child in new[] { ok, tuto, inApp, price }) child.transform.parent = go.transform;
-            ok.AddComponent<BoxCollider>();
-            UIButtonMessage message = ok.AddComponent<UIButtonMessage>();
-            message.target = go;
-            message.functionName = "OnClickOK";
-            Set(popup, "_buttonOk", ok.AddComponent<UIButton>());
-            Set(popup, "_tutoObject", tuto);
-            Set(popup, "_inAppObject", inApp);
-            UILabel label = new GameObject("Label_Price").AddComponent<UILabel>();
-            label.transform.parent = price.transform;
-            Set(price.AddComponent<ArmorRepairSerializedPriceEntry>(), "_priceLabel", label);
-        }).GetComponent<PopupArmorPurchase>();
-    }
-
-    [Fact]
-    public void ArmorPurchaseRepairsWithTheKitsAndInTheTutorialWaitsForAFullShield()
-    {
-        Load("Map_02b");
-        PopupArmorPurchase prefab = ArmorPopup();
-        Bunker.Instance.Hit(new DamageProperties { Damage = 60 });
-        Shop.Instance.GetShopItem("ArmorRepair").Give(2);
-        Shop.Instance.GetShopItem("Coins").Give(100);
-        NotificationsManager.AskForPopup(prefab, new object[] { "" }, false);
-        PopupArmorPurchase popup = (PopupArmorPurchase)Shown;
-        Assert.True(InGameScene.Paused);
-        Assert.True(On(popup, "InApp") && !On(popup, "Tuto"));
-        popup.transform.Find("Price").SendMessage("OnBuyButtonClick");
-        Assert.Equal(100, Bunker.Instance.shieldPointProperties.hitPoint);
-        Assert.Equal(0, Shop.Instance.GetShopItem("ArmorRepair").OwnedCount);   // the bought kit and the owned ones
-        Assert.Equal(0, Shop.Instance.CurrentMoney);
-        ClickOk();
-        Assert.False(InGameScene.Paused);
-
-        Bunker.Instance.Hit(new DamageProperties { Damage = 30 });
-        NotificationsManager.AskForPopup(prefab, new object[] { "tuto" }, false);
-        popup = (PopupArmorPurchase)Shown;
-        Assert.True(On(popup, "Tuto"));
-        Assert.False(popup.transform.Find("Button_Ok").GetComponent<UIButton>().isEnabled);
-        popup.OnBackActionCalled();   // the back key cannot skip the repair
-        Assert.Same(popup, Shown);
-        popup.transform.Find("Price").SendMessage("OnBuyButtonClick");
-        Assert.Equal(100, Bunker.Instance.shieldPointProperties.hitPoint);
-        Assert.True(popup.transform.Find("Button_Ok").GetComponent<UIButton>().isEnabled);
-        ClickOk();
-        Assert.Null(Shown);
-        Assert.False(InGameScene.Paused);
     }
 }

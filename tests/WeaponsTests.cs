@@ -13,11 +13,7 @@ using Xunit;
 /// </summary>
 public class WeaponsTests : GameTestBase
 {
-    public WeaponsTests()
-    {
-        EngineHost.DefaultAnimationClipLength = 1f;
-        Scenes.Register();
-    }
+    public WeaponsTests() { EngineHost.DefaultAnimationClipLength = 1f; }
 
     // ---- The scene ----
 
@@ -32,7 +28,7 @@ public class WeaponsTests : GameTestBase
         Assert.True(EngineHost.RunUntil(() => WaveManager.Instance != null, 5));
         EngineHost.Step();
         Set(WaveManager.Instance, "_waves", new List<Wave> { new Wave { nextWaveCondition = Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_TIMER, nextWaveDelay = float.MaxValue }, new Wave() });
-        UICamera.Notify(GameObject.Find("UIRoot/MainMenuYetiScreen/Button_Launch"), "OnClick", null);
+        Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         Assert.True(EngineHost.RunUntil(() => WaveManager.Instance.SceneIsReady, 100));
     }
 
@@ -307,9 +303,10 @@ public class WeaponsTests : GameTestBase
         Assert.Equal(0f, progress.Last()); // full: the loop has stopped
 
         Tap(Slope(0, -20));
+        snowball.Magazine.magazineProperties.currentNbShells = 1;
         AirSupportManager.Instance.LaunchAirSupport(AirSupportManager.EDropType.E_DROP_TYPE_CRATE_AMMO);
         EngineHost.RunSeconds(0.9f);
-        Assert.Equal(4, Shells(snowball));
+        Assert.Equal(1, Shells(snowball));
         Assert.True(EngineHost.RunUntil(() => Shells(snowball) == 5, 60)); // landed: the magazine is refilled before its reload
         Assert.False(((SimpleMagazineController)magazine).IsInMagazineCooldown());
         Assert.Equal(0f, progress.Last());
