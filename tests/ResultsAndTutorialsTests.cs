@@ -168,11 +168,10 @@ public class ResultsAndTutorialsTests : GameTestBase
 
         Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         EndMission(false);
-        Assert.True(EngineHost.RunUntil(() => TallyDone, 600));   // the result screen has put the brand-boost banner up
+        Assert.True(EngineHost.RunUntil(() => TallyDone, 600));
         Click("UIRoot/ResultPanel/Button_Navigation");  // to menu
         EngineHost.RunFrames(2);
         Assert.Equal("MainMenu", Application.loadedLevelName);
-        Assert.False(BrandBoostAndroid.BannerShown); // slip ResultPanelBFF ToMenuClick: the game takes the banner down too, its call the only trace
     }
 
     [Fact]

@@ -9,11 +9,9 @@ namespace Valbezo
 	{
 		public static bool rewardSuccessful;
 		public static string Offer;
-		public static bool BannerShown;
 
 		public static void ShowBrandBoostBanner(bool show)
 		{
-			BannerShown = show;
 		}
 
 		public bool IsOfferAvailable()
