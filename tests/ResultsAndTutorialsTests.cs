@@ -310,7 +310,7 @@ public class ResultsAndTutorialsTests : GameTestBase
         Press("PopupTutoLongPress");
 
         // The long-press lesson: only the huge snowball answers, the practice targets come up.
-        HittableTarget[] targets = TutoManager.Instance.GetComponentsInChildren<HittableTarget>().Where(t => t.name == "Target(Clone)").ToArray();
+        HittableTarget[] targets = TutoManager.Instance.GetComponentsInChildren<HittableTarget>();
         Assert.Equal(3, targets.Count(t => t.gameObject.activeSelf && t.IsAlive));
         Assert.True(CameraController.Instance.GetComponent<SceneDownlight>().Enable);
         EngineHost.RunSeconds(0.6f);   // the camera's move
