@@ -28,7 +28,7 @@ public static partial class Scenes
 	{
 		PopupConfirm confirm = ConfirmPopup("PopupConfirm", true);
 		PopupConfirm message = ConfirmPopup("PopupMessage", false);
-		PopupLotteryBFF lottery = LotteryPopup(message);
+		PopupLotteryBFF lottery = LotteryPopup(WarGoodyPopup());
 		PopupTutoBFF freeCoinsTuto = TutoPopup("PopupTutoFreeCoins");
 
 		// What the screens use as they wake is made first: the coins popups' manager, then the bars,
@@ -238,14 +238,16 @@ public static partial class Scenes
 		return banner;
 	}
 
-	// The tutorial overlays of the menus, one inactive panel per ETuto.
+	// The tutorial overlays of the menus, one inactive panel per ETuto, under one anchor: Activate
+	// turns on the manager's direct children, and DisplayTuto shows one panel.
 	static TutoMenuManagerBFF TutoMenu(GameObject root)
 	{
 		GameObject go = Child(root, "TutoMenu");
 		TutoMenuManagerBFF tuto = go.AddComponent<TutoMenuManagerBFF>();
+		GameObject anchor = Child(go, "Anchor");
 		foreach (string field in new[] { "_panelTutoMap", "_panelTutoBrief", "_panelTutoMapToWeapon", "_panelTutoWeapon", "_panelTutoUpgrade", "_panelTutoBackToMapFromUpgrade" })
 		{
-			UIPanel panel = Panel(go, field.Substring(1));
+			UIPanel panel = Panel(anchor, field.Substring(1));
 			Widget<UILabel>(panel.gameObject, "Label_Hint");
 			Set(tuto, field, new List<UIPanel> { panel });
 		}

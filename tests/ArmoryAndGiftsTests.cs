@@ -273,6 +273,9 @@ public class ArmoryAndGiftsTests : GameTestBase
         second.SendMessage("OnOpenClick");
         Assert.Equal(1, Item(StaticGameData.airSupportSupplies).OwnedCount);
         Assert.Single(EngineHost.Log, l => l.Contains("[WarGoodies] Earned goody"));
+        second.SendMessage("OnOpenClick"); // the earned goody's popup, behind them, shows the goody's text
+        EngineHost.Step();
+        Assert.Equal(LocManager.GetLocalisation("WarGoodieDesc"), Label(Shown<PopupConfirm>().transform, "Label_Desc").text);
     }
 
     [Fact]
@@ -341,6 +344,8 @@ public class ArmoryAndGiftsTests : GameTestBase
         shown = Shown<PopupLevelUpPromo>().transform;
         Assert.Equal("AirSupportFieldRepair_Desc", Label(shown, "PromoItem/Label_Desc").KeyLoc);
         Assert.Equal("200", Label(shown, "PromoItem/Price/Label_Price").text);
+        Assert.DoesNotContain(shown.GetComponentsInChildren<UILabel>(), l => l.text == "0/0"); // no page count
+        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("NOT FOUND")); // both entries' texts
         shown.SendMessage("OnClickArmory");
         Assert.Equal(new[] { "OnOk", "OnArmory" }, target.received);
     }

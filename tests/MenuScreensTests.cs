@@ -348,6 +348,7 @@ public class MenuScreensTests : GameTestBase
         Saves.SetStoredValue(EEnvDict.USER, "hasFinishTuto1", true);
         Saves.SetStoredValue(EEnvDict.DICT_TYPE_GENERAL, "hasFinishTutoCover", true); // the map tutorial is due
         OpenMap();
+        Assert.Equal(new[] { "panelTutoMap" }, T("TutoMenu").GetComponentsInChildren<UIPanel>().Select(p => p.name)); // that step's hint alone
         Assert.Equal(TabButtonBFF.EButtonState.E_CURRENT, TabState("Button_Back"));
         foreach (string tab in new[] { "Button_Weapons", "Button_AirSupport", "Button_Cup", "Button_Option" })
         {
