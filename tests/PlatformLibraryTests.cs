@@ -104,8 +104,7 @@ public class PlatformLibraryTests : GameTestBase
         ads.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_ANY, true, r => answers.Add("rewarded " + r));
         ads.CacheOffer(ERewardedAdsType.Video, r => answers.Add("offer " + r));
         ads.CheckRewardedCoinsOnAds(list => answers.Add("coins " + list.Count));
-        // No splash provider: the splash never answers.
-        Assert.Equal(new[] { "cache False", "show False", "rewarded False", "offer False", "coins 0" }, answers);
+        Assert.Equal(new[] { "splash False", "cache False", "show False", "rewarded False", "offer False", "coins 0" }, answers);
         Assert.False(ads.IsRewardedAdsAvailable(ERewardedAdsType.InRewardPanel));
         Assert.False(ads.HasFeature(ERewardedAdsType.E_OFFERWALL_ADS));
         ads.ShowBanner("menu");
@@ -129,6 +128,44 @@ public class PlatformLibraryTests : GameTestBase
         Ads.Instance.ShowBanner("menu");
         Assert.True(Ads.DisplayingBanner);
         Ads.Instance.HideBanner(); // a static: left as found
+    }
+
+    [Fact]
+    public void Ads_ThePluginsAnswerEachCallerOnceWithOrWithoutTheirJavaSide()
+    {
+        // Without the Java side, the ads plug-in (interstitials) and Burstly (offers) answer false.
+        UseBuildConfig("com.valbezo.ads", "true", "com.valbezo.burstly", "true");
+        List<string> answers = new List<string>();
+        new BurstlyAndroid().ShowOffer(r => answers.Add("offer " + r));
+        Ads ads = Ads.Instance;
+        ads.ShowSplashInterstitial(r => answers.Add("splash " + r));
+        ads.CacheInterstitial("menu", r => answers.Add("cache " + r));
+        ads.ShowInterstitial("menu", r => answers.Add("show " + r));
+        ads.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_WALL, false, r => answers.Add("wall " + r));
+        ads.CheckRewardedCoinsOnAds(list => answers.Add("coins " + list.Count));
+        ads.SpendRewardCoins(null);
+        Assert.Equal(new[] { "offer False", "splash False", "cache False", "show False", "wall False", "coins 0" }, answers);
+
+        // With it, the show is answered when the game comes back, and the coins stay in the caller's list.
+        GartaroAdsAndroid gartaro = new GartaroAdsAndroid();
+        Set(gartaro, "_javaInstance", new AndroidJavaObject("none"));
+        gartaro.ShowInterstitial("menu", r => answers.Add("back " + r));
+        GameObject.Find("ValbezoGartaroAdsAndroidManager").SendMessage("OnApplicationPause", false);
+        Set(ValbezoBurstlyAndroidManager._driver, "_javaInstance", new AndroidJavaObject("none")); // the ads' Burstly, made last
+        List<OfferData> kept = null;
+        ads.CheckRewardedCoinsOnAds(list => kept = list);
+        GameObject.Find("ValbezoBurstlyAndroidManager").SendMessage("OnOfferwallCoinsReceived", "wall/12");
+        Assert.Equal("back True", answers[answers.Count - 1]);
+        Assert.Equal(12, Assert.Single(kept).Amount);
+
+        // Chartboost keeps the accepted show's callback when a second show is refused.
+        ChartboostAndroid chartboost = new ChartboostAndroid();
+        Set(chartboost, "_chartboostPlugin", new AndroidJavaObject("none"));
+        answers.Clear();
+        chartboost.ShowInterstitial("menu", r => answers.Add("first " + r));
+        chartboost.ShowInterstitial("menu", r => answers.Add("second " + r));
+        GameObject.Find("ValbezoChartboostAndroidManager").SendMessage("OnShowInterstitial", "success");
+        Assert.Equal(new[] { "second False", "first True" }, answers);
     }
 
     [Fact]
@@ -210,6 +247,28 @@ public class PlatformLibraryTests : GameTestBase
         {
             UserGameCenter.onAchievementUnlocked -= onUnlocked;
         }
+    }
+
+    class GameCircleBoards : IUserGameCenterConfig, IUserGameCenterGameCircleConfig
+    {
+        public string[] Achievements { get { return new string[0]; } }
+        public string[] AchievementsGameCircleCorrespondance { get { return new string[0]; } }
+        public string[] LeaderboardsGameCircleCorrespondance { get { return new[] { "board" }; } }
+    }
+
+    [Fact]
+    public void GameCentre_GameCircleAnswersEachScoreSubmissionOnce()
+    {
+        UserGameCenterGameCircle gc = new UserGameCenterGameCircle();
+        gc.Initialize(new GameCircleBoards(), null);
+        Set(GameCircleSingleton.Instance, "_isInitialized", true); // the stand-in never reports ready
+        FieldInfo succeeded = typeof(GameCircleManager).GetField("submitScoreSucceededEvent", BindingFlags.Static | BindingFlags.NonPublic);
+        List<string> answers = new List<string>();
+        gc.SubmitRanking(0, 1, ERankingAggregation.Max, r => answers.Add("first " + r));
+        ((Action)succeeded.GetValue(null))();
+        gc.SubmitRanking(0, 2, ERankingAggregation.Max, r => answers.Add("second " + r));
+        ((Action)succeeded.GetValue(null))();
+        Assert.Equal(new[] { "first Success", "second Success" }, answers);
     }
 
     [Fact]

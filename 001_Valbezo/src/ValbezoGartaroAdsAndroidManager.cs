@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Static slots that GartaroAdsAndroid writes before each offer call; a newer call replaces the stored
-/// callback.
+/// Static slots that GartaroAdsAndroid writes before each interstitial show or offer call; a newer call
+/// replaces the stored callback.
 /// </summary>
 public class ValbezoGartaroAdsAndroidManager : MonoBehaviour {
 	
@@ -47,7 +47,7 @@ public class ValbezoGartaroAdsAndroidManager : MonoBehaviour {
 
 	void OnApplicationPause(bool bPause)
 	{
-		// When the app resumes, the waiting coin check runs once and is then cleared.
+		// When the app resumes, the waiting show or coin check is answered once and is then cleared.
 		if(bPause == false && _callbackToCheckCoins != null)
 		{
 			_callbackToCheckCoins(true);

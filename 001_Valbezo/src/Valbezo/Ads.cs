@@ -221,9 +221,8 @@ namespace Valbezo
 			}
 			else
 			{
-				// In this branch completionAction is never called, so callers waiting on the
-				// splash get no result.
 				Debug.LogWarning("[Ads] Could not find a splash interstitial provider.");
+				if( (object)completionAction != null ) { completionAction(false); }
 			}
 		}
 
@@ -750,9 +749,9 @@ namespace Valbezo
 					Debug.Log("[Ads] CheckRewardedCoinsOnAds: loop ended" + ((completionAction!=null)?", will call the completionAction":""));
 					if( (object)completionAction != null ) 
 					{ 
-						completionAction(serverCoinsAvailableForPlayerList);
-						// The same list object is handed to the caller and then cleared at once. A
-						// caller that keeps the reference without copying it sees it empty.
+						// The caller gets its own copy, so clearing the collected list does not
+						// empty the one it keeps to spend later.
+						completionAction(new List<OfferData>(serverCoinsAvailableForPlayerList));
 						serverCoinsAvailableForPlayerList.Clear();
 					}
 				}

@@ -54,6 +54,10 @@ namespace Valbezo
                 ValbezoBurstlyAndroidManager._callbackToCheckCoins = completionAction;
                 _javaInstance.Call("showOfferwall");
             }
+            else if (completionAction != null)
+            {
+                completionAction(false);
+            }
         }
 
         public void ShowOffer(Action<bool> completionAction)
@@ -64,6 +68,10 @@ namespace Valbezo
                 ValbezoBurstlyAndroidManager._callbackToCheckCoins = completionAction;
                 _javaInstance.Call("showOffer");
             }
+            else if (completionAction != null)
+            {
+                completionAction(false);
+            }
         }
 
         public void CheckOfferwallCoins(Action<OfferData> completionAction)
@@ -73,6 +81,10 @@ namespace Valbezo
                 Debug.Log("[Burstly] JNI call CheckOfferwallCoins");
                 ValbezoBurstlyAndroidManager._currentOfferwallCoinsReceived = completionAction;
                 _javaInstance.Call("checkOfferwallCoins");
+            }
+            else if (completionAction != null)
+            {
+                completionAction(new OfferData(0, "not initialized", this, string.Empty));
             }
         }
 

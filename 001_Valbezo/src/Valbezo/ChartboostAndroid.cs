@@ -56,10 +56,6 @@ namespace Valbezo
 
         public void ShowInterstitial(string sLocation, Action<bool> completionAction)
         {
-            // Stored before any check, so a refused or failed call also replaces the callback that
-            // an earlier pending show was waiting on.
-            ValbezoChartboostAndroidManager._callbackShowInterstitial = completionAction;
-
             if (_chartboostPlugin != null)
             {
                 if (_isShowingInterstitial)
@@ -74,8 +70,9 @@ namespace Valbezo
                 {
                     Debug.Log("[Chartboost] JNI call ShowInterstitial");
                     // Set before the JNI call, so a second request made before the result arrives
-                    // is refused.
+                    // is refused. Only the accepted show's callback is stored for that result.
                     _isShowingInterstitial = true;
+                    ValbezoChartboostAndroidManager._callbackShowInterstitial = completionAction;
                     _chartboostPlugin.Call("showInterstitial", sLocation);
                 }
             }

@@ -287,13 +287,19 @@ namespace Valbezo
 					}
 					else
 					{
-						Debug.LogWarning("[HandleReward] Problem with reward): success=" + result["success"].ToString() + " and error=" + result["error"]);
+						Debug.LogWarning("[HandleReward] Problem with reward): " + (result == null ? "no result" : "success=" + result["success"] + " and error=" + result["error"]));
 					}
 				}
 			}
 			else
 			{
 				Debug.LogError("[FlurryAppCircle] GetRequest completed but returned json is null/empty");
+			}
+			// A reward check whose reply failed still answers its listener, with the error.
+			if (backTreatment == RewardTreatment && _currentOfferwallCoinsReceived != null)
+			{
+				_currentOfferwallCoinsReceived(new OfferData(0, "request failed", this, string.Empty));
+				_currentOfferwallCoinsReceived = null;
 			}
 		}
 

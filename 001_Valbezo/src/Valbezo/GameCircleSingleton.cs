@@ -80,18 +80,22 @@ namespace Valbezo
         {
             // initialize gamecircle singleton
             Debug.Log("[UserGameCenterGameCircle] Initializing Game Circle...");
-            // Each call creates a new GameCircleManager object; callers guard on IsInitialized,
-            // but a failed init followed by a retry leaves the earlier object alive.
-            _gameObject = new GameObject( _gameObjectName );
-            _gameObject.AddComponent<GameCircleManager>();				
-            // Kept across scene loads so the ready events and later GameCircle callbacks still
-            // have a receiver.
-            GameObject.DontDestroyOnLoad(_gameObject);
+            // The GameCircleManager object is created once; a retry or a call made while an init
+            // is pending reuses it.
+            if (_gameObject == null)
+            {
+                _gameObject = new GameObject( _gameObjectName );
+                _gameObject.AddComponent<GameCircleManager>();				
+                // Kept across scene loads so the ready events and later GameCircle callbacks still
+                // have a receiver.
+                GameObject.DontDestroyOnLoad(_gameObject);
+            }
             // Only one pending callback is held; a second Initialize before the first completes
             // replaces it and the first caller is never answered.
             _callbackInitialization = completionCallback;
 
-            // listen for ready event
+            // listen for ready event, once even when an earlier init is still pending
+            Unsubscribe();
             GameCircleManager.serviceNotReadyEvent += OnServiceNotReady;
             // Handlers are subscribed before init is called so a ready event raised during init is
             // not missed.

@@ -32,6 +32,11 @@ namespace Valbezo {
                 Debug.Log("[GartaroAds] JNI call CacheInterstitial");
                 _javaInstance.Call("cacheInterstitial", sLocation);
             }
+            // The plugin sends no cache result, so the answer is whether the request was made.
+            if (completionAction != null)
+            {
+                completionAction(null != _javaInstance);
+            }
         }
 
         public bool IsInterstitialCached(string sLocation)
@@ -44,7 +49,13 @@ namespace Valbezo {
             if (null != _javaInstance)
             {
                 Debug.Log("[GartaroAds] JNI call ShowInterstitial");
+                // Answered with true when the application comes back from the ad.
+                ValbezoGartaroAdsAndroidManager._callbackToCheckCoins = completionAction;
                 _javaInstance.Call("showInterstitial", sLocation);
+            }
+            else if (completionAction != null)
+            {
+                completionAction(false);
             }
         }
 
@@ -98,6 +109,10 @@ namespace Valbezo {
                 ValbezoGartaroAdsAndroidManager._callbackToCheckCoins = completionAction;
                 _javaInstance.Call("showOfferwall");
             }
+            else if (completionAction != null)
+            {
+                completionAction(false);
+            }
         }
 
         public void ShowOffer(Action<bool> completionAction)
@@ -112,6 +127,10 @@ namespace Valbezo {
                 Debug.Log("[GartaroAds] JNI call CheckOfferwallCoins");
                 ValbezoGartaroAdsAndroidManager._currentOfferwallCoinsReceived = completionAction;
                 _javaInstance.Call("checkOfferwallCoins");
+            }
+            else if (completionAction != null)
+            {
+                completionAction(new OfferData(0, "not initialized", this, string.Empty));
             }
         }
 

@@ -27,7 +27,7 @@ namespace Valbezo
 
 		/// <summary>
 		/// Returns false without touching Java when the plugin is disabled. The Java instance is
-		/// fetched anew on every call.
+		/// fetched anew on every call and released after it.
 		/// </summary>
 		public bool DisplayGMG()
 		{
@@ -41,6 +41,7 @@ namespace Valbezo
 				}
 				Debug.Log("[GMG] JNI call displayGMG");
 				isGMGVisible = jb.Call<bool>("displayGMG");
+				jb.Dispose();
 			}
 			return isGMGVisible;
 		}

@@ -347,12 +347,12 @@ namespace Valbezo
         }
 
         /// <summary>
-        /// An id past the end yields an empty name, which is then used as a storage key; a negative
-        /// id throws from the array index.
+        /// An id past the end, or any id before Initialize gave the config, yields an empty name,
+        /// which is then used as a storage key; a negative id throws from the array index.
         /// </summary>
         private string GetAchievementName(int achievementId)
         {
-            if (achievementId<_gameConfig.Achievements.Length)
+            if (_gameConfig != null && achievementId<_gameConfig.Achievements.Length)
             {
                 return _gameConfig.Achievements[achievementId];
             }

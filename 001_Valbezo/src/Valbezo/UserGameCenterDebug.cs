@@ -136,6 +136,11 @@ namespace Valbezo
             else
             {
                 UnityEngine.Debug.Log("[UserGameCenterDebug]Invalid LeaderboardID:" + leaderboardId);
+                if (completionCallback != null)
+                {
+                    completionCallback(EUserGameCenterResult.ErrorBadValue);
+                }
+                return EUserGameCenterResult.ErrorBadValue;
             }
 
             return EUserGameCenterResult.Success;
@@ -147,9 +152,9 @@ namespace Valbezo
             if (iLeaderboardId >= 0 && iLeaderboardId < nbLeaderBoards)
             {
                 // Pages are one-based: page 2 with size 10 gives startIndex 10 and first rank 11;
-                // page 0 gives a negative start, which the loop clamps to 0.
+                // page 0 gives a negative start, which is clamped to 0, so it reads as page 1.
                 int startIndex = (iPage-1)*iPageSize;
-                _currentLeaderboardDatasFirstRank = (uint)(startIndex+1);
+                _currentLeaderboardDatasFirstRank = (uint)(Math.Max(0,startIndex)+1);
                 _currentLeaderboardDatas = new List<KeyValuePair<string, long>>();
                 // Stops at the end of the list or after one page, whichever comes first.
                 for (int i = Math.Max(0,startIndex); i <  Math.Min(_rankings.LeaderboardScores[iLeaderboardId].Count, iPageSize + Math.Max(0,startIndex)); i++)
@@ -168,10 +173,14 @@ namespace Valbezo
             }
             else
             {
-                // An invalid id clears the page and never calls the callback, so a waiting caller
-                // is not answered.
+                // An invalid id clears the page and answers ErrorBadValue.
                 _currentLeaderboardDatas = null;
                 UnityEngine.Debug.Log("[UserGameCenterDebug]Invalid LeaderboardID:" + iLeaderboardId);
+                if (completionCallback != null)
+                {
+                    completionCallback(EUserGameCenterResult.ErrorBadValue);
+                }
+                return EUserGameCenterResult.ErrorBadValue;
             }
 
             return EUserGameCenterResult.Success;

@@ -10,6 +10,7 @@ namespace Valbezo
     {
 
         private IUserGameCenterGameCircleConfig _config;
+        private Action<string> _achievementFailedHandler;
 
         #region IUserGameCenter
 
@@ -51,12 +52,14 @@ namespace Valbezo
             {
                 // 100 percent progress is what marks the achievement as unlocked.
                 GameCircle.updateAchievementProgress(_config.AchievementsGameCircleCorrespondance[achievementId], 100f);
-                // A new failure handler is added on every unlock and never removed, so each
-                // failure is logged once per earlier unlock, each with its own id.
-                GameCircleManager.updateAchievementFailedEvent += (obj) =>
+                // Each unlock replaces the previous failure handler, so a failure is logged once,
+                // with the id last sent.
+                GameCircleManager.updateAchievementFailedEvent -= _achievementFailedHandler;
+                _achievementFailedHandler = (obj) =>
                     {
                         Debug.LogError("[UserGameCenterGameCircle]Could not update achievement id " + achievementId + ": " + obj);
                     };
+                GameCircleManager.updateAchievementFailedEvent += _achievementFailedHandler;
             }
             else
             {
@@ -87,23 +90,31 @@ namespace Valbezo
             if (leaderboardId >= 0 && leaderboardId < nbLeaderboards)
             {
                 GameCircle.submitScore(_config.LeaderboardsGameCircleCorrespondance[leaderboardId], score);
-                // Both handlers are added per call and never removed, so one later success or
-                // failure invokes the callback of every earlier submission too.
-                GameCircleManager.submitScoreFailedEvent += (obj) =>
+                // Both handlers are added per call and removed at the first answer, so each
+                // submission's callback is answered once and no later answer reaches it.
+                Action<string> onFailed = null;
+                Action onSucceeded = null;
+                onFailed = (obj) =>
                     {
+                        GameCircleManager.submitScoreFailedEvent -= onFailed;
+                        GameCircleManager.submitScoreSucceededEvent -= onSucceeded;
                         Debug.LogError("[UserGameCenterGameCircle]Could not submit score: " + obj);
                         if (completionCallback != null)
                         {
                             completionCallback(EUserGameCenterResult.ErrorUnknown);
                         }
                     };
-                GameCircleManager.submitScoreSucceededEvent += () =>
+                onSucceeded = () =>
                     {
+                        GameCircleManager.submitScoreFailedEvent -= onFailed;
+                        GameCircleManager.submitScoreSucceededEvent -= onSucceeded;
                         if (completionCallback != null)
                         {
                             completionCallback(EUserGameCenterResult.Success);
                         }
                     };
+                GameCircleManager.submitScoreFailedEvent += onFailed;
+                GameCircleManager.submitScoreSucceededEvent += onSucceeded;
             }
             else
             {

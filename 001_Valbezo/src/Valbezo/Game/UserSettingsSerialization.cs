@@ -82,13 +82,9 @@ namespace Valbezo.Game
 
 			try 
 			{
-				//Retrieve the file to store the serialization
-				Stream stream = null ;
-				// FileMode.Create truncates an existing save.
-				if (bUsePlayerPref)
-					stream = new MemoryStream () ;
-				else
-					stream = File.Open (path, FileMode.Create) ;
+				//Serialize in memory first: the file is written only once the data is whole, so a
+				//failure leaves the existing save as it was and no file open
+				Stream stream = new MemoryStream () ;
 
 				//Serialize the data and store it into the stream
 			
@@ -111,6 +107,8 @@ namespace Valbezo.Game
 					string tosavestr2 = System.Convert.ToBase64String(tosavebys);
 					PlayerPrefs.SetString("MainSave", tosavestr2);
 				}
+				else
+					File.WriteAllBytes (path, ((MemoryStream)stream).ToArray ()) ;
 
 				stream.Close();
 			}
@@ -170,10 +168,11 @@ namespace Valbezo.Game
 
 
 				// The binder rejects any type outside its allow list by throwing, which lands in
-				// the catch below.
-				dataObject = (T)binFormatter.Deserialize(stream);
-				//Close the file
-				stream.Close();
+				// the catch below; the using closes the file either way.
+				using (stream)
+				{
+					dataObject = (T)binFormatter.Deserialize(stream);
+				}
 			}
 			catch (Exception e)
 			{

@@ -57,9 +57,9 @@ namespace Valbezo.Game
 							Debug.Log ("[onNewGameDataEvent] Reloading game save file");
 							
 							SaveData data = null;
-							UserSettingsSerialization.Load<SaveData>(ref data);
-							
-							UserSettings.Instance.SaveDataObject = data;
+							// A failed load keeps the progress already in memory.
+							if (UserSettingsSerialization.Load<SaveData>(ref data) == ESaveValbezoError.NoError)
+								UserSettings.Instance.SaveDataObject = data;
 						}; 
 					
 						// With a local file, the default conflict handling is used. Without one,
