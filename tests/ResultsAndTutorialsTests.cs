@@ -261,6 +261,20 @@ public class ResultsAndTutorialsTests : GameTestBase
     }
 
     [Fact]
+    public void AMedalAndHighScoreGivenBeforeTheScreenInits_AreShownOnceItInits()
+    {
+        Load("Map_02b", 1);
+        ResultPanelBFF r = Result;
+        NavigationManager.SetActiveState(r.transform, true);   // shown as the HUD shows it, before its Start
+        r.SetAlreadyWonMedal(ScoreManager.EMedal.E_MEDAL_SERVICE_STAR, true);
+        r.isHighScore = true;
+        r.setWinState(true);
+        Assert.True(r.transform.Find("SlicedSprite_ServiceStar").GetComponent<UISprite>().enabled);
+        Assert.False(r.transform.Find("SlicedSprite_ServiceStarNo").GetComponent<UISprite>().enabled);
+        Assert.Equal("Menu_NewHighScore", r.transform.Find("Label_HighScoreTitle").GetComponent<UILabel>().KeyLoc);
+    }
+
+    [Fact]
     public void AHighScoreCanBeSharedAndTheShareIsLogged()
     {
         Facebook.Instance.loginAnswer = true;

@@ -198,11 +198,13 @@ public class ResultPanelBFF : MonoBehaviour {
     /// </summary>
     public bool isHighScore {
         set {
-            if (value == true) {
-                _highScoreTitleLabel.KeyLoc = "Menu_NewHighScore";
-            }
-            else {
-                _highScoreTitleLabel.KeyLoc = "Menu_HighScore";
+            if (_highScoreTitleLabel != null) {
+                if (value == true) {
+                    _highScoreTitleLabel.KeyLoc = "Menu_NewHighScore";
+                }
+                else {
+                    _highScoreTitleLabel.KeyLoc = "Menu_HighScore";
+                }
             }
 
             _isHighScore = value;
@@ -460,18 +462,24 @@ public class ResultPanelBFF : MonoBehaviour {
         switch(medal) {
             case ScoreManager.EMedal.E_MEDAL_SERVICE_CROSS:
                 _serviceCrossWon = won;
-                _serviceCross.enabled = won;
-                _serviceCrossNo.enabled = !won;
+                if (_alreadyInit) {
+                    _serviceCross.enabled = won;
+                    _serviceCrossNo.enabled = !won;
+                }
                 break;
             case ScoreManager.EMedal.E_MEDAL_SERVICE_STAR:
                 _serviceStarWon = won;
-                _serviceStar.enabled = won;
-                _serviceStarNo.enabled = !won;
+                if (_alreadyInit) {
+                    _serviceStar.enabled = won;
+                    _serviceStarNo.enabled = !won;
+                }
                 break;
             case ScoreManager.EMedal.E_MEDAL_SOLDIER_MEDAL:
                 _soldierMedalWon = won;
-                _soldierMedal.enabled = won;
-                _soldierMedalNo.enabled = !won;
+                if (_alreadyInit) {
+                    _soldierMedal.enabled = won;
+                    _soldierMedalNo.enabled = !won;
+                }
                 break;
             default:
                 break;
