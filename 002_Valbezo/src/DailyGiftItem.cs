@@ -80,6 +80,7 @@ public class DailyGiftItem : MonoBehaviour {
 		else
 		{
 			InitNewGift();
+			given = -1;
 		}
 
 		if (giftAlreadyGiven)

@@ -96,9 +96,13 @@ public class MainMenuScreenBFF : MonoBehaviour {
     #region Unity_API
 
     private void Awake() {
-        // Subscribed in Awake and never removed, so the static event keeps a reference to this
-        // component after it is destroyed.
+        // Subscribed in Awake and removed in OnDestroy, so the static event keeps no reference to
+        // a destroyed menu.
         ValbezoGame.onInitializationDone += HandleGameCenterButtons;
+    }
+
+    private void OnDestroy() {
+        ValbezoGame.onInitializationDone -= HandleGameCenterButtons;
     }
 
     private void Start() {
@@ -194,6 +198,10 @@ public class MainMenuScreenBFF : MonoBehaviour {
         optionNavigation._Source = GetComponent<UIPanel>();
         facebookNavigation._Source = GetComponent<UIPanel>();
 
+        // Subscribed on every enable, as OnDisable unsubscribes every time. Removing with a new
+        // delegate works because delegates compare by target and method.
+        Valbezo.TermsCOPPA.OnCriteriaMetEvent += new Action(OnTermsCriteriaMet);
+
         // The flag is static, so it survives scene reloads: the splash ad, sign-in popup and first
         // bubble display run once per process, and every later enable of this screen immediately
         // switches onward to the map or the next panel.
@@ -242,12 +250,6 @@ public class MainMenuScreenBFF : MonoBehaviour {
             if(ValbezoGame.CanDisplayBubble) {
                 Valbezo.Ads.Instance.ShowBubbles();
             }
-
-            // The handler is subscribed only on the first OnEnable of the process, but OnDisable
-            // unsubscribes every time, so after the first disable the bubbles no longer react to
-            // terms criteria on later visits. Removing with a new delegate works because delegates
-            // compare by target and method.
-            Valbezo.TermsCOPPA.OnCriteriaMetEvent += new Action(OnTermsCriteriaMet);
         } else {
             // Coming back from a mission skips the title screen. fromMissions records which target
             // was chosen, true meaning the next panel rather than the tutorial map.

@@ -434,6 +434,8 @@ public class MapMenuScreenBFF : MonoBehaviour
 
 		_selectedLevel = null;
 
+		_bStartLoading = false;
+
 		CenterOnCurrentMissionAndSelectIt();
 
 
@@ -516,7 +518,7 @@ public class MapMenuScreenBFF : MonoBehaviour
 		MissionVariables.Instance.nextMap = _selectedLevel.LevelName;
 		NavigationManager.LaunchSwitchStatic( GetComponent<UIPanel>(),  briefingScreen, ETransitionType.FromBottom);
 
-		_bStartLoading = false;
+		_bStartLoading = true;
 	}
 	
 
@@ -535,7 +537,7 @@ public class MapMenuScreenBFF : MonoBehaviour
 		MissionVariables.Instance.nextMap = StaticGameData.mapInfos.Last().mapName;
 		NavigationManager.LaunchSwitchStatic( GetComponent<UIPanel>(),  briefingScreen, ETransitionType.FromBottom);
 		
-		_bStartLoading = false;
+		_bStartLoading = true;
 
         NavigationManager.SetActiveState(StartPanel.transform, false);
     }

@@ -99,7 +99,7 @@ public class TopBannerScreenEvents : MonoBehaviour
 		
 		//We show the offerwall only if available
 		_bHideOfferWall = !Ads.Instance.IsRewardedAdsAvailable(ERewardedAdsType.E_OFFERWALL_ADS); //true when Not available
-		_promosEnable = PromoMenuScreen.HasAtLeastOneOffer();
+		_promosEnable = _freeEnable && PromoMenuScreen.HasAtLeastOneOffer();
 		// Button states are restored from the flags last set by EnablePromosOffers.
 		offerButton.isEnabled = _freeEnable;
 		_promoButton.isEnabled = _promosEnable;
