@@ -76,8 +76,10 @@ public class MissionTests : GameTestBase
         Assert.Equal(Map, Application.loadedLevelName);
         Assert.Equal(WaveManager.EMission.E_MISSION_EASY, Waves.CurrentMissionType);
 
+        EngineHost.FrameStep = 1f / 25f; // at 25 fps the camera's moves end past their ratio 1
         EngineHost.RunSeconds(1);
         Assert.True(MenuYeti.Instance.InMenu && InGameScene.Paused && Active("UIRoot/MainMenuYetiScreen"));
+        Assert.Equal(new Vector3(9, 71, -9), Camera.main.transform.position); // the menu view, reached
         Assert.False(Waves.SceneIsReady || Active("UIRoot/HUD/Button_Pause"));
         Snowball snowball = (Snowball)AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SIMPLERIFLE);
         var shots = new List<Snowball.ENoShootCause>();
@@ -89,7 +91,9 @@ public class MissionTests : GameTestBase
 
         Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         EngineHost.RunSeconds(1);
+        EngineHost.FrameStep = 1f / 30f;
         Assert.True(MenuYeti.Instance.InGame && Waves.SceneIsReady && Active("UIRoot/HUD/Button_Pause"));
+        Assert.Equal(new Vector3(0, 100, -60), Camera.main.transform.position); // the scene's game view
         Assert.False(InGameScene.Paused || Active("UIRoot/MainMenuYetiScreen"));
         Assert.Single(Waves.ActiveEnnemies);
         EngineHost.ClickMouse(0, new Vector3(300, 200, 0));
@@ -182,7 +186,9 @@ public class MissionTests : GameTestBase
         ShieldManager.Instance.Repair();
         Assert.Equal(100, TheBunker.hitPointProperties.hitPoint);
 
+        TheBunker.Hit(new DamageProperties { Damage = 95 }); // the enemies' next shot takes it below zero
         Assert.True(EngineHost.RunUntil(() => !TheBunker.IsAlive, 150));
+        Assert.True(TheBunker.hitPointProperties.hitPoint < 0);
         Assert.Equal(new[] { "finished False" }, _events);
         Assert.True(Active("UIRoot/HUD/RescueTeam"));
         Waves.Continue();

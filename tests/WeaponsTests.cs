@@ -301,6 +301,9 @@ public class WeaponsTests : GameTestBase
         EngineHost.RunSeconds(2f);
         Assert.Equal(5, Shells(snowball));
         Assert.Equal(0f, progress.Last()); // full: the loop has stopped
+        ((SimpleMagazineController)magazine).Reload(); // full: nothing to reload
+        EngineHost.RunSeconds(2.1f);
+        Assert.Equal(5, Shells(snowball));
 
         Tap(Slope(0, -20));
         snowball.Magazine.magazineProperties.currentNbShells = 1;

@@ -127,7 +127,7 @@ public abstract class Hittable : MonoBehaviour {
 			Debug.LogError("Attempt to resurect an alive hittable.");
 			return;
 		}
-		hitPointProperties.hitPoint += amount;
+		hitPointProperties.hitPoint = amount;
 		
 		SpecificResurrect();
 		

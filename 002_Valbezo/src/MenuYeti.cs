@@ -112,10 +112,10 @@ public class MenuYeti : MonoBehaviour
 
 	void Update()
 	{
-		// The ratio keeps growing in every state and is reset only by StartAnimation, so it is
+		// The ratio grows up to 1 in every state and is reset only by StartAnimation, so it is
 		// meaningful only during a transition. At speed 1.5 a transition lasts about two thirds of
 		// a second.
-		_animationRatio += Time.deltaTime * _animationSpeed;
+		_animationRatio = Mathf.Min(_animationRatio + Time.deltaTime * _animationSpeed, 1.0f);
 		bool end = (_animationRatio >= 1.0f);
 
 		switch (CurrentState)
@@ -125,8 +125,8 @@ public class MenuYeti : MonoBehaviour
 				if (end) CurrentState = EState.IN_MENU;
 				// Smoothstep easing, 3r^2 - 2r^3: starts and ends with zero speed, e.g. r = 0.5
 				// gives 0.5 and r = 0.25 gives about 0.16. The state switches on the frame that
-				// ends, but this frame still draws; past 1 the curve would overshoot, so it is
-				// only evaluated while in transition.
+				// ends, and this frame still draws the target pose at r = 1; it is only evaluated
+				// while in transition.
 				float coef = (-2.0f * _animationRatio * _animationRatio * _animationRatio) + (3.0f * _animationRatio * _animationRatio);
 				transform.position = Vector3.Lerp(_fromPosition, _menuCameraPosition, coef);
 

@@ -160,8 +160,8 @@ public class SimpleMagazineController : AbstractMagazine
     public void Reload()
     {
         // A reload starts only when CanShoot holds, so not during the shell cooldown and not on an
-        // empty magazine.
-        if(!CanShoot())
+        // empty magazine, nor on a full one.
+        if(!CanShoot() || magazineProperties.currentNbShells == magazineProperties.maxShells)
         {
             return;
         }
