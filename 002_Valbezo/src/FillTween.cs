@@ -29,8 +29,9 @@ public class FillTween : MonoBehaviour
 	{
 		if (run){
 			_sprite.fillAmount += Time.deltaTime * _speed;
-			// Can overshoot _to by one frame's step; only increasing fills ever stop.
+			// Stops at _to; only increasing fills ever stop.
 			if (_sprite.fillAmount >= _to){
+				_sprite.fillAmount = _to;
 				run = false;
 			}
 		}

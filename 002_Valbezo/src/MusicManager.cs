@@ -62,9 +62,9 @@ public class MusicManager : MonoBehaviour {
 		// Stopping after each song means the next clip starts on the following frame.
 		if(!audio.isPlaying)
 		{
-			// Wrap-around is decided by the clip, so the same clip listed last and elsewhere also
-			// resets to index 0.
-			if(audio.clip == this.audioFiles[this.audioFiles.Length - 1])
+			// Wrap-around is decided by the index, so a clip listed last and elsewhere is played in
+			// order.
+			if(songPlaying == this.audioFiles.Length - 1)
 			{
 				audio.clip = this.audioFiles[0];
 				songPlaying = 0;

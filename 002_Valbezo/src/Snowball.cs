@@ -295,7 +295,7 @@ public class Snowball : AbstractWeapon
             {
                 SimpleFx fx = groundHitInstance.GetComponent<SimpleFx>();
                 fx.transform.position = position;
-                fx.transform.LookAt(new Vector3(45f, 0f, 0f));
+                fx.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
                 fx.StartFx(delegate(GameObject _fx)
                 {
                     _groundHitPool.DisposeInstance(_fx);

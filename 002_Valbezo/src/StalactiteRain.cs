@@ -303,6 +303,7 @@ public class StalactiteRain : AbstractWeapon
 		if (transformTarget != null)
 		{
 			transformTarget.GetComponent<Hittable>().Hit(this._damage);
+			this.BulletHasEnded();
 		}
 		else
 		{
@@ -324,7 +325,7 @@ public class StalactiteRain : AbstractWeapon
 		{
 			SimpleFx component = instance.GetComponent<SimpleFx>();
 			component.transform.position = position;
-			component.transform.LookAt(new Vector3(45f, 0f, 0f));
+			component.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
 			component.StartFx(delegate(GameObject _fx)
 			{
 				this._groundHitPool.DisposeInstance(_fx);
