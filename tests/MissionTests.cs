@@ -91,7 +91,6 @@ public class MissionTests : GameTestBase
 
         Click("UIRoot/MainMenuYetiScreen/Button_Launch");
         EngineHost.RunSeconds(1);
-        EngineHost.FrameStep = 1f / 30f;
         Assert.True(MenuYeti.Instance.InGame && Waves.SceneIsReady && Active("UIRoot/HUD/Button_Pause"));
         Assert.Equal(new Vector3(0, 100, -60), Camera.main.transform.position); // the scene's game view
         Assert.False(InGameScene.Paused || Active("UIRoot/MainMenuYetiScreen"));

@@ -252,6 +252,7 @@ namespace UnityEngine
             s_PrefabBuildDepth = 0;
             s_InFrame = false;
             QuitRequested = false;
+            FrameStep = 1f / 30f;
             Log.Clear();
             Exceptions.Clear();
             OpenedURLs.Clear();
