@@ -126,6 +126,33 @@ public class ArmoryAndGiftsTests : GameTestBase
     }
 
     [Fact]
+    public void WeaponCard_TheOlderCardsButtonTurnsBackOnWhenTheUpgradeTutorialEnds()
+    {
+        UserSettings.Instance.SetStoredValue(EEnvDict.E_LEVEL_SCORE, "Map_03a" + WaveManager.EMission.E_MISSION_EASY, true);
+        TutoManager.ShouldDisplayTutoUpgrade = true;
+        OpenTab("Button_Weapons");
+        Transform card = T("Armory/Weapon_E_MACHINEGUN"); // its children as the older card looks them up
+        UnityEngine.Object.Destroy(card.GetComponent<WeaponItemBFF>());
+        foreach (Transform child in card.GetComponentsInChildren<Transform>(true))
+            child.gameObject.SetActive(true); // as in a card not yet initialised
+        card.Find("Stars").gameObject.AddComponent<WeaponItemStarButton>();
+        card.Find("Locked").gameObject.AddComponent<WeaponItemLocked>();
+        WeaponItem item = card.gameObject.AddComponent<WeaponItem>();
+        typeof(WeaponItem).GetField("eWeapon", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, AbstractWeapon.EWeapon.E_MACHINEGUN);
+        GameObject events = new GameObject("WeaponScreenEvents");
+        events.SetActive(false);
+        item.weaponScreenEvents = events.AddComponent<WeaponScreenEvents>();
+        item.hiddingPanel = card.Find("HiddingPanel").GetComponent<UIPanel>();
+        EngineHost.Step();
+        UIButton button = card.Find("Button_Action").GetComponent<UIButton>();
+        Assert.False(button.isEnabled); // only the rifle's during the tutorial
+
+        TutoManager.ShouldDisplayTutoUpgrade = false;
+        item.InitOrRefresh();
+        Assert.True(button.isEnabled);
+    }
+
+    [Fact]
     public void AirSupport_BuyAddsOneInAMissionCallUsesOneAndLaunchesAndBuyAndCallDoesBoth()
     {
         UserSettings.Instance.SetStoredValue(EEnvDict.Player, "playerLevelIndex", 1);

@@ -220,7 +220,9 @@ public class DebugConsoleTests : GameTestBase
         Facebook.Instance.loginAnswer = true;
         Press("Facebook", "FacebookSession", "Login", "Facebook", "FacebookGraphRequest", "Me");
         Assert.True(Logged("RESULTTYPE = System.Collections.Generic.Dictionary")); // a success logs its result
-        Press("Facebook", "FacebookWebDialogFeed", "PostImage"); // the screenshot is read back at once
+        Press("Facebook", "FacebookWebDialogFeed", "PostImage"); // the screenshot is read back on the next frame
+        EngineHost.Step();
+        Assert.True(Logged("[Facebook] not available")); // posted
         Assert.Empty(EngineHost.Exceptions);
         Press("Facebook", "FacebookSession", "Logout", "Facebook", "FacebookSession", "IsSessionValid");
         Assert.Equal(2, EngineHost.Log.Count(l => l == "Is session valid?: False"));

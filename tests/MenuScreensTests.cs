@@ -372,6 +372,14 @@ public class MenuScreensTests : GameTestBase
         Assert.False(Shown("NavigationBar/Button_Weapons/Sprite_NewItem")); // visited at this level
         Assert.True(Shown("NavigationBar/Button_Weapons/Sprite_Promo"));
         Assert.Equal("3000", Text("Armory/Weapon_E_MACHINEGUN/Price/Label_Price")); // 75 % of its 4000
+        new GameObject("Badges").AddComponent<TabButtonNewItemsOrPromoBFF>().Refresh(); // no badge sprites set, the armory visited
+
+        // A second tab or tutorial manager takes over; the first one's destruction leaves it in place.
+        TabManagerBFF tabs = new GameObject("Tabs").AddComponent<TabManagerBFF>();
+        TutoMenuManagerBFF tuto = new GameObject("Tuto").AddComponent<TutoMenuManagerBFF>();
+        EngineHost.Step();
+        Assert.Same(tabs, TabManagerBFF.Instance);
+        Assert.Same(tuto, TutoMenuManagerBFF.Instance);
     }
 
     // ---- Slips mended this session ----

@@ -82,6 +82,12 @@ public class ShopTests : GameTestBase
         Assert.Equal(999, S.CurrentMoney);
         Assert.All(pack.Items, i => Assert.Equal(5, i.Item.OwnedCount)); // level-locked ones too: the pack ignores gameplay dependencies
         Assert.False(pack.Buy());
+
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // a device with a decimal comma
+        try { Assert.True(S.ReInit()); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(5000, S.GetShopPack("AllAirSupportX5PromoLevelUp").Price); // the shop's ratio 0.8 is still read as 0.8
     }
 
     [Fact]

@@ -132,6 +132,15 @@ public class UILayerTests : GameTestBase
         EngineHost.RunSeconds(2.1f);
         Assert.Equal(0, anchor.childCount);
         Assert.False(NotificationsManager.DisplayingFloatingText);
+
+        // A popup shown as itself (no parent) is put aside by a forced one and back after it.
+        PopupConfirm own = UnityEngine.Object.Instantiate(confirm);
+        own.transform.parent = anchor;
+        Assert.True(NotificationsManager.AskForPopup(own, null, new object[] { "Menu_Ok", "Menu_Ok" }));
+        Assert.False(NotificationsManager.AskForPopup(confirm, anchor, new object[] { "Menu_Buy", "Menu_Buy" }, true));
+        Assert.Equal(-2 * Screen.width, own.transform.localPosition.x);
+        anchor.GetChild(1).SendMessage("OnClickNo");
+        Assert.Equal(0, own.transform.localPosition.x);
     }
 
     [Fact]

@@ -262,16 +262,25 @@ public class DebugConsoleFacebook : MonoBehaviour {
 		}
 		else if( command == "PostImage" )
 		{
-			// The screenshot is read back on the very next line from persistentDataPath; if the
-			// capture has not been written there yet, ReadAllBytes throws.
-			Application.CaptureScreenshot( screenshotFilename );
-			
-			string filePath = Application.persistentDataPath + "/" + screenshotFilename;
-			
-			byte[] bytes = File.ReadAllBytes( filePath );
-		
-			Facebook.Instance.PostImage( bytes, "im an image posted", completionHandler );
+			StartCoroutine( PostScreenShot() );
 		}
+	}
+	
+	/// <summary>
+	/// The capture is written to persistentDataPath at the end of the frame, so it is read back
+	/// on the next frame.
+	/// </summary>
+	IEnumerator PostScreenShot()
+	{
+		Application.CaptureScreenshot( screenshotFilename );
+		
+		yield return null;
+		
+		string filePath = Application.persistentDataPath + "/" + screenshotFilename;
+		
+		byte[] bytes = File.ReadAllBytes( filePath );
+	
+		Facebook.Instance.PostImage( bytes, "im an image posted", completionHandler );
 	}
 	
 	public void FacebookWebDialogAppRequest( object[] args )

@@ -93,10 +93,10 @@ public class LocManager
         }
 
         String fileData = file.text;
-        fileData.Replace("{", string.Empty);
-        fileData.Replace("}", string.Empty);
+        fileData = fileData.Replace("{", string.Empty);
+        fileData = fileData.Replace("}", string.Empty);
 
-        XMLParser tempXMLParser = new XMLParser(file.text);
+        XMLParser tempXMLParser = new XMLParser(fileData);
         XMLElement xmlData = tempXMLParser.Parse();
 
         // A new table replaces the old one, so entries added with AddEntry are lost on every

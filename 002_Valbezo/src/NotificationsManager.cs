@@ -191,6 +191,7 @@ public class NotificationsManager
 		}
 		else
 		{
+			_CurrentPopup = popup;
 			realpopup = popup;
 		}
 		

@@ -55,11 +55,8 @@ public class PopupMedalBFF : AbstractValbezoPopup
     
     public override void ShowPopup( object[] args )
     {      
-        if ( args == null)
-            return;
-
         // We should have five or seven params that correspond to the title, the description the medal name and its status (earned or not) and the string to replace in the description and at last the gameobject's name and the name of the function's we want to call when button ok is pressed.        
-        if ( args.Length != 5 && args.Length != 7)
+        if ( args == null || ( args.Length != 5 && args.Length != 7 ) )
         {
             Debug.Log("[PopupMedal] I need a title key loc, a description key loc, a medal, a medal status (earned or not) and a string to replace in the description. You can optionally pass a target and a function name.");
         }

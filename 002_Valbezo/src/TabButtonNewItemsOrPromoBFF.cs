@@ -77,7 +77,8 @@ public class TabButtonNewItemsOrPromoBFF : MonoBehaviour {
 				out bHasVisited) && bHasVisited)
 		{
 			needsToDisplayNewItemSprite = false;
-			_displayedSpriteNewItem.gameObject.SetActive(false);
+			if (_displayedSpriteNewItem != null)
+				_displayedSpriteNewItem.gameObject.SetActive(false);
 		}
 		
 		foreach(string itemName in _shopItems)

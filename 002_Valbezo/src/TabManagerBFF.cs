@@ -65,8 +65,10 @@ public class TabManagerBFF : MonoBehaviour {
 	
 	void OnDestroy()
     {
-		// Clears the static reference so no destroyed manager is reached through Instance.
-		_instance = null;
+		// Clears the static reference so no destroyed manager is reached through Instance; a newer
+		// manager that already took over stays.
+		if(_instance == this)
+			_instance = null;
 	}
 	
 	void OnStateChanged()

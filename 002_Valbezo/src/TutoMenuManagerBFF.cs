@@ -98,7 +98,8 @@ public class TutoMenuManagerBFF : MonoBehaviour {
 
 	void OnDestroy()
     {
-		_instance = null;
+		if(_instance == this)
+			_instance = null;
 	}
 	// End of MonoBehaviour
 	/////////////////////////////////////////////////

@@ -235,6 +235,10 @@ public class WeaponItem : MonoBehaviour
             buyButton.isEnabled = false;
             hiddingPanel.gameObject.SetActive(true);
         }
+        else
+        {
+            buyButton.isEnabled = true;
+        }
 
 
 
@@ -327,7 +331,7 @@ public class WeaponItem : MonoBehaviour
     #region Event Emitting events
     private void EquipmentHasChanged(AbstractWeapon.EWeaponType arg1, AbstractWeapon.EWeapon arg2)
     {
-        this.Refresh();
+        this.InitOrRefresh();
     }
 
     #endregion

@@ -49,6 +49,7 @@ public class WeaponPanelBFF : MonoBehaviour
     {
         Debug.Log("[WeaponPanel] Received item: " + itemName);
         _brandBoostSprite.gameObject.SetActive(false);
+        NavigationManager.Instance.BackNavigationAndroidHandler = null;
 
         if (itemName == "cancelled")
             return;

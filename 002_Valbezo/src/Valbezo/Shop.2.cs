@@ -679,7 +679,7 @@ namespace Valbezo
                 return !returnFalseIfNotFound;
             }
 
-            if (!float.TryParse(attribute.Value.value, out attributeValue))
+            if (!float.TryParse(attribute.Value.value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out attributeValue))
             {
                 attributeValue = defaultValue;
                 return false;
