@@ -337,7 +337,7 @@ public class WeaponItemBFF : MonoBehaviour
 
     private void EquipmentHasChanged(AbstractWeapon.EWeaponType arg1, AbstractWeapon.EWeapon arg2)
     {
-        Refresh();
+        InitOrRefresh();
     }
 
     bool IsEquipped
