@@ -20,8 +20,10 @@ public class LeaderboardsScreen : MonoBehaviour
     private GameObject _loading;
 	
 	private ELeaderboardsBFF _difficulty;
-    private int nextPageToLoad = 1;
+    // -1 stops paging; updateDatas starts it once the list and its loading row exist.
+    private int nextPageToLoad = -1;
     private int iSize = 10;
+    private int pendingPages = 0;
 
     public void setTitle(ELeaderboardsBFF diff)
     {
@@ -95,9 +97,9 @@ public class LeaderboardsScreen : MonoBehaviour
 	{
 		_loading.SetActive(b);
 		// Hidden loading rows are pushed far off to the side, presumably out of the grid's bounds;
-		// showing moves them back only if the offset was removed.
-		Vector3 add = new Vector3(b ? 0 : -10000, 0, 0);
-		_loading.transform.localPosition = _loading.transform.localPosition + add;
+		// showing puts them back in the rows' column.
+		Vector3 p = _loading.transform.localPosition;
+		_loading.transform.localPosition = new Vector3(b ? 0 : -10000, p.y, p.z);
 	}
 	
 	void loadMoreDatas()
@@ -108,21 +110,23 @@ public class LeaderboardsScreen : MonoBehaviour
 			return;
 		}
 		showLoading(true);
-		UserGameCenter.Instance.ReadRankingPage((int)_difficulty, ERankingPopulationFilter.All, iSize, nextPageToLoad, delegate(EUserGameCenterResult result) {
-			// nextPageToLoad is read when the callback runs, not when the request was made, so
-			// concurrent requests can read a later page number.
-			Debug.Log("[LeaderboardsScreen] Tried to load page " + nextPageToLoad + ": " + result);
+		// Each request keeps its own page number, as later requests move nextPageToLoad on.
+		int page = nextPageToLoad;
+		pendingPages++;
+		UserGameCenter.Instance.ReadRankingPage((int)_difficulty, ERankingPopulationFilter.All, iSize, page, delegate(EUserGameCenterResult result) {
+			pendingPages--;
+			Debug.Log("[LeaderboardsScreen] Tried to load page " + page + ": " + result);
 			if(result == EUserGameCenterResult.Success)
 			{
 				for(int i = 0; i < iSize; ++i)
 				{
 					// Ranking rows are indexed from 1 across pages; e.g. page 3 with iSize 10
 					// reads rows 21 to 30 at y from -2000 to -2900.
-					RankingRow? r = UserGameCenter.Instance.GetRankingAt((nextPageToLoad - 1) * iSize + i + 1);
+					RankingRow? r = UserGameCenter.Instance.GetRankingAt((page - 1) * iSize + i + 1);
 					if(r != null)
 					{
 						RankingRow row = (RankingRow)r;
-						createLeaderboardItem(new Vector3(0, -((nextPageToLoad - 1) * iSize + i) * 100, 0), row.username, row.rank.ToString(), row.rating);
+						createLeaderboardItem(new Vector3(0, -((page - 1) * iSize + i) * 100, 0), row.username, row.rank.ToString(), row.rating);
 					}
 				}
 				// Keeps the loading row just below the last created row, 100 units per row.
@@ -175,11 +179,12 @@ public class LeaderboardsScreen : MonoBehaviour
     }
 	
     void Update () {
-		if (nextPageToLoad != -1)
+		if (nextPageToLoad != -1 && pendingPages == 0)
 		{
 			UIDraggablePanel c = _SlidingPanel.GetComponent<UIDraggablePanel>();
 			// Scroll ratio against content height; an empty panel counts as 1, so loading is
-			// requested. Past halfway a new page is requested every frame the condition holds.
+			// requested. Past halfway the next page is requested once the pages asked for have
+			// answered.
 			double pos = c.bounds.size.y != 0 ? (_SlidingPanel.transform.localPosition.y / c.bounds.size.y) : 1;
 			if(pos > 0.5)
 			{
