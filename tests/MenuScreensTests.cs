@@ -278,6 +278,16 @@ public class MenuScreensTests : GameTestBase
         UICamera.Notify(Popup("PopupConfirm").Find("Button_Yes").gameObject, "OnClick", null);
         Assert.False(Facebook.Instance.IsSessionValid());
         Assert.Equal("Connect", Text("Facebook/Button_Connect/Label"));
+
+        // A menu that goes with its scene before any sign-in or sign-out hears neither afterwards.
+        Restart();
+        Facebook.Instance.enabled = Facebook.Instance.loginAnswer = true;
+        LoadMenu();
+        Click("Splash/Button_Start");
+        Click("SocialBar/Button_Facebook");
+        LoadMenu();
+        Facebook.Instance.Login();
+        Facebook.Instance.Logout();
     }
 
     [Fact]

@@ -117,20 +117,12 @@ public class FacebookMenu : MonoBehaviour {
     }
 
     /// <summary>
-    /// Unsubscribing depends on these flags, which are set only once the handlers have fired, so
-    /// handlers that never fired stay subscribed to the static events.
+    /// Both handlers leave the static events, whether or not they have fired.
     /// </summary>
     void OnDestroy()
     {
-        if (_isLoginSucceeded)
-        {
-            FacebookManager.loginSucceededEvent -= OnFacebookLogin;
-        }
-		
-		if (_isloggedOut)
-		{
-        	FacebookManager.loggedOutEvent -= OnFacebookLogout;
-		}
+        FacebookManager.loginSucceededEvent -= OnFacebookLogin;
+        FacebookManager.loggedOutEvent -= OnFacebookLogout;
     }
 
     void OnEnable()
