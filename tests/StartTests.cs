@@ -72,6 +72,19 @@ public class StartTests : GameTestBase
         EngineHost.RunFrames(3);
         Click("LoaderNGUI/UIRoot/RetryOrAbortPopup/Abort");
         Assert.True(EngineHost.QuitRequested);
+
+        // Google Play's retry loads again when the app comes back from the download (none off Android).
+        Restart();
+        UseBuildConfig("valbezo.authoring.asset.bundle.name.1", "Maps",
+                       "valbezo.authoring.asset.bundle.location.1", "googleplay");
+        Start();
+        EngineHost.RunFrames(3);
+        GameObject retry = GameObject.Find("LoaderNGUI/UIRoot/RetryOrAbortPopup");
+        Click("LoaderNGUI/UIRoot/RetryOrAbortPopup/Retry");
+        Assert.False(retry.activeInHierarchy);
+        GameObject.Find("LoaderNGUI").SendMessage("OnApplicationPause", false);
+        EngineHost.RunFrames(3);
+        Assert.True(retry.activeInHierarchy);
         Directory.Delete(folder, true);
     }
 }

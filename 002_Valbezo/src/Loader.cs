@@ -153,13 +153,11 @@ public class Loader : MonoBehaviour
                 data._driver = new Valbezo.LoaderDefault();
             }
             data._info = data._driver.GetAssetBundleInfo(data._name, data._version);
-            // Overwritten per bundle, so only the last configured bundle decides whether the
-            // download prompt and cancel button appear.
-            _isAssetBundleDistant = data._info.isDistant;
-            // Verify if version in cached, if version is cached, dont' need to distant download.
-            if (Caching.IsVersionCached(data._info.sUrl, data._version))
+            // Any remote bundle whose version is not cached yet brings the download prompt and
+            // cancel button.
+            if (data._info.isDistant && !Caching.IsVersionCached(data._info.sUrl, data._version))
             {
-                _isAssetBundleDistant = false;
+                _isAssetBundleDistant = true;
             }
 
             _bundles.Add(data);
@@ -266,6 +264,24 @@ public class Loader : MonoBehaviour
         ShouldDestroy();
     }
 
+    void OnDestroy()
+    {
+        ValbezoGame.onInitializationDone -= ValbezoGameInitIsDone;
+    }
+
+    /// <summary>
+    /// The Google Play driver's retry goes on when the app comes back from the download; the
+    /// driver is no MonoBehaviour, so the pause reaches it from here.
+    /// </summary>
+    void OnApplicationPause(bool bPause)
+    {
+        Valbezo.LoaderGooglePlay googlePlay = _lastAssetBundle != null ? _lastAssetBundle._driver as Valbezo.LoaderGooglePlay : null;
+        if (googlePlay != null)
+        {
+            googlePlay.OnApplicationPause(bPause);
+        }
+    }
+
     void OnPopupYes()
     {
         NavigationManager.SetActiveState(_confirmDownloadPopup.transform, false);
@@ -322,9 +338,8 @@ public class Loader : MonoBehaviour
                 {
                     if (data._download.error == null)
                     {
-                        // Remote mode sums raw progress without weights, so with several bundles
-                        // the value can pass 1; it is meant for a single download.
-                        fProgress += data._download.progress;
+                        // Weighted as in local mode; weights should add up to 1.
+                        fProgress += data._download.progress * data._weight;
                     }
                     else
                     {
@@ -358,8 +373,6 @@ public class Loader : MonoBehaviour
         {
             foreach (AssetBundleData data in _bundles)
             {
-                if (data._assetBundle != null)
-                    continue;
                 if (data._download != null)
                 {
                     if (data._download.error == null)

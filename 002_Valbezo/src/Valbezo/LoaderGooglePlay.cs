@@ -46,7 +46,11 @@ namespace Valbezo
             return true;
         }
 
-        void OnApplicationPause(bool bPause)
+        /// <summary>
+        /// Called by the Loader with its own pause: the app comes back to the foreground once the
+        /// download retried in Java is done.
+        /// </summary>
+        public void OnApplicationPause(bool bPause)
         {
             if ((!bPause) && (_resumeCallback != null))
             {
