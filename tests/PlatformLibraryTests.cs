@@ -62,10 +62,10 @@ public class PlatformLibraryTests : GameTestBase
         Assert.Null(PlatformBridge.Instance.GetBuildConfigVariable("valbezo.ads.disable"));
         Assert.False(PlatformBridge.Instance.IsPluginEnabled("com.valbezo.ads"));
 
-        // An override wins for the indexer, not for the typed readers.
+        // An override wins for the indexer and for the typed readers.
         BuildConfigVariables.Instance["com.valbezo.game.debug.displayConsole"] = "false";
         Assert.Equal("false", BuildConfigVariables.Instance["com.valbezo.game.debug.displayConsole"]);
-        Assert.True(BuildConfigVariables.Instance.GetVariableAsBool("com.valbezo.game.debug.displayConsole"));
+        Assert.False(BuildConfigVariables.Instance.GetVariableAsBool("com.valbezo.game.debug.displayConsole"));
 
         ForgetSingletons();
         UseBuildConfig("com.valbezo.tapjoy.enabled", "true", "com.valbezo.flurry", "true", "com.valbezo.mopub.enabled", "false", "com.valbezo.x.count", "12");

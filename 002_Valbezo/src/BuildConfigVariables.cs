@@ -85,12 +85,11 @@ public class BuildConfigVariables
 	}
 
 	/// <summary>
-	/// Reads the platform value directly, so an override set through SetOverrideVariable is not
-	/// seen here.
+	/// Reads through GetVariable, so an override set through SetOverrideVariable is seen here.
 	/// </summary>
 	public int GetVariableAsInteger(string sVariableName, int iDefault)
 	{
-		string sValue = Valbezo.PlatformBridge.Instance.GetBuildConfigVariable(sVariableName);
+		string sValue = GetVariable(sVariableName);
 		
 		int iValue;
 		// A missing or non-numeric value gives iDefault; "12abc" logs a warning and returns
@@ -106,7 +105,7 @@ public class BuildConfigVariables
 	
 	public float GetVariableAsFloat(string sVariableName, float fDefault)
 	{
-		string sValue = Valbezo.PlatformBridge.Instance.GetBuildConfigVariable(sVariableName);
+		string sValue = GetVariable(sVariableName);
 		
 		float fValue;
 		// Invariant culture means "1.5" parses the same on devices whose locale uses a comma.
@@ -121,7 +120,7 @@ public class BuildConfigVariables
 	
 	public bool GetVariableAsBool(string sVariableName)
 	{
-		string sValue = Valbezo.PlatformBridge.Instance.GetBuildConfigVariable(sVariableName);
+		string sValue = GetVariable(sVariableName);
 		// Exact, case-sensitive match: "True" or "1" give false, as does a missing variable.
 		return (sValue == "true");
 	}

@@ -70,6 +70,9 @@ public partial class ValbezoGame : MonoBehaviour {
 		{
 			Ads.Instance.InitAllAds();
 			
+			// Each initialisation raises the event once, when both of its sides have finished.
+			isInitializedUserGameCenter = false;
+			isInitializedValbezoGame = false;
 			UserGameCenterBFF.Instance.Initialize(delegate(EUserGameCenterResult gameCenterResult) {
 				
 				Debug.Log("[ValbezoGame] UserGameCenter initialization done");
@@ -227,8 +230,10 @@ public partial class ValbezoGame : MonoBehaviour {
 	{
 		giveMoneyOnStart();
 
-		// Every OnEnable starts another game-centre initialisation, so onInitializationDone can
-		// fire more than once.
+		// Every OnEnable starts another game-centre initialisation, so onInitializationDone fires
+		// again, once both of its sides have finished.
+		isInitializedUserGameCenter = false;
+		isInitializedValbezoGame = false;
 		UserGameCenterBFF.Instance.Initialize(delegate(EUserGameCenterResult res) {
 			
 			Debug.Log("[ValbezoGame] UserGameCenter initialization done");
