@@ -273,6 +273,7 @@ public class MenuScreensTests : GameTestBase
         Click("Facebook/Button_Back");
         Click("SocialBar/Button_Facebook"); // the likes are read again: no second reward
         Assert.Equal(500, Shop.Instance.CurrentMoney);
+        Assert.Empty(EngineHost.Exceptions);
 
         Click("Facebook/Button_Connect"); // signed in: asks before disconnecting
         UICamera.Notify(Popup("PopupConfirm").Find("Button_Yes").gameObject, "OnClick", null);

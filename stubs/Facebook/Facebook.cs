@@ -40,7 +40,24 @@ public class Facebook
 		FacebookManager.RaiseLoggedOut();
 	}
 
-	public void RequestLikes(Action<bool> completion, params string[] pageIds) { completion(_session); }
+	// Answered on a later frame, as the request goes over the network.
+	public void RequestLikes(Action<bool> completion, params string[] pageIds)
+	{
+		GameObject go = new GameObject("FacebookLikesRequest");
+		GameObject.DontDestroyOnLoad(go);
+		go.AddComponent<Answer>().answer = delegate { completion(_session); };
+	}
+
+	private class Answer : MonoBehaviour
+	{
+		public Action answer;
+
+		void Update()
+		{
+			Destroy(gameObject);
+			answer();
+		}
+	}
 
 	public void UserInfos(string user, Action<string, object> completion)
 	{
