@@ -9,7 +9,7 @@ using Valbezo.Utils;
 using Xunit;
 
 /// <summary>
-/// The platform library (001_Valbezo) on the desktop player: one test per job, then its slips.
+/// The platform library on the desktop player: one test per job, then its slips.
 /// Each test starts a new game in its own data folder (VALBEZO_DATA_PATH).
 /// </summary>
 public class PlatformLibraryTests : GameTestBase

@@ -71,7 +71,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Loads from the game's Resources folder: AppContext.BaseDirectory/Resources first, then the Resources folder beside
-    /// 001_Valbezo found walking up from the working folder. Objects the host registers come first.
+    /// Valbezo.slnx found walking up from the working folder. Objects the host registers come first.
     /// </summary>
     public static class Resources
     {
@@ -86,7 +86,7 @@ namespace UnityEngine
             string local = Path.Combine(AppContext.BaseDirectory, "Resources");
             if (Directory.Exists(local)) yield return local;
             for (DirectoryInfo d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
-                if (Directory.Exists(Path.Combine(d.FullName, "001_Valbezo")))
+                if (File.Exists(Path.Combine(d.FullName, "Valbezo.slnx")))
                 {
                     string repo = Path.Combine(d.FullName, "Resources");
                     if (Directory.Exists(repo) && Path.GetFullPath(repo) != Path.GetFullPath(local)) yield return repo;

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Valbezo
 {
     /// <summary>
-    /// Construction; the offer members are in FlurryAppCircleAndroid.2.cs.
+    /// Construction; the offer members are in FlurryAppCircleAndroid.OfferProvider.cs.
     /// </summary>
     public partial class FlurryAppCircleAndroid : IAdsOfferProvider
     {

@@ -7,7 +7,7 @@ namespace Valbezo
 	/// <summary>
 	/// Offer-wall and interstitial provider. Results return through the
 	/// ValbezoTapjoyAndroidManager object, whose static fields hold one pending callback of each
-	/// kind. The offer members are in TapjoyAndroid.2.cs.
+	/// kind. The offer members are in TapjoyAndroid.OfferProvider.cs.
 	/// </summary>
 	public partial class TapjoyAndroid : IRewardedAdProvider
 	{
