@@ -83,15 +83,13 @@ namespace Valbezo
 			if ( PlatformBridge.Instance.IsPluginEnabled("com.valbezo.tapjoy") )
 			{
 				Debug.Log("[Ads] Tapjoy enabled");
-				TapjoyAndroid tapJoyAndroid = new TapjoyAndroid();
-				_offerProviders.Add(tapJoyAndroid);
+				_offerProviders.Add(new TapjoyAndroid());
 			}
 			
 			if ( PlatformBridge.Instance.IsPluginEnabled("com.valbezo.applifier") )
 			{
 				Debug.Log("[Ads] Applifier enabled");
-				ApplifierAndroid applifierAndroid = new ApplifierAndroid();
-				_offerProviders.Add(applifierAndroid);
+				_offerProviders.Add(new ApplifierAndroid());
 			}
 
 			// get provider used at splash interstitial
@@ -197,7 +195,7 @@ namespace Valbezo
 			if ( !_bAdsEnabled )
 			{
 				Debug.LogWarning("[Ads] Ads is disabled.");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 				return;
 			}
 
@@ -216,13 +214,13 @@ namespace Valbezo
 						Debug.Log("[Ads] ShowSplashInterstitial - auto caching for next time");
 						_splashInterstitialProvider.CacheInterstitial("splash", null);
 					}
-					if( (object)completionAction != null ) { completionAction(result); }
+					if( completionAction != null ) { completionAction(result); }
 				});
 			}
 			else
 			{
 				Debug.LogWarning("[Ads] Could not find a splash interstitial provider.");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 			}
 		}
 
@@ -231,7 +229,7 @@ namespace Valbezo
 			if ( !_bAdsEnabled )
 			{
 				Debug.LogWarning("[Ads] Ads is disabled.");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 				return;
 			}
 
@@ -240,7 +238,7 @@ namespace Valbezo
 				if(_isAlreadyCachingInterstitial)
 				{
 					Debug.LogError("[Ads] We are already caching an interstistial provider! Skipping.");
-					if( (object)completionAction != null ) 
+					if( completionAction != null ) 
 					{ 
 						completionAction(false); 
 					}
@@ -254,7 +252,7 @@ namespace Valbezo
 					// The flag is cleared only when the whole chain reports back. A provider that
 					// never calls back leaves caching blocked for good.
 					_isAlreadyCachingInterstitial = false;
-					if( (object)completionAction != null ) 
+					if( completionAction != null ) 
 					{ 
 						completionAction(res); 
 					}
@@ -263,7 +261,7 @@ namespace Valbezo
 			else
 			{
 				Debug.LogWarning("[Ads] Could not find any interstitial provider");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 			}
 		}
 
@@ -280,14 +278,14 @@ namespace Valbezo
 					_startCacheInterstitialIndice = _currentCacheInterstitialIndice; // all the other are not cached now
 					// Success makes this the new start index, so a later full sweep stops after
 					// one pass back round to this provider.
-					if( (object)completionAction != null ) { completionAction(true); }
+					if( completionAction != null ) { completionAction(true); }
 					return;
 				}
 				// no cache available - if we reached the indice we started, then all the other are not cached.
 				if(_currentCacheInterstitialIndice == _startCacheInterstitialIndice)
 				{
 					Debug.LogWarning("[Ads] Could not cache anyone");
-					if( (object)completionAction != null ) { completionAction(false); }
+					if( completionAction != null ) { completionAction(false); }
 					return;
 				}
 				// The recursion runs inside the provider callback, so providers are tried one
@@ -301,7 +299,7 @@ namespace Valbezo
 			if ( !_bAdsEnabled )
 			{
 				Debug.LogWarning("[Ads] Ads is disabled.");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 				return;
 			}
 
@@ -310,7 +308,7 @@ namespace Valbezo
 				if(_isAlreadyShowingInterstitial)
 				{
 					Debug.LogError("[Ads] We are already showing an interstistial provider! Skipping.");
-					if( (object)completionAction != null ) { completionAction(false); }
+					if( completionAction != null ) { completionAction(false); }
 					return;
 				}
 
@@ -319,13 +317,13 @@ namespace Valbezo
 				ShowInterstitialPrivate(sLocation, (bool res) =>
 				{
 					_isAlreadyShowingInterstitial = false;
-					if( (object)completionAction != null ) { completionAction(res); }
+					if( completionAction != null ) { completionAction(res); }
 				});
 			}
 			else
 			{
 				Debug.LogWarning("[Ads] Could not find any interstitial provider");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 			}
 		}
 
@@ -352,10 +350,10 @@ namespace Valbezo
 							// the cursor has moved on to since.
 							shownProvider.CacheInterstitial(sLocation, (bool res) =>
 							{
-								if( (object)completionAction != null ) { completionAction(result); }
+								if( completionAction != null ) { completionAction(result); }
 							});
 						}
-						else if( (object)completionAction != null ) 
+						else if( completionAction != null ) 
 						{ 
 							completionAction(result); 
 						}
@@ -378,7 +376,7 @@ namespace Valbezo
 			if (!provider_found)
 			{
 				Debug.LogWarning("[Ads] Could not find any provider ready for showInterstitial");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 			}
 		}
 
@@ -472,7 +470,7 @@ namespace Valbezo
 				if(_isAlreadyShowingOffer)
 				{
 					Debug.LogError("[Ads] We are already showing an offer provider! Skipping.");
-					if( (object)completionAction != null ) { completionAction(false); }
+					if( completionAction != null ) { completionAction(false); }
 					return;
 				}
 				
@@ -511,7 +509,7 @@ namespace Valbezo
 		    	    if(result)
 		        	{
 						_isAlreadyShowingOffer = false;
-						if( (object)completionAction != null ) { completionAction(true); }
+						if( completionAction != null ) { completionAction(true); }
 		        	}
 		        	else if(secondChoiceType != default(ERewardedAdsType))
 		        	{
@@ -519,14 +517,14 @@ namespace Valbezo
 						{
 							Debug.Log("[Ads] Second choice was " + secondChoiceType + " and it " + (res==true?"succeed":"failed"));
 							_isAlreadyShowingOffer = false;
-							if( (object)completionAction != null ) { completionAction(res); }
+							if( completionAction != null ) { completionAction(res); }
 						});
 		        	}
 		        	else
 		        	{
 						Debug.Log("[Ads] No second choice");
 						_isAlreadyShowingOffer = false;
-						if( (object)completionAction != null ) { completionAction(false); }
+						if( completionAction != null ) { completionAction(false); }
 		        	}
 
 				};
@@ -537,7 +535,7 @@ namespace Valbezo
 			else
 			{
 				Debug.LogWarning("[Ads] Could not find any offer provider.");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 			}
 		}
 
@@ -549,7 +547,7 @@ namespace Valbezo
 		    {
 		        // we must not use that type here, as we want to decompose the types
 		        Debug.LogError("[Ads] You must not call ShowOffer with type = " + type.ToString());
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 		        return;
 		    }
 
@@ -587,10 +585,10 @@ namespace Valbezo
 		                        //caching next one immediately
 		                        CacheOffer(type, (res) => 
 		                        {
-		                            if( (object)completionAction != null ) { completionAction(result); }
+		                            if( completionAction != null ) { completionAction(result); }
 		                        });
 		                    }
-		                    else if( (object)completionAction != null ) { completionAction(result); }
+		                    else if( completionAction != null ) { completionAction(result); }
 		                });
 		            }
 		        }
@@ -603,7 +601,7 @@ namespace Valbezo
 		    if (!provider_found)
 		    {
 		        Debug.LogWarning("[Ads] ShowOfferwall: No offer provider had offers available");
-		        if( (object)completionAction != null ) { completionAction(false); }
+		        if( completionAction != null ) { completionAction(false); }
 		    }
 		}
 
@@ -614,7 +612,7 @@ namespace Valbezo
 				if(_isAlreadyCachingOffer)
 				{
 					Debug.LogError("[Ads] We are already caching offer providers! Skipping.");
-					if( (object)completionAction != null ) { completionAction(false); }
+					if( completionAction != null ) { completionAction(false); }
 					return;
 				}
 				
@@ -623,13 +621,13 @@ namespace Valbezo
 				CacheOfferPrivate(type, (res) =>
 				                  {
 					_isAlreadyCachingOffer = false;
-					if( (object)completionAction != null ) { completionAction(res); }
+					if( completionAction != null ) { completionAction(res); }
 				});
 			}
 			else
 			{
 				Debug.LogWarning("[Ads] Could not find any offer provider");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 			}
 		}
 
@@ -649,13 +647,13 @@ namespace Valbezo
 					if(result)
 					{
 						_startCacheOfferIndice = _currentCacheOfferIndice; // all the other are not cached now
-						if( (object)completionAction != null ) { completionAction(true); }
+						if( completionAction != null ) { completionAction(true); }
 					}
 					else if(_currentCacheOfferIndice == _startCacheOfferIndice)
 					{
 						// no cache available - if we reached the indice we started, then all the other are not cached.
 						Debug.LogWarning("[Ads] Could not cache anyone");
-						if( (object)completionAction != null ) { completionAction(false); }
+						if( completionAction != null ) { completionAction(false); }
 					}
 					else
 					{
@@ -667,7 +665,7 @@ namespace Valbezo
 			{
 				// no cache available - if we reached the indice we started, then all the other are not cached.
 				Debug.LogWarning("[Ads] Could not cache anyone");
-				if( (object)completionAction != null ) { completionAction(false); }
+				if( completionAction != null ) { completionAction(false); }
 			}
 			else
 			{
@@ -747,7 +745,7 @@ namespace Valbezo
 				{
 					// we have reached 0, we loop only once
 					Debug.Log("[Ads] CheckRewardedCoinsOnAds: loop ended" + ((completionAction!=null)?", will call the completionAction":""));
-					if( (object)completionAction != null ) 
+					if( completionAction != null ) 
 					{ 
 						// The caller gets its own copy, so clearing the collected list does not
 						// empty the one it keeps to spend later.
