@@ -114,8 +114,7 @@ public class UserSettings
 			UserSettingsSerializationOnGameCircle.Instance.Load () ;
 
 		// On failure _saveData keeps its current contents, because Load assigns only on success.
-		ESaveValbezoError errorState = UserSettingsSerialization.Load<SaveData> (ref _saveData);
-		return errorState ;
+		return UserSettingsSerialization.Load<SaveData> (ref _saveData) ;
 	}
 
 
@@ -175,10 +174,10 @@ public class UserSettings
 	{
 		changeDone = true ;
 		// Replaces any existing value under the key, whatever its type.
-		Vector3Serializable vs = new Vector3Serializable () ;
-		vs.x = val.x;
-		vs.y = val.y ;
-		vs.z = val.z ;
+		Vector3Serializable serializedVal = new Vector3Serializable () ;
+		serializedVal.x = val.x;
+		serializedVal.y = val.y ;
+		serializedVal.z = val.z ;
 
 		Dictionary<string, object> dict ;
 		
@@ -186,15 +185,15 @@ public class UserSettings
 
 		if( dict.ContainsKey (key) ) 
 		{
-			dict[key] = vs ;
+			dict[key] = serializedVal ;
 		}
 		else
 		{
-			dict.Add (key, vs) ;
+			dict.Add (key, serializedVal) ;
 		}
 
 		if (EventValueHasChanged != null)
-			EventValueHasChanged (key, vs) ;
+			EventValueHasChanged (key, serializedVal) ;
 	}
 
 	public void SetStoredValue (EEnvDict env, string key, float val)
@@ -265,12 +264,12 @@ public class UserSettings
 		Dictionary<string, object> dict ;
 		GetEnvironnementDict (env, out dict) ;
 
-		object obj ;
-		bool ok = dict.TryGetValue (key, out obj) ;
+		object storedValue ;
+		bool found = dict.TryGetValue (key, out storedValue) ;
 		// Type must match exactly. Otherwise this returns false with string.Empty.
-		if (ok && obj.GetType () == typeof(string))
+		if (found && storedValue.GetType () == typeof(string))
 		{
-			val = (string) obj ;
+			val = (string) storedValue ;
 			return true ;
 		}
 		else
@@ -285,11 +284,11 @@ public class UserSettings
 		Dictionary<string, object> dict ;
 		GetEnvironnementDict (env, out dict) ;
 
-		object obj ;
-		bool ok = dict.TryGetValue (key, out obj) ;
-		Vector3Serializable vs = ok ? obj as Vector3Serializable : null ;
-		val = (vs != null) ? new Vector3 (vs.x, vs.y, vs.z) : Vector3.zero ;
-		return vs != null ;
+		object storedValue ;
+		bool found = dict.TryGetValue (key, out storedValue) ;
+		Vector3Serializable storedVector = found ? storedValue as Vector3Serializable : null ;
+		val = (storedVector != null) ? new Vector3 (storedVector.x, storedVector.y, storedVector.z) : Vector3.zero ;
+		return storedVector != null ;
 	}
 
 	public bool GetStoredValue (EEnvDict env, string key, out float val)
@@ -297,11 +296,11 @@ public class UserSettings
 		Dictionary<string, object> dict ;
 		GetEnvironnementDict (env, out dict) ;
 
-		object obj ;
-		bool ok = dict.TryGetValue (key, out obj) ;
-		if (ok && obj.GetType () == typeof(float))
+		object storedValue ;
+		bool found = dict.TryGetValue (key, out storedValue) ;
+		if (found && storedValue.GetType () == typeof(float))
 		{
-			val = (float) obj ;
+			val = (float) storedValue ;
 			return true ;
 		}
 		else
@@ -316,22 +315,22 @@ public class UserSettings
 		Dictionary<string, object> dict ;
 		GetEnvironnementDict (env, out dict) ;
 
-		object obj ;
+		object storedValue ;
 
-		bool ok = dict.TryGetValue (key, out obj) ;
+		bool found = dict.TryGetValue (key, out storedValue) ;
 
-		if (ok)
+		if (found)
 		{
 			// Floats are floored: 2.7f gives 2, and -2.3f gives -3.
-			if (obj.GetType () == typeof (float))
+			if (storedValue.GetType () == typeof (float))
 			{
-				val = (int) System.Math.Floor ((float) obj) ;
+				val = (int) System.Math.Floor ((float) storedValue) ;
 				return true ;
 			}
 
-			if (obj.GetType () == typeof(int))
+			if (storedValue.GetType () == typeof(int))
 			{
-				val = (int) obj ;
+				val = (int) storedValue ;
 				return true ;
 			}
 			val = 0 ;
@@ -349,11 +348,11 @@ public class UserSettings
 		Dictionary<string, object> dict ;
 		GetEnvironnementDict (env, out dict) ;
 
-		object obj ;
-		bool ok = dict.TryGetValue (key, out obj) ;
-		if (ok && obj.GetType () == typeof(bool))
+		object storedValue ;
+		bool found = dict.TryGetValue (key, out storedValue) ;
+		if (found && storedValue.GetType () == typeof(bool))
 		{
-			val = (bool) obj ;
+			val = (bool) storedValue ;
 			return true ;
 		}
 		else

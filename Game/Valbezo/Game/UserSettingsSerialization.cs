@@ -97,15 +97,14 @@ namespace Valbezo.Game
 				{
 					// PlayerPrefs stores strings, so the whole stream is copied out and
 					// base64-encoded.
-					byte[] tosavebys = new byte[stream.Length] ;
+					byte[] saveBytes = new byte[stream.Length] ;
 					// Disposing the reader also closes the memory stream.
 					using (BinaryReader reader = new BinaryReader (stream))
 					{
 						reader.BaseStream.Position = 0;
-						tosavebys = reader.ReadBytes ((int)stream.Length) ;
+						saveBytes = reader.ReadBytes ((int)stream.Length) ;
 					}
-					string tosavestr2 = System.Convert.ToBase64String(tosavebys);
-					PlayerPrefs.SetString("MainSave", tosavestr2);
+					PlayerPrefs.SetString("MainSave", System.Convert.ToBase64String(saveBytes));
 				}
 				else
 					File.WriteAllBytes (path, ((MemoryStream)stream).ToArray ()) ;
@@ -145,14 +144,14 @@ namespace Valbezo.Game
 				Stream stream = null ;
 				if (bUsePlayerPref)
 				{
-					string str = PlayerPrefs.GetString("MainSave");
+					string base64Save = PlayerPrefs.GetString("MainSave");
 					// An empty string counts as no save. CleanSave writes exactly this.
-					if (str == null || str == String.Empty)
+					if (base64Save == null || base64Save == String.Empty)
 						return ESaveValbezoError.FileNotExist ;
 
-					byte[] reloadbys = System.Convert.FromBase64String(str);
+					byte[] savedBytes = System.Convert.FromBase64String(base64Save);
 
-					stream = new MemoryStream(reloadbys) ;
+					stream = new MemoryStream(savedBytes) ;
 				}
 				else
 				{
