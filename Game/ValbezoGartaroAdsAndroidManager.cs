@@ -17,10 +17,10 @@ public class ValbezoGartaroAdsAndroidManager : MonoBehaviour {
 		
 		// The message is expected as "context/amount". Text with no '/' throws an index exception.
 		// An amount that fails to parse becomes 0, and that result is then dropped by the caller.
-		string[] splitarray=sSDKAndAmount.Split(new char[]{'/'}); 
-		string context = splitarray[0];
+		string[] contextAndAmount=sSDKAndAmount.Split(new char[]{'/'}); 
+		string context = contextAndAmount[0];
 		int amount = 0;
-		int.TryParse(splitarray[1], out amount);
+		int.TryParse(contextAndAmount[1], out amount);
 
 		if(_currentOfferwallCoinsReceived != null)
 		{

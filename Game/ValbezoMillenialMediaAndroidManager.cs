@@ -16,8 +16,8 @@ public class ValbezoMillenialMediaAndroidManager : MonoBehaviour
 		Debug.Log("[Ads] MillenialMedia.OnShowInterstitial returned: " + status);
 		if(_callbackShowInterstitial != null)
 		{
-			bool isMillenialAvailable = (status == "success");
-			_callbackShowInterstitial(isMillenialAvailable);
+			bool success = (status == "success");
+			_callbackShowInterstitial(success);
 			// Cleared after one use, so each request gets at most one answer.
 			_callbackShowInterstitial = null;
 		}
@@ -27,8 +27,8 @@ public class ValbezoMillenialMediaAndroidManager : MonoBehaviour
 		Debug.Log("[Ads] MillenialMedia.OnCacheInterstitial returned: " + status);
 		if(_callbackCacheInterstitial != null)
 		{
-			bool isMillenialAvailable = (status == "success");
-			_callbackCacheInterstitial(isMillenialAvailable);
+			bool success = (status == "success");
+			_callbackCacheInterstitial(success);
 			_callbackCacheInterstitial = null;
 		}
 	}

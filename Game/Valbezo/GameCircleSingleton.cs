@@ -53,12 +53,12 @@ namespace Valbezo
             }
         }
 
-        private void OnServiceNotReady(string obj)
+        private void OnServiceNotReady(string error)
         {
             // Failure leaves IsInitialized false, so the next UserGameCenterGameCircle.Initialize
             // call runs this whole setup again.
             Unsubscribe();
-            Debug.LogWarning("[UserGameCenterGameCircle] Cannot initialize GameCircle: " + obj);
+            Debug.LogWarning("[UserGameCenterGameCircle] Cannot initialize GameCircle: " + error);
             _isInitialized = false;
             if (_callbackInitialization != null)
             {

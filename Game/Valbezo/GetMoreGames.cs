@@ -34,14 +34,14 @@ namespace Valbezo
 			bool isGMGVisible = false;
 			if(this.IsEnabled())
 			{
-				AndroidJavaObject jb;
-				using (var c = new AndroidJavaClass("com.valbezo.getmoregames.GetMoreGamesPlugin"))
+				AndroidJavaObject gmgPlugin;
+				using (var pluginClass = new AndroidJavaClass("com.valbezo.getmoregames.GetMoreGamesPlugin"))
 				{
-					jb = c.CallStatic<AndroidJavaObject>("instance");
+					gmgPlugin = pluginClass.CallStatic<AndroidJavaObject>("instance");
 				}
 				Debug.Log("[GMG] JNI call displayGMG");
-				isGMGVisible = jb.Call<bool>("displayGMG");
-				jb.Dispose();
+				isGMGVisible = gmgPlugin.Call<bool>("displayGMG");
+				gmgPlugin.Dispose();
 			}
 			return isGMGVisible;
 		}

@@ -16,9 +16,9 @@ namespace Valbezo
 			_enabled = PlatformBridge.Instance.IsPluginEnabled("com.valbezo.googlecloudmessaging");
 			if(_enabled)
 			{
-				using (var c = new AndroidJavaClass("com.valbezo.googlecloudmessaging.GoogleCloudMessagingPlugin"))
+				using (var pluginClass = new AndroidJavaClass("com.valbezo.googlecloudmessaging.GoogleCloudMessagingPlugin"))
 				{
-					_gcmPlugin = c.CallStatic<AndroidJavaObject>("instance");
+					_gcmPlugin = pluginClass.CallStatic<AndroidJavaObject>("instance");
 				}
 			}
 		}

@@ -8,9 +8,9 @@ namespace Valbezo
 		
 		public LocalNotificationDriverAndroid()
 		{
-			using (var c = new AndroidJavaClass("com.valbezo.localnotification.LocalNotificationPlugin"))
+			using (var pluginClass = new AndroidJavaClass("com.valbezo.localnotification.LocalNotificationPlugin"))
 			{
-				_localNotificationPlugin = c.CallStatic<AndroidJavaObject>("instance");
+				_localNotificationPlugin = pluginClass.CallStatic<AndroidJavaObject>("instance");
 			}
 		}
 		public void CreateNotification(string name, string description, DateTime fireDate, string iconResName, string soundResName)

@@ -11,9 +11,9 @@ namespace Valbezo
 
 		public MillenialMediaAndroid()
 		{
-			using (var c = new AndroidJavaClass("com.valbezo.millenialmedia.MillenialMediaPlugin"))
+			using (var pluginClass = new AndroidJavaClass("com.valbezo.millenialmedia.MillenialMediaPlugin"))
 			{
-				_javaInstance = c.CallStatic<AndroidJavaObject>("instance");
+				_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
 			}	
 			// Persistent host for the manager that receives interstitial results. It survives
 			// scene loads.

@@ -8,9 +8,9 @@ namespace Valbezo
 		
 		public MoPubAndroid()
 		{
-			using (var c = new AndroidJavaClass("com.valbezo.mopub.MoPubPlugin"))
+			using (var pluginClass = new AndroidJavaClass("com.valbezo.mopub.MoPubPlugin"))
 			{
-				_javaInstance = c.CallStatic<AndroidJavaObject>("instance");
+				_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
 			}	
 		}
 		#region IAdProvider members

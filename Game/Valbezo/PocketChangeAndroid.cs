@@ -14,9 +14,9 @@ namespace Valbezo
 		{}
 		static PocketChangeAndroid()
 		{
-			using (var c = new AndroidJavaClass("com.valbezo.pocketchange.PocketChangePlugin"))
+			using (var pluginClass = new AndroidJavaClass("com.valbezo.pocketchange.PocketChangePlugin"))
 			{
-				_plugin = c.CallStatic<AndroidJavaObject>("instance");
+				_plugin = pluginClass.CallStatic<AndroidJavaObject>("instance");
 			}
 		}
 		#endregion

@@ -17,9 +17,9 @@ namespace Valbezo
 
 		public TapjoyAndroid()
 		{
-			using (var c = new AndroidJavaClass("com.valbezo.tapjoy.TapjoyPlugin"))
+			using (var pluginClass = new AndroidJavaClass("com.valbezo.tapjoy.TapjoyPlugin"))
 			{
-				_javaInstance = c.CallStatic<AndroidJavaObject>("instance");
+				_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
 			}	
 			_gameObject = new GameObject(_gameObjectName);
 			_gameObject.AddComponent<ValbezoTapjoyAndroidManager>();

@@ -55,9 +55,9 @@ namespace Valbezo
                 // Each unlock replaces the previous failure handler, so a failure is logged once,
                 // with the id last sent.
                 GameCircleManager.updateAchievementFailedEvent -= _achievementFailedHandler;
-                _achievementFailedHandler = (obj) =>
+                _achievementFailedHandler = (error) =>
                     {
-                        Debug.LogError("[UserGameCenterGameCircle]Could not update achievement id " + achievementId + ": " + obj);
+                        Debug.LogError("[UserGameCenterGameCircle]Could not update achievement id " + achievementId + ": " + error);
                     };
                 GameCircleManager.updateAchievementFailedEvent += _achievementFailedHandler;
             }
@@ -94,11 +94,11 @@ namespace Valbezo
                 // submission's callback is answered once and no later answer reaches it.
                 Action<string> onFailed = null;
                 Action onSucceeded = null;
-                onFailed = (obj) =>
+                onFailed = (error) =>
                     {
                         GameCircleManager.submitScoreFailedEvent -= onFailed;
                         GameCircleManager.submitScoreSucceededEvent -= onSucceeded;
-                        Debug.LogError("[UserGameCenterGameCircle]Could not submit score: " + obj);
+                        Debug.LogError("[UserGameCenterGameCircle]Could not submit score: " + error);
                         if (completionCallback != null)
                         {
                             completionCallback(EUserGameCenterResult.ErrorUnknown);

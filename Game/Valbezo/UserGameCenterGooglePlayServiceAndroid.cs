@@ -21,9 +21,9 @@ namespace Valbezo
 			if (Application.platform == RuntimePlatform.Android) 
 			{
 	
-				using (AndroidJavaClass jc = new AndroidJavaClass("com.valbezo.googleplaygameservice.GooglePlayGameServicePlugin"))
+				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.googleplaygameservice.GooglePlayGameServicePlugin"))
 				{
-					_javaInstance = jc.CallStatic<AndroidJavaObject>("instance");
+					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
 				}
 				_gameObject = new GameObject("ValbezoGooglePlayServiceAndroidManager");
 				_gameObject.AddComponent<ValbezoGooglePlayServiceAndroidManager>();
