@@ -145,20 +145,20 @@ public class PlatformBridge
 		int width = Screen.width ;
 		int height = Screen.height ;
 		// E.g. 1280x720 gives (921600+120000)*0.00003 = 30.648.
-		double scr = (width * height + 120000) * 0.00003;
-		float[] tconf = {5.0f,30.0f,80.0f,130.0f,200.0f,320.0f} ;
+		double screenScale = (width * height + 120000) * 0.00003;
+		float[] thresholds = {5.0f,30.0f,80.0f,130.0f,200.0f,320.0f} ;
 		int j = 0 ;
 		// Stops at the first j where the fill rate fits under the next threshold. If none fits, j
 		// ends at 5.
-		for (; j < tconf.Length - 1 ; j++)
+		for (; j < thresholds.Length - 1 ; j++)
 		{
-			if (iglFillRate <= scr * tconf[j + 1])		//calcul du niveau de config le plus adapté en fonction des filrate
+			if (iglFillRate <= screenScale * thresholds[j + 1])		//calcul du niveau de config le plus adapté en fonction des filrate
 				break ;
 		}
 
 		// Bumps one level, capped at 4 unless the loop ran out. So j is 1 to 5 and index 0 is
 		// never picked. E.g. fill rate 3000 at 30.648 breaks at j=2, giving 3.
-		if (j + 1 < tconf.Length - 1)
+		if (j + 1 < thresholds.Length - 1)
 			j++ ;
 		// j indexes ConfigList values in numeric order, so the enum needs at least six members.
 		if (bChangeconfig)
@@ -307,12 +307,12 @@ public class PlatformBridge
 		string sXml = string.Empty ;
 		
 		//retrieving the xml from the data folder or on jar
-		string fileData = _driver.GetGraphicConfigPath() ;
-		if (fileData != null)
+		string configPath = _driver.GetGraphicConfigPath() ;
+		if (configPath != null)
 		{
 			try
 			{
-				WWW www = new WWW(fileData );
+				WWW www = new WWW(configPath );
 				// Blocks the calling thread until the read finishes. WWW can read the jar URL
 				// inside the APK.
 				while( !www.isDone ) {}
@@ -321,7 +321,7 @@ public class PlatformBridge
 			}
 			catch(Exception)
 			{
-				Debug.LogError("[GraphConfig] Could not load graphic configuration file: " + fileData);
+				Debug.LogError("[GraphConfig] Could not load graphic configuration file: " + configPath);
 			}
 		}
 		
@@ -354,19 +354,19 @@ public class PlatformBridge
 
 		graphicproc = graphicproc.Trim () ;
 		
-		bool bValue =_settingsGraphConfigByDevice.TryGetValue (deviceName, out graphicConfig);
+		bool bFound =_settingsGraphConfigByDevice.TryGetValue (deviceName, out graphicConfig);
 
-		if (!bValue)
+		if (!bFound)
 		{
-			bValue = _settingsGraphConfigByGraphicProc.TryGetValue(graphicproc, out graphicConfig) ;
+			bFound = _settingsGraphConfigByGraphicProc.TryGetValue(graphicproc, out graphicConfig) ;
 		}
 
-		if (bValue)
+		if (bFound)
 			_CurrentGraphConfigUsed = graphicConfig ;		
 		
-		Debug.Log ("[GraphConfig] GetGraphicConfigCommon Model " + deviceName + " graphicproc : " + graphicproc + " found : " + bValue + "  CurrentConfig " + _CurrentGraphConfigUsed) ;
+		Debug.Log ("[GraphConfig] GetGraphicConfigCommon Model " + deviceName + " graphicproc : " + graphicproc + " found : " + bFound + "  CurrentConfig " + _CurrentGraphConfigUsed) ;
 
-		return bValue ;
+		return bFound ;
 	}
 
 	private bool GetGraphicConfigiOS() 

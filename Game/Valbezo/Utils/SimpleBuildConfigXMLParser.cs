@@ -41,38 +41,38 @@ namespace Valbezo.Utils
 			Stopwatch xmlWatch = Stopwatch.StartNew();
 			
 			// since our xml file is in the Resource/ folder, it will be included in the game build and we can use Resources.Load
-			TextAsset b = (TextAsset)Resources.Load(sXmlResourceName);
-			XMLParser p = new XMLParser(b.text);
-			XMLElement settings = p.Parse();
+			TextAsset configAsset = (TextAsset)Resources.Load(sXmlResourceName);
+			XMLParser parser = new XMLParser(configAsset.text);
+			XMLElement settings = parser.Parse();
 			if (settings == null)
 			{
 				Debug.LogError("Unable to find the \"Settings\" tag in the buildConfigSettings xml file!");
 				return;
 			}
-			foreach(IXMLNode n in settings.Children)
+			foreach(IXMLNode node in settings.Children)
 			{
-				if ((n.type != XMLNodeType.Element) || (!n.value.Equals("Entry")))
+				if ((node.type != XMLNodeType.Element) || (!node.value.Equals("Entry")))
 				{
-					Debug.LogWarning("[BuildConfig] Unexpected NodeType for Entry: " + n);
+					Debug.LogWarning("[BuildConfig] Unexpected NodeType for Entry: " + node);
 					continue;
 				}
 		
 				string entryName = null, entryValue = null;
-				foreach(XMLAttribute a in n.Attributes)
+				foreach(XMLAttribute attribute in node.Attributes)
 				{
-					if (a.name.Equals("name"))
+					if (attribute.name.Equals("name"))
 					{
-						entryName = a.value;
+						entryName = attribute.value;
 					}
-					else if (a.name.Equals("value"))
+					else if (attribute.name.Equals("value"))
 					{
-						entryValue = a.value;
+						entryValue = attribute.value;
 					}
 					
 				}
 				if (entryName == null || entryValue == null)
 				{
-					Debug.LogWarning("[BuildConfig] Invalid entry. Could not find 'name' or 'value' attributes for entry: " + n.value);
+					Debug.LogWarning("[BuildConfig] Invalid entry. Could not find 'name' or 'value' attributes for entry: " + node.value);
 					continue;
 				}
 				// For a duplicate name the first value is kept and later ones are only logged.
