@@ -244,14 +244,14 @@ namespace Valbezo
                 _achievementWriter.UnlockAchievement(achievementId);
             }
 
-            bool thisValue=false;
+            bool isUnlocked=false;
             string achievementName = GetAchievementName(achievementId);
 
             // The event fires only the first time an achievement becomes true in local storage, so
             // repeated unlocks and the resync during initialization do not fire it again for known
             // achievements.
-            if ( !UserSettings.Instance.GetStoredValue(EEnvDict.Player, achievementName, out thisValue)
-                || !thisValue)
+            if ( !UserSettings.Instance.GetStoredValue(EEnvDict.Player, achievementName, out isUnlocked)
+                || !isUnlocked)
             {
                 if (onAchievementUnlocked != null)
                 {
@@ -381,13 +381,13 @@ namespace Valbezo
         public bool IsAchievementUnlocked(int achievementId)
         {
             //return value from cache (done on INIT)
-            bool thisValue;
-            bool hasStoredValue = UserSettings.Instance.GetStoredValue(EEnvDict.Player, GetAchievementName(achievementId), out thisValue);
+            bool isUnlocked;
+            bool hasStoredValue = UserSettings.Instance.GetStoredValue(EEnvDict.Player, GetAchievementName(achievementId), out isUnlocked);
             if (!hasStoredValue)
             {
                 return false;
             }
-            return thisValue;
+            return isUnlocked;
         }
 
         public void SubmitRanking(uint leaderboardId, long score, Action<EUserGameCenterResult> completionCallback)

@@ -205,8 +205,7 @@ namespace Valbezo
             i -= (int)_currentLeaderboardDatasFirstRank;
             if (_currentLeaderboardDatas!=null && i >=0 && i< _currentLeaderboardDatas.Count)
             {
-                RankingRow row;
-                row = new RankingRow();
+                RankingRow row = new RankingRow();
                 row.rank = _currentLeaderboardDatasFirstRank+(uint)i;
                 row.username = _currentLeaderboardDatas[i].Key;
                 row.rating = _currentLeaderboardDatas[i].Value.ToString();
