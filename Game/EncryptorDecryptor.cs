@@ -40,8 +40,8 @@ public class EncryptorDecryptor
 	    _decodeBase64Table = new int [256] ;
 		for (int cpt = 0; cpt < ENCODE_BASE_64_TABLE.Length ; cpt++)
 		{
-			char chartemp = ENCODE_BASE_64_TABLE[cpt];
-			_decodeBase64Table[(int)chartemp] = cpt ;
+			char tableChar = ENCODE_BASE_64_TABLE[cpt];
+			_decodeBase64Table[tableChar] = cpt ;
 		}
 	}
 
@@ -69,14 +69,14 @@ public class EncryptorDecryptor
 
       // Key byte = (key char * multiplier + offset) % 128. E.g. 'A' (65) on the second pass gives
       // (65*2+7)%128 = 9.
-      char primaryKey = (char) ( ( ((int) key[keyCounter]) * rotatingMult + primaryKeyStream ) % t128 );
-      char chartemp = (char) ( stringToEncrypt[strCounter] ^ primaryKey );
+      char primaryKey = (char) ( ( key[keyCounter] * rotatingMult + primaryKeyStream ) % t128 );
+      char encryptedChar = (char) ( stringToEncrypt[strCounter] ^ primaryKey );
 
       // Each character splits into two 4-bit halves, doubling the length. Input must stay below
       // 1024 so the high half indexes inside the 64-entry table. 8-bit text only produces 'A' to
       // 'P'.
-      sbuilder.Append (ENCODE_BASE_64_TABLE[chartemp >> 4]) ;
-	  sbuilder.Append (ENCODE_BASE_64_TABLE[chartemp & 0x0f]) ;
+      sbuilder.Append (ENCODE_BASE_64_TABLE[encryptedChar >> 4]) ;
+	  sbuilder.Append (ENCODE_BASE_64_TABLE[encryptedChar & 0x0f]) ;
 
 
       /*
@@ -121,16 +121,16 @@ public class EncryptorDecryptor
 
 		  // Rejoins the two halves. The keystream below must step exactly as in EncryptAndBase64,
 		  // or the output diverges.
-		  int val1 = (char) (_decodeBase64Table [firsthex] << 4 ) ;
-		  int val2 = (char) (_decodeBase64Table [secondhex]) ;
+		  int highHalf = (char) (_decodeBase64Table [firsthex] << 4 ) ;
+		  int lowHalf = (char) (_decodeBase64Table [secondhex]) ;
 
-		  char charorg = (char) ( val1 | val2 ) ;
+		  char encryptedChar = (char) ( highHalf | lowHalf ) ;
 
 		  const char t128 = (char) 128 ;
 	
-	      char primaryKey = (char) ( ( ((int) key[keyCounter] ) * rotatingMult + primaryKeyStream ) % t128 );
+	      char primaryKey = (char) ( ( key[keyCounter] * rotatingMult + primaryKeyStream ) % t128 );
 
-		  sbuilder.Append( (char) ( charorg ^ primaryKey ) ) ;
+		  sbuilder.Append( (char) ( encryptedChar ^ primaryKey ) ) ;
 	
 	      /*
 	       * # Keeps track of the position in the key. When we reach the end of the key,
