@@ -58,10 +58,6 @@ public class StalactiteRain : AbstractWeapon
 	[SerializeField]
 	private float _durationMaxAuthorisedForSlide = 1f;
 
-	public StalactiteRain()
-	{
-	}
-
 	public override AbstractMagazine Magazine
 	{
 		get
@@ -86,15 +82,15 @@ public class StalactiteRain : AbstractWeapon
 	{
 		// Bullets get their speed once at pool creation, so changing _bulletSpeed later does not
 		// affect already pooled instances.
-		this._bulletPool.Start(base.gameObject, new Pool.Initializer(this.InitBullet), new Pool.Initializer(Pool.ActivateBasicFunction), new Pool.Initializer(Pool.DeactivateBasicFunction));
-		this._groundHitPool.Start(base.gameObject, new Pool.Initializer(Pool.DeactivateBasicFunction), new Pool.Initializer(Pool.ActivateBasicFunction), new Pool.Initializer(Pool.DeactivateBasicFunction));
-		this._shotFxPool.Start(base.gameObject, new Pool.Initializer(Pool.DeactivateBasicFunction), new Pool.Initializer(Pool.ActivateBasicFunction), new Pool.Initializer(Pool.DeactivateBasicFunction));
+		this._bulletPool.Start(base.gameObject, this.InitBullet, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
+		this._groundHitPool.Start(base.gameObject, Pool.DeactivateBasicFunction, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
+		this._shotFxPool.Start(base.gameObject, Pool.DeactivateBasicFunction, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
 		this._magazine.Start();
 		// Duration must be set before Init so the timer starts with the configured spacing.
 		this._timerBetweenBullet.TimerDuration = this._waitBetweenBullet;
 		this._timerBetweenBullet.Init();
-		InGameScene.StartExitInGameSceneEvent += new InGameScene.func(this.OnStartExitScene);
-		this._explosionDetectionPool.Start(base.gameObject, new Pool.Initializer(this.InitExplosion), new Pool.Initializer(Pool.ActivateBasicFunction), new Pool.Initializer(Pool.DeactivateBasicFunction));
+		InGameScene.StartExitInGameSceneEvent += this.OnStartExitScene;
+		this._explosionDetectionPool.Start(base.gameObject, this.InitExplosion, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
 	}
 
 	private void Update()
@@ -132,32 +128,31 @@ public class StalactiteRain : AbstractWeapon
 		this._magazine.Destroy();
 		this.EnableInput(false);
 		// Unsubscribes itself so a later scene does not call into this destroyed weapon.
-		InGameScene.StartExitInGameSceneEvent -= new InGameScene.func(this.OnStartExitScene);
+		InGameScene.StartExitInGameSceneEvent -= this.OnStartExitScene;
 	}
 
 	private bool BeginEvent()
 	{
-		InGameCursor instance = InGameCursor.Instance;
-		this._screenPositionOnBegan = instance.ScreenSpacePosition;
+		this._screenPositionOnBegan = InGameCursor.Instance.ScreenSpacePosition;
 		this._durationSlide = 0f;
 		return true;
 	}
 
 	public override void EnableInput(bool enable)
 	{
-		InGameInputController instance = InGameInputController.Instance;
+		InGameInputController input = InGameInputController.Instance;
 		// The _inputsEnabled guard keeps handlers from being added twice or removed when never
 		// added.
 		if (enable && !this._inputsEnabled)
 		{
-			instance.cameraEvents.begin += new Func<bool>(this.BeginEvent);
-			instance.cameraEvents.end += new Action(this.Shoot);
+			input.cameraEvents.begin += this.BeginEvent;
+			input.cameraEvents.end += this.Shoot;
 			this._inputsEnabled = true;
 		}
 		else if (!enable && this._inputsEnabled)
 		{
-			instance.cameraEvents.begin -= new Func<bool>(this.BeginEvent);
-			instance.cameraEvents.end -= new Action(this.Shoot);
+			input.cameraEvents.begin -= this.BeginEvent;
+			input.cameraEvents.end -= this.Shoot;
 			this._inputsEnabled = false;
 		}
 	}
@@ -176,12 +171,12 @@ public class StalactiteRain : AbstractWeapon
 
 	private void Explosion(Vector3 position)
 	{
-		GameObject instance = this._explosionDetectionPool.GetInstance();
-		if (instance != null)
+		GameObject explosionInstance = this._explosionDetectionPool.GetInstance();
+		if (explosionInstance != null)
 		{
-			TriggersAreaDetection component = instance.GetComponent<TriggersAreaDetection>();
-			component.transform.position = position;
-			component.StartTrigger(new TriggersAreaDetection.CanDetectCallback(this.ExplosionDetectionDone), true);
+			TriggersAreaDetection explosionSphere = explosionInstance.GetComponent<TriggersAreaDetection>();
+			explosionSphere.transform.position = position;
+			explosionSphere.StartTrigger(this.ExplosionDetectionDone, true);
 		}
 	}
 
@@ -191,41 +186,40 @@ public class StalactiteRain : AbstractWeapon
 	/// </summary>
 	private void ExplosionDetectionDone(TriggersAreaDetection sender)
 	{
-		List<Hittable> list = sender.Detect();
+		List<Hittable> hittables = sender.Detect();
 		sender.StopTrigger();
-		list.Sort((Hittable x, Hittable y) => (x.transform.position - sender.transform.position).sqrMagnitude.CompareTo((y.transform.position - sender.transform.position).sqrMagnitude));
-		for (int i = 0; i < list.Count && i < this._nbHittableInArea; i++)
+		hittables.Sort((Hittable x, Hittable y) => (x.transform.position - sender.transform.position).sqrMagnitude.CompareTo((y.transform.position - sender.transform.position).sqrMagnitude));
+		for (int i = 0; i < hittables.Count && i < this._nbHittableInArea; i++)
 		{
-			list[i].Hit(this._damage);
+			hittables[i].Hit(this._damage);
 		}
 		this._explosionDetectionPool.DisposeInstance(sender.gameObject);
 	}
 
 	private Vector3 ChangePositionAtSky(Vector3 end)
 	{
-		Vector3 vector = CameraController.Instance.camera.WorldToViewportPoint(end);
+		Vector3 viewportPoint = CameraController.Instance.camera.WorldToViewportPoint(end);
 		// Viewport y of 1.1 is just above the top of the screen, so each spike starts off-screen
 		// straight above its target.
-		vector.y = 1.1f;
-		return CameraController.Instance.camera.ViewportToWorldPoint(vector);
+		viewportPoint.y = 1.1f;
+		return CameraController.Instance.camera.ViewportToWorldPoint(viewportPoint);
 	}
 
 	private bool CheckSlideVertical()
 	{
-		InGameCursor instance = InGameCursor.Instance;
-		this._screenPositionOnEnd = instance.ScreenSpacePosition;
+		this._screenPositionOnEnd = InGameCursor.Instance.ScreenSpacePosition;
 		// Screen y grows upward, so a positive value means the finger moved down.
-		float num = this._screenPositionOnBegan.y - this._screenPositionOnEnd.y;
-		if (num > this._minimalLengthOnSlide)
+		float verticalTravel = this._screenPositionOnBegan.y - this._screenPositionOnEnd.y;
+		if (verticalTravel > this._minimalLengthOnSlide)
 		{
-			float num2 = Math.Abs(this._screenPositionOnBegan.x - this._screenPositionOnEnd.x);
+			float horizontalTravel = Math.Abs(this._screenPositionOnBegan.x - this._screenPositionOnEnd.x);
 			// A perfectly vertical swipe (no horizontal travel) has an infinite ratio.
-			float num3 = float.PositiveInfinity;
-			if (num2 != 0f)
+			float ratio = float.PositiveInfinity;
+			if (horizontalTravel != 0f)
 			{
-				num3 = num / num2;
+				ratio = verticalTravel / horizontalTravel;
 			}
-			if (num3 >= this._ratioGapAuthorisedOnX)
+			if (ratio >= this._ratioGapAuthorisedOnX)
 			{
 				return true;
 			}
@@ -261,39 +255,39 @@ public class StalactiteRain : AbstractWeapon
 	private void ShootOneBullet()
 	{
 		this._timerBetweenBullet.StartTimer();
-		float num = UnityEngine.Random.Range(this.zMin, this.zMax);
+		float z = UnityEngine.Random.Range(this.zMin, this.zMax);
 		// Height is tied to depth: z of -48 gives y 54, z near 0 gives y near 6.
-		Vector3 vector = new Vector3(UnityEngine.Random.Range(this.xMin, this.xMax), -num + 6f, num);
-		Vector3 start = this.ChangePositionAtSky(vector);
-		this.ActuallyShoot(start, vector);
+		Vector3 end = new Vector3(UnityEngine.Random.Range(this.xMin, this.xMax), -z + 6f, z);
+		Vector3 start = this.ChangePositionAtSky(end);
+		this.ActuallyShoot(start, end);
 	}
 
 	private void ActuallyShoot(Vector3 start, Vector3 end)
 	{
-		GameObject instance = this._shotFxPool.GetInstance();
-		if (instance != null)
+		GameObject shotFx = this._shotFxPool.GetInstance();
+		if (shotFx != null)
 		{
-			instance.transform.position = start;
-			instance.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
+			shotFx.transform.position = start;
+			shotFx.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
 			{
 				this._shotFxPool.DisposeInstance(fx);
 			});
 		}
 		Pool bulletPool = this._bulletPool;
-		GameObject instance2 = bulletPool.GetInstance();
-		if (instance2 != null)
+		GameObject bulletInstance = bulletPool.GetInstance();
+		if (bulletInstance != null)
 		{
-			SimpleProjectile component = instance2.GetComponent<SimpleProjectile>();
-			component.SetSource(start);
-			component.SetTarget(end);
+			SimpleProjectile bullet = bulletInstance.GetComponent<SimpleProjectile>();
+			bullet.SetSource(start);
+			bullet.SetTarget(end);
 			// Both counters move only when a projectile was actually obtained, so an empty pool
 			// does not stall the burst count.
 			this._nbActiveBullets++;
 			this._nbBulletsHaveBeenLaunch++;
-			component.StartFx(delegate(GameObject projectile)
+			bullet.StartFx(delegate(GameObject projectile)
 			{
 				bulletPool.DisposeInstance(projectile);
-			}, new Action<GameObject>(this.BulletHasHit));
+			}, this.BulletHasHit);
 		}
 	}
 
@@ -320,13 +314,13 @@ public class StalactiteRain : AbstractWeapon
 
 	private void GroundFXHandling(Vector3 position)
 	{
-		GameObject instance = this._groundHitPool.GetInstance();
-		if (instance != null)
+		GameObject groundHitInstance = this._groundHitPool.GetInstance();
+		if (groundHitInstance != null)
 		{
-			SimpleFx component = instance.GetComponent<SimpleFx>();
-			component.transform.position = position;
-			component.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
-			component.StartFx(delegate(GameObject _fx)
+			SimpleFx fx = groundHitInstance.GetComponent<SimpleFx>();
+			fx.transform.position = position;
+			fx.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+			fx.StartFx(delegate(GameObject _fx)
 			{
 				this._groundHitPool.DisposeInstance(_fx);
 				// The active count drops only after the ground effect finishes, not when the

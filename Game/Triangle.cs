@@ -39,10 +39,6 @@ public class Triangle : AbstractWeapon
 	private GameObject _sphere;
 	private ContinuousTriggerAreaDetection _detector;
 
-	public Triangle()
-	{
-	}
-
 	public override AbstractMagazine Magazine
 	{
 		get
@@ -51,7 +47,7 @@ public class Triangle : AbstractWeapon
 		}
 	}
 
-	private void InitWind()
+	private void InitWave()
 	{
 		this._triangleAnimation = (UnityEngine.Object.Instantiate(this._triangleAnimationPrefab) as GameObject);
 		this._triangleAnimation.transform.parent = base.transform;
@@ -64,17 +60,16 @@ public class Triangle : AbstractWeapon
 		this._detector.GetComponent<SphereCollider>().radius = this._radiusDetectionBegin;
 		// Scale is the diameter, hence twice the radius.
 		this._wave.transform.localScale = new Vector3(this._radiusDetectionBegin * 2f, this._radiusDetectionBegin * 2f, this._radiusDetectionBegin * 2f);
-		TriangleSoundWave component = this._wave.GetComponent<TriangleSoundWave>();
-		this._sphere = component.GetSphere();
+		this._sphere = this._wave.GetComponent<TriangleSoundWave>().GetSphere();
 		this._sphere.renderer.material.SetFloat("_Coefficient", 1f);
 		this._wave.SetActive(false);
 	}
 
 	private void Awake()
 	{
-		this.InitWind();
+		this.InitWave();
 		this._magazine.Start();
-		InGameScene.StartExitInGameSceneEvent += new InGameScene.func(this.OnStartExitScene);
+		InGameScene.StartExitInGameSceneEvent += this.OnStartExitScene;
 	}
 
 	private void Update()
@@ -111,7 +106,7 @@ public class Triangle : AbstractWeapon
 	{
 		this._magazine.Destroy();
 		this.EnableInput(false);
-		InGameScene.StartExitInGameSceneEvent -= new InGameScene.func(this.OnStartExitScene);
+		InGameScene.StartExitInGameSceneEvent -= this.OnStartExitScene;
 	}
 
 	public override void EnableInput(bool enable)
@@ -132,7 +127,7 @@ public class Triangle : AbstractWeapon
 
 	private void KillerWave()
 	{
-		this._detector.StartDetection(new Action<Hittable>(this.HitHittable));
+		this._detector.StartDetection(this.HitHittable);
 	}
 
 	private void HitHittable(Hittable character)
@@ -146,7 +141,7 @@ public class Triangle : AbstractWeapon
 
 	private void OnGUI()
 	{
-		if (GUI.Button(new Rect(0f, 0f, (float)Screen.width * 0.1f, (float)Screen.height * 0.05f), "triangle"))
+		if (GUI.Button(new Rect(0f, 0f, Screen.width * 0.1f, Screen.height * 0.05f), "triangle"))
 		{
 			this._waitingEndOfAnimation = true;
 			YetiAnimator.Instance.PlaySpecificAnimation(YetiAnimator.EYetiAnimation.TRIANGLE);
@@ -197,13 +192,13 @@ public class Triangle : AbstractWeapon
 	private void IncreaseWave()
 	{
 		// Radius growth this frame; scale grows by twice that because scale is a diameter.
-		float num = this._radiusDetectionIncrease * Time.deltaTime;
-		this._wave.transform.localScale += Vector3.one * num * 2f;
-		this._detector.GetComponent<SphereCollider>().radius += num;
-		float @float = this._sphere.renderer.material.GetFloat("_Coefficient");
+		float radiusIncrease = this._radiusDetectionIncrease * Time.deltaTime;
+		this._wave.transform.localScale += Vector3.one * radiusIncrease * 2f;
+		this._detector.GetComponent<SphereCollider>().radius += radiusIncrease;
+		float coefficient = this._sphere.renderer.material.GetFloat("_Coefficient");
 		// Fades _Coefficient by the fraction of remaining radius covered this frame, from 1 at the
 		// start radius toward 0 at the maximum.
-		this._sphere.renderer.material.SetFloat("_Coefficient", @float - 1f / ((this._maximumRadius - this._radiusDetectionBegin) / num));
+		this._sphere.renderer.material.SetFloat("_Coefficient", coefficient - 1f / ((this._maximumRadius - this._radiusDetectionBegin) / radiusIncrease));
 	}
 
 	private void DisplayNoAmmoFeedback(Vector3 position)

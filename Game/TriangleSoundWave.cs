@@ -5,10 +5,6 @@ public class TriangleSoundWave : MonoBehaviour
 	[SerializeField]
 	private GameObject _sphere;
 
-	public TriangleSoundWave()
-	{
-	}
-
 	/// <summary>
 	/// Child sphere whose material carries the wave fade coefficient.
 	/// </summary>
