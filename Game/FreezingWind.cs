@@ -75,8 +75,7 @@ public class FreezingWind : AbstractWeapon
 
     private bool BeginEvent()
     {
-		InGameCursor cs = InGameCursor.Instance;
-		_positionOnBegan = cs.PositionOnClosestGround;
+		_positionOnBegan = InGameCursor.Instance.PositionOnClosestGround;
 
 		_durationSlide = 0;
 
@@ -141,8 +140,7 @@ public class FreezingWind : AbstractWeapon
 
 	private bool CheckSlideHorizontal()
 	{
-		InGameCursor cs = InGameCursor.Instance;
-		_positionOnEnd = cs.PositionOnClosestGround;
+		_positionOnEnd = InGameCursor.Instance.PositionOnClosestGround;
 		float deltaMouseXFullSlide = System.Math.Abs(_positionOnBegan.x - _positionOnEnd.x);
 
 		_slideRight = false;

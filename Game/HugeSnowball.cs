@@ -63,23 +63,23 @@ public class HugeSnowball : WeaponParabolicExplosive
     /// </summary>
     public override void EnableInput(bool enable)
     {
-        InGameInputController instance = InGameInputController.Instance;
+        InGameInputController input = InGameInputController.Instance;
         if (enable && !_inputsEnabled)
         {
-            instance.weaponSimpleLongPressEvents.begin += InputBegin;
-            instance.weaponSimpleLongPressEvents.finishLoading += FinishLoading;
-            instance.weaponSimpleLongPressEvents.move += InputMove;
-            instance.weaponSimpleLongPressEvents.end += InputShoot;
-            instance.weaponSimpleLongPressEvents.cancel += InputCancel;
+            input.weaponSimpleLongPressEvents.begin += InputBegin;
+            input.weaponSimpleLongPressEvents.finishLoading += FinishLoading;
+            input.weaponSimpleLongPressEvents.move += InputMove;
+            input.weaponSimpleLongPressEvents.end += InputShoot;
+            input.weaponSimpleLongPressEvents.cancel += InputCancel;
             _inputsEnabled = true;
         }
         else if (!enable && _inputsEnabled)
         {
-            instance.weaponSimpleLongPressEvents.begin -= InputBegin;
-            instance.weaponSimpleLongPressEvents.finishLoading -= FinishLoading;
-            instance.weaponSimpleLongPressEvents.move -= InputMove;
-            instance.weaponSimpleLongPressEvents.end -= InputShoot;
-            instance.weaponSimpleLongPressEvents.cancel -= InputCancel;
+            input.weaponSimpleLongPressEvents.begin -= InputBegin;
+            input.weaponSimpleLongPressEvents.finishLoading -= FinishLoading;
+            input.weaponSimpleLongPressEvents.move -= InputMove;
+            input.weaponSimpleLongPressEvents.end -= InputShoot;
+            input.weaponSimpleLongPressEvents.cancel -= InputCancel;
             _inputsEnabled = false;
         }
     }
@@ -177,19 +177,19 @@ public class HugeSnowball : WeaponParabolicExplosive
     /// </summary>
     private void Move(Vector3 aimPosition)
     {
-        float yPos = -46f;
-        float zPos = 53f;
-        Vector3 newPos = new Vector3(aimPosition.x, zPos, yPos);
+        float zPos = -46f;
+        float yPos = 53f;
+        Vector3 newPos = new Vector3(aimPosition.x, yPos, zPos);
         _localHugeSnowballProjectile.transform.position = newPos;
     }
     
     private void DisplayNoAmmoFeedback(Vector3 position)
     {
-        GameObject instance = NoShootFeedback.Instance.GetNoAmmoInstance();
-        if (instance != null)
+        GameObject noAmmoInstance = NoShootFeedback.Instance.GetNoAmmoInstance();
+        if (noAmmoInstance != null)
         {
-            instance.transform.position = position;
-            instance.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
+            noAmmoInstance.transform.position = position;
+            noAmmoInstance.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
             {
                 fx.GetComponent<AutoDisposablePooledObject>().AutoDispose();
             });

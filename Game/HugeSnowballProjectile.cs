@@ -93,8 +93,7 @@ public class HugeSnowballProjectile : MonoBehaviour
             }
             else
             {
-                float newScale = progress;
-                transform.localScale = Vector3.one * newScale;
+                transform.localScale = Vector3.one * progress;
             }
         }
         else if (_animation.isPlaying)
@@ -161,9 +160,9 @@ public class HugeSnowballProjectile : MonoBehaviour
         _detector.StopDetection();
         if (_callback != null && !_continuousFx.Playing)
         {
-            Action temp = _callback;
+            Action callback = _callback;
             _callback = null;
-            temp();
+            callback();
         }
     }
 }

@@ -52,7 +52,7 @@ public class Sneeze : AbstractWeapon
 
     #region init & monobehaviour
 
-    private void InitWind()
+    private void InitSneeze()
     {
         _sneezeAnimation = Instantiate(_sneezeAnimationPrefab) as GameObject;
         _sneezeAnimation.transform.parent = transform;
@@ -62,15 +62,14 @@ public class Sneeze : AbstractWeapon
         _detector = GetComponentInChildren<ContinuousTriggerAreaDetection>();
         _detector.GetComponent<SphereCollider>().radius = _radiusDetectionBegin;
         _sneeze.transform.localScale = new Vector3(_radiusDetectionBegin * 2f, _radiusDetectionBegin * 2f, _radiusDetectionBegin * 2f);
-        SneezeWave sneezeWave = _sneeze.GetComponent<SneezeWave>();
-        _sphere = sneezeWave.GetSphere();
+        _sphere = _sneeze.GetComponent<SneezeWave>().GetSphere();
         _sphere.renderer.material.SetFloat("_Coefficient", 1f);
         _sneeze.SetActive(false);
     }
 
     private void Awake()
     {
-        InitWind();
+        InitSneeze();
         _magazine.Start();
         InGameScene.StartExitInGameSceneEvent += OnStartExitScene;
     }
@@ -189,23 +188,23 @@ public class Sneeze : AbstractWeapon
     {
         // The wave grows by _radiusDetectionIncrease units of radius per second; scale grows twice
         // that because it is a diameter.
-        float increaseDuration = _radiusDetectionIncrease * Time.deltaTime;
-        _sneeze.transform.localScale += Vector3.one * increaseDuration * 2f;
-        _detector.GetComponent<SphereCollider>().radius += increaseDuration;
-        float sphereRealScale = _sphere.renderer.material.GetFloat("_Coefficient");
+        float radiusIncrease = _radiusDetectionIncrease * Time.deltaTime;
+        _sneeze.transform.localScale += Vector3.one * radiusIncrease * 2f;
+        _detector.GetComponent<SphereCollider>().radius += radiusIncrease;
+        float coefficient = _sphere.renderer.material.GetFloat("_Coefficient");
         // The shader coefficient falls in proportion to growth, from 1 at the start radius toward
         // 0 at the maximum: growing 17 units of radius in steps of 0.4 lowers it by 0.4/17 per
         // unit.
-        _sphere.renderer.material.SetFloat("_Coefficient", sphereRealScale - 1f / ((_maximumRadius - _radiusDetectionBegin) / increaseDuration));
+        _sphere.renderer.material.SetFloat("_Coefficient", coefficient - 1f / ((_maximumRadius - _radiusDetectionBegin) / radiusIncrease));
     }
 
     private void DisplayNoAmmoFeedback(Vector3 position)
     {
-        GameObject instance = NoShootFeedback.Instance.GetNoAmmoInstance();
-        if (instance != null)
+        GameObject noAmmoInstance = NoShootFeedback.Instance.GetNoAmmoInstance();
+        if (noAmmoInstance != null)
         {
-            instance.transform.position = position;
-            instance.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
+            noAmmoInstance.transform.position = position;
+            noAmmoInstance.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
             {
                 fx.GetComponent<AutoDisposablePooledObject>().AutoDispose();
             });

@@ -87,7 +87,7 @@ public class Snowball : AbstractWeapon
         _explosionDetectionPool.Start(gameObject, InitExplosion, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
     }
 
-    private new void Update()
+    private void Update()
     {
         if (InGameScene.Paused)
             return;
@@ -170,14 +170,14 @@ public class Snowball : AbstractWeapon
     public void Shoot()
     {
         InGameCursor inGameCursor = InGameCursor.Instance;
-        Hittable hit = null;
+        Hittable target = null;
         Vector3 end;
         if (inGameCursor.IsOnHittable)
         {
-            hit = inGameCursor.ClosestHittable;
+            target = inGameCursor.ClosestHittable;
             // On hittable ground the ground point is aimed at; otherwise the target's own position
             // is used.
-            end = inGameCursor.IsOnHittableGround ? inGameCursor.PositionOnClosestGround : hit.transform.position;
+            end = inGameCursor.IsOnHittableGround ? inGameCursor.PositionOnClosestGround : target.transform.position;
         }
         else
         {
@@ -185,16 +185,16 @@ public class Snowball : AbstractWeapon
             // end point.
             end = inGameCursor.IsOnGround ? inGameCursor.PositionOnClosestGround : Vector3.zero;
         }
-        TryToShoot(hit, end, inGameCursor.IsOnHittableGround);
+        TryToShoot(target, end, inGameCursor.IsOnHittableGround);
     }
 
     private Vector3 getSnowballSky(Vector3 end)
     {
-        Vector3 p = CameraController.Instance.camera.WorldToViewportPoint(end);
+        Vector3 viewportPoint = CameraController.Instance.camera.WorldToViewportPoint(end);
         // A viewport y of 1.1 is just above the top edge of the screen, so the snowball comes in
         // from out of view above the target's column.
-        p.y = 1.1f;
-        return CameraController.Instance.camera.ViewportToWorldPoint(p);
+        viewportPoint.y = 1.1f;
+        return CameraController.Instance.camera.ViewportToWorldPoint(viewportPoint);
     }
 
     private void TryToShoot(Hittable hittable, Vector3 end, bool isOnHittableGround)
@@ -306,11 +306,11 @@ public class Snowball : AbstractWeapon
 
     private void DisplayNoAmmoFeedback(Vector3 position)
     {
-        GameObject instance = NoShootFeedback.Instance.GetNoAmmoInstance();
-        if (instance != null)
+        GameObject noAmmoInstance = NoShootFeedback.Instance.GetNoAmmoInstance();
+        if (noAmmoInstance != null)
         {
-            instance.transform.position = position;
-            instance.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
+            noAmmoInstance.transform.position = position;
+            noAmmoInstance.GetComponent<SimpleFx>().StartFx(delegate(GameObject fx)
             {
                 fx.GetComponent<AutoDisposablePooledObject>().AutoDispose();
             });
@@ -319,13 +319,13 @@ public class Snowball : AbstractWeapon
 
     private void DisplayTapFeedback(Vector3 pos)
     {
-        GameObject instance = _tapFeedbackPool.GetInstance();
-        if (instance != null)
+        GameObject tapFeedbackInstance = _tapFeedbackPool.GetInstance();
+        if (tapFeedbackInstance != null)
         {
-            instance.transform.position = pos;
-            instance.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
-            SimpleFx fx = instance.GetComponent<SimpleFx>();
-            instance.GetComponent<SimpleFx>().StartFx(delegate(GameObject _fx)
+            tapFeedbackInstance.transform.position = pos;
+            tapFeedbackInstance.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+            SimpleFx fx = tapFeedbackInstance.GetComponent<SimpleFx>();
+            fx.StartFx(delegate(GameObject _fx)
             {
                 _tapFeedbackPool.DisposeInstance(_fx);
             });
