@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class ClimbWeight : MonoBehaviour 
 {
-	private Character _ch;
+	private Character _character;
 	// Use this for initialization
 	void Start () 
 	{
-		// _ch is stored here but nothing else in this class uses it yet.
-		_ch = this.GetComponent<Character>();
+		// _character is stored here but nothing else in this class uses it yet.
+		_character = this.GetComponent<Character>();
 	}
 
 	// Update is called once per frame

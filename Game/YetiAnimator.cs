@@ -79,9 +79,9 @@ public class YetiAnimator : MonoBehaviour
 
 	private void Start()
 	{
-		InGameScene.PauseEvent += new InGameScene.func(this.OnPause);
-		InGameScene.ResumeEvent += new InGameScene.func(this.OnResume);
-		InGameScene.StartExitInGameSceneEvent += new InGameScene.func(this.StartExitInGameScene);
+		InGameScene.PauseEvent += this.OnPause;
+		InGameScene.ResumeEvent += this.OnResume;
+		InGameScene.StartExitInGameSceneEvent += this.StartExitInGameScene;
 		this._triangleAnimation.gameObject.SetActive(false);
 		this._animation = base.GetComponent<Animation>();
 		base.animation[this._hitAnimationName].blendMode = AnimationBlendMode.Additive;
@@ -103,17 +103,17 @@ public class YetiAnimator : MonoBehaviour
 			this._playingSameAnim = false;
 			this._animation.Play(this._currentAnimationName);
 		}
-		else if (!this._playingSameAnim && this._animation[this._currentAnimationName].time >= this._animation[this._currentAnimationName].length - 0.3f)
+		else if (!this._playingSameAnim && this._animation[this._currentAnimationName].time >= this._animation[this._currentAnimationName].length - CROSS_FADE_TIME)
 		{
 			if (this._playingSpecificAnimation)
 			{
 				switch (this._currentSpecificAnimation)
 				{
 				case YetiAnimator.EYetiAnimation.DEFEAT_TO_IDLE:
-					this._animation.CrossFade("Defeat01_To_Idle", 0.3f);
+					this._animation.CrossFade("Defeat01_To_Idle", CROSS_FADE_TIME);
 					break;
 				case YetiAnimator.EYetiAnimation.DEFEAT:
-					this._animation.CrossFade("Defeat01_Loop", 0.3f);
+					this._animation.CrossFade("Defeat01_Loop", CROSS_FADE_TIME);
 					// Returning keeps the specific state, so defeat loops until something lower
 					// replaces it.
 					return;
@@ -121,15 +121,15 @@ public class YetiAnimator : MonoBehaviour
 				{
 					// The prop animation is hidden 0.3 s after the crossfade starts, once it has
 					// faded out.
-					YetiAnimator.DoItAfterTime item = new YetiAnimator.DoItAfterTime
+					YetiAnimator.DoItAfterTime hideTriangleAnimation = new YetiAnimator.DoItAfterTime
 					{
 						action = delegate
 						{
 							this._triangleAnimation.gameObject.SetActive(false);
 						},
-						time = 0.3f
+						time = CROSS_FADE_TIME
 					};
-					this._pendingActions.Add(item);
+					this._pendingActions.Add(hideTriangleAnimation);
 					break;
 				}
 				}
@@ -141,27 +141,27 @@ public class YetiAnimator : MonoBehaviour
 
 	private void OnGUI()
 	{
-		if (GUI.Button(new Rect(2f * (float)Screen.width * 0.1f, 0f, (float)Screen.width * 0.1f, (float)Screen.height * 0.05f), "flag"))
+		if (GUI.Button(new Rect(2f * Screen.width * 0.1f, 0f, Screen.width * 0.1f, Screen.height * 0.05f), "flag"))
 		{
 			this.PlaySpecificAnimation(YetiAnimator.EYetiAnimation.FLAG);
 		}
 		YetiAnimator.EYetiAnimation eAnimation;
-		string text;
+		string defeatButtonLabel;
 		if (this._playingSpecificAnimation && this._currentSpecificAnimation == YetiAnimator.EYetiAnimation.DEFEAT)
 		{
 			eAnimation = YetiAnimator.EYetiAnimation.DEFEAT_TO_IDLE;
-			text = "To Idle";
+			defeatButtonLabel = "To Idle";
 		}
 		else
 		{
 			eAnimation = YetiAnimator.EYetiAnimation.DEFEAT;
-			text = "defeat";
+			defeatButtonLabel = "defeat";
 		}
-		if (GUI.Button(new Rect(3f * (float)Screen.width * 0.1f, 0f, (float)Screen.width * 0.1f, (float)Screen.height * 0.05f), text))
+		if (GUI.Button(new Rect(3f * Screen.width * 0.1f, 0f, Screen.width * 0.1f, Screen.height * 0.05f), defeatButtonLabel))
 		{
 			this.PlaySpecificAnimation(eAnimation);
 		}
-		if (GUI.Button(new Rect((float)Screen.width * 0.9f, 0f, (float)Screen.width * 0.1f, (float)Screen.height * 0.05f), "hit"))
+		if (GUI.Button(new Rect(Screen.width * 0.9f, 0f, Screen.width * 0.1f, Screen.height * 0.05f), "hit"))
 		{
 			this.PlayAdditionalHitAnimation();
 		}
@@ -178,9 +178,9 @@ public class YetiAnimator : MonoBehaviour
 			}
 			if (this._triangleAnimation.gameObject.activeSelf)
 			{
-				foreach (AnimationState animationState2 in this._triangleAnimation)
+				foreach (AnimationState triangleState in this._triangleAnimation)
 				{
-					animationState2.speed = 0f;
+					triangleState.speed = 0f;
 				}
 			}
 		}
@@ -194,18 +194,18 @@ public class YetiAnimator : MonoBehaviour
 		}
 		if (this._triangleAnimation.gameObject.activeSelf)
 		{
-			foreach (AnimationState animationState2 in this._triangleAnimation)
+			foreach (AnimationState triangleState in this._triangleAnimation)
 			{
-				animationState2.speed = 1f;
+				triangleState.speed = 1f;
 			}
 		}
 	}
 
 	private void StartExitInGameScene()
 	{
-		InGameScene.PauseEvent -= new InGameScene.func(this.OnPause);
-		InGameScene.ResumeEvent -= new InGameScene.func(this.OnResume);
-		InGameScene.StartExitInGameSceneEvent -= new InGameScene.func(this.StartExitInGameScene);
+		InGameScene.PauseEvent -= this.OnPause;
+		InGameScene.ResumeEvent -= this.OnResume;
+		InGameScene.StartExitInGameSceneEvent -= this.StartExitInGameScene;
 	}
 
 	public void PlaySpecificAnimation(YetiAnimator.EYetiAnimation eAnimation)
@@ -220,27 +220,27 @@ public class YetiAnimator : MonoBehaviour
 			switch (eAnimation)
 			{
 			case YetiAnimator.EYetiAnimation.DEFEAT_TO_IDLE:
-				this._animation.CrossFade("Defeat01_To_Idle", 0.3f);
+				this._animation.CrossFade("Defeat01_To_Idle", CROSS_FADE_TIME);
 				this._currentAnimationName = "Defeat01_To_Idle";
 				break;
 			case YetiAnimator.EYetiAnimation.DEFEAT:
-				this._animation.CrossFade("Defeat01", 0.3f);
+				this._animation.CrossFade("Defeat01", CROSS_FADE_TIME);
 				this._currentAnimationName = "Defeat01";
 				break;
 			case YetiAnimator.EYetiAnimation.TRIANGLE:
-				this._animation.CrossFade("Triangle", 0.3f);
+				this._animation.CrossFade("Triangle", CROSS_FADE_TIME);
 				this._currentAnimationName = "Triangle";
 				this._triangleAnimation.gameObject.SetActive(true);
 				this._triangleAnimation.Play();
 				CameraController.Instance.PlayCutscene("TriangleCam");
 				break;
 			case YetiAnimator.EYetiAnimation.SNEEZE:
-				this._animation.CrossFade("Sneeze", 0.3f);
+				this._animation.CrossFade("Sneeze", CROSS_FADE_TIME);
 				this._currentAnimationName = "Sneeze";
 				CameraController.Instance.PlayCutscene("Sneeze");
 				break;
 			case YetiAnimator.EYetiAnimation.FLAG:
-				this._animation.CrossFade("Flag", 0.3f);
+				this._animation.CrossFade("Flag", CROSS_FADE_TIME);
 				this._currentAnimationName = "Flag";
 				break;
 			}
@@ -250,15 +250,15 @@ public class YetiAnimator : MonoBehaviour
 	private void PlayRandomIdleAnimation()
 	{
 		// Requires at least one idle name; an empty list throws.
-		string text = this._idleAnimationNames[UnityEngine.Random.Range(0, this._idleAnimationNames.Count)];
-		if (text == this._currentAnimationName)
+		string idleAnimationName = this._idleAnimationNames[UnityEngine.Random.Range(0, this._idleAnimationNames.Count)];
+		if (idleAnimationName == this._currentAnimationName)
 		{
 			this._playingSameAnim = true;
 		}
 		else
 		{
-			this._currentAnimationName = text;
-			this._animation.CrossFade(this._currentAnimationName, 0.3f);
+			this._currentAnimationName = idleAnimationName;
+			this._animation.CrossFade(this._currentAnimationName, CROSS_FADE_TIME);
 		}
 	}
 

@@ -74,9 +74,9 @@ public class YetiBlocs : MonoBehaviour
 
 			_bNeedToUpdatePath = true;
 
-			YetiBlocs[] array = (YetiBlocs[])Object.FindObjectsOfType(typeof(YetiBlocs));
+			YetiBlocs[] allBlocs = (YetiBlocs[])Object.FindObjectsOfType(typeof(YetiBlocs));
 			
-			foreach(YetiBlocs blocs in array)
+			foreach(YetiBlocs blocs in allBlocs)
 			{
 				if(blocs != this && blocs.transform.localPosition == transform.localPosition)
 				{
@@ -111,9 +111,9 @@ public class YetiBlocs : MonoBehaviour
 			HashSet<ValbezoPath> nextValbezoPaths = new HashSet<ValbezoPath>();
 
 			// ADD if need
-			foreach(ValbezoPath tmp in path.NextPaths)
+			foreach(ValbezoPath nextPath in path.NextPaths)
 			{
-				nextValbezoPaths.Add(tmp);
+				nextValbezoPaths.Add(nextPath);
 			}
 
 			path.CheckIterSpline();
@@ -135,13 +135,13 @@ public class YetiBlocs : MonoBehaviour
 
 					Vector3 toPosition = to.GetPosition() + others.transform.position;
 
-					Vector3 distnVector = fromPosition - toPosition;
+					Vector3 distanceVector = fromPosition - toPosition;
 
 					// Ends are compared in the x/y plane only, since depth follows height.
-					distnVector.z = 0;
+					distanceVector.z = 0;
 
 					// Ends count as joined within 16 * 0.125 = 2 units.
-					if(distnVector.magnitude < WIDTHBLOCK * 0.125f)
+					if(distanceVector.magnitude < WIDTHBLOCK * 0.125f)
 					{
 						nextValbezoPaths.Add(others);
 					}
@@ -152,9 +152,9 @@ public class YetiBlocs : MonoBehaviour
 
 			// SET
 			int i = 0;
-			foreach(ValbezoPath tmp in nextValbezoPaths)
+			foreach(ValbezoPath nextPath in nextValbezoPaths)
 			{
-				path.NextPaths[i] = tmp;
+				path.NextPaths[i] = nextPath;
 				i++;
 			}
 		}

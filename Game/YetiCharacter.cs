@@ -21,11 +21,11 @@ class YetiCharacter : MonoBehaviour
 	/// </summary>
 	private void UpdateCharacterState(bool bActive)
 	{
-		SkinnedMeshRenderer[] elements = GetComponentsInChildren<SkinnedMeshRenderer>();
+		SkinnedMeshRenderer[] skinnedMeshes = GetComponentsInChildren<SkinnedMeshRenderer>();
 
-		for(int i = 0 ; i < elements.Length; ++i)
+		for(int i = 0 ; i < skinnedMeshes.Length; ++i)
 		{
-			elements[i].enabled = bActive;
+			skinnedMeshes[i].enabled = bActive;
 		}
 
 		MeshRenderer[] staticmeshes = GetComponentsInChildren<MeshRenderer>();
