@@ -18,10 +18,10 @@ public class CoverFeedback : MonoBehaviour
 		float best = float.MaxValue;
 		foreach (ShootZone zone in ShootZone.All)
 		{
-			float d = (zone.transform.position - position).sqrMagnitude;
-			if (d < best)
+			float sqrDistance = (zone.transform.position - position).sqrMagnitude;
+			if (sqrDistance < best)
 			{
-				best = d;
+				best = sqrDistance;
 				closest = zone;
 			}
 		}

@@ -70,10 +70,10 @@ public abstract class Hittable : MonoBehaviour {
 		if (takesDamage)
 		{
 			// A null info throws here; only the ratio helpers tolerate null.
-			int _nDamageN = info.Damage;
+			int damage = info.Damage;
 
 			// cover, then armor vs ammo (anti-tank)
-			_nDamageN = (int)((float)_nDamageN * CoverRatio (info) * ArmorDamageTypeRatio (info)); 
+			damage = (int)(damage * CoverRatio (info) * ArmorDamageTypeRatio (info)); 
 
 			// The achievement fires on any piercing hit while covered, even when the damage rounds
 			// to zero.
@@ -82,7 +82,7 @@ public abstract class Hittable : MonoBehaviour {
 				Valbezo.UserGameCenterBFF.Instance.UnlockAchievements (Valbezo.EAchievementsBFF.E_ACHIEVEMENT_08);
 			}
 
-			hitPointProperties.hitPoint  -= _nDamageN;
+			hitPointProperties.hitPoint  -= damage;
 		}
 		
 		// Checked again even when takesDamage is false, so death is only announced by a hit that

@@ -74,7 +74,7 @@ public class TargetsHelper : MonoBehaviour
 		}
 		// With no points this divides by zero and the camera target becomes NaN, so at least one
 		// point is required.
-		center /= (float) _targets.Count;
+		center /= _targets.Count;
 			
 		CameraController.Instance.MoveTo(center, 0.5f, null);
 		
@@ -100,11 +100,11 @@ public class TargetsHelper : MonoBehaviour
 		}
 	}
 		
-	private void TargetDied(Hittable obj)
+	private void TargetDied(Hittable hittable)
 	{
 		// Only targets registered in ActivateAndMoveCamera raise this event, so the lookup finds a
 		// match.
-		TargetInfo tInfo = _targets.Find((TargetInfo targetInfo) => { return targetInfo.localTarget == obj; });
+		TargetInfo tInfo = _targets.Find((TargetInfo targetInfo) => { return targetInfo.localTarget == hittable; });
 		tInfo.localTarget.onHittableDiedEvent -= TargetDied;
 	
 		SceneDownlight downlight = CameraController.Instance.GetComponent<SceneDownlight>();
