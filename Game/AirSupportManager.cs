@@ -110,9 +110,9 @@ public class AirSupportManager : MonoBehaviour
 			return;
 		foreach (Character character in WaveManager.Instance.ActiveEnnemies.ToArray())
 		{
-			Vector3 distance = character.transform.position - target;
-			distance.y = 0;
-			if (distance.magnitude <= _strikeRadius)
+			Vector3 offset = character.transform.position - target;
+			offset.y = 0;
+			if (offset.magnitude <= _strikeRadius)
 				character.Hit(damage);
 		}
 	}

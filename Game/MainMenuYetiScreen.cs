@@ -18,11 +18,10 @@ public class MainMenuYetiScreen : MonoBehaviour
 	{
 		MenuYeti.Instance.GoToGame();
 		// Only sprites on the panel object itself are disabled, not those on its children.
-		UISprite[] components = this._mainMenu.GetComponents<UISprite>();
-		for (int i = 0; i < components.Length; i++)
+		UISprite[] sprites = this._mainMenu.GetComponents<UISprite>();
+		for (int i = 0; i < sprites.Length; i++)
 		{
-			UISprite uISprite = components[i];
-			uISprite.enabled = false;
+			sprites[i].enabled = false;
 		}
 		NavigationManager.SetActiveState(this._mainMenu.transform, false);
 	}

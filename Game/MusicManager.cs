@@ -33,8 +33,8 @@ public class MusicManager : MonoBehaviour {
 		_accessor.InGameSceneInstance.MusicManagerInstance = this;
 
 		float musicVolume;
-		bool storedMusicVolume = UserSettings.Instance.GetStoredValue(EEnvDict.UserPreferences, "MusicVolume", out musicVolume);
-		if(! storedMusicVolume)
+		bool hasStoredMusicVolume = UserSettings.Instance.GetStoredValue(EEnvDict.UserPreferences, "MusicVolume", out musicVolume);
+		if(! hasStoredMusicVolume)
 		{
 			// The default here is 1.0, while ValbezoGame.CheckMusicVolume stores 0.5 when nothing
 			// is saved.

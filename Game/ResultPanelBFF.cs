@@ -848,10 +848,10 @@ public class ResultPanelBFF : MonoBehaviour {
     /// the won state to those medal buttons.
     /// </summary>
     private void EnableButtons(bool enable) {
-        Collider[] boxies = GetComponentsInChildren<Collider>();
+        Collider[] colliders = GetComponentsInChildren<Collider>();
 
-        for(int i = 0; i < boxies.Length; i ++) {
-            boxies[i].enabled = enable;
+        for(int i = 0; i < colliders.Length; i ++) {
+            colliders[i].enabled = enable;
         }
         UIButton[] buttons = GetComponentsInChildren<UIButton>();
         for(int i = 0; i < buttons.Length; i ++) {
@@ -916,15 +916,15 @@ public class ResultPanelBFF : MonoBehaviour {
     /// </summary>
     private bool CheckDisplayRater(string map) {
         if(LoadingSceneManager.CurrentLevelName == map) {
-            bool hasAskedRater;
+            bool storedValue;
             bool hasAskedRaterMap;
-            bool hasRate;
+            bool hasRated;
 
-            hasAskedRaterMap = UserSettings.Instance.GetStoredValue(EEnvDict.E_LOCAL_USER, "hasAskedRater" + map, out hasAskedRater);
-            hasRate = UserSettings.Instance.GetStoredValue(EEnvDict.E_LOCAL_USER, "RateDone", out hasAskedRater);
+            hasAskedRaterMap = UserSettings.Instance.GetStoredValue(EEnvDict.E_LOCAL_USER, "hasAskedRater" + map, out storedValue);
+            hasRated = UserSettings.Instance.GetStoredValue(EEnvDict.E_LOCAL_USER, "RateDone", out storedValue);
 
 
-            if(!hasAskedRaterMap && !hasRate && _win) {
+            if(!hasAskedRaterMap && !hasRated && _win) {
                     UserSettings.Instance.SetStoredValue(EEnvDict.E_LOCAL_USER, "hasAskedRater" + map, true);
 
                     return true;
@@ -973,12 +973,12 @@ public class ResultPanelBFF : MonoBehaviour {
         Facebook.Instance.ShowPostMessageDialogWithOptions(LocManager.GetLocalisation ("Facebook_ScoreFeed_LinkAddress"), LocManager.GetLocalisation ("Facebook_ScoreFeed_LinkName"),
             LocManager.GetLocalisation ("Facebook_ScoreFeed_ImageAddress"), feedCaption);
 
-        Dictionary<string, string> messages = new Dictionary<string, string>();
-        messages.Add("Category", "HighScore");
-        messages.Add("PlayedMission", (Array.FindIndex(StaticGameData.mapInfos, info => info.mapName == LoadingSceneManager.CurrentLevelName) + 1).ToString());
-        messages.Add("CurrentMission", ScoreManager.CurrentMissionNumber().ToString());
-        messages.Add("XPLevel", ScoreManager.GetCurrentLevel().ToString());
-        Analytics.instance.LogEvent("Posts", messages);
+        Dictionary<string, string> parameters = new Dictionary<string, string>();
+        parameters.Add("Category", "HighScore");
+        parameters.Add("PlayedMission", (Array.FindIndex(StaticGameData.mapInfos, info => info.mapName == LoadingSceneManager.CurrentLevelName) + 1).ToString());
+        parameters.Add("CurrentMission", ScoreManager.CurrentMissionNumber().ToString());
+        parameters.Add("XPLevel", ScoreManager.GetCurrentLevel().ToString());
+        Analytics.instance.LogEvent("Posts", parameters);
     }
 
     /// <summary>

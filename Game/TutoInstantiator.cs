@@ -11,7 +11,7 @@ public class TutoInstantiator : MonoBehaviour
 {
 	[SerializeField] private TutoManager[] _tutos = new TutoManager[0];
 
-	private int _currentTuto = -1;
+	private int _currentTutoIndex = -1;
 	private TutoManager _current;
 
 	private static TutoInstantiator _instance = null;
@@ -39,15 +39,15 @@ public class TutoInstantiator : MonoBehaviour
 
 	public void LaunchWaveOrNextTuto(bool launchWave)
 	{
-		if (_currentTuto + 1 < _tutos.Length)
+		if (_currentTutoIndex + 1 < _tutos.Length)
 		{
 			if (_current != null)
 			{
 				Destroy(_current.gameObject);
 			}
-			_currentTuto++;
-			Debug.Log("[TutoInstantiator] Starting tutorial " + _tutos[_currentTuto].name);
-			_current = Instantiate(_tutos[_currentTuto]) as TutoManager;
+			_currentTutoIndex++;
+			Debug.Log("[TutoInstantiator] Starting tutorial " + _tutos[_currentTutoIndex].name);
+			_current = Instantiate(_tutos[_currentTutoIndex]) as TutoManager;
 			_current.transform.parent = transform;
 		}
 		else if (launchWave)
