@@ -14,14 +14,14 @@ public class InGamePauseYetiScreen : MonoBehaviour
 	{
 		this._pause.SetActive(false);
 		NavigationManager.SetActiveState(this._menuPause.transform, false);
-		MenuYeti.switchingStateEvent += new System.Action<MenuYeti.EState, MenuYeti.EState>(this.ChangeStatePause);
-		InGameScene.StartExitInGameSceneEvent += new InGameScene.func(this.OnStartExitScene);
+		MenuYeti.switchingStateEvent += this.ChangeStatePause;
+		InGameScene.StartExitInGameSceneEvent += this.OnStartExitScene;
 	}
 
 	private void OnStartExitScene()
 	{
-		InGameScene.StartExitInGameSceneEvent -= new InGameScene.func(this.OnStartExitScene);
-		MenuYeti.switchingStateEvent -= new System.Action<MenuYeti.EState, MenuYeti.EState>(this.ChangeStatePause);
+		InGameScene.StartExitInGameSceneEvent -= this.OnStartExitScene;
+		MenuYeti.switchingStateEvent -= this.ChangeStatePause;
 	}
 
 	private void ChangeStatePause(MenuYeti.EState begin, MenuYeti.EState end)

@@ -11,14 +11,14 @@ public class InGameYetiScreen : MonoBehaviour
 	private void Awake()
 	{
 		this._pause.SetActive(false);
-		MenuYeti.switchingStateEvent += new System.Action<MenuYeti.EState, MenuYeti.EState>(this.ChangeStatePause);
-		InGameScene.StartExitInGameSceneEvent += new InGameScene.func(this.OnStartExitScene);
+		MenuYeti.switchingStateEvent += this.ChangeStatePause;
+		InGameScene.StartExitInGameSceneEvent += this.OnStartExitScene;
 	}
 
 	private void OnStartExitScene()
 	{
-		InGameScene.StartExitInGameSceneEvent -= new InGameScene.func(this.OnStartExitScene);
-		MenuYeti.switchingStateEvent -= new System.Action<MenuYeti.EState, MenuYeti.EState>(this.ChangeStatePause);
+		InGameScene.StartExitInGameSceneEvent -= this.OnStartExitScene;
+		MenuYeti.switchingStateEvent -= this.ChangeStatePause;
 	}
 
 	private void ChangeStatePause(MenuYeti.EState begin, MenuYeti.EState end)

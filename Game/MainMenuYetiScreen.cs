@@ -6,9 +6,6 @@ public class MainMenuYetiScreen : MonoBehaviour
 	private UIPanel _mainMenu;
 	[SerializeField]
 	private MissionsPanelPopup _missions;
-	public MainMenuYetiScreen()
-	{
-	}
 
 	private void Start()
 	{

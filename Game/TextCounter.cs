@@ -52,13 +52,13 @@ public class TextCounter : MonoBehaviour
 	{
 		_formatter = formatter;
 		_to = iTo;
-		_current = (float)iFrom;
+		_current = iFrom;
 		_roll = true;
 		_counterLabel.text = _formatter == null ? iFrom.ToString() : _formatter.Format(iFrom);
 		_threshold = threshold;
 		// Units per second. Example: 0 to 300 over 2 seconds gives 150 per second. A zero time
 		// yields infinity or NaN, and iTo below iFrom gives a negative speed.
-		_speed = ((float)(iTo - iFrom) / time);
+		_speed = (iTo - iFrom) / time;
 	}
 	
 	void Update()

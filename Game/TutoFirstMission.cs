@@ -67,7 +67,7 @@ public class TutoFirstMission : TutoManager
 	{
 		WaveManager.SceneIsReadyEvent -= this.SceneIsReady;
 		
-		( CameraController.Instance.camera ).gameObject.AddComponent<SceneDownlight>();
+		CameraController.Instance.camera.gameObject.AddComponent<SceneDownlight>();
 		// The short delay gives the scene one moment before the first popup.
 		Wait(0.1f, DisplayPopupDefendBunker);
 	}
@@ -133,7 +133,7 @@ public class TutoFirstMission : TutoManager
 	
 	private void DisplayNarrativeLoadLongPress ()
 	{
-		SceneDownlight downlight = ( CameraController.Instance.camera ).GetComponent<SceneDownlight>();
+		SceneDownlight downlight = CameraController.Instance.camera.GetComponent<SceneDownlight>();
 		downlight.Enable = true;
 		Vector3 center = Vector3.zero;
 		foreach(TargetInfo info in _targets)
@@ -144,7 +144,7 @@ public class TutoFirstMission : TutoManager
 			center += info.location;
 		}
 		// An empty target list divides by zero here, so at least one target must be set.
-		center /= (float) _targets.Count;
+		center /= _targets.Count;
 			
 		CameraController.Instance.MoveTo(center, 0.5f, null);
 		_pastille = downlight.AddPastille();
