@@ -18,16 +18,16 @@ public class AnchorCenterViewport : MonoBehaviour
             float       direction = _bffControls.HUDLeft ? 0.5f : -0.5f;
             Rect        viewPort = _bffControls.HUDRect;
             float       offset = direction * viewPort.width;
-            Transform   transform;
+            Transform   childTransform;
             Vector3     localPosition;
 
-            foreach(Transform children in this.transform)
+            foreach(Transform child in this.transform)
             {
-                transform = children.transform;
+                childTransform = child.transform;
 
-                localPosition = transform.localPosition;
+                localPosition = childTransform.localPosition;
                 localPosition.x += offset;
-                transform.localPosition = localPosition;
+                childTransform.localPosition = localPosition;
             }
         }
     }

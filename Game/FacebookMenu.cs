@@ -180,10 +180,10 @@ public class FacebookMenu : MonoBehaviour {
     {
         Debug.Log(page + " was liked !");
         
-        int val;
-        if (Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.USER, page + "Given", out val))
+        int given;
+        if (Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.USER, page + "Given", out given))
         {
-            if (val == 1)
+            if (given == 1)
             {
                 return;
             }
@@ -193,8 +193,8 @@ public class FacebookMenu : MonoBehaviour {
         {
             Debug.Log("Player gains money !");
             Valbezo.Shop.Instance.GetShopItem(Valbezo.Shop.Instance.MoneyName).Give(GivenBonusDollar, false);
-            val = 1;
-            Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.USER, page + "Given", val);
+            given = 1;
+            Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.USER, page + "Given", given);
         }
         return;
     }

@@ -93,13 +93,13 @@ public class LeaderboardsScreen : MonoBehaviour
 		return go;
 	}
 	
-	void showLoading(bool b)
+	void showLoading(bool visible)
 	{
-		_loading.SetActive(b);
+		_loading.SetActive(visible);
 		// Hidden loading rows are pushed far off to the side, presumably out of the grid's bounds;
 		// showing puts them back in the rows' column.
-		Vector3 p = _loading.transform.localPosition;
-		_loading.transform.localPosition = new Vector3(b ? 0 : -10000, p.y, p.z);
+		Vector3 position = _loading.transform.localPosition;
+		_loading.transform.localPosition = new Vector3(visible ? 0 : -10000, position.y, position.z);
 	}
 	
 	void loadMoreDatas()
@@ -181,14 +181,14 @@ public class LeaderboardsScreen : MonoBehaviour
     void Update () {
 		if (nextPageToLoad != -1 && pendingPages == 0)
 		{
-			UIDraggablePanel c = _SlidingPanel.GetComponent<UIDraggablePanel>();
+			UIDraggablePanel draggablePanel = _SlidingPanel.GetComponent<UIDraggablePanel>();
 			// Scroll ratio against content height; an empty panel counts as 1, so loading is
 			// requested. Past halfway the next page is requested once the pages asked for have
 			// answered.
-			double pos = c.bounds.size.y != 0 ? (_SlidingPanel.transform.localPosition.y / c.bounds.size.y) : 1;
-			if(pos > 0.5)
+			double scrollRatio = draggablePanel.bounds.size.y != 0 ? (_SlidingPanel.transform.localPosition.y / draggablePanel.bounds.size.y) : 1;
+			if(scrollRatio > 0.5)
 			{
-				Debug.Log("[LeaderboardsScreen]Loading new scores..." + pos);
+				Debug.Log("[LeaderboardsScreen]Loading new scores..." + scrollRatio);
 				nextPageToLoad++;
 				loadMoreDatas();			
 			}

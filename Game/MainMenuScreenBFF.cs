@@ -184,8 +184,8 @@ public class MainMenuScreenBFF : MonoBehaviour {
 
             // The leaderboards screen is given the easy campaign board before the switch, so it
             // opens on that board.
-            LeaderboardsScreen script = leaderboardsPanel.cachedTransform.GetComponent<LeaderboardsScreen>();
-            script.setTitle(Valbezo.ELeaderboardsBFF.E_LEADERBOARD_CAMPAIGN_EASY);
+            LeaderboardsScreen leaderboardsScreen = leaderboardsPanel.cachedTransform.GetComponent<LeaderboardsScreen>();
+            leaderboardsScreen.setTitle(Valbezo.ELeaderboardsBFF.E_LEADERBOARD_CAMPAIGN_EASY);
 
             NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), leaderboardsPanel);
         }
@@ -209,11 +209,11 @@ public class MainMenuScreenBFF : MonoBehaviour {
 
             _hasAlreadySeenMainScreen = true;
 
-            bool showSplashAbnormal;
+            bool isFirstStart;
             // The stored value is written as false on the very first start, so the splash
             // interstitial only shows from the second launch on. If the key is missing or reads
             // true, this counts as a first start.
-            if(Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.SHARED, "SplashFirstStart", out showSplashAbnormal) && !showSplashAbnormal) {
+            if(Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.SHARED, "SplashFirstStart", out isFirstStart) && !isFirstStart) {
                 Debug.Log("[MainMenu] Requested ShowSplashInterstitial");
                 // The ads handler takes over the Android back button while the interstitial is up,
                 // and the callback clears it whatever the result, so back navigation returns to

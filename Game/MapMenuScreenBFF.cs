@@ -251,14 +251,14 @@ public class MapMenuScreenBFF : MonoBehaviour
 			NotYetAvailableSurvivalPanel.gameObject.SetActive(true);
 
 			int i = 1;
-			foreach(StaticGameData.MapInfo mapInfos in StaticGameData.mapInfos)
+			foreach(StaticGameData.MapInfo mapInfo in StaticGameData.mapInfos)
 			{
-				bool value = false;
+				bool easyWon = false;
 				
-				UIMapTileBFF tile = GetTileForMission(mapInfos.mapName);
+				UIMapTileBFF tile = GetTileForMission(mapInfo.mapName);
 				if(tile!=null)
 				{
-					if(UserSettings.Instance.GetStoredValue(EEnvDict.E_LEVEL_SCORE, mapInfos.mapName+WaveManager.EMission.E_MISSION_EASY, out value) && value)
+					if(UserSettings.Instance.GetStoredValue(EEnvDict.E_LEVEL_SCORE, mapInfo.mapName+WaveManager.EMission.E_MISSION_EASY, out easyWon) && easyWon)
 					{
 						// The fifth entry of mapInfos having an easy win unlocks survival mode.
 						if(i==5)

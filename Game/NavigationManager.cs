@@ -186,7 +186,7 @@ public class NavigationManager : MonoBehaviour
 
 		// Uses the first camera's aspect, so the horizontal slide distance depends on camera
 		// ordering.
-		float NewAspectRatio = Camera.allCameras[0].aspect;
+		float aspectRatio = Camera.allCameras[0].aspect;
 
 		switch (_TransitionType)
 		{
@@ -199,12 +199,12 @@ public class NavigationManager : MonoBehaviour
 				sdest.Set(0, -_iCamHeight, 0);
 				break;
 			case ETransitionType.FromLeft:
-				spos.Set(-_iCamHeight*NewAspectRatio, 0, 0);
-				sdest.Set(_iCamHeight*NewAspectRatio, 0, 0);
+				spos.Set(-_iCamHeight*aspectRatio, 0, 0);
+				sdest.Set(_iCamHeight*aspectRatio, 0, 0);
 				break;
 			case ETransitionType.FromRight:
-				spos.Set(_iCamHeight*NewAspectRatio, 0, 0);
-				sdest.Set(-_iCamHeight*NewAspectRatio, 0, 0);
+				spos.Set(_iCamHeight*aspectRatio, 0, 0);
+				sdest.Set(-_iCamHeight*aspectRatio, 0, 0);
 				break;
 		}
 		
@@ -318,9 +318,9 @@ public class NavigationManager : MonoBehaviour
 		t.gameObject.SetActive(state);
 		for (int i = 0; i < t.childCount; i++)
 		{
-			Transform t_util = t.GetChild(i);
-			t_util.gameObject.SetActive(state);
-			SetActiveState(t_util, state);
+			Transform child = t.GetChild(i);
+			child.gameObject.SetActive(state);
+			SetActiveState(child, state);
 		}
 	}
 	

@@ -24,8 +24,8 @@ public class StatsMenuBFF : MonoBehaviour {
 			f.Init();
 		}
 		
-		var DependantElements = GetComponentsInChildren<InputDependantElement>();
-		foreach(InputDependantElement de in DependantElements)
+		var dependantElements = GetComponentsInChildren<InputDependantElement>();
+		foreach(InputDependantElement de in dependantElements)
 		{
 			de.Init();
 		}

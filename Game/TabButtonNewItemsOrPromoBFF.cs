@@ -96,18 +96,18 @@ public class TabButtonNewItemsOrPromoBFF : MonoBehaviour {
 						
 					if (dependency != null)
 					{
-						int msRequiredLvl = dependency.IntCompareValue;
+						int requiredLevel = dependency.IntCompareValue;
 						
 						if (dependency.Operation != GameplayDependency.EOperation.E_OPERATION_INT_GREATER && dependency.Operation != GameplayDependency.EOperation.E_OPERATION_INT_GREATER_OR_EQUAL)
 							Debug.LogError("[TabButtonNewItemsOrPromo] unexpected dependency operation, assuming E_OPERATION_INT_GREATER_OR_EQUAL.");
 						
 						// A strict "greater" gate unlocks one level later; required 4 with GREATER
 						// gives 5.
-						msRequiredLvl += dependency.Operation == GameplayDependency.EOperation.E_OPERATION_INT_GREATER ? 1 : 0;
+						requiredLevel += dependency.Operation == GameplayDependency.EOperation.E_OPERATION_INT_GREATER ? 1 : 0;
 						
 						// The badge shows only on the exact level where the item unlocks, not on
 						// later levels.
-						if (msRequiredLvl == playerLevel)
+						if (requiredLevel == playerLevel)
 						{
 							needsToDisplayNewItemSprite = true;
 						}
