@@ -16,14 +16,14 @@ public class AchievementsScreenBFF : MonoBehaviour
         // is achievement 5.
         for (int i = 0; i < 4; i++ )
         {
-            GameObject row =((Transform)_UIGrid.transform.GetChild(i)).gameObject;
+            GameObject row = _UIGrid.transform.GetChild(i).gameObject;
             for (int j = 0; j < 3; j++)
             {
-                Transform cell = (Transform)row.transform.GetChild(j);
+                Transform cell = row.transform.GetChild(j);
 
                 // Each cell needs children with exactly these two names, or Find returns null.
-                GameObject spriteUnlocked = ( (Transform) cell.Find("Sprite_AchievementUnlocked")).gameObject;
-                GameObject spriteLocked = ((Transform)cell.Find("SlicedSprite_AchievementLocked")).gameObject;
+                GameObject spriteUnlocked = cell.Find("Sprite_AchievementUnlocked").gameObject;
+                GameObject spriteLocked = cell.Find("SlicedSprite_AchievementLocked").gameObject;
 
                 bool isUnlock = UserGameCenter.Instance.IsAchievementUnlocked(i * 3 + j);
 

@@ -48,7 +48,7 @@ public class CreditsMenu : MonoBehaviour
         LoadConfigXml();
 		// Per-frame step in world units, so a larger _movingTime scrolls slower; e.g. 1000 gives
 		// 0.001 per frame. Must run after Start has read _movingTime; zero would give infinity.
-		_vDisp = 1f / (float)(_movingTime);
+		_vDisp = 1f / _movingTime;
     }
 
     private void OnEnable()

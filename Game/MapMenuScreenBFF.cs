@@ -206,8 +206,7 @@ public class MapMenuScreenBFF : MonoBehaviour
 			// and only Map_02b is playable.
 			GetTileForMission("Map_01").CurrentState = UIMapTileBFF.EMapTileState.FinishedButForcedClosed;
 			GetTileForMission("Map_02a").CurrentState = UIMapTileBFF.EMapTileState.FinishedButForcedClosed;
-			UIMapTileBFF tile = GetTileForMission("Map_02b");
-			tile.CurrentState = UIMapTileBFF.EMapTileState.Current;
+			GetTileForMission("Map_02b").CurrentState = UIMapTileBFF.EMapTileState.Current;
 			
 			TabManagerBFF.Instance.DisableTabButtonByName("Button_Weapons");
 			TabManagerBFF.Instance.DisableTabButtonByName("Button_AirSupport");
@@ -392,7 +391,7 @@ public class MapMenuScreenBFF : MonoBehaviour
 		int height = root.activeHeight;
 		float aspectU = cam.GetComponent<Camera>().aspect;
 		
-		UITiledSprite[] sprites = GetComponentsInChildren<UITiledSprite>() as UITiledSprite[];
+		UITiledSprite[] sprites = GetComponentsInChildren<UITiledSprite>();
 		foreach (UITiledSprite sprite in sprites)
 		{
 			if (sprite.name == "TiledSprite_MapBg")

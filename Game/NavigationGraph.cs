@@ -24,9 +24,7 @@ public class NavigationGraph : MonoBehaviour {
         buttons =  GetComponentsInChildren<BoxCollider>();
         foreach(BoxCollider buttonCurrent in buttons)
         {
-            float element = buttonCurrent.transform.position.x;
-            float element1= buttonCurrent.transform.position.y;
-            AllDirection(element, element1, buttonCurrent);
+            AllDirection(buttonCurrent.transform.position.x, buttonCurrent.transform.position.y, buttonCurrent);
         }
 
         

@@ -128,8 +128,7 @@ public partial class OptionsScreenEvents : MonoBehaviour
 		NavigationManager.Instance.AskForBannerChangeState(NavigationManager.EBanner.TopBanner, false);
 
 		bool androidNotificationValue;
-		bool result = Game.UserSettings.Instance.GetStoredValue (Game.EEnvDict.USER_DATA, "AndroidNotification", out androidNotificationValue);
-		if(!result)
+		if(!Game.UserSettings.Instance.GetStoredValue (Game.EEnvDict.USER_DATA, "AndroidNotification", out androidNotificationValue))
 		{
 			// Notifications default to on when nothing is stored.
 			androidNotificationValue = true; // default value
