@@ -302,11 +302,11 @@ public class MainMenuScreenBFF : MonoBehaviour {
         // over the tutorial map. Each mission branch grants its weapons, fixes the loadout and
         // loads its map directly without going through the map screen.
         if(TutoManager.ShouldLaunchTutoMission1) {
-            // Indices 2 and 3 of weaponInfoByWeaponType are granted for mission 1; mission 2 adds
-            // index 0, and the finished-tutorial branch regrants all three, so a save that missed
-            // a grant still gets them.
-            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[2].name).SetOwnedCount(1);
-            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[3].name).SetOwnedCount(1);
+            // The rifle and the mortar are granted for mission 1; mission 2 adds the XM8, and the
+            // finished-tutorial branch regrants all three, so a save that missed a grant still gets
+            // them.
+            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[(int)AbstractWeapon.EWeapon.E_SIMPLERIFLE].name).SetOwnedCount(1);
+            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[(int)AbstractWeapon.EWeapon.E_MORTAR].name).SetOwnedCount(1);
             MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
             MissionVariables.EquippedLongPressWeapon = AbstractWeapon.EWeapon.E_MORTAR;
             MissionVariables.EquippedDoubleFingerSlideWeapon = AbstractWeapon.EWeapon.E_NONE;
@@ -316,7 +316,7 @@ public class MainMenuScreenBFF : MonoBehaviour {
             LoadingSceneManager.StartLoadingLevel("Map_01");
             Valbezo.Ads.Instance.HideBubbles();
         } else if(TutoManager.ShouldLaunchTutoMission2) {
-            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[0].name).SetOwnedCount(1);
+            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[(int)AbstractWeapon.EWeapon.E_XM8].name).SetOwnedCount(1);
             MissionVariables.EquippedTapWeapon = AbstractWeapon.EWeapon.E_SIMPLERIFLE;
             MissionVariables.EquippedLongPressWeapon = AbstractWeapon.EWeapon.E_MORTAR;
             MissionVariables.EquippedDoubleFingerSlideWeapon = AbstractWeapon.EWeapon.E_NAPALM;
@@ -328,9 +328,9 @@ public class MainMenuScreenBFF : MonoBehaviour {
         } else if(TutoManager.ShouldDisplayTutoMap) {
             NavigationManager.Instance.LaunchSwitch(GetComponent<UIPanel>(), mapPanel, ETransitionType.FromBottom);
         } else if(tutorialIsDone) {
-            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[2].name).SetOwnedCount(1);
-            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[3].name).SetOwnedCount(1);
-            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[0].name).SetOwnedCount(1);
+            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[(int)AbstractWeapon.EWeapon.E_SIMPLERIFLE].name).SetOwnedCount(1);
+            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[(int)AbstractWeapon.EWeapon.E_MORTAR].name).SetOwnedCount(1);
+            Valbezo.Shop.Instance.GetShopItem(AbstractWeapon.weaponInfoByWeaponType[(int)AbstractWeapon.EWeapon.E_XM8].name).SetOwnedCount(1);
             // The default loadout is applied only when no tap weapon is equipped, so a player's
             // own choice is kept.
             if(MissionVariables.EquippedTapWeapon == AbstractWeapon.EWeapon.E_NONE) {

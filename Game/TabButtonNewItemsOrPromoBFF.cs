@@ -23,7 +23,7 @@ public class TabButtonNewItemsOrPromoBFF : MonoBehaviour {
 		// Once user visits a Tab (from Loadout, Armory...) we remove from 
 		// the tab button, the "notify" base on level progression (new item)
 		
-		Game.UserSettings.Instance.SetStoredValue((Valbezo.Game.EEnvDict)0, "HasVisited" + _menu + "AtLevelIndex" + ScoreManager.LevelIndex, true);		
+		Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.Player, "HasVisited" + _menu + "AtLevelIndex" + ScoreManager.LevelIndex, true);		
 	}
 	
 	/// <summary>
@@ -72,7 +72,7 @@ public class TabButtonNewItemsOrPromoBFF : MonoBehaviour {
 		// ignored.
 		bool	bHasVisited;
 		if (Valbezo.Game.UserSettings.Instance.GetStoredValue(
-				(Valbezo.Game.EEnvDict)0, 
+				Valbezo.Game.EEnvDict.Player, 
 				"HasVisited" + _menu + "AtLevelIndex" + ScoreManager.LevelIndex, 
 				out bHasVisited) && bHasVisited)
 		{
