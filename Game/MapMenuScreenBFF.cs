@@ -206,8 +206,7 @@ public class MapMenuScreenBFF : MonoBehaviour
 			// and only Map_02b is playable.
 			GetTileForMission("Map_01").CurrentState = UIMapTileBFF.EMapTileState.FinishedButForcedClosed;
 			GetTileForMission("Map_02a").CurrentState = UIMapTileBFF.EMapTileState.FinishedButForcedClosed;
-			UIMapTileBFF tile = GetTileForMission("Map_02b");
-			tile.CurrentState = UIMapTileBFF.EMapTileState.Current;
+			GetTileForMission("Map_02b").CurrentState = UIMapTileBFF.EMapTileState.Current;
 			
 			TabManagerBFF.Instance.DisableTabButtonByName("Button_Weapons");
 			TabManagerBFF.Instance.DisableTabButtonByName("Button_AirSupport");
@@ -251,14 +250,14 @@ public class MapMenuScreenBFF : MonoBehaviour
 			NotYetAvailableSurvivalPanel.gameObject.SetActive(true);
 
 			int i = 1;
-			foreach(StaticGameData.MapInfo mapInfos in StaticGameData.mapInfos)
+			foreach(StaticGameData.MapInfo mapInfo in StaticGameData.mapInfos)
 			{
-				bool value = false;
+				bool easyWon = false;
 				
-				UIMapTileBFF tile = GetTileForMission(mapInfos.mapName);
+				UIMapTileBFF tile = GetTileForMission(mapInfo.mapName);
 				if(tile!=null)
 				{
-					if(UserSettings.Instance.GetStoredValue(EEnvDict.E_LEVEL_SCORE, mapInfos.mapName+WaveManager.EMission.E_MISSION_EASY, out value) && value)
+					if(UserSettings.Instance.GetStoredValue(EEnvDict.E_LEVEL_SCORE, mapInfo.mapName+WaveManager.EMission.E_MISSION_EASY, out easyWon) && easyWon)
 					{
 						// The fifth entry of mapInfos having an easy win unlocks survival mode.
 						if(i==5)
@@ -392,7 +391,7 @@ public class MapMenuScreenBFF : MonoBehaviour
 		int height = root.activeHeight;
 		float aspectU = cam.GetComponent<Camera>().aspect;
 		
-		UITiledSprite[] sprites = GetComponentsInChildren<UITiledSprite>() as UITiledSprite[];
+		UITiledSprite[] sprites = GetComponentsInChildren<UITiledSprite>();
 		foreach (UITiledSprite sprite in sprites)
 		{
 			if (sprite.name == "TiledSprite_MapBg")

@@ -23,7 +23,7 @@ public class TabButtonNewItemsOrPromoBFF : MonoBehaviour {
 		// Once user visits a Tab (from Loadout, Armory...) we remove from 
 		// the tab button, the "notify" base on level progression (new item)
 		
-		Game.UserSettings.Instance.SetStoredValue((Valbezo.Game.EEnvDict)0, "HasVisited" + _menu + "AtLevelIndex" + ScoreManager.LevelIndex, true);		
+		Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.Player, "HasVisited" + _menu + "AtLevelIndex" + ScoreManager.LevelIndex, true);		
 	}
 	
 	/// <summary>
@@ -72,7 +72,7 @@ public class TabButtonNewItemsOrPromoBFF : MonoBehaviour {
 		// ignored.
 		bool	bHasVisited;
 		if (Valbezo.Game.UserSettings.Instance.GetStoredValue(
-				(Valbezo.Game.EEnvDict)0, 
+				Valbezo.Game.EEnvDict.Player, 
 				"HasVisited" + _menu + "AtLevelIndex" + ScoreManager.LevelIndex, 
 				out bHasVisited) && bHasVisited)
 		{
@@ -96,18 +96,18 @@ public class TabButtonNewItemsOrPromoBFF : MonoBehaviour {
 						
 					if (dependency != null)
 					{
-						int msRequiredLvl = dependency.IntCompareValue;
+						int requiredLevel = dependency.IntCompareValue;
 						
 						if (dependency.Operation != GameplayDependency.EOperation.E_OPERATION_INT_GREATER && dependency.Operation != GameplayDependency.EOperation.E_OPERATION_INT_GREATER_OR_EQUAL)
 							Debug.LogError("[TabButtonNewItemsOrPromo] unexpected dependency operation, assuming E_OPERATION_INT_GREATER_OR_EQUAL.");
 						
 						// A strict "greater" gate unlocks one level later; required 4 with GREATER
 						// gives 5.
-						msRequiredLvl += dependency.Operation == GameplayDependency.EOperation.E_OPERATION_INT_GREATER ? 1 : 0;
+						requiredLevel += dependency.Operation == GameplayDependency.EOperation.E_OPERATION_INT_GREATER ? 1 : 0;
 						
 						// The badge shows only on the exact level where the item unlocks, not on
 						// later levels.
-						if (msRequiredLvl == playerLevel)
+						if (requiredLevel == playerLevel)
 						{
 							needsToDisplayNewItemSprite = true;
 						}
