@@ -28,10 +28,10 @@ public class AirSupportPanelBFF : MonoBehaviour
             NavigationManager.Instance.AskForBannerChangeState(NavigationManager.EBanner.BottomBanner, true);
         }
 
-        AirSupportItemBFF[] weaponItems = GetComponentsInChildren<AirSupportItemBFF>();
-        for (int i = 0; i < weaponItems.Length; i++)
+        AirSupportItemBFF[] airSupportItems = GetComponentsInChildren<AirSupportItemBFF>();
+        for (int i = 0; i < airSupportItems.Length; i++)
         {
-            weaponItems[i].Refresh();
+            airSupportItems[i].Refresh();
         }
 
         if (_watchVideoPanel == null)
@@ -50,10 +50,10 @@ public class AirSupportPanelBFF : MonoBehaviour
             return;
 		}
 
-        AirSupportItemBFF[] weaponItems = GetComponentsInChildren<AirSupportItemBFF>();
-		for(int i = 0; i < weaponItems.Length; i++)
+        AirSupportItemBFF[] airSupportItems = GetComponentsInChildren<AirSupportItemBFF>();
+		for(int i = 0; i < airSupportItems.Length; i++)
 		{
-            weaponItems[i].Init();
+            airSupportItems[i].Init();
 		}
 		_hasBeenInitiliazed = true;
 	}

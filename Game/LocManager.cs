@@ -152,15 +152,15 @@ public class LocManager
 	/// </summary>
 	public static AvailableLanguages GetCurrentLanguage()
 	{
-		SystemLanguage tmpLang    = Application.systemLanguage;
+		SystemLanguage systemLanguage = Application.systemLanguage;
 		
 		// Any system language outside AvailableLanguages falls back to English.
-		if (!Enum.IsDefined(typeof(AvailableLanguages), tmpLang.ToString())) {
-			tmpLang = SystemLanguage.English;
+		if (!Enum.IsDefined(typeof(AvailableLanguages), systemLanguage.ToString())) {
+			systemLanguage = SystemLanguage.English;
 			UnityEngine.Debug.LogWarning("[LocManager] System language '" + Application.systemLanguage.ToString() + "' unsupported, defaulting to English");
 		}
 		
-		AvailableLanguages curLang = (AvailableLanguages)Enum.Parse(typeof(AvailableLanguages), tmpLang.ToString());
+		AvailableLanguages curLang = (AvailableLanguages)Enum.Parse(typeof(AvailableLanguages), systemLanguage.ToString());
 		
 		
 		// A forced language overrides the system language, even one that is supported.

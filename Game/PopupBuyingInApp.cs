@@ -68,11 +68,11 @@ public class PopupBuyingInApp : AbstractValbezoPopup
         _button.gameObject.SetActive(false);
 	}
 
-    void InAppPurchaseComplete(ShopInApp arg1, PrivateShopInternalFacade.EPurchaseResult ePurchaseResult)
+    void InAppPurchaseComplete(ShopInApp inApp, PrivateShopInternalFacade.EPurchaseResult ePurchaseResult)
 	{
 		// Unsubscribing first keeps a later purchase on the same item from updating this popup
 		// again.
-		arg1.PurchaseCompleteEvent -= InAppPurchaseComplete;
+		inApp.PurchaseCompleteEvent -= InAppPurchaseComplete;
 		
 		switch(ePurchaseResult)
 		{

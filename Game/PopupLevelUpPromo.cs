@@ -120,11 +120,11 @@ public class PopupLevelUpPromo : AbstractValbezoPopup
         bool dependenciesAreNotSatisfied = !shopEntry.DependenciesAreSatisfied;
         bool nonConsumableAndOwned = shopEntry.NonConsumableAndOwned;
         // This entry is kept even when affordable, unlike the rest.
-        bool shouldBeRemovedAsLevelUp = (shopEntry.Name == "AllAirSupportX5PromoLevelUp");
+        bool isLevelUpPromoPack = (shopEntry.Name == "AllAirSupportX5PromoLevelUp");
 		bool isFieldRepair = shopEntry.Name == "AirSupportFieldRepair";
         bool affordable = (shopEntry.EntryAsItem != null) && (shopEntry.EntryAsItem.BasePrice * 0.75f < moneyOwned);
 		
-        return dependenciesAreNotSatisfied || nonConsumableAndOwned || isFieldRepair || (!shouldBeRemovedAsLevelUp && affordable);
+        return dependenciesAreNotSatisfied || nonConsumableAndOwned || isFieldRepair || (!isLevelUpPromoPack && affordable);
 	}
 	private static bool ShouldBeRemovedRetry(ShopEntry shopEntry)
 	{
@@ -151,15 +151,15 @@ public class PopupLevelUpPromo : AbstractValbezoPopup
 			return false;
 		}
 
-		var weaponName = AbstractWeapon.GetWeaponByName(weaponInfo.name);
-		var inGameWeapon = AbstractWeapon.GetInstance(weaponName);
+		var weapon = AbstractWeapon.GetWeaponByName(weaponInfo.name);
+		var inGameWeapon = AbstractWeapon.GetInstance(weapon);
 		
 		return (inGameWeapon != null);
 	}
 	
 	private static bool IsAWeapon(ShopEntry shopEntry)
 	{
-		return AbstractWeapon.weaponInfoByWeaponType.Any(args => args.name == shopEntry.Name);
+		return AbstractWeapon.weaponInfoByWeaponType.Any(weaponInfo => weaponInfo.name == shopEntry.Name);
 	}
 	
 	private static bool IsAWeaponUpgrade(ShopEntry shopEntry)
@@ -176,10 +176,10 @@ public class PopupLevelUpPromo : AbstractValbezoPopup
 	private static int SortFunction(ShopEntry x, ShopEntry y)
 	{
 
-		Func<ShopEntry, bool> func1 = IsAnEquippedWeaponUpgrade;
+		Func<ShopEntry, bool> isEquippedUpgrade = IsAnEquippedWeaponUpgrade;
 		
-		bool isEquippedWeaponUpgrade = func1(x);
-		bool isOtherEquippedWeaponUpgrade = func1(y);
+		bool isEquippedWeaponUpgrade = isEquippedUpgrade(x);
+		bool isOtherEquippedWeaponUpgrade = isEquippedUpgrade(y);
 		if(isEquippedWeaponUpgrade || isOtherEquippedWeaponUpgrade)
 		{
 			if(!isOtherEquippedWeaponUpgrade) return -1;
@@ -197,10 +197,10 @@ public class PopupLevelUpPromo : AbstractValbezoPopup
 			return 0;
 		}
 
-		Func<ShopEntry, bool> func2 = IsAWeapon;
+		Func<ShopEntry, bool> isWeapon = IsAWeapon;
 		
-		bool isSomeWeapon = func2(x);
-		bool isSomeOtherWeapon = func2(y);
+		bool isSomeWeapon = isWeapon(x);
+		bool isSomeOtherWeapon = isWeapon(y);
 		
 		if(isSomeWeapon || isSomeOtherWeapon)
 		{
@@ -219,10 +219,10 @@ public class PopupLevelUpPromo : AbstractValbezoPopup
 			return 0;
 		}
 		
-		Func<ShopEntry, bool> func3 = IsAWeaponUpgrade;
+		Func<ShopEntry, bool> isUpgrade = IsAWeaponUpgrade;
 		
-		bool isSomeWeaponUpgrade = func3(x);
-		bool isSomeOtherWeaponUpgrade = func3(y);
+		bool isSomeWeaponUpgrade = isUpgrade(x);
+		bool isSomeOtherWeaponUpgrade = isUpgrade(y);
 		if(isSomeWeaponUpgrade || isSomeOtherWeaponUpgrade)
 		{
 			if(!isSomeOtherWeaponUpgrade) return -1;

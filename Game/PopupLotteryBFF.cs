@@ -255,8 +255,8 @@ public class PopupLotteryBFF : AbstractValbezoPopup
     /// </summary>
     private void WarGoodyHasBeenEarned( int collectionIndex, int warGoodyIndex )
     {
-        string[] array = new string[4]{ collectionIndex.ToString(),warGoodyIndex.ToString(), null, "OnWarGoodyPopupOkClick"};
-        NotificationsManager.AskForPopup(_warGoodiesPopup[collectionIndex],transform.parent, array);
+        string[] popupArgs = new string[4]{ collectionIndex.ToString(),warGoodyIndex.ToString(), null, "OnWarGoodyPopupOkClick"};
+        NotificationsManager.AskForPopup(_warGoodiesPopup[collectionIndex],transform.parent, popupArgs);
     }
 
     /// <summary>

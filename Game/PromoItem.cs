@@ -99,26 +99,26 @@ public partial class PromoItem : MonoBehaviour
 	/// </summary>
 	public void Init(int page, int totalPage, PromoInfo info)
 	{
-		Transform t;
+		Transform child;
 		for(int i=0;i<base.transform.childCount;i++)
 		{
-			t = base.transform.GetChild(i);
+			child = base.transform.GetChild(i);
 			
-			if(t.name == "Label_Page" && t.GetComponent<UILabel>() != null) 
+			if(child.name == "Label_Page" && child.GetComponent<UILabel>() != null) 
 			{
-				t.GetComponent<UILabel>().text = page.ToString()+"/"+totalPage.ToString();
+				child.GetComponent<UILabel>().text = page.ToString()+"/"+totalPage.ToString();
 			}
-			else if(t.name == "Label_Desc" && t.GetComponent<UILabel>() != null) 
+			else if(child.name == "Label_Desc" && child.GetComponent<UILabel>() != null) 
 			{
-				InitLabel(t, info.description);
+				InitLabel(child, info.description);
 			}
-			else if(t.name == "Label_Title" && t.GetComponent<UILabel>() != null) 
+			else if(child.name == "Label_Title" && child.GetComponent<UILabel>() != null) 
 			{
-				InitLabel(t, info.title);
+				InitLabel(child, info.title);
 			}
-			else if(t.name == "Label_SubTitle" && t.GetComponent<UILabel>() != null) 
+			else if(child.name == "Label_SubTitle" && child.GetComponent<UILabel>() != null) 
 			{
-				InitLabel(t, info.subtitle);
+				InitLabel(child, info.subtitle);
 			}
 		}
 	
@@ -142,33 +142,33 @@ public partial class PromoItem : MonoBehaviour
 			sprite.depth = spriteInfo.spriteDepth;
 		}
 		
-		SerializedPriceEntry spe = GetComponentInChildren<SerializedPriceEntry>();
+		SerializedPriceEntry priceEntry = GetComponentInChildren<SerializedPriceEntry>();
 		
-		if(spe != null)
+		if(priceEntry != null)
 		{
-			spe.ShopEntryName = info.shopEntryName;
+			priceEntry.ShopEntryName = info.shopEntryName;
 		}
 	}
 	
 	/// <summary>
 	/// Positive font size scales the label, zero hides it, negative keeps its size and shows it.
 	/// </summary>
-	private void InitLabel(Transform t, LabelInfo labelInfo)
+	private void InitLabel(Transform label, LabelInfo labelInfo)
 	{	
-		t.GetComponent<UILabel>().KeyLoc = labelInfo.keyLoc;
+		label.GetComponent<UILabel>().KeyLoc = labelInfo.keyLoc;
 		
 		if(labelInfo.fontSize > 0)
 		{
 			// The size is used as the transform scale on x and y, not as a font point size.
-			t.localScale = new Vector3(labelInfo.fontSize, labelInfo.fontSize, 1);
+			label.localScale = new Vector3(labelInfo.fontSize, labelInfo.fontSize, 1);
 		}
 		else if(labelInfo.fontSize == 0)
 		{
-			t.gameObject.SetActive(false);
+			label.gameObject.SetActive(false);
 		}
 		else
 		{
-			t.gameObject.SetActive(true);
+			label.gameObject.SetActive(true);
 		}
 	}
 }

@@ -32,7 +32,7 @@ public class TopBannerAdsBFF : MonoBehaviour {
 		_curRatioHeight = curBannerAdsRatio;
 		// The previous banner height of 80 pixels is made a ratio of the root's activeHeight; at
 		// 800 that gives 0.1.
-		float prevRatioHeight = (float)_previousBannerAdsRatio / (float)curRoot.activeHeight;
+		float prevRatioHeight = (float)_previousBannerAdsHeight / (float)curRoot.activeHeight;
 		// Clamped at 0, so a banner no taller than the previous one leaves the camera unchanged.
 		_curRatioDiff = Mathf.Max(0, _curRatioHeight - prevRatioHeight);
 		LoadingSceneManager	curLoadingSceneManager = LoadingSceneManager.Instance;
@@ -68,7 +68,7 @@ public class TopBannerAdsBFF : MonoBehaviour {
 	// VARIABLES
 	UnityEngine.Camera	_hudCam, _loadingCam;
 	float _curRatioHeight, _curRatioDiff;
-	float	_previousBannerAdsRatio = 80;
+	float	_previousBannerAdsHeight = 80;
 	bool	_needsOnGUI;
 	
 	Rect	_currentCamRec;

@@ -375,22 +375,22 @@ public class TopBannerScreenEvents : MonoBehaviour
 	{
 		// Checked each frame because offerwall availability and game state change without an
 		// event; SetActive runs only on a change.
-		bool hideOfferWallIsOn = offerButton.gameObject.activeSelf;
-		if (_bHideOfferWall == true && hideOfferWallIsOn == true) //The button is still on
+		bool offerButtonIsOn = offerButton.gameObject.activeSelf;
+		if (_bHideOfferWall == true && offerButtonIsOn == true) //The button is still on
 		{
 			offerButton.gameObject.SetActive(false);
 		}
-		else if (_bHideOfferWall == false && hideOfferWallIsOn == false)
+		else if (_bHideOfferWall == false && offerButtonIsOn == false)
 		{
 			offerButton.gameObject.SetActive(true);
 		}
 
-		bool hidePromoButtonActive = _promoButton.gameObject.activeSelf;
-		if (ValbezoGame.IsInGame() == true && hidePromoButtonActive == true)
+		bool promoButtonIsOn = _promoButton.gameObject.activeSelf;
+		if (ValbezoGame.IsInGame() == true && promoButtonIsOn == true)
 		{
 			_promoButton.gameObject.SetActive(false);
 		}
-		else if (ValbezoGame.IsInGame() == false && hidePromoButtonActive == false)
+		else if (ValbezoGame.IsInGame() == false && promoButtonIsOn == false)
 		{
 			_promoButton.gameObject.SetActive(true);
 		}

@@ -13,10 +13,10 @@ public class WatchVideo : MonoBehaviour
 		// then sets the flag and shows the ad.
 		if (UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, kHasAlreadyWatchFreeCoinsTuto, out hasWatchFreeCoins) == false || hasWatchFreeCoins == false)
 		{
-			string[] sArray = new string[2];
-			sArray[0] = this.GetFullName();
-			sArray[1] = "OnTutoOkClick";
-			NotificationsManager.AskForPopup(_tutoFree, sArray, true);
+			string[] popupArgs = new string[2];
+			popupArgs[0] = this.GetFullName();
+			popupArgs[1] = "OnTutoOkClick";
+			NotificationsManager.AskForPopup(_tutoFree, popupArgs, true);
 		}
 		else //Alreay watch before
 		{

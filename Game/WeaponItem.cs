@@ -329,7 +329,7 @@ public class WeaponItem : MonoBehaviour
     #endregion
 
     #region Event Emitting events
-    private void EquipmentHasChanged(AbstractWeapon.EWeaponType arg1, AbstractWeapon.EWeapon arg2)
+    private void EquipmentHasChanged(AbstractWeapon.EWeaponType weaponType, AbstractWeapon.EWeapon weapon)
     {
         this.InitOrRefresh();
     }
@@ -373,9 +373,9 @@ public class WeaponItem : MonoBehaviour
                 }
                 else
                 {
-                    bool result = shopItem.Buy();
+                    bool bought = shopItem.Buy();
 
-                    if (!result)
+                    if (!bought)
                     {
                         Debug.LogError("[WeaponItem] Should not be her : The shop indicates the item can be bought but buying it returns false...");
                     }

@@ -335,7 +335,7 @@ public class WeaponItemBFF : MonoBehaviour
         Refresh();
     }
 
-    private void EquipmentHasChanged(AbstractWeapon.EWeaponType arg1, AbstractWeapon.EWeapon arg2)
+    private void EquipmentHasChanged(AbstractWeapon.EWeaponType weaponType, AbstractWeapon.EWeapon weapon)
     {
         InitOrRefresh();
     }

@@ -48,11 +48,11 @@ public class WeaponItemLockedBFF : MonoBehaviour
         // must be reached.
         levelIndex += levelDependency.Operation == Valbezo.GameplayDependency.EOperation.E_OPERATION_INT_GREATER ? 1 : 0;
 
-        var currentlevel = ScoreManager.GetCurrentLevelInfo();
+        var currentLevelInfo = ScoreManager.GetCurrentLevelInfo();
 
         _rankLabel.KeyLoc = StaticGameData.levels[levelIndex].levelKeyLoc;
         // Ranks still to gain. For example, required index 6 at current index 4 shows "2".
-        _remainingRankNumberLabel.text = (levelIndex - currentlevel.levelIndex).ToString();
+        _remainingRankNumberLabel.text = (levelIndex - currentLevelInfo.levelIndex).ToString();
     }
 
 }
