@@ -12,7 +12,7 @@ public class BigLotteryPriceItemBFF : SerializedPriceEntry
         // Each owned BigLottery unit is consumed and opens one lottery popup.
         while (shopItem.UseConsumable())
         {
-            object[] param = {1, 0 };
+            object[] param = { (int)DailyGiftItemBFF.DailyGiftBFF.E_BIG_LOTTERY, 0 };
             NotificationsManager.AskForPopup(popupLottery, transform.parent.transform, param);
         }
     }

@@ -96,8 +96,7 @@ public class LocManager
         fileData = fileData.Replace("{", string.Empty);
         fileData = fileData.Replace("}", string.Empty);
 
-        XMLParser tempXMLParser = new XMLParser(fileData);
-        XMLElement xmlData = tempXMLParser.Parse();
+        XMLElement xmlData = new XMLParser(fileData).Parse();
 
         // A new table replaces the old one, so entries added with AddEntry are lost on every
         // reload.

@@ -32,11 +32,10 @@ public class TopBannerAdsBFF : MonoBehaviour {
 		_curRatioHeight = curBannerAdsRatio;
 		// The previous banner height of 80 pixels is made a ratio of the root's activeHeight; at
 		// 800 that gives 0.1.
-		float prevRatioHeight = (float)_previousBannerAdsHeight / (float)curRoot.activeHeight;
+		float prevRatioHeight = _previousBannerAdsHeight / (float)curRoot.activeHeight;
 		// Clamped at 0, so a banner no taller than the previous one leaves the camera unchanged.
 		_curRatioDiff = Mathf.Max(0, _curRatioHeight - prevRatioHeight);
-		LoadingSceneManager	curLoadingSceneManager = LoadingSceneManager.Instance;
-		_loadingCam = curLoadingSceneManager.LoadingCam;
+		_loadingCam = LoadingSceneManager.Instance.LoadingCam;
 		if(_curRatioDiff > 0)
 		{
 			// With a difference of 0.05, the viewport keeps the bottom 95% of the screen.

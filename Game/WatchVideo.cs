@@ -84,7 +84,7 @@ public class WatchVideo : MonoBehaviour
 				
 				if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, kTotalNumberOfCoinsEarnedInFreeTransactions, out moneyEarned))
 				{
-					moneyEarned = 0;;
+					moneyEarned = 0;
 				}
 				
 				transactionsCount++;

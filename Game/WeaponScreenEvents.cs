@@ -38,9 +38,7 @@ public class WeaponScreenEvents : MonoBehaviour
         WeaponItem[] weaponArray = this.GetComponentsInChildren<WeaponItem>();
         for (int i = 0; i < weaponArray.Length; ++i)
         {
-            WeaponItem currentWeaponItem = weaponArray[i];
-
-            currentWeaponItem.InitOrRefresh();
+            weaponArray[i].InitOrRefresh();
         }
         if (TutoManager.ShouldDisplayTutoUpgrade)
         {
