@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Per-menu-transition ad rule data; not read by the manager code shown here.
+/// Per-menu-transition ad rule data; InterstitialManager keeps a list of them but does not read it.
 /// </summary>
 [System.Serializable]
 public class InterstitialCondition

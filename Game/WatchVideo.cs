@@ -63,11 +63,11 @@ public class WatchVideo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Static so it works without a live component. list must not be null.
+	/// Static so it works without a live component. offers must not be null.
 	/// </summary>
-	public static void CallbackToSaveCoins(List<OfferData> list)
+	public static void CallbackToSaveCoins(List<OfferData> offers)
 	{
-		foreach(OfferData offer in list) 
+		foreach(OfferData offer in offers) 
 		{
 			if (offer.Amount > 0)
 			{
@@ -118,7 +118,7 @@ public class WatchVideo : MonoBehaviour
 		ESaveValbezoError eSaveError = UserSettings.Instance.Synchronize();
 		if (ESaveValbezoError.E_NO_ERROR == eSaveError)
 		{
-			Ads.Instance.SpendRewardCoins(list);
+			Ads.Instance.SpendRewardCoins(offers);
 		}
 	}
 
