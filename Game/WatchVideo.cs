@@ -13,10 +13,10 @@ public class WatchVideo : MonoBehaviour
 		// then sets the flag and shows the ad.
 		if (UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, kHasAlreadyWatchFreeCoinsTuto, out hasWatchFreeCoins) == false || hasWatchFreeCoins == false)
 		{
-			string[] sArray = new string[2];
-			sArray[0] = this.GetFullName();
-			sArray[1] = "OnTutoOkClick";
-			NotificationsManager.AskForPopup(_tutoFree, sArray, true);
+			string[] popupArgs = new string[2];
+			popupArgs[0] = this.GetFullName();
+			popupArgs[1] = "OnTutoOkClick";
+			NotificationsManager.AskForPopup(_tutoFree, popupArgs, true);
 		}
 		else //Alreay watch before
 		{
@@ -63,11 +63,11 @@ public class WatchVideo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Static so it works without a live component. list must not be null.
+	/// Static so it works without a live component. offers must not be null.
 	/// </summary>
-	public static void CallbackToSaveCoins(List<OfferData> list)
+	public static void CallbackToSaveCoins(List<OfferData> offers)
 	{
-		foreach(OfferData offer in list) 
+		foreach(OfferData offer in offers) 
 		{
 			if (offer.Amount > 0)
 			{
@@ -84,7 +84,7 @@ public class WatchVideo : MonoBehaviour
 				
 				if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_PRODUCTION, kTotalNumberOfCoinsEarnedInFreeTransactions, out moneyEarned))
 				{
-					moneyEarned = 0;;
+					moneyEarned = 0;
 				}
 				
 				transactionsCount++;
@@ -118,7 +118,7 @@ public class WatchVideo : MonoBehaviour
 		ESaveValbezoError eSaveError = UserSettings.Instance.Synchronize();
 		if (ESaveValbezoError.E_NO_ERROR == eSaveError)
 		{
-			Ads.Instance.SpendRewardCoins(list);
+			Ads.Instance.SpendRewardCoins(offers);
 		}
 	}
 
