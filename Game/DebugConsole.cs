@@ -71,8 +71,8 @@ public class DebugConsole : MonoBehaviour
     {
         // Without the build config flag set to "true", the console removes itself and nothing
         // below runs.
-        bool _enabled = PlatformBridge.Instance.GetBuildConfigVariable("com.valbezo.game.debug.displayConsole") == "true";
-        if (!_enabled)
+        bool displayConsole = PlatformBridge.Instance.GetBuildConfigVariable("com.valbezo.game.debug.displayConsole") == "true";
+        if (!displayConsole)
         {
             GameObject.Destroy(gameObject);
             return;
@@ -214,8 +214,7 @@ public class DebugConsole : MonoBehaviour
     
     private void OnButtonClicked(int i)
     {
-        object obj = _currentList[i];
-        string buttonFunctionName = obj.ToString();
+        string buttonFunctionName = _currentList[i].ToString();
         if (_depth == 0) //from list categories to list of commands within category
         {
             _commandDict = _categoryDict[buttonFunctionName] as Dictionary<string, object>;
@@ -277,8 +276,7 @@ public class DebugConsole : MonoBehaviour
             ResetGUI();
             for (int i = _minIndex; i < _currentList.Count  &&  i < _maxIndex; ++i)
             {
-                object obj = _currentList[i];
-                string buttonFunctionName = obj.ToString();
+                string buttonFunctionName = _currentList[i].ToString();
                 bool isPressed = DisplayButton(buttonFunctionName);
                 if (isPressed)
                 {
@@ -305,7 +303,7 @@ public class DebugConsole : MonoBehaviour
     }
 
     //FPS counter used by DebugConsole.OnGUI
-    float timeA;
+    float fpsWindowStart;
     public int fps;
     public int lastFPS;
     public GUIStyle textStyle;
@@ -314,14 +312,14 @@ public class DebugConsole : MonoBehaviour
     {
         // Counts frames in windows of about one second of real time. The +1 counts the frame that
         // closes the window.
-        if (Time.realtimeSinceStartup - timeA <= 1)
+        if (Time.realtimeSinceStartup - fpsWindowStart <= 1)
         {
             fps++;
         }
         else
         {
             lastFPS = fps + 1;
-            timeA = Time.realtimeSinceStartup;
+            fpsWindowStart = Time.realtimeSinceStartup;
             fps = 0;
         }
     }

@@ -23,20 +23,20 @@ public class DebugConsoleBusiness : MonoBehaviour
 	public void Chartboost(object[] args)
 	{
 		// args[0] is the first argument picked in the console, compared here by its string form.
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "Init")
+		if (command == "Init")
 		{
 			Debug.Log("[DebugConsole] Chartboost.Initialize");
 			Valbezo.Chartboost.Instance.Initialize();
 		}
-		else if (str == "Cache")
+		else if (command == "Cache")
 		{
 			Valbezo.Chartboost.Instance.CacheInterstitial("", delegate ( bool b ) {
 				Debug.Log("[DebugConsole] Chartboost.CacheInterstitial returned: "+b.ToString());
 			} );
 		}
-		else if (str == "Show")
+		else if (command == "Show")
 		{
 			Debug.Log("[DebugConsole] Chartboost.ShowInterstitial");
 			// Back navigation goes to the ads handler while the interstitial is up. The completion
@@ -51,19 +51,19 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void Chillingo(object[] args)
 	{
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "Init")
+		if (command == "Init")
 		{
 			Debug.Log("[DebugConsole] Chillingo.Initialize");
 			ChillingoOfferSDK.Instance.Initialize();
 		}
-		else if (str == "Hide")
+		else if (command == "Hide")
 		{
 			Debug.Log("[DebugConsole] Chillingo.HideBubbles");
 			ChillingoOfferSDK.Instance.HideBubbles();
 		}
-		else if (str == "Show")
+		else if (command == "Show")
 		{
 			Debug.Log("[DebugConsole] Chillingo.ShowBubbles");
 			ChillingoOfferSDK.Instance.ShowBubbles();
@@ -78,16 +78,16 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void Flurry(object[] args)
 	{
-		string str = args[0].ToString();
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		if (str == "LogFakeEventParams")
+		string command = args[0].ToString();
+		Dictionary<string, string> eventParams = new Dictionary<string, string>();
+		if (command == "LogFakeEventParams")
 		{
-			dictionary.Add("fakeparam1", "42");
-			dictionary.Add("fakeparam2", "hello");
-			Analytics.instance.LogEvent("fakeEvent", dictionary);
+			eventParams.Add("fakeparam1", "42");
+			eventParams.Add("fakeparam2", "hello");
+			Analytics.instance.LogEvent("fakeEvent", eventParams);
 		}
 		else
-			Analytics.instance.LogEvent("fakeEventEmpty", dictionary);
+			Analytics.instance.LogEvent("fakeEventEmpty", eventParams);
 	}
 
 	public void BrandBoost(object[] args)
@@ -97,15 +97,15 @@ public class DebugConsoleBusiness : MonoBehaviour
 		if (_bb == null)
 			_bb = new BrandBoostAndroid();
 
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "ShowAndCheckOffer")
+		if (command == "ShowAndCheckOffer")
 			_bb.ShowAndCheckOffer(delegate (string item)
 			{
 				Debug.Log("BrandBoost.CheckCoins: item is '" + item + "'");
 				_bbItem = item;
 			});
-		else if (str == "IsOfferAvailable")
+		else if (command == "IsOfferAvailable")
 			Debug.Log("BrandBoost.IsOfferAvailable: "+_bb.IsOfferAvailable());
 	}
 
@@ -116,36 +116,36 @@ public class DebugConsoleBusiness : MonoBehaviour
 		if (_mopub == null)
 			_mopub = new MoPubAndroid();
 
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "ShowInterstitial")
+		if (command == "ShowInterstitial")
 		{
 			_mopub.ShowInterstitial("", delegate (bool b) {
 				Debug.Log("[DebugConsole] Valbezo.MoPubAndroid.Instance.ShowInterstitial returned: "+b.ToString());
 			} );
 		}
-		else if (str == "CacheInterstitial")
+		else if (command == "CacheInterstitial")
 		{
 			_mopub.CacheInterstitial("", delegate (bool b) {
 				Debug.Log("[DebugConsole] Valbezo.MoPubAndroid.Instance.CacheInterstitial returned: "+b.ToString());
 			} );
 		}
-		else if (str == "ShowBanner")
+		else if (command == "ShowBanner")
 		{
 			Debug.Log("[DebugConsole] MoPubAds.ShowBanner");
 			_mopub.ShowBanner("");
 		}
-		else if (str == "HideBanner")
+		else if (command == "HideBanner")
 		{
 			Debug.Log("[DebugConsole] MoPubAds.HideBanner");
 			_mopub.HideBanner();
 		}
-		else if (str == "GetBannerAdsHeightInPixels")
+		else if (command == "GetBannerAdsHeightInPixels")
 		{
 			int pixelsHeight = _mopub.GetBannerAdsHeightInPixels();
 			Debug.Log("[DebugConsole] MoPubAds.GetBannerAdsHeightInPixels: "+pixelsHeight);
 		}
-		else if (str == "GetBannerAdsHeightInRatio")
+		else if (command == "GetBannerAdsHeightInRatio")
 		{
 			float ratioHeight = _mopub.GetBannerAdsHeightInRatio();
 			Debug.Log("[DebugConsole] MoPubAds.GetBannerAdsHeightInRatio: "+ratioHeight);
@@ -157,17 +157,17 @@ public class DebugConsoleBusiness : MonoBehaviour
 		if (_milleniaMedia == null)
 			_milleniaMedia = new MillenialMediaAndroid();
 
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "ShowInterstitial")
+		if (command == "ShowInterstitial")
 			_milleniaMedia.ShowInterstitial("", delegate (bool b) {
 				Debug.Log("[DebugConsole] _milleniaMedia.ShowInterstitial returned: "+b.ToString());
 			} );
-		else if (str == "CacheInterstitial")
+		else if (command == "CacheInterstitial")
 			_milleniaMedia.CacheInterstitial("", delegate (bool b) {
 				Debug.Log("[DebugConsole] _milleniaMedia.CacheInterstitial returned: "+b.ToString());
 			} );
-		else if (str == "IsInterstitialCached")
+		else if (command == "IsInterstitialCached")
 		{
 			bool ready = _milleniaMedia.IsInterstitialCached("");
 			Debug.Log("[DebugConsole] MillenialMediaAds.IsInterstitialCached returned: " + ready.ToString());
@@ -179,14 +179,14 @@ public class DebugConsoleBusiness : MonoBehaviour
 		if (_flurryAds == null)
 			_flurryAds = new FlurryAppCircleAndroid();
 
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "ShowOffer")
+		if (command == "ShowOffer")
 		{
 			Debug.Log("[DebugConsole] FlurryAds.ShowOffer");
 			_flurryAds.ShowOffer(null);
 		}
-		if (str == "CheckOfferwallCoins")
+		if (command == "CheckOfferwallCoins")
 		{
 			Debug.Log("[DebugConsole] FlurryAds.CheckOfferwallCoins");
 			_flurryAds.CheckOfferwallCoins(null);
@@ -200,29 +200,29 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void PocketChange(object[] args)
 	{
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "Init")
+		if (command == "Init")
 		{
 			Debug.Log("[DebugConsole] PocketChange.Initialize");
 			Valbezo.PocketChange.instance.Initialize();
 		}
-		else if (str == "OpenShop")
+		else if (command == "OpenShop")
 		{
 			Debug.Log("[DebugConsole] PocketChange.OpenShop");
 			Valbezo.PocketChange.instance.OpenShop();
 		}
-		else if (str == "HasReward")
+		else if (command == "HasReward")
 		{
 			bool result = Valbezo.PocketChange.instance.HasReward();
 			Debug.Log("[DebugConsole] PocketChange.HasReward: " + result);
 		}
-		else if (str == "DisplayReward")
+		else if (command == "DisplayReward")
 		{
 			Debug.Log("[DebugConsole] PocketChange.DisplayReward");
 			Valbezo.PocketChange.instance.DisplayReward();
 		}
-		else if (str == "RewardTokens")
+		else if (command == "RewardTokens")
 		{
 			Debug.Log("[DebugConsole] PocketChange.RewardTokens");
 			Valbezo.PocketChange.instance.RewardTokens();
@@ -231,14 +231,14 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void AdsBanners(object[] args)
 	{
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "Show")
+		if (command == "Show")
 		{
 			Debug.Log("[DebugConsole] Valbezo.Ads.ShowBanner.");
 			Ads.Instance.ShowBanner("Menu");
 		}
-		else if (str == "Hide")
+		else if (command == "Hide")
 		{
 			Debug.Log("[DebugConsole] Valbezo.Ads.HideBanner.");
 			Ads.Instance.HideBanner();
@@ -247,15 +247,15 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void AdsInterstitials(object[] args)
 	{
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "Cache")
+		if (command == "Cache")
 		{
 			Ads.Instance.CacheInterstitial("", delegate (bool b) {
 				Debug.Log("[DebugConsole] Valbezo.Ads.CacheInterstitia returned: " + b.ToString());
 			} );
 		}
-		else if (str == "Show")
+		else if (command == "Show")
 		{
 			// Back navigation is handed to the ads handler for as long as the interstitial is
 			// shown, then cleared in the callback.
@@ -265,7 +265,7 @@ public class DebugConsoleBusiness : MonoBehaviour
 				NavigationManager.Instance.BackNavigationAndroidHandler = null;
 			} );
 		}
-		else if (str == "ShowSplash")
+		else if (command == "ShowSplash")
 		{
 			NavigationManager.Instance.BackNavigationAndroidHandler = Ads.Instance.BackNavigationAndroidHandler;
 			Ads.Instance.ShowSplashInterstitial(delegate (bool b) {
@@ -306,35 +306,35 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void AdsOffer(object[] args)
 	{
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "Show")
+		if (command == "Show")
 		{
 			Ads.Instance.ShowRewardedAds(ERewardedAdsType.Video, false, delegate (bool res) {
 				Debug.Log("[DebugConsole] Valbezo.Ads.ShowRewardedAds returned: " + res.ToString());
 			} );
 		}
-		else if (str == "ShowOfferwall")
+		else if (command == "ShowOfferwall")
 		{
 			Debug.Log("[DebugConsole] Valbezo.Ads.ShowRewardedAds");
 			Ads.Instance.ShowRewardedAds(ERewardedAdsType.Offerwall);
 		}
-		else if (str == "CheckCoins")
+		else if (command == "CheckCoins")
 		{
 			Debug.Log("[DebugConsole] Valbezo.Ads.CheckRewardedCoinsOnAds");
 			Ads.Instance.CheckRewardedCoinsOnAds(ERewardedAdsType.Video | ERewardedAdsType.Offerwall, offerwallCompletionHandler);		
 		}
-		else if (str == "IsVideoAvailable")
+		else if (command == "IsVideoAvailable")
 		{
 			bool result = Ads.Instance.IsRewardedAdsAvailable(ERewardedAdsType.Video);
 			Debug.Log("[DebugConsole] Valbezo.Ads.IsRewardedAdsAvailable returned: VIDEO=" + result);
 		}
-		else if (str == "IsWallAvailable")
+		else if (command == "IsWallAvailable")
 		{
 			bool result = Ads.Instance.IsRewardedAdsAvailable(ERewardedAdsType.Offerwall);
 			Debug.Log("[DebugConsole] Valbezo.Ads.IsRewardedAdsAvailable returned: WALL=" + result);
 		}
-		else if (str == "CacheOffer")
+		else if (command == "CacheOffer")
 		{
 			Ads.Instance.CacheOffer(ERewardedAdsType.Video, delegate(bool res) {
 				Debug.Log("[DebugConsole] Valbezo.Ads.CacheOffer(VIDEO) returned: "+res);
@@ -349,13 +349,13 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void CreateLocalNotifications(object[] args)
 	{
-		string str = args[0].ToString();
+		string delay = args[0].ToString();
 		// The argument is a delay in seconds. For example, "30" schedules the notification 30
 		// seconds from now. Text that is not an integer makes int.Parse throw.
-		int num = int.Parse(str);
+		int delaySeconds = int.Parse(delay);
 		DateTime fireDate = DateTime.Now;
-		fireDate = fireDate.AddSeconds((double)num);
-		Debug.Log("[DebugConsole] [CreateLocalNotifications] Expected firedate: " + fireDate.ToString() + ". Current: " + DateTime.Now.ToString() + ". Delay: " + num);
+		fireDate = fireDate.AddSeconds(delaySeconds);
+		Debug.Log("[DebugConsole] [CreateLocalNotifications] Expected firedate: " + fireDate.ToString() + ". Current: " + DateTime.Now.ToString() + ". Delay: " + delaySeconds);
 		LocalNotification.Instance.CreateNotification("DebugConsoleTitle", "It's a brief test to ensure that everything's working", fireDate, null, null);
 	}
 
@@ -366,17 +366,17 @@ public class DebugConsoleBusiness : MonoBehaviour
 
 	public void TermsChillingo(object[] args)
 	{
-		string str = args[0].ToString();
+		string command = args[0].ToString();
 
-		if (str == "TermsInit")
+		if (command == "TermsInit")
 			TermsCOPPA.Instance.Initialize();
-		else if (str == "TermsShow")
+		else if (command == "TermsShow")
 			TermsCOPPA.Instance.Show();
-		else if (str == "TermsTOS")
+		else if (command == "TermsTOS")
 			Debug.Log("[DebugConsole] TermsTOS "+TermsCOPPA.Instance.GetUrlTOS());
-		else if (str == "TermsEULA")
+		else if (command == "TermsEULA")
 			Debug.Log("[DebugConsole] TermsEULA "+TermsCOPPA.Instance.GeturlForEULA());
-		else if (str == "TermsPrivacyPolicy")
+		else if (command == "TermsPrivacyPolicy")
 			Debug.Log("[DebugConsole] TermsPrivacyPolicy "+TermsCOPPA.Instance.GeturlForPrivacyPolicy());
 	}
 }

@@ -136,16 +136,16 @@ public class DebugConsoleFacebook : MonoBehaviour {
 				"Post Message With Link",
 				"http://www.demostudio.example/wordpress/", 
 				"Demo Studio",
-				( string error, object obj ) =>
+				( string error, object response ) =>
 				{
 					if( error != null)
 					{
 						Debug.Log( "PostMessageWithLink Error = " + error );
 					}
 					
-					if( obj != null)
+					if( response != null)
 					{
-						Debug.Log( "PostMessageWithLink Response = " + obj );		
+						Debug.Log( "PostMessageWithLink Response = " + response );		
 					}
 				}
 			);
@@ -158,16 +158,16 @@ public class DebugConsoleFacebook : MonoBehaviour {
 				"Demo Studio",
 				"http://www.demostudio.example/wordpress/wp-content/uploads/2011/06/Logo-Demo.jpg",  
 				"Caption",
-				( string error, object obj ) =>
+				( string error, object response ) =>
 				{
 					if( error != null)
 					{
 						Debug.Log( "PostMessageWithALinkToAnImage Error = " + error );
 					}
 					
-					if( obj != null)
+					if( response != null)
 					{
-						Debug.Log( "PostMessageWithALinkToAnImage Response = " + obj );		
+						Debug.Log( "PostMessageWithALinkToAnImage Response = " + response );		
 					}
 				}
 			);
@@ -176,16 +176,16 @@ public class DebugConsoleFacebook : MonoBehaviour {
 		{
 			Facebook.Instance.UnlockAchievement(
 				"01",
-				( string error, object obj ) =>
+				( string error, object response ) =>
 				{
 					if( error != null)
 					{
 						Debug.Log( "UnlockAchievement Error = " + error );
 					}
 					
-					if( obj != null)
+					if( response != null)
 					{
-						Debug.Log( "UnlockAchievement Response = " + obj );		
+						Debug.Log( "UnlockAchievement Response = " + response );		
 					}
 				}
 			);	
@@ -193,16 +193,16 @@ public class DebugConsoleFacebook : MonoBehaviour {
 		if ( command == "GetFriends" )
 		{
 			Facebook.Instance.GetFriends(
-				( string error, object obj ) =>
+				( string error, object response ) =>
 				{
 					if( error != null)
 					{
 						Debug.Log( "GetFriends Error = " + error );
 					}
 					
-					if( obj != null)
+					if( response != null)
 					{
-						Debug.Log( "GetFriends Response = " + obj );		
+						Debug.Log( "GetFriends Response = " + response );		
 					}
 				}
 			);
@@ -212,11 +212,11 @@ public class DebugConsoleFacebook : MonoBehaviour {
 			// Both arguments are literal placeholder strings, so this request goes out with them
 			// as written.
 			Facebook.Instance.GetAppAccessToken("YOUR_APP_ID", "YOUR_APP_SECRET",
-				 ( string obj ) =>
+				 ( string response ) =>
 				{
-					if( obj != null)
+					if( response != null)
 					{
-						Debug.Log( "GetAppAcessToken Response = " + obj );		
+						Debug.Log( "GetAppAcessToken Response = " + response );		
 					}
 				});
 		}
@@ -224,23 +224,23 @@ public class DebugConsoleFacebook : MonoBehaviour {
 		{
 			// Posts a fixed score of 1337 for the current user.
 			Facebook.Instance.PostScore("me", 1337,
-			 ( bool obj ) =>
+			 ( bool success ) =>
 				{
-				Debug.Log( "PostScore Response = " + obj );
+				Debug.Log( "PostScore Response = " + success );
 				});
 		}
 		if(command == "GetScores")
 		{
-			Facebook.Instance.GetScores("me",(string error, object obj ) =>
+			Facebook.Instance.GetScores("me",(string error, object response ) =>
 				{
 					if(error != null)
 					{
 						Debug.Log("GetScores Error = " + error);
 					}
 					
-					if(obj != null)
+					if(response != null)
 					{
-						Debug.Log("GetScores Response = " + obj);
+						Debug.Log("GetScores Response = " + response);
 					}
 				});
 		}

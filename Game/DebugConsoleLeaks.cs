@@ -16,29 +16,29 @@ public class DebugConsoleLeaks : MonoBehaviour
 	private void ListLoadedTextures()
     {
     	Texture[] textures = Resources.FindObjectsOfTypeAll(typeof(Texture)) as Texture[];
-    	string array = string.Empty;
+    	string report = string.Empty;
     	for( int i = 0; i < textures.Length; i ++)
     	{
     		if( textures[i].name == string.Empty)
     			continue;
     		if( textures[i].width * textures[i].height > 10000)
-    			array += i + ". " + textures[i].name + " size " + (textures[i].width * textures[i].height / 1000) + "k \n";
+    			report += i + ". " + textures[i].name + " size " + (textures[i].width * textures[i].height / 1000) + "k \n";
     		// The buffer is flushed once at index 500 to split a long list across log entries;
     		// entries after that gather into the final log.
     		if( i == 500)
     		{
-    			Debug.Log( array);
-    			array = string.Empty;
+    			Debug.Log( report);
+    			report = string.Empty;
     		}
     	}
-    	Debug.Log( array);
-    	array = string.Empty;
+    	Debug.Log( report);
+    	report = string.Empty;
     	UISprite[] sprites = FindObjectsOfType(typeof(UISprite)) as UISprite[];
     	foreach(UISprite sprite in sprites)
     	{
-    		array += sprite.name + " Atlas : " + sprite.atlas.name + "\n";
+    		report += sprite.name + " Atlas : " + sprite.atlas.name + "\n";
     	}
-    	Debug.Log( array);
+    	Debug.Log( report);
     }
 	
 	/// <summary>
@@ -49,29 +49,29 @@ public class DebugConsoleLeaks : MonoBehaviour
     {
     	UIAtlas[] tAtlasSet = Resources.FindObjectsOfTypeAll(typeof(UIAtlas)) as UIAtlas[];
 		List< string> listAtlasObj = new List<string>();
-    	string array = string.Empty;
+    	string report = string.Empty;
     	for( int i = 0; i < tAtlasSet.Length; i ++)
     	{
     		if( tAtlasSet[i].name == string.Empty)
     			continue;
 			listAtlasObj.Add( tAtlasSet[i].name);
-    		array += i + ". " + tAtlasSet[i].name + " \n";
+    		report += i + ". " + tAtlasSet[i].name + " \n";
     		if( i == 500)
     		{
-    			Debug.Log( array);
-    			array = string.Empty;
+    			Debug.Log( report);
+    			report = string.Empty;
     		}
     	}
 		
-    	Debug.Log( array);
+    	Debug.Log( report);
 		
-    	array = string.Empty;
+    	report = string.Empty;
 		
     	UISprite[] sprites = FindObjectsOfType(typeof(UISprite)) as UISprite[];
 		List<string> listUsedAtlas = new List<string>();
     	foreach(UISprite sprite in sprites)
     	{
-    		array += sprite.name + " Atlas : " + sprite.atlas.name + "\n";
+    		report += sprite.name + " Atlas : " + sprite.atlas.name + "\n";
 			// Each atlas name is kept once, so "Atlas used" is logged one time per atlas.
 			if( !listUsedAtlas.Contains( sprite.atlas.name))
 			{
@@ -80,7 +80,7 @@ public class DebugConsoleLeaks : MonoBehaviour
 			}
     	}
     	
-		Debug.Log( array);
+		Debug.Log( report);
 				
 		Texture[] tTextures = Resources.FindObjectsOfTypeAll(typeof(Texture)) as Texture[];
     	for( int i = 0; i < tTextures.Length; i ++)
@@ -98,30 +98,30 @@ public class DebugConsoleLeaks : MonoBehaviour
 	
 	private void ListLoadedAudio()
     {
-    	AudioClip[] textures = Resources.FindObjectsOfTypeAll(typeof(AudioClip)) as AudioClip[];
-    	string array = string.Empty;
-    	for( int i = 0; i < textures.Length; i ++)
+    	AudioClip[] clips = Resources.FindObjectsOfTypeAll(typeof(AudioClip)) as AudioClip[];
+    	string report = string.Empty;
+    	for( int i = 0; i < clips.Length; i ++)
     	{
-    		if( textures[i].name == string.Empty)
+    		if( clips[i].name == string.Empty)
     			continue;
-    		array += i + ". " + textures[i].name + "length " + textures[i].length + "\n";
+    		report += i + ". " + clips[i].name + "length " + clips[i].length + "\n";
     	}
-    	Debug.Log( array);
+    	Debug.Log( report);
     }
 	
 	
 	private void ListLoadedGameObjects()
     {
-    	UnityEngine.Object[] sprites = Resources.FindObjectsOfTypeAll(typeof(GameObject));
-    	string array = string.Empty;
-    	for( int i = 0; i < sprites.Length; i ++)
+    	UnityEngine.Object[] gameObjects = Resources.FindObjectsOfTypeAll(typeof(GameObject));
+    	string report = string.Empty;
+    	for( int i = 0; i < gameObjects.Length; i ++)
     	{
-    		if( sprites[i].name == string.Empty)
+    		if( gameObjects[i].name == string.Empty)
     			continue;
-    		array += i + ". " + sprites[i].name + "\n";
+    		report += i + ". " + gameObjects[i].name + "\n";
     	}
     	
-    	Debug.Log( array);
+    	Debug.Log( report);
     }
 #endregion
 	

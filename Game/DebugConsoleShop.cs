@@ -57,8 +57,7 @@ public class DebugConsoleShop  : MonoBehaviour
 		}
 		
 		string lItem = Shop.Instance.MoneyName;
-		Shop lshop = Shop.Instance;
-		ShopItem lItemShop = lshop.GetShopItem(lItem);
+		ShopItem lItemShop = Shop.Instance.GetShopItem(lItem);
 
 		// The argument must be boxed as a long; any other type gives null here.
 		long? val = args[0] as long?;

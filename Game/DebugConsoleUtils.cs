@@ -201,10 +201,10 @@ public class DebugConsoleUtils : MonoBehaviour
 	{
 		if( _bShowGraphInfo)
 		{
-			int isl = SystemInfo.graphicsShaderLevel;
-			int igfr = SystemInfo.graphicsPixelFillrate;
-			int igvs = SystemInfo.graphicsMemorySize;
-			int icpus = SystemInfo.processorCount;
+			int iShaderLevel = SystemInfo.graphicsShaderLevel;
+			int iFillrate = SystemInfo.graphicsPixelFillrate;
+			int iVideoMemory = SystemInfo.graphicsMemorySize;
+			int iCpuCount = SystemInfo.processorCount;
 			
 			GUI.color = Color.red;
 			GUI.backgroundColor = Color.black;
@@ -229,7 +229,7 @@ public class DebugConsoleUtils : MonoBehaviour
 			GUI.Label( infoScreenRectSetting, "Config Auto : " + PlatformBridge.Instance.ComputeConfigGraphAuto( false ), guiStyle );
 
 			infoScreenRectSetting = new Rect( Screen.width - 90, 55, 80, 80);
-			GUI.Label( infoScreenRectSetting, "shaderlevel: " + isl + " fillrate " + igfr + " vram " + igvs + " cpus " + icpus, guiStyle );
+			GUI.Label( infoScreenRectSetting, "shaderlevel: " + iShaderLevel + " fillrate " + iFillrate + " vram " + iVideoMemory + " cpus " + iCpuCount, guiStyle );
 			
 			infoScreenRectSetting = new Rect( Screen.width - 90, 70, 80, 80);
 			GUI.Label( infoScreenRectSetting, "ScreenRes: " + Screen.width + " X " + Screen.height, guiStyle );
