@@ -117,17 +117,17 @@ public class Loader : MonoBehaviour
         // bundles.
         _bundlesTotalSize = BuildConfigVariables.Instance.GetVariableAsFloat("valbezo.authoring.asset.bundle.size", 50f);
 
-        for(int toto=1; toto<MAX_BUNDLES+1; toto++)
+        for(int bundleIndex=1; bundleIndex<MAX_BUNDLES+1; bundleIndex++)
         {
             AssetBundleData data = new AssetBundleData();
             //Download via GARTARO (-> WWW.LoadFromCacheOrDownload), load from apk (-> memory)
-            data._name      = BuildConfigVariables.Instance.GetVariable("valbezo.authoring.asset.bundle.name."+toto);
-            string location = BuildConfigVariables.Instance.GetVariable("valbezo.authoring.asset.bundle.location."+toto);
+            data._name      = BuildConfigVariables.Instance.GetVariable("valbezo.authoring.asset.bundle.name."+bundleIndex);
+            string location = BuildConfigVariables.Instance.GetVariable("valbezo.authoring.asset.bundle.location."+bundleIndex);
             if (string.IsNullOrEmpty(location))
             {
                 break;
             }
-            data._weight    = BuildConfigVariables.Instance.GetVariableAsFloat("valbezo.authoring.asset.bundle.weight."+toto, 1.0f);
+            data._weight    = BuildConfigVariables.Instance.GetVariableAsFloat("valbezo.authoring.asset.bundle.weight."+bundleIndex, 1.0f);
             // Every bundle shares one version key, unlike name, location and weight, which are per
             // index.
             data._version   = BuildConfigVariables.Instance.GetVariableAsInteger("valbezo.authoring.asset.bundle.version", 1);

@@ -64,9 +64,9 @@ public partial class ValbezoGame : MonoBehaviour {
 		TermsCOPPA.Instance.Show();
 	}
 	
-	void CriteriaTermsHandler(bool res)
+	void CriteriaTermsHandler(bool termsAccepted)
 	{
-		if(res)
+		if(termsAccepted)
 		{
 			Ads.Instance.InitAllAds();
 			
@@ -91,13 +91,13 @@ public partial class ValbezoGame : MonoBehaviour {
 
 	public static void CheckMusicVolume()
 	{
-		float value = 0.0f;
-		if(! UserSettings.Instance.GetStoredValue(EEnvDict.UserPreferences, "MusicVolume", out value))
+		float musicVolume = 0.0f;
+		if(! UserSettings.Instance.GetStoredValue(EEnvDict.UserPreferences, "MusicVolume", out musicVolume))
 		{
 			// Stores 0.5 the first time, so later reads, including MusicManager's, find a saved
 			// value.
-			value = 0.5f;
-			UserSettings.Instance.SetStoredValue(EEnvDict.UserPreferences, "MusicVolume", value);
+			musicVolume = 0.5f;
+			UserSettings.Instance.SetStoredValue(EEnvDict.UserPreferences, "MusicVolume", musicVolume);
 		}
 
 		UICamera navCamera = NavigationManager.Instance.gameObject.GetComponentInChildren<UICamera>();
@@ -105,7 +105,7 @@ public partial class ValbezoGame : MonoBehaviour {
 		{
 			AudioSource source = navCamera.GetComponent<AudioSource>();
 			if (source)
-				source.volume = value;
+				source.volume = musicVolume;
 		}
 	}
 
@@ -150,7 +150,7 @@ public partial class ValbezoGame : MonoBehaviour {
 		}
 	}
 
-	void OnDisableAdsBought(ShopItem item, int n)
+	void OnDisableAdsBought(ShopItem item, int ownedCount)
 	{
 		Ads.DisableAds();
 	}
@@ -234,7 +234,7 @@ public partial class ValbezoGame : MonoBehaviour {
 		// again, once both of its sides have finished.
 		isInitializedUserGameCenter = false;
 		isInitializedValbezoGame = false;
-		UserGameCenterBFF.Instance.Initialize(delegate(EUserGameCenterResult res) {
+		UserGameCenterBFF.Instance.Initialize(delegate(EUserGameCenterResult gameCenterResult) {
 			
 			Debug.Log("[ValbezoGame] UserGameCenter initialization done");
 			isInitializedUserGameCenter = true;

@@ -26,8 +26,7 @@ namespace Valbezo
 			}
 			
 			Debug.Log("[BillingHub] JNI call init");
-			var booInit = _billingHubPlugin != null && _billingHubPlugin.Call<bool>("init");
-			return booInit;
+			return _billingHubPlugin != null && _billingHubPlugin.Call<bool>("init");
 		}
 		
 		public string getItemPriceAsString(string inAppName)

@@ -31,11 +31,11 @@ namespace Valbezo
                 baseUrl = "INVALID_BASE_URL";
             }
 
-            string key2 = BuildConfigVariables.Instance.GetVariable("valbezo.downloader.gartaro.appkey");
-            if (string.IsNullOrEmpty(key2))
+            string appKey = BuildConfigVariables.Instance.GetVariable("valbezo.downloader.gartaro.appkey");
+            if (string.IsNullOrEmpty(appKey))
             {
                 Debug.LogError("[Downloader] Could not use GARTARO downloader because 'valbezo.downloader.gartaro.appkey' is not defined!");
-                key2 = "INVALID_KEY";
+                appKey = "INVALID_KEY";
             }
             // The version is part of the file name, so each version is a separate file on the
             // server.
@@ -43,7 +43,7 @@ namespace Valbezo
             info.sUrl =
                 baseUrl
                 + "/index.php?key="
-                + key2
+                + appKey
                 + "&file="
                 + sAssetBundleFilename;
             info.isDistant = true;
