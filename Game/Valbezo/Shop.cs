@@ -169,9 +169,7 @@ namespace Valbezo
         private Utils.XMLElement ParseShop(string shopContentAsString)
         {
             Utils.XMLParser parser = new Utils.XMLParser(shopContentAsString);
-            Utils.XMLElement xmlElement = parser.Parse();
-            
-            return xmlElement;
+            return parser.Parse();
         }
 
         private bool LoadShop(string shopContentAsString)
@@ -434,24 +432,24 @@ namespace Valbezo
                  || !itemChild.value.Equals("Dependency"))
                     continue;
 
-                Utils.XMLElement dep;
-                if (!ElementFromNode(itemChild, out dep, null))
+                Utils.XMLElement dependencyElement;
+                if (!ElementFromNode(itemChild, out dependencyElement, null))
                 {
                     Debug.LogWarning("[Shop] Unexpected NodeType for dependency : " + itemChild.type);
                     continue;
                 }
 
                 string attribute;
-                if (StringAttribute(dep, "gameplay", out attribute, string.Empty))
+                if (StringAttribute(dependencyElement, "gameplay", out attribute, string.Empty))
                     shopEntry.AddDependency(Dependency.CreateGameplayDependency(attribute));
 
-                if (StringAttribute(dep, "item", out attribute, string.Empty))
+                if (StringAttribute(dependencyElement, "item", out attribute, string.Empty))
                     shopEntry.AddDependency(Dependency.CreateItemDependency(attribute));
 
-                if (StringAttribute(dep, "noItem", out attribute, string.Empty))
+                if (StringAttribute(dependencyElement, "noItem", out attribute, string.Empty))
                     shopEntry.AddDependency(Dependency.CreateNoItemDependency(attribute));
 
-                if (StringAttribute(dep, "adds", out attribute, string.Empty))
+                if (StringAttribute(dependencyElement, "adds", out attribute, string.Empty))
                     shopEntry.AddDependency(Dependency.CreateAddsDependency());
             }
         }
@@ -520,13 +518,13 @@ namespace Valbezo
                 if (!IntegerAttribute(itemElement, "number", out number, 1, true))
                     Debug.LogWarning("[Shop] Unable to retrieve the number from the item named " + itemName + " in a Pack or In-app... Probably error. Defaulting to 1.");
 
-                bool reduce = true;
-                if (!BooleanAttribute(itemElement, "reducePriceIfAlreadyBought", out reduce, !inApp, false))
+                bool reducePriceIfAlreadyBought = true;
+                if (!BooleanAttribute(itemElement, "reducePriceIfAlreadyBought", out reducePriceIfAlreadyBought, !inApp, false))
                     Debug.LogWarning("[Shop] Unable to parse the reducePriceIfAlreadyBought attribute from the item named " + itemName + " in Pack or In-App. Defaulting to " + !inApp + ".");
                 else if (inApp
-                      && reduce)
+                      && reducePriceIfAlreadyBought)
                     Debug.LogWarning("[Shop] attempt to reduce price if already bought in an in-app. This will be ignored.");
-                reduce = reduce && !inApp;
+                reducePriceIfAlreadyBought = reducePriceIfAlreadyBought && !inApp;
 
                 bool takePromoIntoAccount = false;
                 if (!BooleanAttribute(itemElement, "takePromoIntoAccount", out takePromoIntoAccount, true, false))
@@ -536,7 +534,7 @@ namespace Valbezo
                 if (!BooleanAttribute(itemElement, "ignoreGameplayDependencies", out ignoreGameplayDependencies, inApp, false))
                     Debug.LogWarning("[Shop] Unable to parse the ignoreGameplayDependencies attribute from the item named " + itemName + " in Pack. Defaulting to " + inApp + ".");
 
-                itemsWithinPack.Add(new ShopItemInfoWithinPack(itemName, number, reduce, takePromoIntoAccount, ignoreGameplayDependencies));
+                itemsWithinPack.Add(new ShopItemInfoWithinPack(itemName, number, reducePriceIfAlreadyBought, takePromoIntoAccount, ignoreGameplayDependencies));
             }
 
             return itemsWithinPack;
@@ -757,9 +755,9 @@ namespace Valbezo
             if (BuildConfigVariables.Instance != null
              && BuildConfigVariables.Instance.ContainsVariable("valbezo.application.type"))
             {
-                string applicationTypeTmp = BuildConfigVariables.Instance["valbezo.application.type"];
-                if (applicationTypeTmp.Equals("premium") || applicationTypeTmp.Equals("Dalradex"))
-                    applicationType = applicationTypeTmp;
+                string configuredType = BuildConfigVariables.Instance["valbezo.application.type"];
+                if (configuredType.Equals("premium") || configuredType.Equals("Dalradex"))
+                    applicationType = configuredType;
             }
 
             _versionedFileManager = new VersionedFileManager(IsDownloadedShopOk,
@@ -775,8 +773,8 @@ namespace Valbezo
             ApplyCurrentPromos(); //After the load since it must not considerer the money item as an item!
 
             // Unhooked first, so a second Init (debug console ShopInit) does not raise the events twice.
-            GetShopItem(MoneyName).OwnedCountHasChanged -= new Action<ShopItem, int>(RaiseMoneyHasChangedEvent);
-            GetShopItem(MoneyName).OwnedCountHasChanged += new Action<ShopItem, int>(RaiseMoneyHasChangedEvent);
+            GetShopItem(MoneyName).OwnedCountHasChanged -= RaiseMoneyHasChangedEvent;
+            GetShopItem(MoneyName).OwnedCountHasChanged += RaiseMoneyHasChangedEvent;
 
             LocManager.EventLanguageHasChangedForPreloading -= RefreshAdditionalLanguage;
             LocManager.EventLanguageHasChangedForPreloading += RefreshAdditionalLanguage;
@@ -787,21 +785,21 @@ namespace Valbezo
         public bool IsDownloadedShopOk(string downloadedShop)
         {
             //I need to mock the Shop
-            Shop tmp = new Shop();
-            Shop tmpInstance = _instance;
+            Shop mockShop = new Shop();
+            Shop liveInstance = _instance;
 
-            tmp._hasBeenInitialized = true;
-            _instance = tmp;
-            bool didLoad = tmp.LoadShop(downloadedShop);
+            mockShop._hasBeenInitialized = true;
+            _instance = mockShop;
+            bool didLoad = mockShop.LoadShop(downloadedShop);
 
-            _instance = tmpInstance;
+            _instance = liveInstance;
 
             return didLoad;
         }
         
         public bool ReInit()
         {
-            GetShopItem(MoneyName).OwnedCountHasChanged -= new Action<ShopItem, int>(RaiseMoneyHasChangedEvent);
+            GetShopItem(MoneyName).OwnedCountHasChanged -= RaiseMoneyHasChangedEvent;
 
             LocManager.EventLanguageHasChangedForPreloading -= RefreshAdditionalLanguage;
 
@@ -811,7 +809,7 @@ namespace Valbezo
 
             ApplyCurrentPromos(); //After the load since it must not considerer the money item as an item!
 
-            GetShopItem(MoneyName).OwnedCountHasChanged += new Action<ShopItem, int>(RaiseMoneyHasChangedEvent);
+            GetShopItem(MoneyName).OwnedCountHasChanged += RaiseMoneyHasChangedEvent;
             LocManager.EventLanguageHasChangedForPreloading += RefreshAdditionalLanguage;
 
             if (shopHasBeenReinitialized != null)
